@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker event with no data of its own.
+/// </summary>
+public class AnalyticsEvent : GameEvent
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// LoggedIn reports the new login state.
+/// </summary>
+public class SocialAuthUpdatedEvent : GameEvent
+{
+    public bool LoggedIn;
+
+    public SocialAuthUpdatedEvent(bool loggedIn)
+    {
+        LoggedIn = loggedIn;
+    }
+}

@@ -1,0 +1,4 @@
+public class UIContentLoadedEvent : GameEvent
+{
+    public string ContentID { get; set; }
+}

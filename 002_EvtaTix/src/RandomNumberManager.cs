@@ -64,7 +64,7 @@ public class RandomNumberManager : SingletonGameObject<RandomNumberManager>
 	/// Returns the seed used so a board session can be replayed by passing it back with
 	/// overrideSeed true.
 	/// </summary>
-	public uint RegenerateBoardSessionSeed(bool overrideSeed, uint seedForOverride)
+	public uint RegenerateBoardSessionSeed(bool overrideSeed = false, uint seedForOverride = 0)
 	{
 		uint newSeed = (overrideSeed) ? seedForOverride : GetNewSeed();
 		_boardSessionRandom.Init(newSeed);
@@ -73,7 +73,7 @@ public class RandomNumberManager : SingletonGameObject<RandomNumberManager>
 	}
 	
 	//Generates a random number x where min <= x < max
-	public int Range(int min, int max, bool boardSessionRandom)
+	public int Range(int min, int max, bool boardSessionRandom = true)
 	{
 		IRandom randomInterface = GetRandomInterface(boardSessionRandom);
 		
@@ -100,7 +100,7 @@ public class RandomNumberManager : SingletonGameObject<RandomNumberManager>
 		return randomInterface.Generate(min, max);
 	}
 	
-	public float GenerateFloat(bool boardSessionRandom)
+	public float GenerateFloat(bool boardSessionRandom = true)
 	{
 		IRandom randomInterface = GetRandomInterface(boardSessionRandom);
 		

@@ -32,7 +32,7 @@ public class ShufflingList<T>
         _currentIndex = -1;
     }
 
-    public void Add( T[] itemArray )
+    public void Add( params T[] itemArray )
     {
         foreach( T item in itemArray )
         {

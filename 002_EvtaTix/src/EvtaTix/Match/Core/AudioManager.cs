@@ -202,7 +202,7 @@ namespace EvtaTix.Match.Core
                 return;
 
             _soundOff = disabled;
-            Events.Instance.Raise(new AudioEvent { Event = (_soundOff) ? AudioEvent.EventType.SoundOff : AudioEvent.EventType.SoundOn });
+            Events.Instance.Raise(new AudioEvent { Event = (_soundOff) ? AudioEvent.EventType.SOUND_DISABLED : AudioEvent.EventType.SOUND_ENABLED });
             // This pauses every AudioSource that does not ignore listener pause, including sources
             // outside this manager.
             AudioListener.pause = disabled;
@@ -494,7 +494,7 @@ namespace EvtaTix.Match.Core
         {
             // Relies on the voice IDs forming one contiguous enum range, with VO_BEGIN and VO_END
             // included.
-            if (audioID >= AudioIdentifier.VO_BEGIN && audioID <= AudioIdentifier.VO_END)
+            if (audioID >= AudioIdentifier.VO_START_ID && audioID <= AudioIdentifier.VO_END_ID)
                 return _sfxVoiceMixerGroup;
             else
                 return _sfxMixerGroup;

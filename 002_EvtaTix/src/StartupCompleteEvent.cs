@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised by GameManager once the services have been started.
+/// </summary>
+public class StartupCompleteEvent : GameEvent
+{
+}

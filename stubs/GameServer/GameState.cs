@@ -1,0 +1,60 @@
+// Stand-in for the game's server and data bucket: the server's in-memory state of players.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace EvtaTix.GameServer
+{
+	/// <summary>
+	/// Everything the server knows, built only from the requests it got. Handlers of every area
+	/// share it (the router runs one handler at a time); areas added later hang their own state here.
+	/// </summary>
+	public sealed class GameState
+	{
+		public readonly Dictionary<string, Player> PlayersById = new Dictionary<string, Player>(StringComparer.Ordinal);
+		private long _linkSequence;
+
+		public Player FindPlayer(string identityId) =>
+			identityId != null && PlayersById.TryGetValue(identityId, out var p) ? p : null;
+
+		public Player GetOrAddPlayer(string identityId)
+		{
+			var player = FindPlayer(identityId);
+			if (player == null)
+			{
+				player = new Player { IdentityId = identityId };
+				PlayersById[identityId] = player;
+			}
+			return player;
+		}
+
+		public void LinkFacebook(Player player, string playerName, string facebookId, List<string> friendIds)
+		{
+			player.PlayerName = playerName;
+			player.FacebookId = facebookId;
+			player.FriendFacebookIds = friendIds ?? new List<string>();
+			player.FacebookLinkSequence = ++_linkSequence;
+		}
+
+		/// <summary>The player last linked to this Facebook user that has progress; null if none.</summary>
+		public Player FindProgressByFacebookId(string facebookId) =>
+			PlayersById.Values
+				.Where(p => p.FacebookId == facebookId && p.HasProgress)
+				.OrderByDescending(p => p.FacebookLinkSequence)
+				.FirstOrDefault();
+	}
+
+	public sealed class Player
+	{
+		public string IdentityId;
+		public string PlayerName;
+		public string FacebookId;
+		public List<string> FriendFacebookIds = new List<string>();
+		public long FacebookLinkSequence;
+		/// <summary>Item id (upper case) -> count.</summary>
+		public Dictionary<string, int> Inventory = new Dictionary<string, int>(StringComparer.Ordinal);
+		public int HighestLevel;
+
+		public bool HasProgress => HighestLevel > 0 || Inventory.Values.Any(n => n != 0);
+	}
+}

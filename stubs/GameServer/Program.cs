@@ -1,0 +1,81 @@
+// Stand-in for the game's server and data bucket: the console start,
+//   dotnet run --project stubs/GameServer -- [--port 8085] [--resources <dir>] [--print-hashes]
+using System;
+using System.IO;
+using System.Threading;
+
+namespace EvtaTix.GameServer
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int port = 8085;
+			string resources = null;
+			bool printHashes = false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+					case "--port" when i + 1 < args.Length:
+						port = int.Parse(args[++i]);
+						break;
+					case "--resources" when i + 1 < args.Length:
+						resources = args[++i];
+						break;
+					case "--print-hashes":
+						printHashes = true;
+						break;
+					default:
+						Console.Error.WriteLine("usage: GameServer [--port N (0 = any free)] [--resources DIR] [--print-hashes]");
+						return 2;
+				}
+			}
+			resources = resources ?? FindDefaultResources();
+			if (resources == null || !Directory.Exists(resources))
+			{
+				Console.Error.WriteLine("resources folder not found: " + (resources ?? "002_EvtaTix/Resources") + " (use --resources DIR)");
+				return 1;
+			}
+
+			var server = new Server(resources);
+			if (printHashes)
+			{
+				// What the bundled Resources/Regions/RegionHashes file must hold for the bundled copies to be used.
+				Console.WriteLine(server.Bucket.ComputeHashes("Regions/RegionHashes"));
+				return 0;
+			}
+
+			server.Log = line => Console.WriteLine(line);
+			server.Start(port);
+			Console.WriteLine("Game server stand-in on " + server.BaseUrl + " (game: " + server.BaseUrl + "game/, data: " + server.BaseUrl + "data/), resources " + server.Bucket.Root);
+			Console.WriteLine("Set EVTATIX_SERVER_URL=" + server.BaseUrl + " for the game. Ctrl+C stops.");
+
+			var stop = new ManualResetEventSlim();
+			Console.CancelKeyPress += (sender, e) =>
+			{
+				e.Cancel = true;
+				stop.Set();
+			};
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
+			stop.Wait();
+			server.Stop();
+			return 0;
+		}
+
+		/// <summary>002_EvtaTix/Resources in the first folder upward (from here, then from the program) that has it.</summary>
+		private static string FindDefaultResources()
+		{
+			foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+			{
+				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				{
+					var candidate = Path.Combine(dir.FullName, "002_EvtaTix", "Resources");
+					if (Directory.Exists(candidate))
+						return candidate;
+				}
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+// Stand-in for the Unity engine: UnityEngine.Debug (one line a message on the console).
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        static readonly object _lock = new object();
+        public static bool isDebugBuild { get { return true; } }
+
+        static void Write(string prefix, object message, Object context)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            lock (_lock) Console.Out.WriteLine(prefix + text);
+        }
+
+        public static void Log(object message) { Write("", message, null); }
+        public static void Log(object message, Object context) { Write("", message, context); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args), null); }
+        public static void LogFormat(Object context, string format, params object[] args) { Write("", string.Format(format, args), context); }
+        public static void LogWarning(object message) { Write("[warn] ", message, null); }
+        public static void LogWarning(object message, Object context) { Write("[warn] ", message, context); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("[warn] ", string.Format(format, args), null); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { Write("[warn] ", string.Format(format, args), context); }
+        public static void LogError(object message) { Write("[error] ", message, null); }
+        public static void LogError(object message, Object context) { Write("[error] ", message, context); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("[error] ", string.Format(format, args), null); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { Write("[error] ", string.Format(format, args), context); }
+        public static void LogException(Exception exception) { LogException(exception, null); }
+        public static void LogException(Exception exception, Object context) { Write("[error] ", OneLine(exception), context); }
+
+        // "Type: message (at the frame that threw)" on one line.
+        static string OneLine(Exception e)
+        {
+            if (e == null) return "Null";
+            string text = e.GetType().FullName + ": " + e.Message;
+            string trace = e.StackTrace;
+            if (!string.IsNullOrEmpty(trace))
+            {
+                string first = trace.Split('\n')[0].Trim();
+                if (first.StartsWith("at ")) first = first.Substring(3);
+                text += " (at " + first + ")";
+            }
+            return text.Replace("\r", " ").Replace("\n", " ");
+        }
+        public static void LogAssertion(object message) { Write("[error] ", "Assertion failed: " + message, null); }
+        public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
+        public static void Assert(bool condition, string message) { if (!condition) LogAssertion(message); }
+    }
+}

@@ -1,0 +1,139 @@
+// Stand-in for the Unity engine: UnityEngine.Resources, reading files under Engine.ResourcesRoot.
+// <path>.prefab.json is a prefab: {"name":"X","components":["Full.Type.Name",...],"children":[{...}]}
+// (optional "active", "tag", "layer"); <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset
+// type gives a blank asset named after the path.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
+        static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            path = path.Replace('\\', '/').Trim('/');
+            string key = type.FullName + "|" + path;
+            Object cached;
+            if (_cache.TryGetValue(key, out cached) && Object.Alive(cached)) return cached;
+            Object result = LoadUncached(path, type);
+            if (result != null) _cache[key] = result;
+            return result;
+        }
+
+        static Object LoadUncached(string path, Type type)
+        {
+            string full = Path.Combine(Engine.ResourcesRoot, path);
+            string prefab = full + ".prefab.json";
+            bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            if (wantsPrefab && File.Exists(prefab))
+            {
+                GameObject go = (GameObject)Load(path + "\u0001prefab", typeof(GameObject), prefab);
+                if (go == null || type == typeof(Object) || type == typeof(GameObject)) return go;
+                return go.GetComponent(type);
+            }
+            if (type == typeof(Object) || type == typeof(TextAsset))
+            {
+                foreach (string ext in TextExtensions)
+                    if (File.Exists(full + ext)) { var ta = new TextAsset(File.ReadAllBytes(full + ext)); ta.name = Path.GetFileName(path); return ta; }
+                if (type == typeof(TextAsset)) return null;
+            }
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                ScriptableObject so = ScriptableObject.CreateInstance(type);
+                so.name = Path.GetFileName(path);
+                return so;
+            }
+            if (type.GetConstructor(Type.EmptyTypes) == null) return null;
+            var asset = (Object)Activator.CreateInstance(type);
+            asset.name = Path.GetFileName(path);
+            return asset;
+        }
+
+        static Object Load(string key, Type type, string file)
+        {
+            Object cached;
+            if (_cache.TryGetValue(key, out cached) && Object.Alive(cached)) return cached;
+            GameObject go;
+            World.CreatingAssets++;
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+                    go = BuildPrefab(doc.RootElement, Path.GetFileName(key.Substring(0, key.IndexOf('\u0001'))));
+            }
+            finally { World.CreatingAssets--; }
+            _cache[key] = go;
+            return go;
+        }
+
+        static GameObject BuildPrefab(JsonElement e, string defaultName)
+        {
+            JsonElement v;
+            string name = e.TryGetProperty("name", out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultName;
+            var go = new GameObject(name);
+            if (e.TryGetProperty("tag", out v) && v.ValueKind == JsonValueKind.String) go.tag = v.GetString();
+            if (e.TryGetProperty("layer", out v) && v.ValueKind == JsonValueKind.Number) go.layer = v.GetInt32();
+            if (e.TryGetProperty("components", out v) && v.ValueKind == JsonValueKind.Array)
+                foreach (JsonElement c in v.EnumerateArray())
+                {
+                    string tn = c.GetString();
+                    Type t = TypeLookup.Find(tn);
+                    if (t == null) Debug.LogError("Resources: prefab '" + name + "' names an unknown component type '" + tn + "'");
+                    else go.AddComponent(t);
+                }
+            if (e.TryGetProperty("children", out v) && v.ValueKind == JsonValueKind.Array)
+                foreach (JsonElement c in v.EnumerateArray())
+                {
+                    GameObject child = BuildPrefab(c, "GameObject");
+                    if (go._transform is RectTransform && !(child._transform is RectTransform)) World.MakeRectTransform(child);
+                    child._transform.SetParent(go._transform, false);
+                }
+            if (e.TryGetProperty("active", out v) && v.ValueKind == JsonValueKind.False) go.SetActive(false);
+            return go;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var list = new List<T>();
+            foreach (Object o in LoadAll(path, typeof(T))) list.Add((T)o);
+            return list.ToArray();
+        }
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var result = new List<Object>();
+            path = (path ?? "").Replace('\\', '/').Trim('/');
+            string dir = Path.Combine(Engine.ResourcesRoot, path);
+            if (!Directory.Exists(dir)) return result.ToArray();
+            var seen = new HashSet<string>();
+            var files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+            files.Sort(StringComparer.Ordinal);
+            foreach (string f in files)
+            {
+                string rel = Path.GetRelativePath(Engine.ResourcesRoot, f).Replace('\\', '/');
+                if (rel.EndsWith(".meta")) continue;
+                rel = rel.EndsWith(".prefab.json") ? rel.Substring(0, rel.Length - ".prefab.json".Length) : Path.ChangeExtension(rel, null);
+                if (!seen.Add(rel)) continue;
+                Object o = Load(rel, systemTypeInstance);
+                if (o != null && systemTypeInstance.IsInstanceOfType(o)) result.Add(o);
+            }
+            return result.ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+
+        internal static void ClearCache() { _cache.Clear(); }
+    }
+}

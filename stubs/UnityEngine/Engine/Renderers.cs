@@ -1,0 +1,110 @@
+// Stand-in for the Unity engine: Renderer, SpriteRenderer, MeshRenderer, MeshFilter and SpriteMask (they keep
+// what they are given; nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+	public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+
+	public class Renderer : Component
+	{
+		Material[] _shared = new Material[0];
+		bool _instanced;
+		bool _enabled = true;
+
+		public Renderer() { }
+
+		public bool enabled { get => _enabled; set => _enabled = value; }
+		public bool isVisible => _enabled && gameObject != null && gameObject.activeInHierarchy;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingLayerID { get; set; }
+		public bool receiveShadows { get; set; }
+		public int rendererPriority { get; set; }
+
+		public Material sharedMaterial
+		{
+			get => _shared.Length > 0 ? _shared[0] : null;
+			set { if (_shared.Length == 0) _shared = new Material[1]; _shared[0] = value; _instanced = false; }
+		}
+
+		public Material[] sharedMaterials
+		{
+			get => (Material[])_shared.Clone();
+			set { _shared = value != null ? (Material[])value.Clone() : new Material[0]; _instanced = false; }
+		}
+
+		// Reading material gives this renderer its own copy (made once), like Unity.
+		public Material material
+		{
+			get { Instance(); return sharedMaterial; }
+			set { sharedMaterial = value; _instanced = true; }
+		}
+
+		public Material[] materials
+		{
+			get { Instance(); return sharedMaterials; }
+			set { sharedMaterials = value; _instanced = true; }
+		}
+
+		void Instance()
+		{
+			if (_instanced) return;
+			if (_shared.Length == 0) _shared = new Material[] { new Material { name = "Default-Material" } };
+			for (int i = 0; i < _shared.Length; i++)
+				if (_shared[i]) _shared[i] = new Material(_shared[i]) { name = _shared[i].name + " (Instance)" };
+			_instanced = true;
+		}
+
+		public virtual Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public SpriteRenderer() { }
+
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+		public bool flipX { get; set; }
+		public bool flipY { get; set; }
+		public SpriteDrawMode drawMode { get; set; }
+		public Vector2 size { get; set; }
+		public SpriteMaskInteraction maskInteraction { get; set; }
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 pos = transform != null ? transform.position : Vector3.zero;
+				if (!sprite) return new Bounds(pos, Vector3.zero);
+				Bounds b = sprite.bounds;
+				Vector3 s = transform != null ? transform.lossyScale : Vector3.one;
+				return new Bounds(pos + Vector3.Scale(b.center, s), new Vector3(Math.Abs(b.size.x * s.x), Math.Abs(b.size.y * s.y), 0f));
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+		public MeshRenderer() { }
+	}
+
+	public class MeshFilter : Component
+	{
+		public MeshFilter() { }
+		public Mesh mesh { get; set; }
+		public Mesh sharedMesh { get => mesh; set => mesh = value; }
+	}
+
+	public class SpriteMask : Renderer
+	{
+		public SpriteMask() { }
+		public Sprite sprite { get; set; }
+		public float alphaCutoff { get; set; } = 0.2f;
+		public bool isCustomRangeActive { get; set; }
+		public int frontSortingOrder { get; set; }
+		public int backSortingOrder { get; set; }
+	}
+}

@@ -1,0 +1,60 @@
+// Stand-in for the Unity engine: UnityEngine.Canvas, UnityEngine.CanvasGroup and RenderMode (plain holders; a
+// CanvasGroup's interactable/blocksRaycasts are honoured by Selectable.IsInteractable and EventSystem.SimulateClick).
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+	[RequireComponent(typeof(RectTransform))]
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
+		public Camera worldCamera { get; set; }
+		public float planeDistance = 100f;
+		public float scaleFactor = 1f;
+		public float referencePixelsPerUnit = 100f;
+		public bool pixelPerfect;
+		public bool overrideSorting;
+		public int sortingOrder;
+		public int sortingLayerID;
+		public string sortingLayerName = "Default";
+
+		/// <summary>True when no Canvas sits above this one.</summary>
+		public bool isRootCanvas
+		{
+			get
+			{
+				for (var t = transform.parent; t != null; t = t.parent)
+					if (t.GetComponent<Canvas>() != null) return false;
+				return true;
+			}
+		}
+
+		/// <summary>The top-most Canvas of the hierarchy this one belongs to.</summary>
+		public Canvas rootCanvas
+		{
+			get
+			{
+				Canvas root = this;
+				for (var t = transform.parent; t != null; t = t.parent)
+				{
+					var c = t.GetComponent<Canvas>();
+					if (c != null) root = c;
+				}
+				return root;
+			}
+		}
+
+		public static void ForceUpdateCanvases() { }
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		private float m_Alpha = 1f;
+
+		/// <summary>Opacity of the group's graphics, kept in 0..1.</summary>
+		public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+		public bool interactable = true;
+		public bool blocksRaycasts = true;
+		public bool ignoreParentGroups;
+	}
+}

@@ -15,7 +15,7 @@ namespace EvtaTix.Player
     {
         public static int Main(string[] args)
         {
-            CultureInfo.DefaultThreadCulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             string scene = args.Length > 0 ? args[0] : Scenes.Startup;
 

@@ -2,6 +2,7 @@
 // name, with the components that the scene holds. Their fields are filled by the engine stand-in.
 using System;
 using EvtaTix.Match.Core;
+using EvtaTix.Store;
 using EvtaTix.TransactionServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -38,7 +39,7 @@ namespace EvtaTix.Player
             canvas.transform.Find("TransitionScreenUI").gameObject.AddComponent<TransitionScreenUI>();
             Root("Services", typeof(DontDestroyOnLoad), typeof(PlayerPersistenceManager), typeof(PlayerClockManager),
                 typeof(DeferredEventProcessor), typeof(RandomNumberManager), typeof(ContentManager),
-                typeof(GameDataTransactionManager), typeof(PlayerTransactionManager));
+                typeof(GameDataTransactionManager), typeof(PlayerTransactionManager), typeof(SocialManager), typeof(StoreManager));
             Root("GameSceneManager", typeof(GameSceneManager));
             Root("UIManager", typeof(UIManager));
             Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));

@@ -70,7 +70,7 @@ public class AIPlayer
         Dictionary<string, int> targets = null;
         
         if (SingletonGameObject<BoardManager>.Instance.CurrentSession.CurrentBoardType ==
-            BoardSessionManager.BoardType.Normal)
+            GameBoardType.SingleBoard)
         {
             targets = SingletonGameObject<BoardManager>.Instance.CurrentSession.TotalTargets;
         }

@@ -176,7 +176,7 @@ public class BoosterButtonComponent : ComponentController
 
     public void Refresh()
     {
-        if( _boosterType == BoosterType.NONE )
+        if( _boosterType == BoosterType.INVALID )
         {
             DebugLog.LogError( "Bad booster type on button: " + gameObject.name );
             return;

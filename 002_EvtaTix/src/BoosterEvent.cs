@@ -8,6 +8,7 @@ public class BoosterEvent : GameEvent
     public enum EventType
     {
         BOOSTER_EXECUTED,
+        DEACTIVATE_BOOSTER,
     }
 
     public EventType Event { get; set; }

@@ -27,7 +27,7 @@ public class CollectibleTrail : BezierBaseTrail
 	private Action _onComplete;
 	#endregion
 
-	public void Init(Vector3 destination, Vector3 center, Action onTweenEnds)
+	public void Init(Vector3 destination, Vector3 center, Action onTweenEnds = null)
 	{
 		_destination = destination;
 		_center = center;

@@ -13,8 +13,11 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 
     public AuthManager AuthManager { get; private set; }
     public RegionDataManager RegionDataManager { get; private set; }
+    public LeaderboardManager LeaderboardManager { get; private set; }
     public FeatureGates FeatureGates { get; private set; }
     public GameStoreData StoreData { get; private set; }
+
+    private OfflineNoticePopupController _offlineNotice;
 
     public bool IsLowEndDevices { get { return _isLowEndDevices; } }
 
@@ -27,6 +30,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 
         AuthManager = new AuthManager();
         RegionDataManager = new RegionDataManager();
+        LeaderboardManager = new LeaderboardManager();
         FeatureGates = new FeatureGates();
         StoreData = new GameStoreData();
     }
@@ -39,6 +43,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
     private void StartUp()
     {
         Events.Instance.AddListener<RegionDataUpdatedEvent>(OnRegionDataUpdated);
+        Events.Instance.AddListener<TransactionErrorEvent>(OnStartUpError);
         AuthManager.Init();
         RegionDataManager.LoadLatestData();
 
@@ -51,7 +56,23 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
     {
         // Only the first region data after a start goes on to the map; later updates stay put.
         Events.Instance.RemoveListener<RegionDataUpdatedEvent>(OnRegionDataUpdated);
+        Events.Instance.RemoveListener<TransactionErrorEvent>(OnStartUpError);
         SingletonGameObject<GameSceneManager>.Instance.LoadCurrentMapScene();
+    }
+
+    /// <summary>
+    /// The game cannot go on without its data: one offline notice stands until the player retries
+    /// the download.
+    /// </summary>
+    private void OnStartUpError(TransactionErrorEvent msg)
+    {
+        if (_offlineNotice != null)
+        {
+            return;
+        }
+
+        _offlineNotice = SingletonGameObject<UIManager>.Instance.OpenPopup<OfflineNoticePopupController>(null, true);
+        _offlineNotice.Init(null, RegionDataManager.LoadLatestData);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class HiddenObjectTrail : BezierBaseTrail
 	/// Moves in a straight line after _tweenDelay; ConstructPath is empty, so no bezier path is
 	/// followed.
 	/// </summary>
-	public void Init(Vector3 destination, Action onTweenEnds)
+	public void Init(Vector3 destination, Action onTweenEnds = null)
 	{
 		Action onComplete = onTweenEnds;
 		_destination = destination;

@@ -38,7 +38,7 @@ public class PlayerClock {
             _currentTimeLeft = value;
             if(_persist) {
                 // Writes storage on every assignment, including once per Update call while active.
-                LocalDataCache.PlayerKeyValue.SetStringValue(StorageKey, _currentTimeLeft.ToString());
+                EvtaTix.LocalDataCache.PlayerKeyValue.SetStringValue(StorageKey, _currentTimeLeft.ToString());
             }
         }
     }
@@ -54,7 +54,7 @@ public class PlayerClock {
         TimeSpan storedTimeLeft;
         try {
             // A missing or unreadable stored value makes Parse throw, which restarts a full tick.
-            storedTimeLeft = TimeSpan.Parse(LocalDataCache.PlayerKeyValue.GetStringValue(StorageKey));
+            storedTimeLeft = TimeSpan.Parse(EvtaTix.LocalDataCache.PlayerKeyValue.GetStringValue(StorageKey));
         } catch {
             storedTimeLeft = TickLength;
         }

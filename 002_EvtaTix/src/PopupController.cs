@@ -5,6 +5,7 @@ using EvtaTix;
 using EvtaTix.Constants;
 using EvtaTix.Enumerations;
 using EvtaTix.LevelEditor;
+using EvtaTix.Match.Core;
 using EvtaTix.Utilities;
 using UnityEngine;
 using UnityEngine.UI;

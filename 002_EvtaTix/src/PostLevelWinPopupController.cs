@@ -2,6 +2,7 @@ using I2.Loc;
 using EvtaTix.Constants;
 using EvtaTix.Enumerations;
 using EvtaTix.Utilities;
+using EvtaTix.Match.Core;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -88,7 +88,7 @@ public class RandomNumberManager : SingletonGameObject<RandomNumberManager>
 	}
 	
 	//Generates a random number x where min <= x <= max
-	public float Range(float min, float max, bool boardSessionRandom)
+	public float Range(float min, float max, bool boardSessionRandom = true)
 	{
 		IRandom randomInterface = GetRandomInterface(boardSessionRandom);
 		

@@ -168,7 +168,7 @@ public class SocialScoresComponent : MonoBehaviour
     {
         // Updates that arrive while a passing animation runs are dropped without recording the
         // score, so the next diff covers the whole gap.
-        if (evt.Event != BoardHUDUpdateEvent.EventType.ScoreUpdated || _isPassing)
+        if (evt.Event != BoardHUDUpdateEvent.UpdateEvent.UPDATE_SCORE || _isPassing)
         {
             return;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using EvtaTix;
 using EvtaTix.LocalDataCache;
-using EvtaTix.Modal;
 using EvtaTix.TransactionServer;
 using EvtaTix.Utilities;
 using UnityEngine;

@@ -14,12 +14,11 @@ namespace Amazon
 {
     public sealed class RegionEndpoint
     {
-        public static readonly RegionEndpoint USEast1 = new RegionEndpoint("us-east-1", "US East (N. Virginia)");
+        public static readonly RegionEndpoint USEast1 = new RegionEndpoint("us-east-1");
 
         public string SystemName { get; private set; }
-        public string DisplayName { get; private set; }
 
-        RegionEndpoint(string systemName, string displayName) { SystemName = systemName; DisplayName = displayName; }
+        RegionEndpoint(string systemName) { SystemName = systemName; }
 
         public override string ToString() { return SystemName; }
     }
@@ -36,12 +35,10 @@ namespace Amazon.Runtime
     public class AmazonServiceException : Exception
     {
         public string ErrorCode { get; private set; }
-        public int StatusCode { get; private set; }
 
-        public AmazonServiceException(string message, string errorCode, int statusCode) : base(message)
+        public AmazonServiceException(string message, string errorCode) : base(message)
         {
             ErrorCode = errorCode;
-            StatusCode = statusCode;
         }
     }
 
@@ -50,7 +47,6 @@ namespace Amazon.Runtime
         public string AccessKey { get; private set; }
         public string SecretKey { get; private set; }
         public string Token { get; private set; }
-        public bool UseToken { get { return !string.IsNullOrEmpty(Token); } }
 
         public ImmutableCredentials(string awsAccessKeyId, string awsSecretAccessKey, string token)
         {
@@ -65,7 +61,7 @@ namespace Amazon.CognitoIdentity.Model
 {
     public class NotAuthorizedException : Amazon.Runtime.AmazonServiceException
     {
-        public NotAuthorizedException(string message) : base(message, "NotAuthorizedException", 400) { }
+        public NotAuthorizedException(string message) : base(message, "NotAuthorizedException") { }
     }
 }
 
@@ -76,7 +72,6 @@ namespace Amazon.CognitoIdentity
     public class AsyncOptions
     {
         public object State { get; set; }
-        public bool ExecuteCallbackOnMainThread { get; set; } = true;
     }
 
     public class AmazonCognitoIdentityResult<T>
@@ -117,8 +112,6 @@ namespace Amazon.CognitoIdentity
         DateTime _credentialsExpire;
 
         public event EventHandler<IdentityChangedArgs> IdentityChangedEvent;
-
-        public string IdentityPoolId { get { return _poolId; } }
 
         public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
         {

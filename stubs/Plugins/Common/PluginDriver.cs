@@ -22,6 +22,7 @@ namespace PluginStandIns
             // A new driver means the old world is gone (e.g. Engine.Reset): its pending callbacks go with it.
             _pending.Clear();
             GameObject go = new GameObject("[PluginDriver]");
+            go.hideFlags = HideFlags.HideAndDontSave;
             DontDestroyOnLoad(go);
             _instance = go.AddComponent<PluginDriver>();
         }

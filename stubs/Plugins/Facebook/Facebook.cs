@@ -67,7 +67,6 @@ namespace Facebook.Unity
         public string UserId { get; private set; }
         public DateTime ExpirationTime { get; private set; }
         public IEnumerable<string> Permissions { get; private set; }
-        public DateTime? LastRefresh { get; private set; }
 
         internal AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
         {
@@ -75,7 +74,6 @@ namespace Facebook.Unity
             UserId = userId;
             ExpirationTime = expirationTime;
             Permissions = permissions;
-            LastRefresh = DateTime.UtcNow;
         }
     }
 

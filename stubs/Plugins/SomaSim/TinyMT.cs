@@ -21,7 +21,6 @@ namespace SomaSim.Math
         readonly uint[] _s = new uint[4];
 
         public TinyMT() { Init(0); }
-        public TinyMT(uint seed) { Init(seed); }
 
         public void Init(uint seed)
         {

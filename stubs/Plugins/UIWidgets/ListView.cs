@@ -57,9 +57,6 @@ namespace UIWidgets
             set { _sortFunc = value; if (_dataSource != null) OnDataChanged(); }
         }
 
-        // The live row components, in item order.
-        public List<TComponent> Components { get { return new List<TComponent>(_rows); } }
-
         protected virtual void Awake()
         {
             Start();

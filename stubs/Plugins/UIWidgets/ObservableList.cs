@@ -9,10 +9,7 @@ namespace UIWidgets
     public class ObservableList<T> : IList<T>
     {
         readonly List<T> _items;
-        int _updating;
-        bool _changedWhileUpdating;
-
-        // Raised after every change (once per BeginUpdate/EndUpdate block).
+        // Raised after every change.
         public event Action OnChange;
 
         public ObservableList() { _items = new List<T>(); }
@@ -27,23 +24,12 @@ namespace UIWidgets
             set { _items[index] = value; Changed(); }
         }
 
-        public void BeginUpdate() { _updating++; }
-
-        public void EndUpdate()
-        {
-            if (_updating > 0) _updating--;
-            if (_updating == 0 && _changedWhileUpdating) { _changedWhileUpdating = false; Changed(); }
-        }
-
         void Changed()
         {
-            if (_updating > 0) { _changedWhileUpdating = true; return; }
             if (OnChange != null) OnChange();
         }
 
         public void Add(T item) { _items.Add(item); Changed(); }
-
-        public void AddRange(IEnumerable<T> items) { _items.AddRange(items); Changed(); }
 
         public void Insert(int index, T item) { _items.Insert(index, item); Changed(); }
 
@@ -67,7 +53,6 @@ namespace UIWidgets
         public int IndexOf(T item) { return _items.IndexOf(item); }
         public void CopyTo(T[] array, int arrayIndex) { _items.CopyTo(array, arrayIndex); }
         public T Find(Predicate<T> match) { return _items.Find(match); }
-        public int FindIndex(Predicate<T> match) { return _items.FindIndex(match); }
 
         public void Sort(Comparison<T> comparison) { _items.Sort(comparison); Changed(); }
 
@@ -79,8 +64,6 @@ namespace UIWidgets
             _items.AddRange(copy);
             Changed();
         }
-
-        public List<T> ToList() { return new List<T>(_items); }
 
         public IEnumerator<T> GetEnumerator() { return _items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }

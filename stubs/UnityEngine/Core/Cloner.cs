@@ -94,7 +94,7 @@ namespace UnityEngine.StandIn
                 bool engine = t.Assembly == EngineAssembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (Placeholders.NotSerialized(f) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!engine && (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) && !f.IsDefined(typeof(SerializeReference), false)))) continue;
                     if (f.IsDefined(typeof(CompilerGeneratedAttribute), false) && !engine) continue;
                     if (!CopyableType(f.FieldType)) continue;

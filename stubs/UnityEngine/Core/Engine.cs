@@ -149,8 +149,9 @@ namespace UnityEngine.StandIn
         // Finds a scene object by name or path like GameObject.Find, optionally among inactive ones too.
         public static GameObject Find(string path, bool includeInactive = false)
         {
+            if (string.IsNullOrEmpty(path)) return null;
             if (!includeInactive) return GameObject.Find(path);
-            string[] parts = (path ?? "").Trim('/').Split('/');
+            string[] parts = path.Trim('/').Split('/');
             foreach (GameObject g in World.LiveGameObjects())
             {
                 if (g.name != parts[parts.Length - 1]) continue;
@@ -189,6 +190,7 @@ namespace UnityEngine.StandIn
                 Input.Reset();
                 Screen.Reset();
                 Application.ResetPaths();
+                EngineStatics.Reset();
                 HasQuit = false;
                 Exceptions.Clear();
             }

@@ -1,12 +1,12 @@
 // Stand-in for the Unity engine: UnityEngine.Input, Touch, TouchPhase, KeyCode.
-// The host sets the input of the next frame through UnityEngine.StandIn.Engine:
-//   Engine.AddTouch(Touch) / Engine.SetTouches(params Touch[]) - the touches of the next frame;
-//   Engine.SetMouse(Vector3 position, bool leftButtonHeld)    - mouse position and left button (down/up edges are derived);
-//   Engine.SetMouseButton(int button, bool held)              - any mouse button;
-//   Engine.PressKey(KeyCode) - down this frame, up the next; Engine.SetKey(KeyCode, bool held) for holds;
-//   Engine.SetAxis(string name, float value)                  - an axis value ("Mouse ScrollWheel", "Horizontal" ...);
-//   Engine.SetInputString(string).
-// Touches, axis values and the input string last for one frame; held keys/buttons stay until released.
+// The host sets the input of the next frame through UnityEngine.StandIn.Engine (taken in at the start of Frame()):
+//   Engine.AddTouch(Touch), Engine.SetTouches(params Touch[])  - the touches of the next frame only;
+//   Engine.SetMouse(Vector3 position, bool leftHeld), Engine.SetMousePosition(Vector3),
+//   Engine.SetMouseButton(int button, bool held)                - held until changed; Down/Up are the edges;
+//   Engine.PressKey(KeyCode)                                    - held for one frame (Down that frame, Up the next);
+//   Engine.SetKey(KeyCode, bool held)                           - held until released;
+//   Engine.SetAxis(string name, float value)                    - one frame ("Mouse ScrollWheel", "Horizontal" ...);
+//   Engine.SetInputString(string)                               - one frame.
 using System;
 using System.Collections.Generic;
 

@@ -22,7 +22,7 @@ namespace UnityEngine.StandIn
                 if (!includeEngineFields && t.Assembly == EngineAssembly) break;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (f.IsInitOnly || NotSerialized(f)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) && !f.IsDefined(typeof(SerializeReference), false)) continue;
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     yield return f;
@@ -33,9 +33,14 @@ namespace UnityEngine.StandIn
         internal static bool IsSerializableClass(Type t)
         {
             return t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
-                && !typeof(Delegate).IsAssignableFrom(t) && !t.IsArray && (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsGenericTypeDefinition
+                && !typeof(Delegate).IsAssignableFrom(t) && !t.IsArray && Serializable(t) && !t.IsGenericTypeDefinition
                 && !typeof(IDictionary).IsAssignableFrom(t);
         }
+
+#pragma warning disable SYSLIB0050 // [Serializable]/[NonSerialized] are what Unity's serializer reads
+        internal static bool NotSerialized(FieldInfo f) { return (f.Attributes & FieldAttributes.NotSerialized) != 0; }
+        static bool Serializable(Type t) { return (t.Attributes & TypeAttributes.Serializable) != 0; }
+#pragma warning restore SYSLIB0050
 
         static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 

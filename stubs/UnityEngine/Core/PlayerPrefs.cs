@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.PlayerPrefs, kept in <persistentDataPath>/playerprefs.json.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -59,7 +57,6 @@ namespace UnityEngine
         public static void Save()
         {
             if (_values == null) return;
-            var sb = new StringBuilder();
             using (var ms = new MemoryStream())
             {
                 using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true }))

@@ -96,10 +96,10 @@ namespace UnityEngine.SceneManagement
         // Runs the loads and unloads asked for since the last frame (called at the start of Engine.Frame).
         internal static void ProcessPending()
         {
-            while (_pending.Count > 0)
+            Action[] now = _pending.ToArray();
+            _pending.Clear();
+            foreach (Action a in now)
             {
-                Action a = _pending[0];
-                _pending.RemoveAt(0);
                 try { a(); } catch (Exception e) { Engine.Report(e); }
             }
         }

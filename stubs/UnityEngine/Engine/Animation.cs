@@ -9,10 +9,11 @@ namespace UnityEngine
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
+	[Serializable]
 	public class AnimationState
 	{
 		internal Animation _owner;
-		internal float _startedAt = -1f;
+		[NonSerialized] internal float _startedAt = -1f;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
 		public float speed { get; set; } = 1f;

@@ -14,6 +14,7 @@ namespace UnityEngine
 	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 	public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
 
+	[Serializable]
 	public class AnimatorControllerParameter
 	{
 		public string name = "";
@@ -145,13 +146,14 @@ namespace UnityEngine
 		readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
 		readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
 		readonly HashSet<string> _triggers = new HashSet<string>();
-		string _state;
-		float _stateTime;      // seconds spent in the current state (scaled by speed)
-		int _stateFrame;       // Time.frameCount when the state was entered
-		float _lastClock = -1f;
-		bool _inAdvance;
-		string _pendingPlay;
-		float _pendingTime;
+		// Run-time state: an instantiated copy starts afresh in the default state.
+		[NonSerialized] string _state;
+		[NonSerialized] float _stateTime;      // seconds spent in the current state (scaled by speed)
+		[NonSerialized] int _stateFrame;       // Time.frameCount when the state was entered
+		[NonSerialized] float _lastClock = -1f;
+		[NonSerialized] bool _inAdvance;
+		[NonSerialized] string _pendingPlay;
+		[NonSerialized] float _pendingTime;
 
 		public Animator() { }
 

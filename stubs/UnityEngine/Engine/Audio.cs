@@ -45,16 +45,19 @@ namespace UnityEngine
 		}
 
 		public static float volume { get; set; } = 1f;
+
+		internal static void ResetStatics() { _pause = false; volume = 1f; }
 	}
 
 	public class AudioSource : Behaviour
 	{
-		bool _playing;        // Play was called and the source was not stopped
-		bool _paused;         // Pause() was called
-		float _startAt;       // Time.time when sound starts (after the delay)
-		float _played;        // seconds of the clip already played before _lastSync
-		float _lastSync;
-		float _offset;        // the clip position playback started from (time)
+		// Run-time state: an instantiated copy is not playing.
+		[NonSerialized] bool _playing;        // Play was called and the source was not stopped
+		[NonSerialized] bool _paused;         // Pause() was called
+		[NonSerialized] float _startAt;       // Time.time when sound starts (after the delay)
+		[NonSerialized] float _played;        // seconds of the clip already played before _lastSync
+		[NonSerialized] float _lastSync;
+		[NonSerialized] float _offset;        // the clip position playback started from (time)
 
 		public AudioSource() { }
 

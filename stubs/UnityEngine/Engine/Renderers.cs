@@ -11,7 +11,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] _shared = new Material[0];
-		bool _instanced;
+		[NonSerialized] bool _instanced;   // a copy reading .material gets its own instance
 		bool _enabled = true;
 
 		public Renderer() { }

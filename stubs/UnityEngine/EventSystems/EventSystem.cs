@@ -17,7 +17,7 @@ namespace UnityEngine.EventSystems
 
 		public static EventSystem current
 		{
-			get => s_Systems.Count > 0 ? s_Systems[0] : null;
+			get { s_Systems.RemoveAll(s => s == null); return s_Systems.Count > 0 ? s_Systems[0] : null; }
 			set { if (value == null) return; s_Systems.Remove(value); s_Systems.Insert(0, value); }
 		}
 

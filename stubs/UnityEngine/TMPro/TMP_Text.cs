@@ -106,16 +106,16 @@ namespace TMPro
 		private string m_text = "";
 		private TMP_FontAsset m_fontAsset;
 		private Material m_sharedMaterial;
-		private Material m_fontMaterial;
+		[NonSerialized] private Material m_fontMaterial;
 		private float m_fontSize = 36f;
 		private float m_characterSpacing;
 		private float m_lineSpacing;
 		private bool m_richText = true;
 		private TextAlignmentOptions m_alignment = TextAlignmentOptions.Center;
-		private bool m_dirty = true;
-		private readonly TMP_TextInfo m_textInfo;
-		private Bounds m_bounds;
-		private Vector2 m_extent;
+		[NonSerialized] private bool m_dirty = true;
+		[NonSerialized] private readonly TMP_TextInfo m_textInfo;
+		[NonSerialized] private Bounds m_bounds;
+		[NonSerialized] private Vector2 m_extent;
 
 		protected TMP_Text() { m_textInfo = new TMP_TextInfo(this); }
 

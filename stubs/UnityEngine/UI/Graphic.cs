@@ -13,7 +13,14 @@ namespace UnityEngine.UI
 		private Color m_Color = Color.white;
 
 		/// <summary>The material used when none is assigned (one shared blank material).</summary>
-		public static Material defaultGraphicMaterial => s_DefaultGraphicMaterial ??= new Material { name = "Default UI Material" };
+		public static Material defaultGraphicMaterial
+		{
+			get
+			{
+				if (s_DefaultGraphicMaterial == null) s_DefaultGraphicMaterial = new Material { name = "Default UI Material" };
+				return s_DefaultGraphicMaterial;
+			}
+		}
 		public virtual Material defaultMaterial => defaultGraphicMaterial;
 
 		public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }

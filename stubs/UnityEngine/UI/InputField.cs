@@ -21,7 +21,7 @@ namespace UnityEngine.UI
 
 		private string m_Text = "";
 		private Text m_TextComponent;
-		private bool m_Focused;
+		[NonSerialized] private bool m_Focused;
 
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();

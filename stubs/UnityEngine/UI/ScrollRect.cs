@@ -59,6 +59,14 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// Listeners are not cloned with the object: hook the scrollbars again when enabled.
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (m_HorizontalScrollbar != null) { m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalFromBar); m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalFromBar); }
+			if (m_VerticalScrollbar != null) { m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalFromBar); m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalFromBar); }
+		}
+
 		private void SetHorizontalFromBar(float v) => horizontalNormalizedPosition = v;
 		private void SetVerticalFromBar(float v) => verticalNormalizedPosition = v;
 

@@ -58,8 +58,8 @@ namespace UnityEngine.UI
 		private bool m_Interactable = true;
 
 		/// <summary>The enabled Selectables that are active in the hierarchy.</summary>
-		public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-		public static int allSelectableCount => s_Selectables.Count;
+		public static Selectable[] allSelectablesArray { get { s_Selectables.RemoveAll(s => s == null); return s_Selectables.ToArray(); } }
+		public static int allSelectableCount => allSelectablesArray.Length;
 
 		public bool interactable
 		{

@@ -87,7 +87,7 @@ namespace UnityEngine.UI
 	[DisallowMultipleComponent]
 	public class ToggleGroup : UIBehaviour
 	{
-		private readonly List<Toggle> m_Toggles = new List<Toggle>();
+		[NonSerialized] private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
 		public bool allowSwitchOff { get; set; }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvtaTix.Constants;
-using EvtaTix.Events;
-using EvtaTix.Party;
 using EvtaTix.Utilities;
 
 namespace EvtaTix.Store
@@ -225,7 +223,7 @@ namespace EvtaTix.Store
             }
 
             // Raised once, after all costs and rewards, so listeners see the final balances.
-            Events.Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
+            global::Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
 
             return true;
         }
@@ -252,7 +250,7 @@ namespace EvtaTix.Store
                 ModifyItemBalance(itemId, bundle.RewardMap[itemId]);
             }
 
-            Events.Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
+            global::Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
 
             return true;
         }

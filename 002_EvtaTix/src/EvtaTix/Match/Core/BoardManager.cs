@@ -9,6 +9,7 @@ using EvtaTix.Match.UI;
 using EvtaTix.Constants;
 using EvtaTix.Enumerations;
 using EvtaTix.LevelEditor;
+using State = Prime31.StateKit.SKState<EvtaTix.Match.Core.BoardManager>;
 
 namespace EvtaTix.Match.Core
 {

@@ -38,8 +38,8 @@ namespace EvtaTix.Match.Core {
             // Same row means a horizontal swap: a lower column moves RIGHT, otherwise LEFT.
             // Different rows give TOP when A's row is lower, otherwise DOWN. B always takes the
             // opposite side.
-            var moveASide = (pieceA.Info.Row == pieceB.Info.Row) ? (pieceA.Info.Column < pieceB.Info.Column) ? Gravity.RIGHT : Gravity.LEFT : (pieceA.Info.Row < pieceB.Info.Row) ? Gravity.TOP : Gravity.DOWN;
-            var moveBSide = moveASide.OppositeSide();
+            var moveASide = (pieceA.Info.Row == pieceB.Info.Row) ? (pieceA.Info.Column < pieceB.Info.Column) ? Gravity.Right : Gravity.Left : (pieceA.Info.Row < pieceB.Info.Row) ? Gravity.Up : Gravity.Down;
+            var moveBSide = GravityUtils.OppositeSide(moveASide);
             MoveSides.Add(moveASide);
             MoveSides.Add(moveBSide);
 

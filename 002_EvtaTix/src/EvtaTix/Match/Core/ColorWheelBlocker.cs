@@ -1,6 +1,4 @@
-using EvtaTix.PubSub;
 using EvtaTix.Utilities;
-using EvtaTix.Match.Model;
 using System.Collections.Generic;
 using UnityEngine;
 namespace EvtaTix.Match.Core

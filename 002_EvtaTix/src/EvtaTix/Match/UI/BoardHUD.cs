@@ -83,7 +83,7 @@ namespace EvtaTix.Match.UI
             _boosterSet.Init();
 
             // Objective tiles are built only outside MainLevel mode.
-            if (_session.Mode != BoardMode.MainLevel)
+            if (_session.Mode != GameMode.None)
             {
                 InitObjectives();
             }

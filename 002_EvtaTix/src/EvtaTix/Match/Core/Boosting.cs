@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using EvtaTix.Store;
+using Prime31.StateKit;
+using UnityEngine;
+
+namespace EvtaTix.Match.Core
+{
+    /// <summary>
+    /// Uses the selected booster on the tapped pieces, spends one from the inventory (not in the
+    /// level editor), deselects it and goes on to Matching; a booster the pieces cannot take goes
+    /// back to Matchable unspent.
+    /// </summary>
+    public class Boosting : SKState<BoardManager>
+    {
+        bool _done;
+        bool _used;
+
+        public override void begin()
+        {
+            _done = false;
+            _used = false;
+            _context.CurrentMatches = null;
+
+            Booster booster = _context.CurrentBooster;
+            List<BoardBaseObject> targets = new List<BoardBaseObject>();
+            AddTarget(targets, _context.SwappingObject1);
+            AddTarget(targets, _context.SwappingObject2);
+
+            if (booster != null && booster.Execute(_context, targets, OnBoosterComplete))
+            {
+                _used = true;
+                Spend(booster.Type);
+                Events.Instance.Raise(new BoosterEvent { Event = BoosterEvent.EventType.BOOSTER_EXECUTED, BoosterEventType = booster.Type });
+            }
+            else
+            {
+                _done = true;
+            }
+
+            if (booster != null)
+            {
+                Events.Instance.Raise(new BoosterEvent { Event = BoosterEvent.EventType.DEACTIVATE_BOOSTER, BoosterEventType = booster.Type });
+            }
+            _context.CurrentBooster = null;
+        }
+
+        public override void reason()
+        {
+            if (!_done)
+            {
+                return;
+            }
+
+            if (_used)
+            {
+                _machine.changeState<Matching>();
+            }
+            else
+            {
+                _machine.changeState<Matchable>();
+            }
+        }
+
+        public override void update(float deltaTime)
+        {
+        }
+
+        public override void end()
+        {
+            _context.SwappingObject1 = null;
+            _context.SwappingObject2 = null;
+        }
+
+        void OnBoosterComplete()
+        {
+            _done = true;
+        }
+
+        static void AddTarget(List<BoardBaseObject> targets, GameObject obj)
+        {
+            BoardBaseObject piece = obj != null ? obj.GetComponent<BoardBaseObject>() : null;
+            if (piece != null)
+            {
+                targets.Add(piece);
+            }
+        }
+
+        void Spend(BoosterType type)
+        {
+            if (_context.CurrentSession.LevelEditingEnabled || GameStoreData.Instance == null)
+            {
+                return;
+            }
+            // The booster's use bundle when the store has one, else one booster off the balance.
+            string useBundleId = GameStoreUtils.GetBundleIdForBoosterUse(type).ToUpper();
+            if (GameStoreData.Instance.AllBundleIds.Contains(useBundleId))
+            {
+                GameStoreData.Instance.ApplyBundle(useBundleId);
+            }
+            else
+            {
+                GameStoreData.Instance.ModifyItemBalance(GameStoreUtils.GetItemIdForBoosterType(type), -1);
+                Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
+            }
+        }
+    }
+}

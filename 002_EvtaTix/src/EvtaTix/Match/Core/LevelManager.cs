@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using EvtaTix.LevelEditor;
+using EvtaTix.Utilities;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace EvtaTix.Match.Core
+{
+    /// <summary>
+    /// Finds the level profiles: a level is the JSON file Resources/Levels/&lt;levelId&gt;, and a level
+    /// without a file is generated. The last level asked for is AllLevelInfos, and the difficulty
+    /// being played CurrentLevelInfo.
+    /// </summary>
+    public class LevelManager : SingletonGameObject<LevelManager>
+    {
+        const string LevelResourcePath = "Levels/";
+
+        readonly Dictionary<int, LevelProfile> _loadedLevels = new Dictionary<int, LevelProfile>();
+
+        public LevelProfile AllLevelInfos { get; set; }
+
+        public SingleLevelProfile CurrentLevelInfo { get; set; }
+
+        public SingleLevelProfile GetLevelProfile(int levelId, int difficulty)
+        {
+            LevelProfile level;
+            if (!_loadedLevels.TryGetValue(levelId, out level))
+            {
+                level = LoadLevel(levelId);
+                _loadedLevels[levelId] = level;
+            }
+
+            AllLevelInfos = level;
+            CurrentLevelInfo = level != null ? level.GetLevelByDifficulty(difficulty) : null;
+            return CurrentLevelInfo;
+        }
+
+        /// <summary>
+        /// Plays the same level at another difficulty from the next board setup.
+        /// </summary>
+        public void SwitchDifficultyTo(int difficulty)
+        {
+            if (AllLevelInfos == null)
+            {
+                DebugLog.LogError("No level loaded to switch difficulty on");
+                return;
+            }
+
+            CurrentLevelInfo = AllLevelInfos.GetLevelByDifficulty(difficulty);
+            if (!LevelEditorManager.IsEditMode && PlayerPersistenceManager.Instance.LastPlayedLevel != null)
+            {
+                PlayerPersistenceManager.Instance.LastPlayedLevel.Difficulty = difficulty;
+            }
+        }
+
+        LevelProfile LoadLevel(int levelId)
+        {
+            TextAsset levelFile = Resources.Load<TextAsset>(LevelResourcePath + levelId);
+            if (levelFile == null)
+            {
+                DebugLog.Log("No level file for level " + levelId + ", generating one");
+                return LevelProfile.GenerateRandomLevel(levelId);
+            }
+
+            try
+            {
+                return JsonConvert.DeserializeObject<LevelProfile>(levelFile.text);
+            }
+            catch (JsonException e)
+            {
+                DebugLog.LogError("Could not read level " + levelId + ": " + e.Message);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using EvtaTix.LevelEditor;
+using Prime31.StateKit;
+
+namespace EvtaTix.Match.Core
+{
+    /// <summary>
+    /// The level is won. The first time, the win is reported (the player's progress, the level
+    /// events, the recording) and the moves left turn random gems into bonuses, which go off as
+    /// pending matches (through Unstable, back here). Then the board stays here.
+    /// </summary>
+    public class Success : SKState<BoardManager>
+    {
+        bool _reported;
+        bool _bonusesPlaced;
+
+        public override void begin()
+        {
+            Events.Instance.Raise(new BoardHUDUpdateEvent { Event = BoardHUDUpdateEvent.UpdateEvent.DISABLE_BOOSTER_BUTTONS });
+            Events.Instance.Raise(new BoardHUDUpdateEvent { Event = BoardHUDUpdateEvent.UpdateEvent.DISABLE_PAUSE_BUTTON });
+
+            BoardSessionManager session = _context.CurrentSession;
+            if (!_reported)
+            {
+                _reported = true;
+                ReportWin(session);
+            }
+
+            _bonusesPlaced = false;
+            if (session.Moves > 0)
+            {
+                _context.PostWinEffects(session.Moves, OnBonusesPlaced);
+            }
+        }
+
+        public override void reason()
+        {
+            if (_bonusesPlaced)
+            {
+                _machine.changeState<Unstable>();
+            }
+        }
+
+        public override void update(float deltaTime)
+        {
+        }
+
+        void OnBonusesPlaced()
+        {
+            if (_machine.currentState == this)
+            {
+                _bonusesPlaced = true;
+            }
+        }
+
+        void ReportWin(BoardSessionManager session)
+        {
+            Events.Instance.Raise(new LevelEvent
+            {
+                LevelID = session.LevelId,
+                DifficultyID = session.Difficulty,
+                Type = LevelEvent.EventType.Success,
+                Score = session.Score,
+                MovesMade = session.MovesMade,
+                MovesRemaining = session.Moves
+            });
+
+            if (_context.GameRecorder != null)
+            {
+                _context.GameRecorder.StopRecording(true);
+            }
+
+            if (LevelEditorManager.IsEditMode)
+            {
+                Events.Instance.Raise(new LevelStatEvent { Type = LevelStatEvent.EventType.Win });
+            }
+            else
+            {
+                PlayerPersistenceManager.Instance.ReportLevelCompleted(session.LevelId, session.Difficulty);
+            }
+        }
+    }
+}

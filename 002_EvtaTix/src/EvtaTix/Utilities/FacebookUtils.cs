@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace EvtaTix.Utilities
+{
+	/// <summary>
+	/// Reads friend lists out of Graph API answers.
+	/// </summary>
+	public static class FacebookUtils
+	{
+		public const string FRIENDS_WITH_APP = "friends";
+		public const string INVITABLE_FRIENDS = "invitable_friends";
+
+		/// <summary>
+		/// The entries of {listKey: {data: [...]}} as Dictionary&lt;string, object&gt; items; an
+		/// empty list when the answer has no such list.
+		/// </summary>
+		public static List<object> DeserializeJSONFriends(string rawResult, string listKey)
+		{
+			var friends = new List<object>();
+			JToken data = JObject.Parse(rawResult).SelectToken(listKey + ".data");
+			if (data == null)
+			{
+				return friends;
+			}
+
+			foreach (JToken friend in data)
+			{
+				friends.Add(friend.ToObject<Dictionary<string, object>>());
+			}
+			return friends;
+		}
+	}
+}

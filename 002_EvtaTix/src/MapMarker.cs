@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A marker placed on a region's map.
+/// </summary>
+public class MapMarker : MonoBehaviour
+{
+}

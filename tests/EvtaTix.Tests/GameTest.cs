@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using EvtaTix.GameServer;
+using EvtaTix.Player;
+using Facebook.Unity;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+/// <summary>
+/// Runs the game as the player does, against the server stand-in started in this process on a
+/// free loopback port. Each test gets a fresh event bus and a Facebook SDK that is not set up yet,
+/// as a new start of the program would.
+/// </summary>
+public abstract class GameTest : EngineTest
+{
+    protected static Server Server = StartServer(0);
+
+    protected static Server StartServer(int port)
+    {
+        var server = new Server(Path.Combine(AppContext.BaseDirectory, "Resources"));
+        server.Start(port);
+        return server;
+    }
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("EVTATIX_SERVER_URL", Server.BaseUrl);
+        typeof(Events).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(typeof(Events), true));
+        typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
+        typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+        Engine.SceneBuilder = Scenes.Build;
+    }
+
+    /// <summary>Starts the program and runs it until the first map scene is up.</summary>
+    protected void StartGame()
+    {
+        SceneManager.LoadScene(Scenes.Startup);
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1");
+    }
+
+    /// <summary>Runs frames, in about real time for the server's answers, until done.</summary>
+    protected static void RunUntil(Func<bool> done, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException("the game did not get there in time");
+            Engine.Frame();
+            Thread.Sleep(2);
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System.IO;
+using System.Text;
+using EvtaTix.TransactionServer;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+public class SignInAndDataTests : GameTest
+{
+    [Fact]
+    public void ARegionChangedOnTheServerIsFetchedCachedAndThenReadFromTheCache()
+    {
+        byte[] original = Server.Bucket.Read("Regions/Region2");
+        string changed = Encoding.UTF8.GetString(original).Replace("\"Region_2_Name\"", "\"Region_2_Renamed\"");
+        Server.Bucket.Replace("Regions/Region2", Encoding.UTF8.GetBytes(changed));
+        try
+        {
+            StartGame();
+
+            Assert.Equal("Region_2_Renamed", GameManager.Instance.RegionDataManager.GetDataById(2).Name);
+            Assert.Equal("Region_1_Name", GameManager.Instance.RegionDataManager.GetDataById(1).Name);
+            string cached = File.ReadAllText(Path.Combine(Application.persistentDataPath, "GameCaching", "Region2.bytes"));
+            Assert.Contains("Region_2_Renamed", cached);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "GameCaching", "Region1.bytes")));
+
+            // The next load takes the region from the cache while the server's hash still matches.
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "GameCaching", "Region2.bytes"),
+                cached.Replace("Region_2_Renamed", "Region_2_FromCache"));
+            bool updated = false;
+            Events.Instance.AddListener<RegionDataUpdatedEvent>(e => updated = true);
+            GameManager.Instance.RegionDataManager.LoadLatestData();
+            RunUntil(() => updated);
+            Assert.Equal("Region_2_FromCache", GameManager.Instance.RegionDataManager.GetDataById(2).Name);
+        }
+        finally
+        {
+            Server.Bucket.Replace("Regions/Region2", original);
+        }
+    }
+
+    [Fact]
+    public void AFacebookLoginSendsTheFriendsAndALogoutRestartsAnonymous()
+    {
+        StartGame();
+        AuthManager auth = GameManager.Instance.AuthManager;
+        string anonymousIdentity = auth.IdentityId;
+        bool loggedIn = false, restarted = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+        Events.Instance.AddListener<ApplicationRestartEvent>(e => restarted = true);
+
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => loggedIn);
+
+        Assert.True(auth.IsFacebookLoggedIn);
+        Assert.Equal("Alex Traveler", SocialManager.Instance.PlayerName);
+        var player = Server.State.FindPlayer(auth.IdentityId);
+        Assert.Equal("100000000000001", player.FacebookId);
+        Assert.Equal(new[] { "100000000000002", "100000000000003" }, player.FriendFacebookIds);
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+
+        auth.FacebookLogout();
+        RunUntil(() => restarted && auth.Authenticated);
+
+        Assert.False(auth.IsFacebookLoggedIn);
+        Assert.False(FB.IsLoggedIn);
+        Assert.Null(SocialManager.Instance.FacebookId);
+        Assert.NotEqual(player.IdentityId, auth.IdentityId);
+    }
+
+    [Fact]
+    public void NoProgressOnTheServerIsASuccessfulEmptyAnswer()
+    {
+        StartGame();
+        TransactionResult result = null;
+
+        PlayerTransactionManager.Instance.FetchPlayerProgress("999", r => result = r);
+        Assert.Null(result);
+        RunUntil(() => result != null);
+
+        Assert.True(result.Successful);
+        Assert.Equal(204, result.StatusCode);
+    }
+}

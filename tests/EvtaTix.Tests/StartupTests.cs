@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using EvtaTix.Enumerations;
+using EvtaTix.Match.Core;
+using EvtaTix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class StartupTests : GameTest
+{
+    [Fact]
+    public void StartUpSignsInLoadsTheRegionsAndOpensTheMap()
+    {
+        var auth = new List<AuthEvent>();
+        bool started = false;
+        Events.Instance.AddListener<AuthEvent>(e => auth.Add(e));
+        Events.Instance.AddListener<StartupCompleteEvent>(e => started = true);
+
+        StartGame();
+
+        Assert.True(started);
+        string identity = GameManager.Instance.AuthManager.IdentityId;
+        Assert.StartsWith("us-east-1:", identity);
+        Assert.Contains(auth, e => e.EventType == AuthEvent.Type.CognitoAuthComplete && e.Info == identity);
+        Assert.Equal(GameSceneManager.SceneType.Map, GameSceneManager.Instance.CurrentSceneType);
+        Assert.Equal(1, PlayerPersistenceManager.Instance.CurrentRegion.DataId);
+        Assert.NotNull(GameManager.Instance.RegionDataManager.GetDataById(2));
+    }
+
+    [Fact]
+    public void WithoutTheServerAnOfflineNoticeRetriesTheDownload()
+    {
+        int port = Server.Port;
+        Server.Stop();
+        try
+        {
+            SceneManager.LoadScene(Scenes.Startup);
+            RunUntil(() => Object.FindObjectOfType<OfflineNoticePopupController>() != null);
+            Engine.Frames(30);
+            Assert.Equal(1, UIManager.Instance.PopupCount);
+        }
+        finally
+        {
+            Server = StartServer(port);
+        }
+
+        Engine.Find("GameCanvas/OfflineNoticePopupController").SendMessage("OnRetry");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1");
+
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+    }
+
+    [Fact]
+    public void QuitRaisesAppClose()
+    {
+        StartGame();
+        var appEvents = new List<AppEvent.Type>();
+        Events.Instance.AddListener<AppEvent>(e => appEvents.Add(e.EventType));
+
+        Engine.Quit();
+
+        Assert.Equal(new[] { AppEvent.Type.Close }, appEvents);
+    }
+
+    [Fact]
+    public void TurningSoundOffRaisesTheEventAndStopsPlayingSounds()
+    {
+        StartGame();
+        AudioManager audio = AudioManager.Instance;
+        GiveSound(audio, AudioIdentifier.POPUP_OPEN, 5f);
+        var audioEvents = new List<AudioEvent.EventType>();
+        Events.Instance.AddListener<AudioEvent>(e => audioEvents.Add(e.Event));
+
+        audio.PlaySound(AudioIdentifier.POPUP_OPEN);
+        AudioSource source = audio.GetComponent<AudioSource>();
+        Assert.True(source.isPlaying);
+
+        PlayerPersistenceManager.Instance.SoundDisabled = true;
+
+        Assert.Equal(new[] { AudioEvent.EventType.SOUND_DISABLED }, audioEvents);
+        Assert.False(source.isPlaying);
+        Assert.True(AudioListener.pause);
+        audio.PlaySound(AudioIdentifier.POPUP_OPEN);
+        Assert.False(source.isPlaying);
+
+        PlayerPersistenceManager.Instance.SoundDisabled = false;
+        Assert.Equal(AudioEvent.EventType.SOUND_ENABLED, audioEvents[1]);
+        Assert.False(AudioListener.pause);
+    }
+
+    [Fact]
+    public void TurningTheScreenSwitchesOrientationForOpenPopups()
+    {
+        StartGame();
+        var popup = UIManager.Instance.OpenPopup<ErrorPopupController>();
+        var changes = new List<ScreenOrientation>();
+        Events.Instance.AddListener<UIOrientationChangedEvent>(e => changes.Add(e.NewOrientation));
+        Assert.Equal(ScreenOrientation.Portrait, GameCanvas.Instance.CurrentOrientation);
+
+        Engine.SetScreenSize(1920, 1080);
+        Engine.Frame();
+
+        Assert.Equal(new[] { ScreenOrientation.LandscapeLeft }, changes);
+        Assert.Equal(ScreenOrientation.LandscapeLeft, GameCanvas.Instance.CurrentOrientation);
+        Assert.Equal(AspectRatio.SixteenByNine, GameCanvas.Instance.CurrentRatio);
+        Assert.Equal(ScreenOrientation.LandscapeLeft, OrientationOf(popup));
+    }
+
+    [Fact]
+    public void AnErrorPopupOpensAndClosesThroughUIManager()
+    {
+        StartGame();
+        bool closed = false;
+        ErrorPopupController popup = UIManager.Instance.OpenPopup<ErrorPopupController>();
+        popup.Init("Something went wrong", "OK", () => closed = true);
+        Assert.Equal(1, UIManager.Instance.PopupCount);
+        Assert.True(UIManager.Instance.IsPopupOnTop(popup));
+
+        Assert.True(EventSystem.SimulateClick(Engine.Find("GameCanvas/ErrorPopupController/_button")));
+        RunUntil(() => closed && !popup);
+
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+    }
+
+    private static void GiveSound(AudioManager audio, AudioIdentifier id, float length)
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var list = (System.Collections.IList)typeof(AudioManager).GetField("_soundList", flags).GetValue(audio);
+        System.Type entryType = typeof(AudioManager).GetNestedType("AudioClipEntry", System.Reflection.BindingFlags.NonPublic);
+        System.Type infoType = typeof(AudioManager).GetNestedType("AudioClipInfo", System.Reflection.BindingFlags.NonPublic);
+        object info = System.Activator.CreateInstance(infoType, true);
+        infoType.GetField("audioClip").SetValue(info, AudioClip.Create("sound", (int)(length * 44100), 1, 44100, false));
+        object entry = System.Activator.CreateInstance(entryType, true);
+        entryType.GetField("audioID").SetValue(entry, id);
+        entryType.GetField("clipInfo").SetValue(entry, info);
+        list.Add(entry);
+        Events.Instance.Raise(new ApplicationRestartEvent());
+    }
+
+    private static ScreenOrientation OrientationOf(PopupController popup)
+    {
+        return (ScreenOrientation)typeof(PopupController)
+            .GetField("_currentOrientation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(popup);
+    }
+}

@@ -42,4 +42,10 @@ public class EventBusTests
             Events.Instance.RemoveListener(onBase);
         }
     }
+
+    [Fact]
+    public void RaisingNullIsRefusedEvenWithoutListeners()
+    {
+        Assert.Throws<System.ArgumentNullException>(() => Events.Instance.Raise<AppEvent>(null));
+    }
 }

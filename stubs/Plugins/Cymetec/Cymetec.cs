@@ -46,7 +46,6 @@ namespace Cymetec
 
         readonly List<CymetecCall> _calls = new List<CymetecCall>();
 
-        public IReadOnlyList<CymetecCall> RecordedCalls { get { return _calls; } }
         public string ProfileUserId { get; private set; }
         public string ProfileFacebookId { get; private set; }
 
@@ -74,9 +73,6 @@ namespace Cymetec
             CymetecCall.Record(_calls, "CymetecPlatform", "TrackConnect", network, firstName, lastName, gender,
                 birthYear, birthMonth, birthDay, networkUserId, email);
         }
-
-        // Forgets everything recorded (for tests).
-        public void ClearRecorded() { _calls.Clear(); ProfileUserId = null; ProfileFacebookId = null; }
     }
 
     public sealed class AnalyticsService
@@ -86,10 +82,6 @@ namespace Cymetec
 
         readonly List<CymetecCall> _calls = new List<CymetecCall>();
         readonly Dictionary<string, object> _deviceProperties = new Dictionary<string, object>();
-
-        public IReadOnlyList<CymetecCall> RecordedCalls { get { return _calls; } }
-        // The device properties currently set.
-        public IReadOnlyDictionary<string, object> DeviceProperties { get { return _deviceProperties; } }
 
         public void SetDeviceProperty(string name, object value)
         {
@@ -102,7 +94,5 @@ namespace Cymetec
             _deviceProperties.Remove(name);
             CymetecCall.Record(_calls, "AnalyticsService", "ClearDeviceProperty", name);
         }
-
-        public void ClearRecorded() { _calls.Clear(); _deviceProperties.Clear(); }
     }
 }

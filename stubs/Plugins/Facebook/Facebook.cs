@@ -107,9 +107,6 @@ namespace Facebook.Unity
             get { return AccessToken.CurrentAccessToken != null && AccessToken.CurrentAccessToken.ExpirationTime > DateTime.UtcNow; }
         }
 
-        // How many times ActivateApp was called (the SDK's app-launch event).
-        public static int ActivateAppCount { get { return _activations; } }
-
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
         {
             PluginDriver.Later(() =>

@@ -119,7 +119,6 @@ namespace I2.Loc
         [SerializeField] string mTermSecondary = "";
 
         public string Term { get { return mTerm; } set { mTerm = value ?? ""; } }
-        public string SecondaryTerm { get { return mTermSecondary; } set { mTermSecondary = value ?? ""; } }
 
         void OnEnable()
         {

@@ -18,7 +18,6 @@ namespace UIWidgets
     [Serializable]
     public class TabIcons : Tab
     {
-        public Sprite IconDefault;
         public Sprite IconActive;
     }
 

@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class Debug
     {
         static readonly object _lock = new object();
-        public static bool isDebugBuild { get { return true; } }
 
         static void Write(string prefix, object message, Object context)
         {
@@ -16,16 +15,10 @@ namespace UnityEngine
 
         public static void Log(object message) { Write("", message, null); }
         public static void Log(object message, Object context) { Write("", message, context); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args), null); }
-        public static void LogFormat(Object context, string format, params object[] args) { Write("", string.Format(format, args), context); }
         public static void LogWarning(object message) { Write("[warn] ", message, null); }
         public static void LogWarning(object message, Object context) { Write("[warn] ", message, context); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("[warn] ", string.Format(format, args), null); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write("[warn] ", string.Format(format, args), context); }
         public static void LogError(object message) { Write("[error] ", message, null); }
         public static void LogError(object message, Object context) { Write("[error] ", message, context); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("[error] ", string.Format(format, args), null); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write("[error] ", string.Format(format, args), context); }
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context) { Write("[error] ", OneLine(exception), context); }
 

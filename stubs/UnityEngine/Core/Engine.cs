@@ -119,7 +119,6 @@ namespace UnityEngine.StandIn
 
         // OnApplicationPause(paused) / OnApplicationFocus(focused) on every active object.
         public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused, true); }
-        public static void Focus(bool focused) { Broadcast("OnApplicationFocus", focused, true); }
 
         static void Broadcast(string message, object arg, bool given)
         {
@@ -198,14 +197,8 @@ namespace UnityEngine.StandIn
         }
 
         // ---- host input for the next frame (see Core/Input.cs)
-        public static void AddTouch(Touch touch) { Input._touchesNext.Add(touch); }
         public static void SetTouches(params Touch[] touches) { Input._touchesNext.Clear(); if (touches != null) Input._touchesNext.AddRange(touches); }
         public static void SetMouse(Vector3 position, bool leftButtonHeld) { Input._mousePositionNext = position; Input._mouseNext[0] = leftButtonHeld; }
-        public static void SetMousePosition(Vector3 position) { Input._mousePositionNext = position; }
-        public static void SetMouseButton(int button, bool held) { if (button >= 0 && button < 3) Input._mouseNext[button] = held; }
         public static void PressKey(KeyCode key) { Input._keysPressOnce.Add(key); }
-        public static void SetKey(KeyCode key, bool held) { if (held) Input._keysNext.Add(key); else Input._keysNext.Remove(key); }
-        public static void SetAxis(string axisName, float value) { Input._axesNext[axisName] = value; }
-        public static void SetInputString(string text) { Input._inputStringNext = text ?? ""; }
     }
 }

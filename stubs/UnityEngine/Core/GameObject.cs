@@ -62,7 +62,6 @@ namespace UnityEngine
             foreach (Component c in _components) if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
         public void GetComponents<T>(List<T> results)
         {
@@ -113,16 +112,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject._components) if (!c._destroyed && c is T x) l.Add(x);
-            }
-            return l.ToArray();
-        }
 
         public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
@@ -133,27 +122,9 @@ namespace UnityEngine
             if (!Messages.Send(this, methodName, value, given) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (Transform t = _transform; t != null; t = t._parent) any |= Messages.Send(t.gameObject, methodName, value, value != null);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (Transform t in World.SelfAndDescendants(_transform, false)) any |= Messages.Send(t.gameObject, methodName, parameter, parameter != null);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
 
         // Finds an active scene object by name, or by a path "a/b/c" (a leading "/" means a root object).
         public static GameObject Find(string name) { return World.FindGameObject(name); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject g in World.LiveGameObjects()) if (g.activeInHierarchy && g._tag == tag) return g;
-            return null;
-        }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();

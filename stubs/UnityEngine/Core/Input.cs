@@ -1,12 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Input, Touch, TouchPhase, KeyCode.
 // The host sets the input of the next frame through UnityEngine.StandIn.Engine (taken in at the start of Frame()):
-//   Engine.AddTouch(Touch), Engine.SetTouches(params Touch[])  - the touches of the next frame only;
-//   Engine.SetMouse(Vector3 position, bool leftHeld), Engine.SetMousePosition(Vector3),
-//   Engine.SetMouseButton(int button, bool held)                - held until changed; Down/Up are the edges;
-//   Engine.PressKey(KeyCode)                                    - held for one frame (Down that frame, Up the next);
-//   Engine.SetKey(KeyCode, bool held)                           - held until released;
-//   Engine.SetAxis(string name, float value)                    - one frame ("Mouse ScrollWheel", "Horizontal" ...);
-//   Engine.SetInputString(string)                               - one frame.
+//   Engine.SetTouches(params Touch[])               - the touches of the next frame only;
+//   Engine.SetMouse(Vector3 position, bool leftHeld) - held until changed; Down/Up are the edges;
+//   Engine.PressKey(KeyCode)                         - held for one frame (Down that frame, Up the next).
 using System;
 using System.Collections.Generic;
 
@@ -19,15 +15,11 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
         public TouchType type { get; set; }
-        public float radius { get; set; }
     }
 
     public static class Input
@@ -41,11 +33,6 @@ namespace UnityEngine
         internal static Vector3 _mousePosition, _mousePositionNext;
         internal static string _inputString = "", _inputStringNext = "";
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return true; } }
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
         public static int touchCount { get { return _touches.Count; } }
         public static Touch[] touches { get { return _touches.ToArray(); } }
         public static Touch GetTouch(int index)
@@ -54,34 +41,13 @@ namespace UnityEngine
             return _touches[index];
         }
         public static Vector3 mousePosition { get { return _mousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); } }
-        public static string inputString { get { return _inputString; } }
-        public static bool anyKey { get { return _keysHeld.Count > 0 || _mouseHeld[0] || _mouseHeld[1] || _mouseHeld[2]; } }
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode k in _keysHeld) if (!_keysPrev.Contains(k)) return true;
-                for (int i = 0; i < 3; i++) if (_mouseHeld[i] && !_mousePrev[i]) return true;
-                return false;
-            }
-        }
 
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && _mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && _mouseHeld[button] && !_mousePrev[button]; }
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && !_mouseHeld[button] && _mousePrev[button]; }
-        public static bool GetKey(KeyCode key) { return _keysHeld.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return _keysHeld.Contains(key) && !_keysPrev.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !_keysHeld.Contains(key) && _keysPrev.Contains(key); }
-        public static bool GetKey(string name) { return TryKey(name, out KeyCode k) && GetKey(k); }
-        public static bool GetKeyDown(string name) { return TryKey(name, out KeyCode k) && GetKeyDown(k); }
         public static bool GetKeyUp(string name) { return TryKey(name, out KeyCode k) && GetKeyUp(k); }
-        public static bool GetButton(string name) { return false; }
-        public static bool GetButtonDown(string name) { return false; }
-        public static bool GetButtonUp(string name) { return false; }
         public static float GetAxis(string axisName) { float v; return _axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-        public static void ResetInputAxes() { _axes.Clear(); }
 
         static bool TryKey(string name, out KeyCode key)
         {

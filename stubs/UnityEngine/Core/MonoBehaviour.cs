@@ -11,9 +11,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
         internal readonly List<Invocation> _invokes = new List<Invocation>();
 
-        public bool useGUILayout { get; set; }
-        public bool runInEditMode { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -51,15 +48,6 @@ namespace UnityEngine
 
         // Invoke uses scaled time; it is called at the invoke phase of the frame in which it falls due.
         public void Invoke(string methodName, float time) { _invokes.Add(new Invocation(methodName, Time.time + Math.Max(0f, time), -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
-            _invokes.Add(new Invocation(methodName, Time.time + Math.Max(0f, time), repeatRate));
-        }
-        public void CancelInvoke() { _invokes.Clear(); }
-        public void CancelInvoke(string methodName) { _invokes.RemoveAll(i => i.Method == methodName); }
-        public bool IsInvoking() { return _invokes.Count > 0; }
-        public bool IsInvoking(string methodName) { return _invokes.Exists(i => i.Method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -100,10 +88,5 @@ namespace UnityEngine
     {
         public MissingReferenceException() { }
         public MissingReferenceException(string message) : base(message) { }
-    }
-    public class MissingComponentException : Exception
-    {
-        public MissingComponentException() { }
-        public MissingComponentException(string message) : base(message) { }
     }
 }

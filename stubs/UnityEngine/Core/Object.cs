@@ -19,7 +19,6 @@ namespace UnityEngine
         public virtual string name { get { return _name; } set { _name = value ?? ""; } }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return _id; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && _destroyed); }
         public override string ToString() { return _destroyed ? "null" : name + " (" + GetType().FullName + ")"; }

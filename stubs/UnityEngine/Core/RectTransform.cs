@@ -78,32 +78,7 @@ namespace UnityEngine
             get { return IsRootCanvas ? Vector2.zero : _anchoredPosition; }
             set { _anchoredPosition = value; hasChanged = true; }
         }
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, _localPosition.z); }
-            set { _anchoredPosition = new Vector2(value.x, value.y); _localPosition.z = value.z; }
-        }
-        public Vector2 anchorMin { get { return _anchorMin; } set { Change(() => _anchorMin = value); } }
-        public Vector2 anchorMax { get { return _anchorMax; } set { Change(() => _anchorMax = value); } }
         public Vector2 pivot { get { return _pivot; } set { Change(() => _pivot = value); } }
-        public Vector2 offsetMin
-        {
-            get { return _anchoredPosition - Vector2.Scale(_sizeDelta, _pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                Change(() => { _sizeDelta -= d; _anchoredPosition += Vector2.Scale(d, Vector2.one - _pivot); });
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get { return _anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot); }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                Change(() => { _sizeDelta += d; _anchoredPosition += Vector2.Scale(d, _pivot); });
-            }
-        }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -114,38 +89,6 @@ namespace UnityEngine
             s[i] = size - parentSize * (_anchorMax[i] - _anchorMin[i]);
             sizeDelta = s;
         }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            Change(() =>
-            {
-                _anchorMin[axis] = end ? 1f : 0f;
-                _anchorMax[axis] = end ? 1f : 0f;
-                _sizeDelta[axis] = size;
-                _anchoredPosition[axis] = end ? -inset - size * (1f - _pivot[axis]) : inset + size * _pivot[axis];
-            });
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            if (corners == null || corners.Length < 4) { Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements."); return; }
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            if (corners == null || corners.Length < 4) return;
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
-        }
-
-        public void ForceUpdateRectTransforms() { }
 
         // Applies a change and, if the size changed, raises OnRectTransformDimensionsChange here and below.
         void Change(Action apply)

@@ -103,37 +103,6 @@ namespace UnityEngine
             return go;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in LoadAll(path, typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var result = new List<Object>();
-            path = (path ?? "").Replace('\\', '/').Trim('/');
-            string dir = Path.Combine(Engine.ResourcesRoot, path);
-            if (!Directory.Exists(dir)) return result.ToArray();
-            var seen = new HashSet<string>();
-            var files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
-            files.Sort(StringComparer.Ordinal);
-            foreach (string f in files)
-            {
-                string rel = Path.GetRelativePath(Engine.ResourcesRoot, f).Replace('\\', '/');
-                if (rel.EndsWith(".meta")) continue;
-                rel = rel.EndsWith(".prefab.json") ? rel.Substring(0, rel.Length - ".prefab.json".Length) : Path.ChangeExtension(rel, null);
-                if (!seen.Add(rel)) continue;
-                Object o = Load(rel, systemTypeInstance);
-                if (o != null && systemTypeInstance.IsInstanceOfType(o)) result.Add(o);
-            }
-            return result.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-
         internal static void ClearCache() { _cache.Clear(); }
     }
 }

@@ -8,7 +8,6 @@ using UnityEngine.StandIn;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -17,18 +16,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return _name ?? ""; } }
         public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
-        public int buildIndex { get { return SceneManager.IndexOf(_name); } }
-        public bool isLoaded { get { return _name != null && SceneManager.IsLoaded(_name); } }
         public int handle { get { return _name == null ? 0 : _name.GetHashCode(); } }
-        public bool IsValid() { return _name != null && (_name == "DontDestroyOnLoad" || SceneManager.IsLoaded(_name)); }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public GameObject[] GetRootGameObjects()
-        {
-            var l = new List<GameObject>();
-            foreach (Transform t in World.Roots()) if (!t._destroyed && t.gameObject._scene == _name) l.Add(t.gameObject);
-            return l.ToArray();
-        }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public bool Equals(Scene other) { return name == other.name; }
         public override bool Equals(object obj) { return obj is Scene s && Equals(s); }
@@ -47,19 +35,7 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount { get { return _loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return _known.Count; } }
         public static Scene GetActiveScene() { return new Scene(World.ActiveScene); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = GetActiveScene();
-            World.ActiveScene = scene.name;
-            if (activeSceneChanged != null) activeSceneChanged(old, scene);
-            return true;
-        }
-        public static Scene GetSceneByName(string name) { return IsLoaded(name) ? new Scene(name) : default(Scene); }
-        public static Scene GetSceneAt(int index) { return new Scene(_loaded[index]); }
         internal static bool IsLoaded(string name) { return _loaded.Contains(name); }
         internal static int IndexOf(string name) { return name == null ? -1 : _known.IndexOf(name); }
 

@@ -11,13 +11,6 @@ namespace UnityEngine
 
         public static int width { get { return _width; } }
         public static int height { get { return _height; } }
-        public static float dpi { get; set; } = 420f;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
 
         // The orientation the game asked for; AutoRotation reads back as the shape of the screen.
         public static ScreenOrientation orientation

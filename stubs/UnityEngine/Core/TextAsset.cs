@@ -25,7 +25,6 @@ namespace UnityEngine
             }
         }
         public byte[] bytes { get { return _bytes; } }
-        public long dataSize { get { return _bytes.LongLength; } }
         public override string ToString() { return text; }
     }
 }

@@ -12,17 +12,9 @@ namespace UnityEngine
         public static float deltaTime { get { return _deltaTime; } }
         public static float unscaledTime { get { return (float)_unscaledTime; } }
         public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
-        public static double realtimeSinceStartupAsDouble { get { return _unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return (float)_timeSinceLevelLoad; } }
-        public static float fixedTime { get { return (float)_time; } }
-        public static float smoothDeltaTime { get { return _deltaTime; } }
         public static int frameCount { get { return _frameCount; } }
         public static float timeScale { get { return _timeScale; } set { _timeScale = value < 0f ? 0f : value; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
 
         internal static void Reset()
         {

@@ -26,7 +26,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; hasChanged = true; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -43,10 +42,6 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Matrix4x4 localToWorldMatrix
-        {
-            get { Matrix4x4 m = Matrix4x4.TRS(LocalPos, _localRotation, _localScale); return _parent == null ? m : _parent.localToWorldMatrix * m; }
-        }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -61,17 +56,8 @@ namespace UnityEngine
             return new Vector3(Div(p.x, _localScale.x), Div(p.y, _localScale.y), Div(p.z, _localScale.z));
         }
         public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(translation) : translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(Vector3 translation, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation; }
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
@@ -86,12 +72,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
         public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
@@ -118,7 +98,6 @@ namespace UnityEngine
             for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
             return false;
         }
-        public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null, true); }
         public Transform Find(string n)
         {
             if (n == null) return null;
@@ -133,7 +112,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 
         List<Transform> Siblings { get { return _parent != null ? _parent._children : World.RootList(this); } }
@@ -144,7 +122,6 @@ namespace UnityEngine
             if (s == null || !s.Remove(this)) return;
             s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine.AI
 	public class NavMeshAgent : Behaviour
 	{
 		public NavMeshAgent() { }
-		public bool isStopped { get; set; } = true;
 		public float speed { get; set; } = 3.5f;
-		public bool SetDestination(Vector3 target) => false;
 	}
 }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
 	[Serializable]
 	public class AnimationState
@@ -61,13 +60,9 @@ namespace UnityEngine
 			set { _clip = value; if (value && GetState(value.name) == null) AddClip(value, value.name); }
 		}
 
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 
 		public AnimationState this[string name] => GetState(name);
-
-		public int GetClipCount() => _states.Count;
 
 		AnimationState GetState(string name)
 		{
@@ -84,12 +79,6 @@ namespace UnityEngine
 		}
 
 		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) => AddClip(clip, newName);
-
-		public void RemoveClip(string clipName) => _states.RemoveAll(s => s.name == clipName);
-
-		public void RemoveClip(AnimationClip clip) => _states.RemoveAll(s => s.clip == clip);
-
-		public AnimationClip GetClip(string name) => GetState(name)?.clip;
 
 		public bool Play() => Play(PlayMode.StopSameLayer);
 
@@ -108,21 +97,9 @@ namespace UnityEngine
 
 		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
 
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			Play(animation, mode);
-			return GetState(animation);
-		}
-
 		public void Stop() { foreach (var s in _states) s._startedAt = -1f; }
 
 		public void Stop(string name) { AnimationState s = GetState(name); if (s != null) s._startedAt = -1f; }
-
-		public void Rewind() { foreach (var s in _states) if (s._startedAt >= 0f) s._startedAt = Time.time; }
-
-		public void Rewind(string name) { AnimationState s = GetState(name); if (s != null && s._startedAt >= 0f) s._startedAt = Time.time; }
-
-		public void Sample() { }
 
 		public bool isPlaying
 		{
@@ -133,8 +110,6 @@ namespace UnityEngine
 				return any;
 			}
 		}
-
-		public bool IsPlaying(string name) => GetState(name)?.Playing ?? false;
 
 		public IEnumerator GetEnumerator() => new List<AnimationState>(_states).GetEnumerator();
 	}

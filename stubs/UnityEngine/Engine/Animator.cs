@@ -2,8 +2,7 @@
 // There is no animation data: an Animator keeps the parameters it is told and runs a plain state machine.
 // A trigger, Play or CrossFade enters the state of that name; a state that is not looping ends after its
 // length (0 without a clip: it lasts one frame) and the animator goes on to the state's `next` or back
-// to the controller's default state. A controller may declare states, transitions and behaviours
-// (RuntimeAnimatorController.AddState/AddTransition/AddBehaviour) in place of the controller asset.
+// to the controller's default state.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +10,6 @@ namespace UnityEngine
 {
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 	public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
 
 	[Serializable]
@@ -22,7 +20,6 @@ namespace UnityEngine
 		public float defaultFloat;
 		public int defaultInt;
 		public bool defaultBool;
-		public int nameHash => Animator.StringToHash(name);
 	}
 
 	public struct AnimatorStateInfo
@@ -32,15 +29,9 @@ namespace UnityEngine
 		internal bool _loop;
 
 		public bool IsName(string name) => _name != null && (name == _name || name == "Base Layer." + _name);
-		public int fullPathHash => Animator.StringToHash("Base Layer." + _name);
-		public int shortNameHash => Animator.StringToHash(_name ?? "");
-		public int nameHash => fullPathHash;
-		public int tagHash => 0;
-		public bool IsTag(string tag) => false;
 		public float length => _length;
 		public float normalizedTime => _normalizedTime;
 		public float speed => _speed;
-		public float speedMultiplier => 1f;
 		public bool loop => _loop;
 	}
 
@@ -57,8 +48,6 @@ namespace UnityEngine
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -92,47 +81,7 @@ namespace UnityEngine
 		public readonly List<Transition> transitions = new List<Transition>();
 		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>(); // on every state
 
-		public State AddState(string name, float length = 0f, bool loop = false, string next = null)
-		{
-			var s = new State { name = name, length = length, loop = loop, next = next };
-			states[name] = s;
-			return s;
-		}
-
-		public AnimatorControllerParameter AddParameter(string name, AnimatorControllerParameterType type)
-		{
-			var p = new AnimatorControllerParameter { name = name, type = type };
-			declaredParameters.Add(p);
-			return p;
-		}
-
-		public Transition AddTransition(string from, string to, string parameter, AnimatorConditionMode mode = AnimatorConditionMode.If, float threshold = 0f)
-		{
-			var t = new Transition { from = from, to = to, parameter = parameter, mode = mode, threshold = threshold };
-			transitions.Add(t);
-			return t;
-		}
-
-		public void AddBehaviour(StateMachineBehaviour behaviour, string stateName = null)
-		{
-			if (stateName == null) behaviours.Add(behaviour);
-			else
-			{
-				if (!states.TryGetValue(stateName, out State s)) s = AddState(stateName);
-				s.behaviours.Add(behaviour);
-			}
-		}
 		// --- end of the stand-in part ---
-
-		public AnimationClip[] animationClips
-		{
-			get
-			{
-				var list = new List<AnimationClip>();
-				foreach (var s in states.Values) if (s.clip) list.Add(s.clip);
-				return list.ToArray();
-			}
-		}
 	}
 
 	public class Animator : Behaviour
@@ -157,20 +106,6 @@ namespace UnityEngine
 
 		public Animator() { }
 
-		// Unity's name hash (CRC-32 of the UTF-8 string); the name is remembered for the int overloads.
-		public static int StringToHash(string name)
-		{
-			uint crc = 0xFFFFFFFFu;
-			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-			}
-			int h = (int)~crc;
-			lock (_hashNames) _hashNames[h] = name ?? "";
-			return h;
-		}
-
 		static string HashName(int id) { lock (_hashNames) return _hashNames.TryGetValue(id, out string n) ? n : "#" + id; }
 
 		public RuntimeAnimatorController runtimeAnimatorController
@@ -189,12 +124,7 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
-		public bool applyRootMotion { get; set; }
 		public bool keepAnimatorControllerStateOnDisable { get; set; }
-		public bool isInitialized => true;
-		public bool hasBoundPlayables => _controller;
-		public int layerCount => 1;
 
 		public AnimatorControllerParameter[] parameters => _parameters.ToArray();
 		public int parameterCount => _parameters.Count;
@@ -226,8 +156,6 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { Param(name, AnimatorControllerParameterType.Trigger); _triggers.Add(name); }
 		public void SetTrigger(int id) => SetTrigger(HashName(id));
-		public void ResetTrigger(string name) { _triggers.Remove(name); }
-		public void ResetTrigger(int id) => ResetTrigger(HashName(id));
 		public void SetBool(string name, bool value) { Param(name, AnimatorControllerParameterType.Bool); _bools[name] = value; }
 		public void SetBool(int id, bool value) => SetBool(HashName(id), value);
 		public bool GetBool(string name) => _triggers.Contains(name) || (_bools.TryGetValue(name, out bool v) && v);
@@ -255,42 +183,14 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
 		public void CrossFade(int stateHashName, float normalizedTransitionDuration) => Play(HashName(stateHashName));
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { Advance(); return Info(); }
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
-		public bool IsInTransition(int layerIndex) => false;
-		public string GetLayerName(int layerIndex) => "Base Layer";
-		public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
-		public float GetLayerWeight(int layerIndex) => 1f;
-		public void SetLayerWeight(int layerIndex, float weight) { }
 
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
 			Advance();
 			AnimationClip clip = _state != null && Ctrl.states.TryGetValue(_state, out var s) ? s.clip : null;
 			return clip ? new[] { new AnimatorClipInfo { _clip = clip, _weight = 1f } } : new AnimatorClipInfo[0];
-		}
-		public int GetCurrentAnimatorClipInfoCount(int layerIndex) => GetCurrentAnimatorClipInfo(layerIndex).Length;
-		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-
-		public T GetBehaviour<T>() where T : StateMachineBehaviour
-		{
-			foreach (var b in AllBehaviours()) if (b is T t) return t;
-			return null;
-		}
-
-		public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-		{
-			var list = new List<T>();
-			foreach (var b in AllBehaviours()) if (b is T t) list.Add(t);
-			return list.ToArray();
-		}
-
-		IEnumerable<StateMachineBehaviour> AllBehaviours()
-		{
-			foreach (var b in Ctrl.behaviours) yield return b;
-			foreach (var s in Ctrl.states.Values) foreach (var b in s.behaviours) yield return b;
 		}
 
 		public void Update(float deltaTime) { _stateTime += deltaTime * speed; Step(); }

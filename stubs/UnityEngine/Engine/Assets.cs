@@ -23,22 +23,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static int PropertyToID(string name)
-		{
-			lock (_ids)
-			{
-				if (!_ids.TryGetValue(name ?? "", out int id)) { id = _idNames.Count + 1; _ids[name ?? ""] = id; _idNames.Add(name ?? ""); }
-				return id;
-			}
-		}
-
 		internal static string IDToName(int id)
 		{
 			lock (_ids) return id >= 1 && id <= _idNames.Count ? _idNames[id - 1] : "#" + id;
 		}
-
-		public bool isSupported => true;
-		public int renderQueue { get; set; } = 2000;
 	}
 
 	// Keeps every value it is given, by property name.
@@ -67,13 +55,8 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get => _renderQueue >= 0 ? _renderQueue : shader ? shader.renderQueue : 2000; set => _renderQueue = value; }
-		public string[] shaderKeywords { get { var a = new string[_keywords.Count]; _keywords.CopyTo(a); return a; } set { _keywords.Clear(); if (value != null) foreach (var k in value) _keywords.Add(k); } }
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
 		static string N(int id) => Shader.IDToName(id);
 
@@ -89,31 +72,8 @@ namespace UnityEngine
 		public void SetColor(int nameID, Color value) => SetColor(N(nameID), value);
 		public Color GetColor(string name) => _colors.TryGetValue(name, out Color c) ? c : (name == "_Color" ? Color.white : Color.clear);
 		public Color GetColor(int nameID) => GetColor(N(nameID));
-		public void SetVector(string name, Vector4 value) => _vectors[name] = value;
-		public void SetVector(int nameID, Vector4 value) => SetVector(N(nameID), value);
-		public Vector4 GetVector(string name) => _vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero;
-		public Vector4 GetVector(int nameID) => GetVector(N(nameID));
-		public void SetTexture(string name, Texture value) => _textures[name] = value;
-		public void SetTexture(int nameID, Texture value) => SetTexture(N(nameID), value);
-		public Texture GetTexture(string name) => _textures.TryGetValue(name, out Texture t) ? t : null;
-		public Texture GetTexture(int nameID) => GetTexture(N(nameID));
 		public void SetTextureOffset(string name, Vector2 value) => _offsets[name] = value;
 		public void SetTextureOffset(int nameID, Vector2 value) => SetTextureOffset(N(nameID), value);
-		public Vector2 GetTextureOffset(string name) => _offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
-		public void SetTextureScale(string name, Vector2 value) => _scales[name] = value;
-		public void SetTextureScale(int nameID, Vector2 value) => SetTextureScale(N(nameID), value);
-		public Vector2 GetTextureScale(string name) => _scales.TryGetValue(name, out Vector2 v) ? v : Vector2.one;
-
-		// There is no shader source to ask, so a property exists once a value was set for it
-		// (and the common _Color/_MainTex always exist).
-		public bool HasProperty(string name) =>
-			name == "_Color" || name == "_MainTex" || _floats.ContainsKey(name) || _ints.ContainsKey(name) || _colors.ContainsKey(name) ||
-			_vectors.ContainsKey(name) || _textures.ContainsKey(name) || _offsets.ContainsKey(name) || _scales.ContainsKey(name);
-		public bool HasProperty(int nameID) => HasProperty(N(nameID));
-
-		public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-		public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-		public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
@@ -142,11 +102,7 @@ namespace UnityEngine
 		public Font(string name) { this.name = name; }
 		public int fontSize { get; set; } = 16;
 		public Material material { get; set; }
-		public bool dynamic => true;
-		public bool HasCharacter(char c) => true;
 	}
-
-	public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
 	public class AudioClip : Object
 	{
@@ -156,9 +112,6 @@ namespace UnityEngine
 		public int frequency { get; private set; } = 44100;
 		public int channels { get; private set; } = 1;
 		public float length => frequency > 0 ? (float)samples / frequency : 0f;
-		public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-		public bool LoadAudioData() => true;
-		public bool UnloadAudioData() => true;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
 			new AudioClip { name = name, samples = Math.Max(0, lengthSamples), channels = channels, frequency = frequency };
@@ -170,10 +123,7 @@ namespace UnityEngine
 
 		// Stand-in: there are no curves to measure, so the length is set by whoever builds the clip.
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
-		public bool isLooping { get; set; }
 	}
 
 	public class Mesh : Object
@@ -187,12 +137,5 @@ namespace UnityEngine
 		public int vertexCount => vertices.Length;
 		public Bounds bounds { get; set; }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (var v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
 	}
 }

@@ -6,21 +6,9 @@ using UnityEngine.Audio;
 
 namespace UnityEngine.Audio
 {
-	public class AudioMixer : Object
-	{
-		readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-		public AudioMixer() { }
-		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-		public bool SetFloat(string name, float value) { _floats[name] = value; return true; }
-		public bool GetFloat(string name, out float value) => _floats.TryGetValue(name, out value);
-		public bool ClearFloat(string name) => _floats.Remove(name);
-		public AudioMixerGroup[] FindMatchingGroups(string subPath) => new AudioMixerGroup[0];
-	}
-
 	public class AudioMixerGroup : Object
 	{
 		public AudioMixerGroup() { }
-		public AudioMixer audioMixer { get; set; }
 	}
 }
 
@@ -66,16 +54,10 @@ namespace UnityEngine
 		float _volume = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool ignoreListenerPause { get; set; }
-		public bool ignoreListenerVolume { get; set; }
-		public bool bypassEffects { get; set; }
 		public int priority { get; set; } = 128;
-		public float panStereo { get; set; }
-		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		bool Halted => _paused || (AudioListener.pause && !ignoreListenerPause) || !isActiveAndEnabled;
@@ -135,16 +117,6 @@ namespace UnityEngine
 			_startAt = Time.time + Math.Max(0f, delay);
 			_lastSync = Time.time;
 		}
-
-		public void PlayScheduled(double time) => PlayDelayed(0f);
-
-		public void PlayOneShot(AudioClip clip) { }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 
 		public void Stop()
 		{

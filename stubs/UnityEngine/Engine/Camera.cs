@@ -4,8 +4,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		float _aspect = -1f;
@@ -29,22 +27,14 @@ namespace UnityEngine
 		}
 
 		public static Camera current => main;
-		public static Camera[] allCameras => Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled);
-		public static int allCamerasCount => allCameras.Length;
 
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public bool allowHDR { get; set; }
-		public bool allowMSAA { get; set; }
-		public Texture targetTexture { get; set; }
 
 		public int pixelWidth => Math.Max(1, (int)(Screen.width * rect.width));
 		public int pixelHeight => Math.Max(1, (int)(Screen.height * rect.height));
@@ -55,7 +45,6 @@ namespace UnityEngine
 			get => _aspect > 0f ? _aspect : (float)pixelWidth / pixelHeight;
 			set => _aspect = value;
 		}
-		public void ResetAspect() { _aspect = -1f; }
 
 		Vector3 Position => transform != null ? transform.position : Vector3.zero;
 		Quaternion Rotation => transform != null ? transform.rotation : Quaternion.identity;

@@ -18,7 +18,6 @@ namespace UnityEngine
 	public class GUIStyleState
 	{
 		public Texture2D background { get; set; }
-		public Color textColor { get; set; } = Color.black;
 	}
 
 	public class GUIStyle
@@ -42,8 +41,6 @@ namespace UnityEngine
 		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
 		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
 		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-		public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-		public GUIStyle textArea { get; set; } = new GUIStyle { name = "textarea" };
 		public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
 		public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
 	}
@@ -70,11 +67,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style) => false;
 		public static bool Button(Rect position, GUIContent content) => false;
 		public static bool Toggle(Rect position, bool value, string text) => value;
-		public static string TextField(Rect position, string text) => text;
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
 		public static void EndScrollView() { }
-		public static void BeginGroup(Rect position) { }
-		public static void EndGroup() { }
 	}
 }

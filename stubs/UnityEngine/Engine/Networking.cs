@@ -46,7 +46,6 @@ namespace UnityEngine.Networking
 	public sealed class DownloadHandlerBuffer : DownloadHandler
 	{
 		public DownloadHandlerBuffer() { }
-		public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
 	}
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -74,10 +73,7 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbHEAD = "HEAD";
-		public const string kHttpVerbPOST = "POST";
 		public const string kHttpVerbPUT = "PUT";
-		public const string kHttpVerbCREATE = "CREATE";
 		public const string kHttpVerbDELETE = "DELETE";
 
 		public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
@@ -109,23 +105,15 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public int timeout { get; set; }                   // seconds; 0 = no timeout
-		public int redirectLimit { get; set; } = 32;
-		public bool chunkedTransfer { get; set; }
-		public bool useHttpContinue { get; set; } = true;
 		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
 		public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
 		public bool isDone => _done;
-		public bool isModifiable => _task == null;
 		public long responseCode => _done ? _responseCode : 0;
 		public string error => _done ? _error : null;
 		public Result result => _done ? _result : Result.InProgress;
 		public bool isNetworkError => result == Result.ConnectionError;
-		public bool isHttpError => result == Result.ProtocolError;
 		public float downloadProgress => _done ? 1f : _task == null ? -1f : 0f;
-		public float uploadProgress => _task == null ? -1f : 1f;
-		public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
-		public ulong uploadedBytes => _task == null ? 0UL : (ulong)(uploadHandler?.data?.Length ?? 0);
 
 		public void SetRequestHeader(string name, string value)
 		{
@@ -135,8 +123,6 @@ namespace UnityEngine.Networking
 		}
 
 		public string GetRequestHeader(string name) => _requestHeaders.TryGetValue(name, out string v) ? v : null;
-		public string GetResponseHeader(string name) => _responseHeaders != null && _responseHeaders.TryGetValue(name, out string v) ? v : null;
-		public Dictionary<string, string> GetResponseHeaders() => _done && _responseHeaders != null ? new Dictionary<string, string>(_responseHeaders) : null;
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -227,36 +213,6 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 		public static UnityWebRequest Get(Uri uri) => Get(uri.ToString());
 
-		// Like Unity: the string is URL-encoded and sent as application/x-www-form-urlencoded.
-		// (Send raw JSON with new UnityWebRequest(url, "POST") and an UploadHandlerRaw instead.)
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			byte[] data = string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(EscapeURL(postData));
-			var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), data == null ? null : new UploadHandlerRaw(data));
-			if (r.uploadHandler != null) r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-			return r;
-		}
-
-		public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-		{
-			var sb = new StringBuilder();
-			foreach (var f in formFields)
-			{
-				if (sb.Length > 0) sb.Append('&');
-				sb.Append(EscapeURL(f.Key)).Append('=').Append(EscapeURL(f.Value));
-			}
-			var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(sb.ToString())));
-			r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-			return r;
-		}
-
-		public static UnityWebRequest Post(string uri, WWWForm formData)
-		{
-			var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
-			r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-			return r;
-		}
-
 		public static UnityWebRequest Put(string uri, byte[] bodyData) =>
 			new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
 
@@ -265,10 +221,7 @@ namespace UnityEngine.Networking
 		// Like Unity, a DELETE request has no download handler.
 		public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
 
-		public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-
 		public static string EscapeURL(string s) => s == null ? null : WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
 	}
 }
 
@@ -278,12 +231,6 @@ namespace UnityEngine
 	{
 		readonly StringBuilder _body = new StringBuilder();
 		public WWWForm() { }
-		public void AddField(string fieldName, string value)
-		{
-			if (_body.Length > 0) _body.Append('&');
-			_body.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? ""));
-		}
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 		public byte[] data => Encoding.UTF8.GetBytes(_body.ToString());
 	}
@@ -312,8 +259,6 @@ namespace UnityEngine
 		public override bool keepWaiting => !_request.isDone;
 		public bool isDone => _request.isDone;
 		public float progress => _request.isDone ? 1f : 0f;
-		public float uploadProgress => 1f;
-		public int bytesDownloaded => isDone ? bytes.Length : 0;
 
 		public string error
 		{
@@ -338,8 +283,6 @@ namespace UnityEngine
 		public byte[] bytes => _request.isDone ? _request.downloadHandler.data ?? new byte[0] : new byte[0];
 		public string text => _request.isDone ? DownloadHandler.DecodeText(bytes) : "";
 
-		public Dictionary<string, string> responseHeaders => _request.GetResponseHeaders() ?? new Dictionary<string, string>();
-
 		public Texture2D texture
 		{
 			get
@@ -350,11 +293,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
-
 		public void Dispose() => _request.Dispose();
 
 		public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
-		public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);
 	}
 }

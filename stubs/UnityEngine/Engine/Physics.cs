@@ -5,14 +5,6 @@ namespace UnityEngine
 	{
 		public Collider() { }
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		public Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
-	}
-
-	public class BoxCollider : Collider
-	{
-		public BoxCollider() { }
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
 	}
 }

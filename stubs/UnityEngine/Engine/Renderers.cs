@@ -1,13 +1,10 @@
-// Stand-in for the Unity engine: Renderer, SpriteRenderer, MeshRenderer, MeshFilter and SpriteMask (they keep
+// Stand-in for the Unity engine: Renderer, SpriteRenderer and MeshRenderer (they keep
 // what they are given; nothing is drawn).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
-	public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-
 	public class Renderer : Component
 	{
 		Material[] _shared = new Material[0];
@@ -18,11 +15,7 @@ namespace UnityEngine
 
 		public bool enabled { get => _enabled; set => _enabled = value; }
 		public bool isVisible => _enabled && gameObject != null && gameObject.activeInHierarchy;
-		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public bool receiveShadows { get; set; }
-		public int rendererPriority { get; set; }
 
 		public Material sharedMaterial
 		{
@@ -67,11 +60,7 @@ namespace UnityEngine
 
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
-		public SpriteDrawMode drawMode { get; set; }
 		public Vector2 size { get; set; }
-		public SpriteMaskInteraction maskInteraction { get; set; }
 
 		public override Bounds bounds
 		{
@@ -89,22 +78,5 @@ namespace UnityEngine
 	public class MeshRenderer : Renderer
 	{
 		public MeshRenderer() { }
-	}
-
-	public class MeshFilter : Component
-	{
-		public MeshFilter() { }
-		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get => mesh; set => mesh = value; }
-	}
-
-	public class SpriteMask : Renderer
-	{
-		public SpriteMask() { }
-		public Sprite sprite { get; set; }
-		public float alphaCutoff { get; set; } = 0.2f;
-		public bool isCustomRangeActive { get; set; }
-		public int frontSortingOrder { get; set; }
-		public int backSortingOrder { get; set; }
 	}
 }

@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
@@ -13,9 +12,7 @@ namespace UnityEngine
 		public Texture() { }
 		public virtual int width { get => _width; set => _width = value; }
 		public virtual int height { get => _height; set => _height = value; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public class Texture2D : Texture
@@ -39,22 +36,6 @@ namespace UnityEngine
 		{
 			if (x < 0 || y < 0 || x >= _width || y >= _height) return;
 			Pixels()[y * _width + x] = color;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (_width <= 0 || _height <= 0) return Color.clear;
-			x = Math.Clamp(x, 0, _width - 1); y = Math.Clamp(y, 0, _height - 1);
-			return Pixels()[y * _width + x];
-		}
-
-		public Color[] GetPixels() => (Color[])Pixels().Clone();
-
-		public void SetPixels(Color[] colors)
-		{
-			Color[] p = Pixels();
-			if (colors == null || colors.Length != p.Length) throw new ArgumentException("Array size must be at least width*height");
-			Array.Copy(colors, p, p.Length);
 		}
 
 		public void Apply() { }
@@ -111,9 +92,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4) { name = "UnityWhite" }; t.SetPixels(Filled(16, Color.white)); return t; } }
-		public static Texture2D blackTexture { get { var t = new Texture2D(4, 4) { name = "UnityBlack" }; t.SetPixels(Filled(16, Color.black)); return t; } }
-
 		static Color[] Filled(int n, Color c) { var a = new Color[n]; for (int i = 0; i < n; i++) a[i] = c; return a; }
 	}
 
@@ -129,7 +107,6 @@ namespace UnityEngine
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
 		public Vector4 border { get; private set; }
-		public Rect textureRect => rect;
 
 		// A blank sprite (a placeholder for scene data) gets a blank texture of its own.
 		public Texture2D texture

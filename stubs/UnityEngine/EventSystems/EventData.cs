@@ -32,21 +32,18 @@ namespace UnityEngine.EventSystems
 		public float distance;
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
-		public bool isValid => gameObject != null;
 		public void Clear() => this = default;
 	}
 
 	public class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public GameObject pointerEnter { get; set; }
 		public GameObject lastPress { get; private set; }
 		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public GameObject pointerClick { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
@@ -58,7 +55,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public float clickTime { get; set; }
 		public int clickCount { get; set; }
-		public Vector2 scrollDelta { get; set; }
 		public bool useDragThreshold { get; set; } = true;
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
@@ -69,9 +65,6 @@ namespace UnityEngine.EventSystems
 			get => m_PointerPress;
 			set { if (m_PointerPress != value) { lastPress = m_PointerPress; m_PointerPress = value; } }
 		}
-
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-		public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
 
 		public override string ToString() => $"<b>Position</b>: {position}\n<b>delta</b>: {delta}\n<b>button</b>: {button}\n<b>pointerPress</b>: {pointerPress}";
 	}

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem (the current event system and the selected
-// object), plus host helpers the player uses in place of a pointer over the rendered screen: SimulateClick,
-// SimulateDrag, SimulateType and SimulateSelectOption.
+// object), plus host helpers the player uses in place of a pointer over the rendered screen: SimulateClick
+// and SimulateType.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -22,11 +22,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject firstSelectedGameObject;
-		public bool sendNavigationEvents = true;
-		public int pixelDragThreshold = 10;
-		public bool isFocused => true;
 		public bool alreadySelecting => s_Selecting;
-		public GameObject currentSelectedGameObject => m_CurrentSelected;
 
 		protected override void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
 		protected override void OnDisable() { s_Systems.Remove(this); }
@@ -38,10 +34,6 @@ namespace UnityEngine.EventSystems
 
 		public void SetSelectedGameObject(GameObject selected) => SetSelected(this, selected, new BaseEventData(this));
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => SetSelected(this, selected, pointer ?? new BaseEventData(this));
-
-		/// <summary>No raycasts exist in the stand-in; the pointer is never known to be over an object.</summary>
-		public bool IsPointerOverGameObject() => false;
-		public bool IsPointerOverGameObject(int pointerId) => false;
 
 		internal static GameObject GetSelected(EventSystem es) => es != null ? es.m_CurrentSelected : s_SelectedWithoutSystem;
 
@@ -167,50 +159,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		/// <summary>
-		/// Host helper: press on target at screen point from, move to screen point to in steps, release. Sends
-		/// pointer-down, initialize-potential-drag, begin-drag, drag (once per step, with delta), pointer-up and
-		/// end-drag to the first objects from target up its parents that handle them (a ScrollRect scrolls). No click
-		/// follows a drag. Returns true if a drag handler was found.
-		/// </summary>
-		public static bool SimulateDrag(GameObject target, Vector2 from, Vector2 to, int steps = 5)
-		{
-			if (!IsReachable(target)) return false;
-			if (steps < 1) steps = 1;
-			var data = NewPointer(target, from);
-			Press(data, target);
-
-			data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
-			if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
-
-			if (data.pointerDrag != null)
-			{
-				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
-				data.dragging = true;
-			}
-			// Once the pointer moves, the press no longer counts as a click.
-			if (data.pointerPress != data.pointerDrag) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-			data.eligibleForClick = false;
-			if (data.pointerPress != data.pointerDrag) data.pointerPress = null;
-
-			var last = from;
-			for (int i = 1; i <= steps; i++)
-			{
-				var p = Vector2.LerpUnclamped(from, to, i / (float)steps);
-				data.delta = p - last;
-				data.position = p;
-				last = p;
-				if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
-			}
-
-			Release(data, target);
-			bool dragged = data.pointerDrag != null;
-			if (dragged) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
-			data.pointerDrag = null;
-			data.dragging = false;
-			return dragged;
-		}
-
-		/// <summary>
 		/// Host helper: typing into the InputField on target (or its parents): clicks it to select and focus it, sets
 		/// the text (limited by characterLimit and contentType; raises onValueChanged when it changes), then ends the
 		/// edit (onEndEdit with the final text). False if there is no active, interactable, writable InputField.
@@ -224,21 +172,6 @@ namespace UnityEngine.EventSystems
 			field.ActivateInputField();
 			field.HostType(text ?? "");
 			field.DeactivateInputField();
-			return true;
-		}
-
-		/// <summary>
-		/// Host helper: picking option index in the Dropdown on target (or its parents), as choosing it in the open
-		/// list does (value setter: onValueChanged when it changes). False if no active, interactable Dropdown.
-		/// </summary>
-		public static bool SimulateSelectOption(GameObject target, int index)
-		{
-			if (!IsReachable(target)) return false;
-			var dropdown = target.GetComponentInParent<Dropdown>();
-			if (dropdown == null || !dropdown.IsActive() || !dropdown.IsInteractable()) return false;
-			SimulateClick(dropdown.gameObject);
-			dropdown.value = index;
-			dropdown.Hide();
 			return true;
 		}
 	}

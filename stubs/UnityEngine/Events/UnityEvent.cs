@@ -32,11 +32,6 @@ namespace UnityEngine.Events
 
 		/// <summary>Removes the listeners added from code (there are no persistent ones here).</summary>
 		public void RemoveAllListeners() => Listeners.Clear();
-
-		public int GetPersistentEventCount() => 0;
-
-		/// <summary>Host helper: the number of runtime listeners.</summary>
-		public int ListenerCount => Listeners.Count;
 	}
 
 	[Serializable]

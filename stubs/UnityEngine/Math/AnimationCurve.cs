@@ -55,27 +55,6 @@ namespace UnityEngine
 
 		public Keyframe this[int index] => _keys[index];
 
-		// Adds a key; returns its index, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < _keys.Count && _keys[i].time < key.time) i++;
-			if (i < _keys.Count && _keys[i].time == key.time) return -1;
-			_keys.Insert(i, key);
-			return i;
-		}
-
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			_keys.RemoveAt(index);
-			int i = AddKey(key);
-			return i;
-		}
-
-		public void RemoveKey(int index) => _keys.RemoveAt(index);
-
 		public float Evaluate(float time)
 		{
 			int n = _keys.Count;
@@ -113,15 +92,6 @@ namespace UnityEngine
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 
 		public bool Equals(AnimationCurve other)
 		{

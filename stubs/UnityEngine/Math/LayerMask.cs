@@ -35,12 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer > 31) return "";
-			lock (_lock) return _names[layer] ?? "";
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));

@@ -8,8 +8,6 @@ namespace UnityEngine
 		static System.Random _rng = new System.Random();
 		static readonly object _lock = new object();
 
-		public static void InitState(int seed) { lock (_lock) _rng = new System.Random(seed); }
-
 		// Float in [0, 1], both ends included.
 		public static float value { get { lock (_lock) return (float)(_rng.Next(0, 16777217) / 16777216.0); } }
 
@@ -26,26 +24,6 @@ namespace UnityEngine
 				return (int)_rng.NextInt64((long)maxExclusive + 1, (long)minInclusive + 1);
 			}
 		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float a = value * Mathf.PI * 2f, r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f), a = value * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
 
 		public static Quaternion rotation => Quaternion.Euler(value * 360f, value * 360f, value * 360f);
 	}

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Rect(Rect source) : this(source._x, source._y, source._width, source._height) { }
 
 		public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
 		public float x { get => _x; set => _x = value; }
 		public float y { get => _y; set => _y = value; }
@@ -35,7 +34,6 @@ namespace UnityEngine
 		public void Set(float x, float y, float width, float height) { _x = x; _y = y; _width = width; _height = height; }
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
 		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
 		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);

@@ -1,5 +1,4 @@
-// Stand-in for TextMeshPro (Unity package com.unity.textmeshpro): TMP_Text, the base of TextMeshPro and
-// TextMeshProUGUI, with a simple glyph layout so textInfo, meshInfo vertices and bounds hold real numbers: each
+// Stand-in for TextMeshPro (Unity package com.unity.textmeshpro): TMP_Text, the base of TextMeshPro, with a simple glyph layout so textInfo, meshInfo vertices and bounds hold real numbers: each
 // visible (non-whitespace) character is one quad 0.5 em wide from 0.25 em below the baseline to 0.75 em above it,
 // characters advance 0.6 em plus characterSpacing/100 em, lines are 1.2 em apart. Rich-text tags are not shown.
 using System;
@@ -21,13 +20,8 @@ namespace TMPro
 		Converted = 65535,
 	}
 
-	public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
-
 	[Flags]
 	public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
-
-	[Flags]
-	public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
 
 	/// <summary>A font asset: a name and the material its glyphs are drawn with.</summary>
 	public class TMP_FontAsset : ScriptableObject
@@ -42,7 +36,6 @@ namespace TMPro
 		public int stringLength;
 		public bool isVisible;
 		public int lineNumber;
-		public int pageNumber;
 		public int vertexIndex;
 		public int materialReferenceIndex;
 		public float pointSize;
@@ -84,12 +77,9 @@ namespace TMPro
 	{
 		public TMP_Text textComponent;
 		public int characterCount;
-		public int spriteCount;
 		public int spaceCount;
 		public int wordCount;
-		public int linkCount;
 		public int lineCount;
-		public int pageCount = 1;
 		public int materialCount = 1;
 		public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
 		public TMP_LineInfo[] lineInfo = new TMP_LineInfo[0];
@@ -178,21 +168,9 @@ namespace TMPro
 		public override Material material { get => fontSharedMaterial; set => fontSharedMaterial = value; }
 
 		public float fontSize { get => m_fontSize; set { if (m_fontSize == value) return; m_fontSize = value; MarkDirty(); } }
-		public float fontSizeMin { get; set; } = 18f;
-		public float fontSizeMax { get; set; } = 72f;
-		public bool enableAutoSizing { get; set; }
-		public FontStyles fontStyle { get; set; }
 		public float characterSpacing { get => m_characterSpacing; set { if (m_characterSpacing == value) return; m_characterSpacing = value; MarkDirty(); } }
-		public float wordSpacing { get; set; }
 		public float lineSpacing { get => m_lineSpacing; set { if (m_lineSpacing == value) return; m_lineSpacing = value; MarkDirty(); } }
-		public float paragraphSpacing { get; set; }
-		public bool richText { get => m_richText; set { if (m_richText == value) return; m_richText = value; MarkDirty(); } }
-		public TextAlignmentOptions alignment { get => m_alignment; set { if (m_alignment == value) return; m_alignment = value; MarkDirty(); } }
-		public bool enableWordWrapping { get; set; } = true;
-		public TextOverflowModes overflowMode { get; set; } = TextOverflowModes.Overflow;
 		public Vector4 margin { get; set; }
-		public bool havePropertiesChanged { get => m_dirty; set { if (value) m_dirty = true; } }
-		public bool isTextObjectScaleStatic { get; set; }
 
 		/// <summary>The font color's alpha.</summary>
 		public float alpha
@@ -208,11 +186,9 @@ namespace TMPro
 
 		/// <summary>Local-space bounds of the mesh's visible glyphs.</summary>
 		public Bounds bounds { get { if (m_dirty) Layout(); return m_bounds; } }
-		public Bounds textBounds => bounds;
 
 		public float preferredWidth { get { if (m_dirty) Layout(); return m_extent.x; } }
 		public float preferredHeight { get { if (m_dirty) Layout(); return m_extent.y; } }
-		public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
 
 		private void MarkDirty() { m_dirty = true; SetVerticesDirty(); SetLayoutDirty(); }
 
@@ -226,10 +202,6 @@ namespace TMPro
 		{
 			if ((flags & TMP_VertexDataUpdateFlags.Vertices) != 0) m_bounds = BoundsOf(m_textInfo.meshInfo);
 		}
-
-		public virtual void UpdateMeshPadding() { }
-
-		public virtual void SetAllDirtyText() => MarkDirty();
 
 		private static Bounds BoundsOf(TMP_MeshInfo[] meshes)
 		{

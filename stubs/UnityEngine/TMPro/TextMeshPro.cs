@@ -1,5 +1,5 @@
 // Stand-in for TextMeshPro (Unity package com.unity.textmeshpro): TextMeshPro (world-space text drawn by a
-// MeshRenderer, 0.1 units per point), TextMeshProUGUI (canvas text, 1 unit per point) and TMP_SubMesh.
+// MeshRenderer, 0.1 units per point) and TMP_SubMesh.
 using UnityEngine;
 
 namespace TMPro
@@ -12,19 +12,6 @@ namespace TMPro
 
 		/// <summary>The extra meshes for characters drawn with other materials (child TMP_SubMesh objects).</summary>
 		public TMP_SubMesh[] SubMeshes => GetComponentsInChildren<TMP_SubMesh>(true);
-
-		public MeshRenderer meshRenderer => GetComponent<MeshRenderer>();
-
-		public int sortingOrder
-		{
-			get { var r = renderer; return r != null ? r.sortingOrder : 0; }
-			set { var r = renderer; if (r != null) r.sortingOrder = value; }
-		}
-	}
-
-	[RequireComponent(typeof(RectTransform))]
-	public class TextMeshProUGUI : TMP_Text
-	{
 	}
 
 	/// <summary>A child mesh of a TextMeshPro drawing the characters that use another material.</summary>
@@ -32,7 +19,6 @@ namespace TMPro
 	{
 		public Material sharedMaterial { get; set; }
 		public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-		public TMP_FontAsset fontAsset { get; set; }
 		public Renderer renderer => GetComponent<Renderer>();
 	}
 }

@@ -8,14 +8,7 @@ namespace UnityEngine
 	public sealed class Canvas : Behaviour
 	{
 		public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
-		public Camera worldCamera { get; set; }
-		public float planeDistance = 100f;
 		public float scaleFactor = 1f;
-		public float referencePixelsPerUnit = 100f;
-		public bool pixelPerfect;
-		public bool overrideSorting;
-		public int sortingOrder;
-		public int sortingLayerID;
 		public string sortingLayerName = "Default";
 
 		/// <summary>True when no Canvas sits above this one.</summary>
@@ -28,23 +21,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-
-		/// <summary>The top-most Canvas of the hierarchy this one belongs to.</summary>
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (var t = transform.parent; t != null; t = t.parent)
-				{
-					var c = t.GetComponent<Canvas>();
-					if (c != null) root = c;
-				}
-				return root;
-			}
-		}
-
-		public static void ForceUpdateCanvases() { }
 	}
 
 	public sealed class CanvasGroup : Behaviour

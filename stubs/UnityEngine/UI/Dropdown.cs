@@ -22,12 +22,6 @@ namespace UnityEngine.UI
 		}
 
 		[Serializable]
-		public class OptionDataList
-		{
-			public List<OptionData> options { get; set; } = new List<OptionData>();
-		}
-
-		[Serializable]
 		public class DropdownEvent : UnityEvent<int> { }
 
 		private List<OptionData> m_Options = new List<OptionData>();
@@ -36,9 +30,6 @@ namespace UnityEngine.UI
 		public RectTransform template { get; set; }
 		public Text captionText { get; set; }
 		public Image captionImage { get; set; }
-		public Text itemText { get; set; }
-		public Image itemImage { get; set; }
-		public float alphaFadeSpeed { get; set; } = 0.15f;
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 		public bool IsExpanded { get; private set; }
 

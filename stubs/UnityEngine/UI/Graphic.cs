@@ -32,9 +32,6 @@ namespace UnityEngine.UI
 			set { m_Material = value; SetMaterialDirty(); }
 		}
 
-		public virtual Material materialForRendering => material;
-		public virtual Texture mainTexture => null;
-		public virtual bool raycastTarget { get; set; } = true;
 		public int depth => -1;
 
 		public RectTransform rectTransform => GetComponent<RectTransform>();
@@ -47,12 +44,9 @@ namespace UnityEngine.UI
 		public virtual void SetVerticesDirty() { }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetNativeSize() { }
-		public virtual void Rebuild() { }
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
-		public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
 	}
 }

@@ -5,10 +5,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-		public enum OriginHorizontal { Left, Right }
-		public enum OriginVertical { Bottom, Top }
-		public enum Origin360 { Bottom, Right, Top, Left }
 
 		private Sprite m_Sprite;
 		private Sprite m_OverrideSprite;
@@ -20,18 +16,7 @@ namespace UnityEngine.UI
 		public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set { m_OverrideSprite = value; SetAllDirty(); } }
 
 		public Type type { get; set; } = Type.Simple;
-		public bool preserveAspect { get; set; }
-		public bool fillCenter { get; set; } = true;
-		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
 		public float fillAmount { get => m_FillAmount; set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-		public bool fillClockwise { get; set; } = true;
-		public int fillOrigin { get; set; }
-		public bool useSpriteMesh { get; set; }
-		public float alphaHitTestMinimumThreshold { get; set; }
-		public float pixelsPerUnitMultiplier { get; set; } = 1f;
-
-		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
-		public bool hasBorder => false;
 
 		public override void SetNativeSize()
 		{
@@ -53,8 +38,6 @@ namespace UnityEngine.UI
 
 		/// <summary>The part of the texture shown, in 0..1 texture coordinates.</summary>
 		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-		public override Texture mainTexture => m_Texture;
 
 		public override void SetNativeSize()
 		{

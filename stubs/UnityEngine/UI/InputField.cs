@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
 
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		[Serializable] public class EndEditEvent : UnityEvent<string> { }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
@@ -25,7 +24,6 @@ namespace UnityEngine.UI
 
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
 		public OnValidateInput onValidateInput { get; set; }
 
 		public int characterLimit { get; set; }
@@ -34,12 +32,9 @@ namespace UnityEngine.UI
 		public LineType lineType { get; set; } = LineType.SingleLine;
 		public CharacterValidation characterValidation { get; set; } = CharacterValidation.None;
 		public bool readOnly { get; set; }
-		public bool shouldHideMobileInput { get; set; }
 		public char asteriskChar { get; set; } = '*';
-		public float caretBlinkRate { get; set; } = 0.85f;
 		public int caretPosition { get; set; }
 		public Graphic placeholder { get; set; }
-		public bool isFocused => m_Focused;
 		public bool multiLine => lineType != LineType.SingleLine;
 		public bool wasCanceled { get; private set; }
 
@@ -48,8 +43,6 @@ namespace UnityEngine.UI
 
 		/// <summary>Setting a different value raises onValueChanged with it.</summary>
 		public string text { get => m_Text; set => SetText(value, true); }
-
-		public void SetTextWithoutNotify(string value) => SetText(value, false);
 
 		private void SetText(string value, bool sendCallback)
 		{
@@ -84,10 +77,6 @@ namespace UnityEngine.UI
 			m_Focused = false;
 			onEndEdit.Invoke(m_Text);
 		}
-
-		public void ForceLabelUpdate() => UpdateLabel();
-		public void MoveTextEnd(bool shift) => caretPosition = m_Text.Length;
-		public void MoveTextStart(bool shift) => caretPosition = 0;
 
 		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.UI.Selectable (interactable, CanvasGroup-aware IsInteractable, select on
-// pointer down), ColorBlock, SpriteState, Navigation, and Button (onClick on a click while active and interactable).
+// pointer down), ColorBlock, Navigation, and Button (onClick on a click while active and interactable).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -31,15 +31,6 @@ namespace UnityEngine.UI
 	}
 
 	[Serializable]
-	public struct SpriteState
-	{
-		public Sprite highlightedSprite { get; set; }
-		public Sprite pressedSprite { get; set; }
-		public Sprite selectedSprite { get; set; }
-		public Sprite disabledSprite { get; set; }
-	}
-
-	[Serializable]
 	public struct Navigation
 	{
 		[Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
@@ -49,17 +40,13 @@ namespace UnityEngine.UI
 
 	[RequireComponent(typeof(RectTransform))]
 	[DisallowMultipleComponent]
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
 		private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
 		private bool m_Interactable = true;
-
-		/// <summary>The enabled Selectables that are active in the hierarchy.</summary>
-		public static Selectable[] allSelectablesArray { get { s_Selectables.RemoveAll(s => s == null); return s_Selectables.ToArray(); } }
-		public static int allSelectableCount => allSelectablesArray.Length;
 
 		public bool interactable
 		{
@@ -71,7 +58,6 @@ namespace UnityEngine.UI
 		public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
 		public Transition transition { get; set; } = Transition.ColorTint;
 		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-		public SpriteState spriteState { get; set; }
 		public Navigation navigation { get; set; } = Navigation.defaultNavigation;
 		public Animator animator => GetComponent<Animator>();
 
@@ -133,8 +119,6 @@ namespace UnityEngine.UI
 			isPointerDown = false;
 		}
 
-		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
 		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
 		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
 	}

@@ -1,15 +1,6 @@
-// Stand-in for the Unity engine: UnityEngine.UI.Text (the legacy UI label) and the TextAnchor/FontStyle/wrap enums it
-// uses. Nothing is rendered; preferredWidth/Height are a simple estimate from the character count and font size.
+// Stand-in for the Unity engine: UnityEngine.UI.Text (the legacy UI label). Nothing is rendered; preferredWidth/Height are a simple estimate from the character count and font size.
 using System;
 using System.Text;
-
-namespace UnityEngine
-{
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
-}
 
 namespace UnityEngine.UI
 {
@@ -25,16 +16,8 @@ namespace UnityEngine.UI
 
 		public Font font { get; set; }
 		public int fontSize { get; set; } = 14;
-		public FontStyle fontStyle { get; set; } = FontStyle.Normal;
 		public float lineSpacing { get; set; } = 1f;
 		public bool supportRichText { get; set; } = true;
-		public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
-		public bool alignByGeometry { get; set; }
-		public bool resizeTextForBestFit { get; set; }
-		public int resizeTextMinSize { get; set; } = 10;
-		public int resizeTextMaxSize { get; set; } = 40;
-		public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
-		public VerticalWrapMode verticalOverflow { get; set; } = VerticalWrapMode.Truncate;
 		public float pixelsPerUnit => 1f;
 
 		/// <summary>The text with rich-text tags removed when supportRichText is on.</summary>

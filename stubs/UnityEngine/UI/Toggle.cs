@@ -9,17 +9,12 @@ namespace UnityEngine.UI
 {
 	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
 	{
-		public enum ToggleTransition { None, Fade }
-
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
 
 		private bool m_IsOn;
 		private ToggleGroup m_Group;
 
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
-		/// <summary>The checkmark graphic (shown faded in/out by Unity; only held here).</summary>
-		public Graphic graphic { get; set; }
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
 		public ToggleGroup group
@@ -116,32 +111,10 @@ namespace UnityEngine.UI
 			return false;
 		}
 
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			var on = new List<Toggle>();
-			foreach (var t in m_Toggles) if (t.isOn) on.Add(t);
-			return on;
-		}
-
 		public Toggle GetFirstActiveToggle()
 		{
 			foreach (var t in m_Toggles) if (t.isOn) return t;
 			return null;
-		}
-
-		/// <summary>Turns all toggles off, even when allowSwitchOff is false.</summary>
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			try
-			{
-				foreach (var t in m_Toggles.ToArray())
-				{
-					if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-				}
-			}
-			finally { allowSwitchOff = old; }
 		}
 
 		/// <summary>Without allowSwitchOff, a group with toggles has exactly one on: the first if none is.</summary>

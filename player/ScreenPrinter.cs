@@ -27,7 +27,7 @@ namespace EvtaTix.Player
 
             var shown = new StringBuilder();
             Text text = go.GetComponent<Text>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) shown.Append(" text=\"" + text.text + "\"");
+            if (text != null && text.enabled) shown.Append(" text=\"" + text.text + "\"");
             TMP_Text tmp = go.GetComponent<TMP_Text>();
             if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"" + tmp.text + "\"");
             Image image = go.GetComponent<Image>();

@@ -53,6 +53,26 @@ public class StartupTests : GameTest
     }
 
     [Fact]
+    public void ASceneCanvasMergesIntoThePersistentCanvasUnderTheScrim()
+    {
+        StartGame();
+        GameCanvas persistent = GameCanvas.Instance;
+        Transform scrim = persistent.transform.Find("scrim");
+        var sceneCanvas = new GameObject("MapCanvas");
+        new GameObject("MapHUD").transform.SetParent(sceneCanvas.transform, false);
+
+        sceneCanvas.AddComponent<GameCanvas>();
+        Engine.Frame();
+
+        Assert.True(sceneCanvas == null);
+        Assert.Same(persistent, GameCanvas.Instance);
+        Transform hud = persistent.transform.Find("MapHUD");
+        Assert.NotNull(hud);
+        Transform last = persistent.transform.GetChild(persistent.transform.childCount - 1);
+        Assert.Same(scrim, last);
+    }
+
+    [Fact]
     public void QuitRaisesAppClose()
     {
         StartGame();

@@ -13,8 +13,6 @@ public abstract class ConfirmDialog<T> : MonoBehaviour where T : ConfirmPopupCon
     [SerializeField]
     private UnityEvent _onConfirmed;
 
-    public UnityEvent OnConfirmed { get { return _onConfirmed; } }
-
     public void Open()
     {
         UIManager.Instance.OpenPopup<T>(null, true).Init(_messageTerm, _onConfirmed.Invoke);

@@ -18,11 +18,6 @@ namespace EvtaTix.Match.Core
         /// </summary>
         public bool IsPending { get; private set; }
 
-        public ComboMatchType ComboType
-        {
-            get { return _comboType; }
-        }
-
         /// <summary>
         /// The combo takes the cell of piece1; contentID, when given, replaces the id that the
         /// combo would get from its type.

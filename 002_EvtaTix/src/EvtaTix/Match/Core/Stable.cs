@@ -22,18 +22,11 @@ namespace EvtaTix.Match.Core
             Fail,
         }
 
-        /// <summary>
-        /// How long a won level waits for the HUD to count its objectives.
-        /// </summary>
-        const float HUDSyncTimeout = 5f;
-
         Next _next;
-        float _waitTime;
         int _postTurnMovesMade = -1;
 
         public override void begin()
         {
-            _waitTime = 0f;
             Decide();
         }
 
@@ -54,12 +47,9 @@ namespace EvtaTix.Match.Core
                     _machine.changeState<Fail>();
                     break;
                 case Next.Success:
-                    if (_context.IsHUDUpdated() || _waitTime > HUDSyncTimeout)
+                    // A won level waits until the HUD has counted every objective.
+                    if (_context.IsHUDUpdated())
                     {
-                        if (_waitTime > HUDSyncTimeout)
-                        {
-                            DebugLog.LogWarning("The HUD did not count every objective; the level is won anyway");
-                        }
                         _machine.changeState<Success>();
                     }
                     break;
@@ -68,7 +58,6 @@ namespace EvtaTix.Match.Core
 
         public override void update(float deltaTime)
         {
-            _waitTime += deltaTime;
         }
 
         void Decide()

@@ -68,6 +68,33 @@ public class SignInAndDataTests : GameTest
     }
 
     [Fact]
+    public void ProgressOnTheServerIsReplacedOnlyWhenThePlayerConfirms()
+    {
+        StartGame();
+        PlayerPersistenceManager.Instance.ReportLevelCompleted(101, 1);
+        var otherDevice = Server.State.GetOrAddPlayer("us-east-1:other-device");
+        Server.State.LinkFacebook(otherDevice, "Alex Traveler", "100000000000001", new System.Collections.Generic.List<string>());
+        otherDevice.HighestLevel = 102;
+        bool loggedIn = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => Object.FindObjectOfType<OverwritePlayerProgressController>() != null);
+        Object.FindObjectOfType<OverwritePlayerProgressController>().OnCancel();
+        RunUntil(() => Object.FindObjectOfType<OverwritePlayerProgressController>() == null);
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+        Assert.False(loggedIn);
+        Assert.False(FB.IsLoggedIn);
+
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => Object.FindObjectOfType<OverwritePlayerProgressController>() != null);
+        Object.FindObjectOfType<OverwritePlayerProgressController>().Confirm();
+        RunUntil(() => loggedIn);
+        Assert.True(FB.IsLoggedIn);
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+    }
+
+    [Fact]
     public void NoProgressOnTheServerIsASuccessfulEmptyAnswer()
     {
         StartGame();

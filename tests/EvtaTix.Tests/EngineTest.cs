@@ -16,6 +16,7 @@ public abstract class EngineTest : IDisposable
     {
         DataPath = Path.Combine(Path.GetTempPath(), "evtatix-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("EVTATIX_DATA_PATH", DataPath);
+        Environment.SetEnvironmentVariable("EVTATIX_COGNITO_POOL", Path.Combine(DataPath, "machine", "cognito-pool.json"));
         Engine.Reset();
     }
 

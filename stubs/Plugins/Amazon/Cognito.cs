@@ -1,8 +1,9 @@
 // Stand-in for the AWS SDK for Unity, Cognito Identity part (Amazon, Amazon.CognitoIdentity, Amazon.Runtime;
 // sign-in service, plain stand-in): CognitoAWSCredentials makes an identity id ("<region>:<guid>") once and keeps it
 // on this machine, and links a Facebook login (the user behind the token) to one identity, so signing in again,
-// even after the identity cache is cleared, gives the same identity. No network: both the device's identity cache
-// and the pool's login links are kept in <Application.persistentDataPath>/cognito.json. Callbacks arrive on a
+// even after the identity cache is cleared, gives the same identity. No network: the device's identity cache is kept
+// in <Application.persistentDataPath>/cognito.json, the pool's login links in the file that EVTATIX_COGNITO_POOL
+// names (default <local application data>/EvtaTix/cognito-pool.json). Callbacks arrive on a
 // later frame.
 using System;
 using System.Collections.Generic;
@@ -262,31 +263,40 @@ namespace Amazon.CognitoIdentity
 
         static class Store
         {
-            static string FilePath { get { return Path.Combine(Application.persistentDataPath, "cognito.json"); } }
+            // The device's identity cache goes with the install; the pool's login links stay on this machine
+            // (the setting EVTATIX_COGNITO_POOL names their file), as the real pool keeps them on its server.
+            static string DeviceFile { get { return Path.Combine(Application.persistentDataPath, "cognito.json"); } }
 
-            static Dictionary<string, object> ReadAll()
+            static string PoolFile
+            {
+                get
+                {
+                    string setting = Environment.GetEnvironmentVariable("EVTATIX_COGNITO_POOL");
+                    return !string.IsNullOrEmpty(setting) ? setting
+                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EvtaTix", "cognito-pool.json");
+                }
+            }
+
+            static Dictionary<string, object> ReadAll(string path)
             {
                 try
                 {
-                    if (File.Exists(FilePath))
+                    if (File.Exists(path))
                     {
-                        Dictionary<string, object> all = Json.Parse(File.ReadAllText(FilePath)) as Dictionary<string, object>;
+                        Dictionary<string, object> all = Json.Parse(File.ReadAllText(path)) as Dictionary<string, object>;
                         if (all != null) return all;
                     }
                 }
-                catch (Exception e) { Debug.LogError("Cognito stand-in: cannot read " + FilePath + ": " + e.Message); }
+                catch (Exception e) { Debug.LogError("Cognito stand-in: cannot read " + path + ": " + e.Message); }
                 return new Dictionary<string, object>();
             }
 
             internal static PoolRecord Load(string poolId)
             {
                 PoolRecord rec = new PoolRecord();
-                object raw;
-                Dictionary<string, object> pool;
-                if (!ReadAll().TryGetValue(poolId, out raw) || (pool = raw as Dictionary<string, object>) == null) return rec;
                 object v;
-                if (pool.TryGetValue("cachedIdentityId", out v)) rec.CachedIdentityId = v as string;
-                if (pool.TryGetValue("logins", out v) && v is Dictionary<string, object>)
+                if (ReadAll(DeviceFile).TryGetValue(poolId, out v)) rec.CachedIdentityId = v as string;
+                if (ReadAll(PoolFile).TryGetValue(poolId, out v) && v is Dictionary<string, object>)
                     foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)v)
                         if (kv.Value is string) rec.Logins[kv.Key] = (string)kv.Value;
                 return rec;
@@ -294,11 +304,16 @@ namespace Amazon.CognitoIdentity
 
             internal static void Save(string poolId, PoolRecord rec)
             {
-                Dictionary<string, object> all = ReadAll();
+                Dictionary<string, object> device = ReadAll(DeviceFile);
+                device[poolId] = rec.CachedIdentityId;
+                File.WriteAllText(DeviceFile, Json.Write(device));
+
+                Dictionary<string, object> pools = ReadAll(PoolFile);
                 Dictionary<string, object> logins = new Dictionary<string, object>();
                 foreach (KeyValuePair<string, string> kv in rec.Logins) logins[kv.Key] = kv.Value;
-                all[poolId] = new Dictionary<string, object> { { "cachedIdentityId", rec.CachedIdentityId }, { "logins", logins } };
-                File.WriteAllText(FilePath, Json.Write(all));
+                pools[poolId] = logins;
+                Directory.CreateDirectory(Path.GetDirectoryName(PoolFile));
+                File.WriteAllText(PoolFile, Json.Write(pools));
             }
         }
     }

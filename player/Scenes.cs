@@ -18,6 +18,7 @@ namespace EvtaTix.Player
             switch (scene)
             {
                 case Startup: BuildStartup(); break;
+                case string map when map.StartsWith("Map_"): BuildMap(); break;
                 default: Console.WriteLine("scene " + scene + " has no objects of its own"); break;
             }
         }
@@ -44,6 +45,14 @@ namespace EvtaTix.Player
             Root("UIManager", typeof(UIManager));
             Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));
             Root("GameManager", typeof(GameManager));
+        }
+
+        // A map scene's HUD; the map itself (markers, panels) is not built yet.
+        private static void BuildMap()
+        {
+            GameObject hud = Root("MapHUD", typeof(Canvas));
+            new GameObject("FacebookButton").transform.SetParent(hud.transform, false);
+            hud.transform.Find("FacebookButton").gameObject.AddComponent<FacebookConnectButton>();
         }
     }
 }

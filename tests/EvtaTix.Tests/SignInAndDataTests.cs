@@ -3,6 +3,8 @@ using System.Text;
 using EvtaTix.TransactionServer;
 using Facebook.Unity;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class SignInAndDataTests : GameTest
@@ -48,7 +50,8 @@ public class SignInAndDataTests : GameTest
         Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
         Events.Instance.AddListener<ApplicationRestartEvent>(e => restarted = true);
 
-        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        Assert.True(EventSystem.SimulateClick(Engine.Find("MapHUD/FacebookButton")));
+        Engine.Find("GameCanvas/FacebookIncentiveRewardPopupController").SendMessage("OnLoginRequest");
         RunUntil(() => loggedIn);
 
         Assert.True(auth.IsFacebookLoggedIn);
@@ -56,9 +59,15 @@ public class SignInAndDataTests : GameTest
         var player = Server.State.FindPlayer(auth.IdentityId);
         Assert.Equal("100000000000001", player.FacebookId);
         Assert.Equal(new[] { "100000000000002", "100000000000003" }, player.FriendFacebookIds);
-        Assert.Equal(0, UIManager.Instance.PopupCount);
+        Engine.Find("GameCanvas/FacebookIncentiveRewardPopupController").SendMessage("OnCancel");
+        RunUntil(() => UIManager.Instance.PopupCount == 0);
 
-        auth.FacebookLogout();
+        Assert.True(EventSystem.SimulateClick(Engine.Find("MapHUD/FacebookButton")));
+        Engine.Find("GameCanvas/FacebookLogoutPopupController").SendMessage("Cancel");
+        RunUntil(() => UIManager.Instance.PopupCount == 0);
+        Assert.True(auth.IsFacebookLoggedIn);
+        Assert.True(EventSystem.SimulateClick(Engine.Find("MapHUD/FacebookButton")));
+        Engine.Find("GameCanvas/FacebookLogoutPopupController").SendMessage("Confirm");
         RunUntil(() => restarted && auth.Authenticated);
 
         Assert.False(auth.IsFacebookLoggedIn);

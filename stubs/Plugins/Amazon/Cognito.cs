@@ -43,18 +43,9 @@ namespace Amazon.Runtime
         }
     }
 
+    // Temporary credentials for the identity; the game reads none of their keys.
     public class ImmutableCredentials
     {
-        public string AccessKey { get; private set; }
-        public string SecretKey { get; private set; }
-        public string Token { get; private set; }
-
-        public ImmutableCredentials(string awsAccessKeyId, string awsSecretAccessKey, string token)
-        {
-            AccessKey = awsAccessKeyId;
-            SecretKey = awsSecretAccessKey;
-            Token = token;
-        }
     }
 }
 
@@ -70,22 +61,20 @@ namespace Amazon.CognitoIdentity
 {
     public delegate void AmazonCognitoIdentityCallback<T>(AmazonCognitoIdentityResult<T> result);
 
+    // The options that the game passes (null) to the asynchronous calls.
     public class AsyncOptions
     {
-        public object State { get; set; }
     }
 
     public class AmazonCognitoIdentityResult<T>
     {
         public T Response { get; private set; }
         public Exception Exception { get; private set; }
-        public object State { get; private set; }
 
-        public AmazonCognitoIdentityResult(T response, Exception exception, object state)
+        public AmazonCognitoIdentityResult(T response, Exception exception)
         {
             Response = response;
             Exception = exception;
-            State = state;
         }
     }
 
@@ -158,29 +147,27 @@ namespace Amazon.CognitoIdentity
             Store.Save(_poolId, pool);
         }
 
-        public void GetIdentityIdAsync(AmazonCognitoIdentityCallback<string> callback, AsyncOptions options = null)
+        public void GetIdentityIdAsync(AmazonCognitoIdentityCallback<string> callback)
         {
-            object state = options != null ? options.State : null;
             PluginDriver.Later(() =>
             {
                 string id = null;
                 Exception error = null;
                 try { id = ResolveIdentity(); }
                 catch (Exception e) { error = e; }
-                if (callback != null) callback(new AmazonCognitoIdentityResult<string>(id, error, state));
+                if (callback != null) callback(new AmazonCognitoIdentityResult<string>(id, error));
             });
         }
 
         public void GetCredentialsAsync(AmazonCognitoIdentityCallback<Amazon.Runtime.ImmutableCredentials> callback, AsyncOptions options = null)
         {
-            object state = options != null ? options.State : null;
             PluginDriver.Later(() =>
             {
                 Amazon.Runtime.ImmutableCredentials creds = null;
                 Exception error = null;
                 try { creds = GetCredentials(); }
                 catch (Exception e) { error = e; }
-                if (callback != null) callback(new AmazonCognitoIdentityResult<Amazon.Runtime.ImmutableCredentials>(creds, error, state));
+                if (callback != null) callback(new AmazonCognitoIdentityResult<Amazon.Runtime.ImmutableCredentials>(creds, error));
             });
         }
 
@@ -188,10 +175,7 @@ namespace Amazon.CognitoIdentity
         {
             if (_credentials != null && DateTime.UtcNow < _credentialsExpire) return _credentials;
             ResolveIdentity();
-            _credentials = new Amazon.Runtime.ImmutableCredentials(
-                "ASIA" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(),
-                Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + Convert.ToBase64String(Guid.NewGuid().ToByteArray()),
-                Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + Guid.NewGuid().ToString("N"));
+            _credentials = new Amazon.Runtime.ImmutableCredentials();
             _credentialsExpire = DateTime.UtcNow + CredentialsLifetime;
             return _credentials;
         }

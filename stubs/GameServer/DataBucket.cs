@@ -16,8 +16,8 @@ namespace EvtaTix.GameServer
 	/// "&lt;folder&gt;/&lt;Name&gt;Hashes" is never read from disk: it is computed from the files served at
 	/// that moment, {"&lt;id&gt;":"&lt;hash&gt;"} for each "&lt;Name&gt;&lt;id&gt;" (experiment files
 	/// "&lt;Name&gt;&lt;id&gt;_&lt;exp&gt;" are served but not listed), where the hash is the Base64 of the MD5 of
-	/// the file's bytes, as VersionableDataManager.CalculateMD5ForFile computes it. Replace/Remove
-	/// change what is served (in memory only; the folder on disk is never written).
+	/// the file's bytes, as VersionableDataManager.CalculateMD5ForFile computes it. Replace changes
+	/// what is served (in memory only; the folder on disk is never written).
 	/// </summary>
 	public sealed class DataBucket
 	{
@@ -29,7 +29,6 @@ namespace EvtaTix.GameServer
 
 		private readonly string _root;
 		private readonly Dictionary<string, byte[]> _replaced = new Dictionary<string, byte[]>(StringComparer.Ordinal);
-		private readonly HashSet<string> _removed = new HashSet<string>(StringComparer.Ordinal);
 
 		public DataBucket(string resourcesDir)
 		{
@@ -64,8 +63,6 @@ namespace EvtaTix.GameServer
 		{
 			if (IsHashesKey(key))
 				return System.Text.Encoding.UTF8.GetBytes(ComputeHashes(key));
-			if (_removed.Contains(key))
-				return null;
 			if (_replaced.TryGetValue(key, out var content))
 				return content;
 			var path = FindOnDisk(key);
@@ -74,17 +71,7 @@ namespace EvtaTix.GameServer
 
 		public void Replace(string key, byte[] content)
 		{
-			_removed.Remove(key);
 			_replaced[key] = content;
-		}
-
-		/// <summary>Stops serving the object; true when it was served.</summary>
-		public bool Remove(string key)
-		{
-			bool existed = Read(key) != null;
-			_replaced.Remove(key);
-			_removed.Add(key);
-			return existed;
 		}
 
 		public static string Hash(byte[] content)
@@ -130,7 +117,7 @@ namespace EvtaTix.GameServer
 				if (key.StartsWith(folder, StringComparison.Ordinal) && key.IndexOf('/', folder.Length) < 0)
 					keys.Add(key);
 			}
-			keys.RemoveWhere(k => _removed.Contains(k) || IsHashesKey(k));
+			keys.RemoveWhere(IsHashesKey);
 			return keys.OrderBy(k => k, StringComparer.Ordinal).ToList();
 		}
 

@@ -4,10 +4,9 @@ using System;
 namespace EvtaTix.GameServer
 {
 	/// <summary>
-	/// GET    /data/&lt;file&gt;  200 raw bytes, or 403 when the bucket has no such object (as S3 answers).
-	/// PUT    /data/&lt;file&gt;  body replaces the object (or adds it); 200 {"file","hash"}. The hashes
-	///                    file is computed and cannot be written (400).
-	/// DELETE /data/&lt;file&gt;  stop serving the object; 204.
+	/// GET /data/&lt;file&gt;  200 raw bytes, or 403 when the bucket has no such object (as S3 answers).
+	/// PUT /data/&lt;file&gt;  body replaces the object (or adds it); 200 {"file","hash"}. The hashes
+	///                 file is computed and cannot be written (400).
 	/// No identity needed.
 	/// </summary>
 	public sealed class DataBucketHandler
@@ -23,7 +22,6 @@ namespace EvtaTix.GameServer
 		{
 			router.Map("GET", "data/{*file}", Get, anonymous: true);
 			router.Map("PUT", "data/{*file}", Put, anonymous: true);
-			router.Map("DELETE", "data/{*file}", Delete, anonymous: true);
 		}
 
 		private Response Get(Request request)
@@ -44,15 +42,6 @@ namespace EvtaTix.GameServer
 				return Response.Error(400, "the hashes file is computed from the files served");
 			_bucket.Replace(key, request.BodyBytes);
 			return Response.Json(new { file = request.Param("file"), hash = DataBucket.Hash(request.BodyBytes) });
-		}
-
-		private Response Delete(Request request)
-		{
-			var key = _bucket.ToKey(request.Param("file"));
-			if (key == null || DataBucket.IsHashesKey(key))
-				return Response.Error(400, "cannot delete this file");
-			_bucket.Remove(key);
-			return Response.NoContent();
 		}
 	}
 }

@@ -6,19 +6,16 @@ using Newtonsoft.Json;
 
 namespace EvtaTix.GameServer
 {
-	/// <summary>One HTTP request, already read: path segments (unescaped), query, body, caller identity.</summary>
+	/// <summary>One HTTP request, already read: path segments (unescaped), body, caller identity.</summary>
 	public sealed class Request
 	{
 		public string Method;
 		public string Path;
 		public string[] Segments;
-		public Dictionary<string, string> Query = new Dictionary<string, string>();
 		public Dictionary<string, string> Params = new Dictionary<string, string>();
 		public byte[] BodyBytes = Array.Empty<byte>();
 		/// <summary>The player's identity from header X-Identity-Id; null when absent.</summary>
 		public string IdentityId;
-		/// <summary>The client's request id from header X-Transaction-Id; null when absent.</summary>
-		public string TransactionId;
 
 		public string Body => Encoding.UTF8.GetString(BodyBytes);
 
@@ -33,9 +30,6 @@ namespace EvtaTix.GameServer
 
 		public static Response Json(object value, int status = 200) =>
 			new Response { Status = status, Body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value)) };
-
-		public static Response Text(string text, int status = 200) =>
-			new Response { Status = status, ContentType = "text/plain; charset=utf-8", Body = Encoding.UTF8.GetBytes(text ?? "") };
 
 		public static Response Bytes(byte[] body, string contentType = "application/octet-stream") =>
 			new Response { Status = 200, ContentType = contentType, Body = body };

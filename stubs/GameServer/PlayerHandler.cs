@@ -1,5 +1,4 @@
 // Stand-in for the game's server and data bucket: the player area, /game/player...
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -9,15 +8,12 @@ namespace EvtaTix.GameServer
 {
 	/// <summary>
 	/// All need X-Identity-Id (401 otherwise).
-	/// GET  /game/player                     the caller's record {userId, playerName, facebookId, friendIds,
-	///                                       inventory, highestLevel}; 204 when the server never heard of them.
 	/// GET  /game/player/progress/{fbUserId} 204 when no player linked to that Facebook user has progress,
 	///                                       else 200 {inventory:{ITEM:n}, highestLevel:"12"}.
-	/// PUT  /game/player/progress            body {inventory:{ITEM:n}, highestLevel:"12" or 12}; stores the
-	///                                       caller's progress (fields absent are kept); 200 the progress.
 	/// POST /game/player/facebook            body {playerName, facebookId, friendIds:[...]}; links the
-	///                                       caller to that Facebook user; 200 the caller's record;
-	///                                       400 without facebookId.
+	///                                       caller to that Facebook user; 200 the caller's record
+	///                                       {userId, playerName, facebookId, friendIds, inventory,
+	///                                       highestLevel}; 400 without facebookId.
 	/// </summary>
 	public sealed class PlayerHandler
 	{
@@ -30,49 +26,14 @@ namespace EvtaTix.GameServer
 
 		public void Register(Router router)
 		{
-			router.Map("GET", "game/player", GetPlayer);
 			router.Map("GET", "game/player/progress/{facebookId}", GetProgress);
-			router.Map("PUT", "game/player/progress", PutProgress);
 			router.Map("POST", "game/player/facebook", PostFacebook);
-		}
-
-		private Response GetPlayer(Request request)
-		{
-			var player = _state.FindPlayer(request.IdentityId);
-			return player == null ? Response.NoContent() : Response.Json(Record(player));
 		}
 
 		private Response GetProgress(Request request)
 		{
 			var player = _state.FindProgressByFacebookId(request.Param("facebookId"));
 			return player == null ? Response.NoContent() : Response.Json(Progress(player));
-		}
-
-		private Response PutProgress(Request request)
-		{
-			if (!TryParse(request, out var body, out var error))
-				return error;
-			var inventory = new Dictionary<string, int>(StringComparer.Ordinal);
-			if (body["inventory"] is JObject items)
-			{
-				foreach (var item in items.Properties())
-				{
-					if (item.Value.Type != JTokenType.Integer)
-						return Response.Error(400, "inventory counts must be integers: " + item.Name);
-					inventory[item.Name] = item.Value.Value<int>();
-				}
-			}
-			int highestLevel = 0;
-			var level = body["highestLevel"];
-			if (level != null && level.Type != JTokenType.Null && !int.TryParse(level.ToString(), out highestLevel))
-				return Response.Error(400, "highestLevel must be a number");
-
-			var player = _state.GetOrAddPlayer(request.IdentityId);
-			if (body["inventory"] != null)
-				player.Inventory = inventory;
-			if (level != null && level.Type != JTokenType.Null)
-				player.HighestLevel = highestLevel;
-			return Response.Json(Progress(player));
 		}
 
 		private Response PostFacebook(Request request)

@@ -1,5 +1,5 @@
 // Stand-in for the game's server and data bucket: the console start,
-//   dotnet run --project stubs/GameServer -- [--port 8085] [--resources <dir>] [--print-hashes]
+//   dotnet run --project stubs/GameServer -- [--port 8085] [--resources <dir>]
 using System;
 using System.IO;
 using System.Threading;
@@ -12,7 +12,6 @@ namespace EvtaTix.GameServer
 		{
 			int port = 8085;
 			string resources = null;
-			bool printHashes = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -23,11 +22,8 @@ namespace EvtaTix.GameServer
 					case "--resources" when i + 1 < args.Length:
 						resources = args[++i];
 						break;
-					case "--print-hashes":
-						printHashes = true;
-						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N (0 = any free)] [--resources DIR] [--print-hashes]");
+						Console.Error.WriteLine("usage: GameServer [--port N (0 = any free)] [--resources DIR]");
 						return 2;
 				}
 			}
@@ -39,13 +35,6 @@ namespace EvtaTix.GameServer
 			}
 
 			var server = new Server(resources);
-			if (printHashes)
-			{
-				// What the bundled Resources/Regions/RegionHashes file must hold for the bundled copies to be used.
-				Console.WriteLine(server.Bucket.ComputeHashes("Regions/RegionHashes"));
-				return 0;
-			}
-
 			server.Log = line => Console.WriteLine(line);
 			server.Start(port);
 			Console.WriteLine("Game server stand-in on " + server.BaseUrl + " (game: " + server.BaseUrl + "game/, data: " + server.BaseUrl + "data/), resources " + server.Bucket.Root);

@@ -1,11 +1,9 @@
 // Stand-in for the game's server and data bucket: the HTTP listener on 127.0.0.1 and the areas it serves.
 //
 // Paths (base http://127.0.0.1:<port>/):
-//   data bucket   GET/PUT/DELETE /data/<file>              see DataBucketHandler (no identity needed)
+//   data bucket   GET/PUT /data/<file>                     see DataBucketHandler (no identity needed)
 //   game server   /game/...  (client's GAME_SERVER_BASE_URL) identity from header X-Identity-Id
-//                 GET  /game/player                        see PlayerHandler
-//                 GET  /game/player/progress/{fbUserId}
-//                 PUT  /game/player/progress
+//                 GET  /game/player/progress/{fbUserId}    see PlayerHandler
 //                 POST /game/player/facebook
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
@@ -27,7 +25,6 @@ namespace EvtaTix.GameServer
 	public sealed class Server
 	{
 		public const string IdentityHeader = "X-Identity-Id";
-		public const string TransactionHeader = "X-Transaction-Id";
 
 		public readonly GameState State = new GameState();
 		public readonly DataBucket Bucket;
@@ -179,13 +176,7 @@ namespace EvtaTix.GameServer
 				Path = string.Join("/", segments),
 				Segments = segments,
 				IdentityId = http.Headers[IdentityHeader],
-				TransactionId = http.Headers[TransactionHeader],
 			};
-			foreach (string key in http.QueryString.AllKeys)
-			{
-				if (key != null)
-					request.Query[key] = http.QueryString[key];
-			}
 			if (http.HasEntityBody)
 			{
 				using (var buffer = new MemoryStream())

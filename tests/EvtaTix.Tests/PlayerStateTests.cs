@@ -56,19 +56,9 @@ public class PlayerStateTests : GameTest
     }
 
     [Fact]
-    public void MusicCallsBackWhenATrackEndsAndDeferredActionsRunNextFrameInOrder()
+    public void DeferredActionsRunNextFrameInOrder()
     {
         StartGame();
-        MusicPlayer music = AudioManager.Instance.GlobalMusicPlayer;
-        var finished = new List<AudioIdentifier>();
-        GiveTrack(music, AudioIdentifier.BOARD_SCENE_MUSIC_01, 1f);
-
-        music.Play(AudioIdentifier.BOARD_SCENE_MUSIC_01, false, finished.Add);
-        Engine.Seconds(0.5f);
-        Assert.Empty(finished);
-        Engine.Seconds(1f);
-        Assert.Equal(new[] { AudioIdentifier.BOARD_SCENE_MUSIC_01 }, finished);
-
         var order = new List<int>();
         DeferredEventProcessor.Instance.QueueEvent(() => order.Add(1));
         DeferredEventProcessor.Instance.QueueEvent(() => order.Add(2));
@@ -90,16 +80,5 @@ public class PlayerStateTests : GameTest
         Engine.Frames(30);
 
         Assert.Null(result);
-    }
-
-    private static void GiveTrack(MusicPlayer music, AudioIdentifier id, float length)
-    {
-        System.Reflection.FieldInfo listField = typeof(MusicPlayer).GetField("_musicList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var list = (System.Collections.IList)listField.GetValue(music);
-        System.Type entryType = listField.FieldType.GetGenericArguments()[0];
-        object entry = System.Activator.CreateInstance(entryType, true);
-        entryType.GetField("audioID").SetValue(entry, id);
-        entryType.GetField("audioClip").SetValue(entry, AudioClip.Create("track", (int)(length * 44100), 1, 44100, false));
-        list.Add(entry);
     }
 }

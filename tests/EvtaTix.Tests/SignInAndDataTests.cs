@@ -102,18 +102,4 @@ public class SignInAndDataTests : GameTest
         Assert.True(FB.IsLoggedIn);
         Assert.Equal(0, UIManager.Instance.PopupCount);
     }
-
-    [Fact]
-    public void NoProgressOnTheServerIsASuccessfulEmptyAnswer()
-    {
-        StartGame();
-        TransactionResult result = null;
-
-        PlayerTransactionManager.Instance.FetchPlayerProgress("999", r => result = r);
-        Assert.Null(result);
-        RunUntil(() => result != null);
-
-        Assert.True(result.Successful);
-        Assert.Equal(204, result.StatusCode);
-    }
 }

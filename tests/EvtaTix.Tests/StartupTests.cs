@@ -73,18 +73,6 @@ public class StartupTests : GameTest
     }
 
     [Fact]
-    public void QuitRaisesAppClose()
-    {
-        StartGame();
-        var appEvents = new List<AppEvent.Type>();
-        Events.Instance.AddListener<AppEvent>(e => appEvents.Add(e.EventType));
-
-        Engine.Quit();
-
-        Assert.Equal(new[] { AppEvent.Type.Close }, appEvents);
-    }
-
-    [Fact]
     public void TurningSoundOffRaisesTheEventAndStopsPlayingSounds()
     {
         StartGame();

@@ -1,10 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity; sign-in service, plain stand-in): FB.Init, login and
 // logout, and FB.API answering Graph reads about the local user named by a setting, with no network.
-// The user: the JSON file given by env var EVTATIX_FB_USER, else <Application.persistentDataPath>/fb_user.json, else
-// the game's Resources/FacebookUser.json: { "id", "name", "first_name", "last_name", "email"?, "gender"?,
-// "birthday"?, "picture"? (url), "friends": [{ "id", "name", "picture"? }], "invitable_friends": [...],
-// "cancel_login"? (true: the login dialog reports Cancelled) }. Logged out at program start. Callbacks arrive on a
-// later frame.
+// The user: the JSON file given by env var EVTATIX_FB_USER, else the game's Resources/FacebookUser.json: { "id",
+// "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?, "picture"? (url), "friends": [{ "id", "name",
+// "picture"? }], "invitable_friends": [...] }. Logged out at program start. Callbacks arrive on a later frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +15,7 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -98,7 +96,6 @@ namespace Facebook.Unity
         static readonly string[] KnownFields = { "id", "name", "first_name", "last_name", "email", "gender", "birthday", "about", "picture", "friends", "invitable_friends" };
 
         static Dictionary<string, object> _user;   // the signed-in user's entry from the user file
-        static int _activations;
 
         public static bool IsInitialized { get; private set; }
 
@@ -119,7 +116,6 @@ namespace Facebook.Unity
         public static void ActivateApp()
         {
             if (!IsInitialized) { Debug.LogError("FB.ActivateApp: FB.Init() has not been called"); return; }
-            _activations++;
             Debug.Log("[Facebook] ActivateApp");
         }
 
@@ -141,12 +137,6 @@ namespace Facebook.Unity
             if (user == null) return FacebookResult.Fail("Facebook stand-in: no user file (" + source + ")", 1);
             string id = Str(user, "id");
             if (string.IsNullOrEmpty(id)) return FacebookResult.Fail("Facebook stand-in: the user in " + source + " has no id", 1);
-            object cancel;
-            if (user.TryGetValue("cancel_login", out cancel) && cancel is bool && (bool)cancel)
-            {
-                Dictionary<string, object> body = new Dictionary<string, object> { { "cancelled", true } };
-                return new FacebookResult { Cancelled = true, ResultDictionary = body, RawResult = Json.Write(body) };
-            }
             if (!perms.Contains("public_profile")) perms.Insert(0, "public_profile");
             AccessToken token = new AccessToken(FacebookTokens.Issue(id), id, DateTime.UtcNow.AddDays(60), perms.AsReadOnly());
             AccessToken.CurrentAccessToken = token;
@@ -178,7 +168,7 @@ namespace Facebook.Unity
             PluginDriver.Later(() =>
             {
                 FacebookResult result;
-                try { result = Graph(query, method); }
+                try { result = Graph(query); }
                 catch (FormatException e) { result = FacebookResult.Fail("(#100) " + e.Message, 100); }
                 if (callback != null) callback(result);
             });
@@ -186,13 +176,11 @@ namespace Facebook.Unity
 
         // ---- Graph reads ----
 
-        static FacebookResult Graph(string query, HttpMethod method)
+        static FacebookResult Graph(string query)
         {
             if (!IsInitialized) return FacebookResult.Fail("FB.Init() has not been called", 1);
             if (!IsLoggedIn || _user == null)
                 return FacebookResult.Fail("An active access token must be used to query information about the current user.", 2500);
-            if (method != HttpMethod.GET)
-                return FacebookResult.Fail("(#200) The stand-in Graph API only answers reads (GET)", 200);
 
             string path = query ?? "";
             string fields = null;
@@ -362,14 +350,17 @@ namespace Facebook.Unity
         static Dictionary<string, object> LoadUser(out string source)
         {
             string path = Environment.GetEnvironmentVariable("EVTATIX_FB_USER");
-            if (string.IsNullOrEmpty(path)) path = Path.Combine(Application.persistentDataPath, "fb_user.json");
-            source = path;
-            string text = null;
-            if (File.Exists(path)) text = File.ReadAllText(path);
-            else if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("EVTATIX_FB_USER")))
+            string text;
+            if (string.IsNullOrEmpty(path))
             {
+                source = "Resources/FacebookUser";
                 TextAsset shipped = Resources.Load<TextAsset>("FacebookUser");
-                if (shipped != null) { text = shipped.text; source = "Resources/FacebookUser"; }
+                text = shipped != null ? shipped.text : null;
+            }
+            else
+            {
+                source = path;
+                text = File.Exists(path) ? File.ReadAllText(path) : null;
             }
             if (text == null) return null;
             try

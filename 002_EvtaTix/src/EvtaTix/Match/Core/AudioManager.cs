@@ -492,7 +492,7 @@ namespace EvtaTix.Match.Core
 
         private AudioMixerGroup GetAudioMixerGroup(AudioIdentifier audioID)
         {
-            // Relies on the voice IDs forming one contiguous enum range, with VO_BEGIN and VO_END
+            // Relies on the voice IDs forming one contiguous enum range, with VO_START_ID and VO_END_ID
             // included.
             if (audioID >= AudioIdentifier.VO_START_ID && audioID <= AudioIdentifier.VO_END_ID)
                 return _sfxVoiceMixerGroup;

@@ -299,7 +299,7 @@ namespace EvtaTix.Match.Core
             };
 
             BoardManager board = BoardManager.Exists ? BoardManager.Instance : null;
-            if (board == null || !HasObjectiveTile(board, msg.Name))
+            if (board == null || board.BoardHUD == null || board.BoardHUD.GetObjectiveItem(msg.Name) == null)
             {
                 Events.Instance.Raise(hudEvent);
             }
@@ -318,23 +318,6 @@ namespace EvtaTix.Match.Core
             else
             {
                 board.InitObjectiveTween(hudEvent);
-            }
-        }
-
-        static bool HasObjectiveTile(BoardManager board, string name)
-        {
-            if (board.BoardHUD == null)
-            {
-                return false;
-            }
-            try
-            {
-                return board.BoardHUD.GetObjectiveItem(name) != null;
-            }
-            catch (System.NullReferenceException)
-            {
-                // The HUD has not built its objective tiles.
-                return false;
             }
         }
     }

@@ -82,7 +82,7 @@ namespace EvtaTix.Match.UI
 
             _boosterSet.Init();
 
-            // Objective tiles are built only outside MainLevel mode.
+            // Objective tiles are built for every level that has a game mode.
             if (_session.Mode != GameMode.None)
             {
                 InitObjectives();

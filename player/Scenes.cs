@@ -12,6 +12,7 @@ namespace EvtaTix.Player
     public static class Scenes
     {
         public const string Startup = "Startup";
+        public const string Board = "BoardScene";
 
         public static void Build(string scene)
         {
@@ -19,6 +20,7 @@ namespace EvtaTix.Player
             {
                 case Startup: BuildStartup(); break;
                 case string map when map.StartsWith("Map_"): BuildMap(); break;
+                case Board: BuildBoard(); break;
                 default: Console.WriteLine("scene " + scene + " has no objects of its own"); break;
             }
         }
@@ -47,12 +49,34 @@ namespace EvtaTix.Player
             Root("GameManager", typeof(GameManager));
         }
 
-        // A map scene's HUD; the map itself (markers, panels) is not built yet.
+        // A map scene's HUD and its level markers; the rest of the map is not built yet.
         private static void BuildMap()
         {
             GameObject hud = Root("MapHUD", typeof(Canvas));
             new GameObject("FacebookButton").transform.SetParent(hud.transform, false);
             hud.transform.Find("FacebookButton").gameObject.AddComponent<FacebookConnectButton>();
+            GameObject markers = Root("Markers");
+            foreach (LevelMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.GetAllLevelMarkerData())
+            {
+                var marker = new GameObject("Level" + data.DisplayNumber);
+                marker.transform.SetParent(markers.transform, false);
+                marker.AddComponent<LevelMarker>().MarkerId = data.MarkerId;
+            }
+        }
+
+        private static void BuildBoard()
+        {
+            GameObject camera = Root("Board Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.GetComponent<Camera>().orthographic = true;
+            camera.GetComponent<Camera>().orthographicSize = 8f;
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Root("Board");
+            Root("TrashMan", typeof(TrashMan));
+            Root("LevelManager", typeof(LevelManager));
+            Root("ControlManager", typeof(ControlManager));
+            Root("VFXManager", typeof(VFXManager));
+            Root("BoardManager", typeof(BoardManager));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace EvtaTix.Player
             Image image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.color.a > 0f) shown.Append(" image=" + (image.sprite != null ? image.sprite.name : "none"));
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
-            if (sprite != null && sprite.enabled && sprite.sprite != null) shown.Append(" sprite=" + sprite.sprite.name);
+            if (sprite != null && sprite.enabled) shown.Append(" sprite=" + (sprite.sprite != null ? sprite.sprite.name : "none"));
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null) shown.Append(" " + selectable.GetType().Name.ToLowerInvariant() + (selectable.interactable ? "" : "(off)"));
             Toggle toggle = go.GetComponent<Toggle>();

@@ -17,6 +17,8 @@ public class GameSceneManager : PersistentSingletonGameObject<GameSceneManager>
         Board,
     }
 
+    private const string BoardSceneName = "BoardScene";
+
     private readonly Dictionary<string, int> _regionIdByMapScene = new Dictionary<string, int>();
 
     public SceneType CurrentSceneType { get; private set; }
@@ -73,6 +75,14 @@ public class GameSceneManager : PersistentSingletonGameObject<GameSceneManager>
 
         TransitionScreenUI.Instance.ChangeHintImageToMap();
         TransitionScreenUI.Instance.ShowLoadingScreen(() => StartCoroutine(LoadScene(sceneName, SceneType.Map)));
+    }
+
+    /// <summary>
+    /// Loads the board of PlayerPersistenceManager.LastPlayedLevel behind the loading screen.
+    /// </summary>
+    public void LoadBoardScene()
+    {
+        TransitionScreenUI.Instance.ShowLoadingScreen(() => StartCoroutine(LoadScene(BoardSceneName, SceneType.Board)));
     }
 
     private IEnumerator LoadScene(string sceneName, SceneType sceneType)

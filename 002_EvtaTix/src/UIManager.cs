@@ -78,10 +78,19 @@ public class UIManager : PersistentSingletonGameObject<UIManager>
     }
 
     /// <summary>
-    /// Creates a new child of parent, named after T, that holds T.
+    /// Creates a new child of parent, named after T, that holds T: a copy of the prefab named
+    /// after T where there is one.
     /// </summary>
     public T AddComponent<T>(GameObject parent) where T : Component
     {
+        T prefab = Resources.Load<T>(typeof(T).Name);
+        if (prefab != null)
+        {
+            T copy = Instantiate(prefab, parent.transform, false);
+            copy.name = typeof(T).Name;
+            return copy;
+        }
+
         GameObject child = new GameObject(typeof(T).Name);
         child.transform.SetParent(parent.transform, false);
         return child.AddComponent<T>();

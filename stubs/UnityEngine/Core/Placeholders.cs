@@ -9,7 +9,7 @@ namespace UnityEngine.StandIn
 {
     internal static class Placeholders
     {
-        const int MaxObjectDepth = 3;     // children made for component fields, nested
+        const int MaxObjectDepth = 5;     // children made for component fields, nested
         const int MaxClassDepth = 10;     // nested [Serializable] classes
         static int _objectDepth;
         static readonly Assembly EngineAssembly = typeof(Object).Assembly;

@@ -1,0 +1,70 @@
+using EvtaTix.Match.Core;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class PlayLevelTests : GameTest
+{
+    private static BoardManager StartLevel(string marker)
+    {
+        Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/" + marker)));
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+        return BoardManager.Instance;
+    }
+
+    /// <summary>A finger dragged from one piece to another, as the player's drag action does.</summary>
+    private static void Drag(BoardBaseObject from, BoardBaseObject to)
+    {
+        Vector2 start = Camera.main.WorldToScreenPoint(from.transform.position);
+        Vector2 end = Camera.main.WorldToScreenPoint(to.transform.position);
+        Engine.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
+        Engine.Frame();
+        Engine.SetTouches(new Touch { position = end, phase = TouchPhase.Moved, deltaPosition = end - start });
+        Engine.Frame();
+        Engine.SetTouches(new Touch { position = end, phase = TouchPhase.Ended });
+        Engine.Frame();
+        Engine.SetTouches();
+    }
+
+    private static BoardBaseObject Neighbour(Board board, BoardBaseObject piece, Gravity side)
+    {
+        return board.GetPiece(piece.Info.Row + GravityUtils.OffsetRow(side), piece.Info.Column + GravityUtils.OffsetCol(side));
+    }
+
+    [Fact]
+    public void AMarkerStartsItsLevelWhereAMatchScoresAndSpendsAMoveAndANonMatchSwapsBack()
+    {
+        StartGame();
+        BoardManager board = StartLevel("Level1");
+        BoardSessionManager session = board.CurrentSession;
+        Assert.Equal(101, session.LevelId);
+        int moves = session.Moves;
+        int swaps = 0;
+        Events.Instance.AddListener<BoardStateEvent>(e => swaps += e.CurrentStateType == typeof(Swapping) ? 1 : 0);
+
+        // A swap that makes no match: the pieces go back and no move is spent.
+        BoardBaseObject first = null, second = null;
+        foreach (BoardBaseObject piece in board.CurrentBoard.GetAllVisiblePieces())
+        {
+            BoardBaseObject right = Neighbour(board.CurrentBoard, piece, Gravity.Right);
+            if (right == null || !board.CurrentBoard.Swap(piece, right)) continue;
+            bool matches = MatchSolver.GetMatches(board.CurrentBoard, piece) != null || MatchSolver.GetMatches(board.CurrentBoard, right) != null;
+            board.CurrentBoard.Swap(piece, right);
+            if (!matches) { first = piece; second = right; break; }
+        }
+        int column = first.Info.Column;
+        Drag(first, second);
+        RunUntil(() => swaps == 1 && board.IsBoardInState<Matchable>());
+        Assert.Equal(column, first.Info.Column);
+        Assert.Equal(moves, session.Moves);
+        Assert.Equal(0, session.Score);
+
+        BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
+        BoardBaseObject mover = move.Movers[0];
+        Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+        RunUntil(() => session.Moves == moves - 1 && board.IsBoardInState<Matchable>());
+        Assert.True(session.Score > 0);
+        Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
+    }
+}

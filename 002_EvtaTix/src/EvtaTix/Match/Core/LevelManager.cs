@@ -7,9 +7,9 @@ using UnityEngine;
 namespace EvtaTix.Match.Core
 {
     /// <summary>
-    /// Finds the level profiles: a level is the JSON file Resources/Levels/&lt;levelId&gt;, and a level
-    /// without a file is generated. The last level asked for is AllLevelInfos, and the difficulty
-    /// being played CurrentLevelInfo.
+    /// Finds the level profiles: a level is the JSON file Resources/Levels/&lt;levelId&gt;; a level
+    /// without a file, or one that cannot be read, is an error and gives no profile. The last level
+    /// asked for is AllLevelInfos, and the difficulty being played CurrentLevelInfo.
     /// </summary>
     public class LevelManager : SingletonGameObject<LevelManager>
     {
@@ -58,8 +58,8 @@ namespace EvtaTix.Match.Core
             TextAsset levelFile = Resources.Load<TextAsset>(LevelResourcePath + levelId);
             if (levelFile == null)
             {
-                DebugLog.Log("No level file for level " + levelId + ", generating one");
-                return LevelProfile.GenerateRandomLevel(levelId);
+                DebugLog.LogError("No level file for level " + levelId);
+                return null;
             }
 
             try

@@ -16,6 +16,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
     public LeaderboardManager LeaderboardManager { get; private set; }
     public FeatureGates FeatureGates { get; private set; }
     public GameStoreData StoreData { get; private set; }
+    public DisplayInventoryManager DisplayInventoryManager { get; private set; }
 
     private OfflineNoticePopupController _offlineNotice;
 
@@ -33,6 +34,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
         LeaderboardManager = new LeaderboardManager();
         FeatureGates = new FeatureGates();
         StoreData = new GameStoreData();
+        DisplayInventoryManager = new DisplayInventoryManager();
     }
 
     private void Start()

@@ -109,7 +109,7 @@ public class PostLevelLosePopupController : BaseLevelPopupController {
     {
         SingleLevelProfile levelProfile = SingletonGameObject<LevelManager>.Instance.GetLevelProfile(_levelId, _difficultyId);
 
-        if (levelProfile == null || levelProfile.GameType == GameModeType.None) {
+        if (levelProfile == null || levelProfile.GameType == GameMode.None) {
             return null;
         }
 

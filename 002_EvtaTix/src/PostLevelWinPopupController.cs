@@ -97,7 +97,7 @@ public class PostLevelWinPopupController : BaseLevelRewardsPopupController {
 
 	protected override Sprite GetGameModeSprite()
 	{
-		if (_levelProfile == null || _levelProfile.GameType == GameModeType.None) {
+		if (_levelProfile == null || _levelProfile.GameType == GameMode.None) {
 			return null;
 		}
 

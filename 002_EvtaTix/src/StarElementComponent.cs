@@ -321,9 +321,9 @@ public class StarElementComponent : ComponentController
 
     public void PlayRewardAnimationSound()
     {
-        // Collect sounds are consecutive enum values: difficulty 1 plays StarbitElement01Collect,
+        // Collect sounds are consecutive enum values: difficulty 1 plays WIN_STAR_ELEMENT_CAR,
         // and difficulty 2 plays the value after it.
-        AudioManager.Instance.PlaySound((AudioIdentifier)((int)AudioIdentifier.StarbitElement01Collect + _difficulty - 1));
+        AudioManager.Instance.PlaySound((AudioIdentifier)((int)AudioIdentifier.WIN_STAR_ELEMENT_CAR + _difficulty - 1));
     }
 
     public void ResetAnimation()

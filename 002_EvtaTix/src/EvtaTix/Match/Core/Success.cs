@@ -6,12 +6,14 @@ namespace EvtaTix.Match.Core
     /// <summary>
     /// The level is won. The first time, the win is reported (the player's progress, the level
     /// events, the recording) and the moves left turn random gems into bonuses, which go off as
-    /// pending matches (through Unstable, back here). Then the board stays here.
+    /// pending matches (through Unstable, back here). Once the board has settled here with no moves
+    /// left, the win popup opens, once; it leaves for the map (or restarts in the level editor).
     /// </summary>
     public class Success : SKState<BoardManager>
     {
         bool _reported;
         bool _bonusesPlaced;
+        bool _popupOpened;
 
         public override void begin()
         {
@@ -29,6 +31,11 @@ namespace EvtaTix.Match.Core
             if (session.Moves > 0)
             {
                 _context.PostWinEffects(session.Moves, OnBonusesPlaced);
+            }
+            else if (!_popupOpened)
+            {
+                _popupOpened = true;
+                UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
             }
         }
 

@@ -1,0 +1,35 @@
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Base of the popups shown at the end of a level: the level's number on its region's map and the
+/// picture of its game mode.
+/// </summary>
+public abstract class BaseLevelPopupController : PopupController
+{
+    [SerializeField] private Text _levelText;
+    [SerializeField] private Image _gameModeImage;
+
+    protected int _levelId;
+    protected int _levelDisplayNumber;
+
+    public override void Init()
+    {
+        _levelText.text = ScriptLocalization.Get("Level") + " " + _levelDisplayNumber;
+        _gameModeImage.sprite = GetGameModeSprite();
+        base.Init();
+    }
+
+    /// <summary>
+    /// Shows the level as numbered on the map of the player's current region, which is regionId.
+    /// </summary>
+    public void Init(int regionId, int levelId)
+    {
+        _levelId = levelId;
+        _levelDisplayNumber = PlayerPersistenceManager.Instance.CurrentRegion.GetDisplayNumberForLevelId(levelId);
+        Init();
+    }
+
+    protected abstract Sprite GetGameModeSprite();
+}

@@ -1,0 +1,37 @@
+using EvtaTix.Match.Core;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Base of the popups that show a level's rewards: one star card per difficulty, and for a level
+/// of a guild event the event's text.
+/// </summary>
+public abstract class BaseLevelRewardsPopupController : BaseLevelPopupController
+{
+    [SerializeField] protected StarElementComponent[] _difficultyStars;
+    [SerializeField] private Text _eventLevelText;
+
+    protected bool _isEventLevel;
+    protected SingleLevelProfile _levelProfile;
+
+    // The guild event of an event level. The guild manager that holds it is not in the build, so
+    // it stays null and no event text shows.
+    protected GuildEvent _currentEvent;
+
+    public override void Init()
+    {
+        // Read before the star cards, which look up each difficulty's profile.
+        _levelProfile = SingletonGameObject<LevelManager>.Instance.CurrentLevelInfo;
+        _isEventLevel = PlayerPersistenceManager.Instance.CurrentRegion.IsEvent;
+
+        if (_currentEvent != null) {
+            _eventLevelText.text = EventLevelTexts();
+        }
+        InitDifficultyRewards(_difficultyStars.Length);
+        base.Init();
+    }
+
+    protected abstract void InitDifficultyRewards(int difficultyCount);
+
+    protected abstract string EventLevelTexts();
+}

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using EvtaTix.Match.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
@@ -25,6 +27,21 @@ public class PlayLevelTests : GameTest
         Engine.SetTouches(new Touch { position = end, phase = TouchPhase.Ended });
         Engine.Frame();
         Engine.SetTouches();
+    }
+
+    /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
+    private static void PlayUntil(BoardManager board, System.Func<bool> done)
+    {
+        while (!done())
+        {
+            Assert.True(board.IsBoardInState<Matchable>(), "the level ended first");
+            BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
+            BoardBaseObject mover = move.Movers[0];
+            int moves = board.CurrentSession.Moves;
+            Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+            RunUntil(() => board.CurrentSession.Moves != moves && !board.IsBoardInState<Swapping>() && !board.IsBoardInState<Matching>() && !board.IsBoardInState<Unstable>() || done());
+            RunUntil(() => done() || board.IsBoardInState<Matchable>() || board.IsBoardInState<Fail>());
+        }
     }
 
     private static BoardBaseObject Neighbour(Board board, BoardBaseObject piece, Gravity side)
@@ -66,5 +83,36 @@ public class PlayLevelTests : GameTest
         RunUntil(() => session.Moves == moves - 1 && board.IsBoardInState<Matchable>());
         Assert.True(session.Score > 0);
         Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void AWonLevelShowsItsStarsAndNextReturnsToTheMapWithTheLevelCompleted()
+    {
+        StartGame();
+        RandomNumberManager.Instance.Init(true, 7, 7);
+        BoardManager board = StartLevel("Level1");
+
+        PlayUntil(board, () => Object.FindObjectOfType<PostLevelWinPopupController>() != null);
+
+        Assert.True(PlayerPersistenceManager.Instance.HasPlayerCompletedLevelAtDifficulty(101, 1));
+        Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star1/On1"));
+        Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star2/Locked2"));
+        Object.FindObjectOfType<PostLevelWinPopupController>().OnNext();
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && Engine.Find("Markers/Level2") != null);
+        Assert.Equal("2", Engine.Find("Markers/Level2/_label").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("3 (locked)", Engine.Find("Markers/Level3/_label").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void ACollectionLevelKeepsItsInitialCollectiblesAndTheSurplusBecomesGems()
+    {
+        StartGame();
+        PlayerPersistenceManager.Instance.LastPlayedLevel.LevelId = 104;
+        GameSceneManager.Instance.LoadBoardScene();
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+
+        Board board = BoardManager.Instance.CurrentBoard;
+        Assert.Equal(2, board.GetCollectibleCount(new List<BoardBaseObject>()));
+        Assert.All(board.GetAllPieces(), piece => Assert.NotEqual(BoardPieceColor.RandomColor, piece.Info.Type == BoardPieceType.Gem ? piece.Info.Color : BoardPieceColor.Red));
     }
 }

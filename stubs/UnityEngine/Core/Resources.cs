@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under Engine.ResourcesRoot.
 // <path>.prefab.json is a prefab: {"name":"X","components":["Full.Type.Name",...],"children":[{...}]}
-// (optional "active", "tag", "layer"); <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset
+// (optional "active", "tag", "layer", and "fields": {"_field": "Child/Path" or ["Child/Path", ...]}, the
+// children that a component's serialized field references); <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset
 // type gives a blank asset named after the path.
 using System;
 using System.Collections.Generic;
@@ -99,8 +100,34 @@ namespace UnityEngine
                     if (go._transform is RectTransform && !(child._transform is RectTransform)) World.MakeRectTransform(child);
                     child._transform.SetParent(go._transform, false);
                 }
+            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
+                foreach (JsonProperty field in v.EnumerateObject()) SetReference(go, field);
             if (e.TryGetProperty("active", out v) && v.ValueKind == JsonValueKind.False) go.SetActive(false);
             return go;
+        }
+
+        // Points the serialized field of go's component at the children named there: the GameObject, or
+        // its component of the field's type.
+        static void SetReference(GameObject go, JsonProperty field)
+        {
+            foreach (Component c in go._components)
+                foreach (System.Reflection.FieldInfo f in Placeholders.SerializedFields(c.GetType(), false))
+                {
+                    if (f.Name != field.Name) continue;
+                    Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                    var paths = new List<string>();
+                    if (field.Value.ValueKind == JsonValueKind.Array) foreach (JsonElement p in field.Value.EnumerateArray()) paths.Add(p.GetString());
+                    else paths.Add(field.Value.GetString());
+                    Array refs = Array.CreateInstance(t, paths.Count);
+                    for (int i = 0; i < paths.Count; i++)
+                    {
+                        Transform child = go._transform.Find(paths[i]);
+                        refs.SetValue(child == null ? null : t == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(t), i);
+                    }
+                    f.SetValue(c, f.FieldType.IsArray ? refs : refs.GetValue(0));
+                    return;
+                }
+            Debug.LogError("Resources: prefab '" + go.name + "' has no serialized field '" + field.Name + "'");
         }
 
         internal static void ClearCache() { _cache.Clear(); }

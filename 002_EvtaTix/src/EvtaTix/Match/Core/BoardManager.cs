@@ -1135,7 +1135,7 @@ namespace EvtaTix.Match.Core
                 collectiblesList.RemoveAt(rndIndex);
                 CurrentBoard.DestroyPiece(piece, 0);
                 var collectibleInfo = new BoardPieceInfo(row, col, 1, BoardPieceType.Gem,
-                    BoardPieceColor.RandomColor, true, true, null, BoardPieceColor.RandomColor, Side.Left);
+                    BoardPieceColor.NoColor, true, true, null, BoardPieceColor.RandomColor, Side.Left);
                 CreatePiece(collectibleInfo);
 
                 BoardBaseObject bo = CurrentBoard.GetPiece(row, col);

@@ -32,7 +32,8 @@ public class BoosterPurchasePopupController : PopupController
     }
 
     /// <summary>
-    /// Buys the pack when the player can afford it and closes; otherwise the popup stays open.
+    /// Buys the pack on the server when the player can afford it and closes once it is bought;
+    /// otherwise, or when the server refuses, the popup stays open.
     /// </summary>
     public void OnPurchase()
     {
@@ -42,7 +43,7 @@ public class BoosterPurchasePopupController : PopupController
             return;
         }
 
-        GameStoreData.Instance.ApplyBundle(_bundleId);
-        ClosePopup();
+        SetInteractablesEnabled(false);
+        PlayerPersistenceManager.Instance.RequestBundle(_bundleId, () => ClosePopup(), () => SetInteractablesEnabled(true));
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvtaTix.Constants;
 using EvtaTix.Store;
+using EvtaTix.TransactionServer;
 using EvtaTix.Utilities;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -9,7 +10,8 @@ using UnityEngine;
 /// <summary>
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
 /// played level, the current region and map marker, quests completed and claimed, and the sound
-/// and music settings. It also applies the inventory the server sends to the store data.
+/// and music settings. The inventory is the server's: it is fetched at each sign-in, bundles are
+/// applied by the server, and its answers are applied to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
 {
@@ -201,6 +203,40 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
+    /// Asks the server to apply the bundle, with up to maxHardCurrency gold for a shortfall. Its
+    /// answer becomes the store data's inventory before onApplied; a refusal calls onError.
+    /// </summary>
+    public void RequestBundle(string bundleId, Action onApplied = null, Action onError = null, int maxHardCurrency = 0)
+    {
+        PlayerTransactionManager.Instance.ApplyBundle(bundleId, maxHardCurrency, (TransactionResult result) =>
+        {
+            if (!result.Successful)
+            {
+                DebugLog.LogWarning("Bundle " + bundleId + " not applied: " + result);
+                if (onError != null)
+                    onError();
+                return;
+            }
+
+            ParsePlayerInventory(result.Data);
+            if (onApplied != null)
+                onApplied();
+        });
+    }
+
+    private void OnAuth(AuthEvent msg)
+    {
+        if (msg.EventType == AuthEvent.Type.CognitoAuthComplete)
+        {
+            PlayerTransactionManager.Instance.FetchInventory((TransactionResult result) =>
+            {
+                if (result.Successful)
+                    ParsePlayerInventory(result.Data);
+            });
+        }
+    }
+
+    /// <summary>
     /// Sets the balances of the store data to the inventory in the JSON, {"inventory":{"ITEM":n}}.
     /// Items not in it keep their balance.
     /// </summary>
@@ -234,6 +270,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
     private void Awake()
     {
+        Events.Instance.AddListener<AuthEvent>(OnAuth);
         _soundDisabled = PlayerPrefs.GetInt(SOUND_DISABLED_KEY, 0) != 0;
         _musicDisabled = PlayerPrefs.GetInt(MUSIC_DISABLED_KEY, 0) != 0;
         _currentRegionId = PlayerPrefs.GetInt(CURRENT_REGION_KEY, Constants.DefaultRegionId);

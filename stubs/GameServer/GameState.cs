@@ -54,7 +54,9 @@ namespace EvtaTix.GameServer
 		/// <summary>Item id (upper case) -> count.</summary>
 		public Dictionary<string, int> Inventory = new Dictionary<string, int>(StringComparer.Ordinal);
 		public int HighestLevel;
+		/// <summary>Set once the starting inventory is given, and once a bundle changes it.</summary>
+		public bool InventoryStarted, InventoryChanged;
 
-		public bool HasProgress => HighestLevel > 0 || Inventory.Values.Any(n => n != 0);
+		public bool HasProgress => HighestLevel > 0 || (InventoryChanged || !InventoryStarted) && Inventory.Values.Any(n => n != 0);
 	}
 }

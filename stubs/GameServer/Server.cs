@@ -5,6 +5,8 @@
 //   game server   /game/...  (client's GAME_SERVER_BASE_URL) identity from header X-Identity-Id
 //                 GET  /game/player/progress/{fbUserId}    see PlayerHandler
 //                 POST /game/player/facebook
+//                 GET  /game/player/inventory              see StoreHandler
+//                 POST /game/player/bundle
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
 using System;
@@ -43,6 +45,7 @@ namespace EvtaTix.GameServer
 			Bucket = new DataBucket(resourcesDir);
 			new DataBucketHandler(Bucket).Register(Router);
 			new PlayerHandler(State).Register(Router);
+			new StoreHandler(State, resourcesDir).Register(Router);
 		}
 
 		public void Start(int port = 0)

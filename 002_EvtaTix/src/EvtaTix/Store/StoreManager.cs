@@ -1,13 +1,50 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
 
 namespace EvtaTix.Store
 {
     /// <summary>
-    /// Prices items in hard currency from the bundles that sell them for hard currency alone.
+    /// Registers the catalogue (Resources/Catalogue, the same file the server sells from) in the
+    /// store data, and prices items in hard currency from the bundles that sell them for hard
+    /// currency alone.
     /// </summary>
     public class StoreManager : SingletonGameObject<StoreManager>
     {
+        const string CatalogueResource = "Catalogue";
+
+        class CatalogueBundle
+        {
+            public string id = null;
+            public BundleInfo.BundleType type = BundleInfo.BundleType.Default;
+            public Dictionary<string, int> cost = null;
+            public Dictionary<string, int> reward = null;
+        }
+
+        class Catalogue
+        {
+            public List<CatalogueBundle> bundles = null;
+        }
+
+        void Start()
+        {
+            Catalogue catalogue = JsonConvert.DeserializeObject<Catalogue>(Resources.Load<TextAsset>(CatalogueResource).text);
+            foreach (CatalogueBundle bundle in catalogue.bundles)
+            {
+                BundleInfo info = new BundleInfo(bundle.id, bundle.type, bundle.cost, bundle.reward);
+                foreach (string itemId in info.CostMap.Keys)
+                {
+                    GameStoreData.Instance.RegisterItem(itemId);
+                }
+                foreach (string itemId in info.RewardMap.Keys)
+                {
+                    GameStoreData.Instance.RegisterItem(itemId);
+                }
+                GameStoreData.Instance.RegisterBundle(info);
+            }
+        }
+
         /// <summary>
         /// Hard currency needed for amount units of the item, at the cheapest rate of the bundles
         /// that give only that item for only hard currency, rounded up; int.MaxValue when no

@@ -5,13 +5,16 @@ using Newtonsoft.Json;
 namespace EvtaTix.TransactionServer
 {
     /// <summary>
-    /// Player calls: the progress kept for a Facebook user, and the player's Facebook data. Every
+    /// Player calls: the progress kept for a Facebook user, the player's Facebook data, and the
+    /// player's inventory and the bundles the server applies to it. Every
     /// method returns without calling back when the player is not authenticated.
     /// </summary>
     public class PlayerTransactionManager : TransactionManager<PlayerTransactionManager>
     {
         private static readonly string PLAYER_PROGRESS_URI = "player/progress";
         private static readonly string PLAYER_FACEBOOK_URI = "player/facebook";
+        private static readonly string PLAYER_INVENTORY_URI = "player/inventory";
+        private static readonly string PLAYER_BUNDLE_URI = "player/bundle";
 
         /* Progress saved on the server by the player last linked to this Facebook user:
          * 204 when there is none, else {inventory:{ITEM:n}, highestLevel:"12"}.
@@ -40,6 +43,32 @@ namespace EvtaTix.TransactionServer
             var dataStruct = new { playerName = playerName, facebookId = facebookId, friendIds = friendIds ?? new List<string>() };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
             ExecuteHTTPPost(host, resultCallback, null, jsonData);
+        }
+
+        /* {inventory:{ITEM:n}}.
+         */
+        public void FetchInventory(Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPGet(GAME_SERVER_BASE_URL + PLAYER_INVENTORY_URI, resultCallback);
+        }
+
+        /* Spends the bundle's cost and gives its rewards when the player can afford it, with up to
+         * maxHardCurrency gold for a shortfall: {inventory:{ITEM:n}}; 409 when it cannot.
+         */
+        public void ApplyBundle(string bundleId, int maxHardCurrency, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            string jsonData = JsonConvert.SerializeObject(new { bundleId = bundleId, maxHardCurrency = maxHardCurrency });
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_BUNDLE_URI, resultCallback, null, jsonData);
         }
     }
 }

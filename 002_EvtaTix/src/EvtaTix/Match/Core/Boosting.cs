@@ -91,17 +91,10 @@ namespace EvtaTix.Match.Core
             {
                 return;
             }
-            // The booster's use bundle when the store has one, else one booster off the balance.
+            // Spent at once on the board, then on the server, whose inventory comes back.
             string useBundleId = GameStoreUtils.GetBundleIdForBoosterUse(type).ToUpper();
-            if (GameStoreData.Instance.AllBundleIds.Contains(useBundleId))
-            {
-                GameStoreData.Instance.ApplyBundle(useBundleId);
-            }
-            else
-            {
-                GameStoreData.Instance.ModifyItemBalance(GameStoreUtils.GetItemIdForBoosterType(type), -1);
-                Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
-            }
+            GameStoreData.Instance.ApplyBundle(useBundleId);
+            PlayerPersistenceManager.Instance.RequestBundle(useBundleId);
         }
     }
 }

@@ -1,0 +1,113 @@
+// Stand-in for the game's server and data bucket: the store area, /game/player/inventory and /bundle.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace EvtaTix.GameServer
+{
+	/// <summary>
+	/// The catalogue is the game's own Catalogue.json in the resources folder: a new player's
+	/// starting inventory and every bundle {id, cost, reward, type}.
+	/// GET  /game/player/inventory  200 {inventory:{ITEM:n}}; a player's first call gets the starting inventory.
+	/// POST /game/player/bundle     body {bundleId, maxHardCurrency}; applies the bundle when the player
+	///                              can afford it, a shortfall of an item bought with gold at the cheapest
+	///                              rate of the gold-only bundles that sell it, up to maxHardCurrency;
+	///                              200 {inventory}, 404 unknown bundle, 409 not affordable.
+	/// </summary>
+	public sealed class StoreHandler
+	{
+		private const string Gold = "GOLD";
+
+		private sealed class Bundle
+		{
+			public string id;
+			public Dictionary<string, int> cost = new Dictionary<string, int>();
+			public Dictionary<string, int> reward = new Dictionary<string, int>();
+		}
+
+		private sealed class Catalogue
+		{
+			public Dictionary<string, int> startingInventory = new Dictionary<string, int>();
+			public List<Bundle> bundles = new List<Bundle>();
+		}
+
+		private readonly GameState _state;
+		private readonly Catalogue _catalogue;
+
+		public StoreHandler(GameState state, string resourcesDir)
+		{
+			_state = state;
+			_catalogue = JsonConvert.DeserializeObject<Catalogue>(File.ReadAllText(Path.Combine(resourcesDir, "Catalogue.json")));
+		}
+
+		public void Register(Router router)
+		{
+			router.Map("GET", "game/player/inventory", GetInventory);
+			router.Map("POST", "game/player/bundle", PostBundle);
+		}
+
+		private Player Player(Request request)
+		{
+			Player player = _state.GetOrAddPlayer(request.IdentityId);
+			if (!player.InventoryStarted)
+			{
+				player.InventoryStarted = true;
+				foreach (var item in _catalogue.startingInventory)
+					player.Inventory[item.Key] = item.Value;
+			}
+			return player;
+		}
+
+		private Response GetInventory(Request request) => Response.Json(new { inventory = Player(request).Inventory });
+
+		private Response PostBundle(Request request)
+		{
+			JObject body;
+			try
+			{
+				body = JObject.Parse(request.Body);
+			}
+			catch (JsonException e)
+			{
+				return Response.Error(400, "body is not a JSON object: " + e.Message);
+			}
+			Bundle bundle = _catalogue.bundles.FirstOrDefault(b => b.id == ((string)body["bundleId"] ?? "").ToUpperInvariant());
+			if (bundle == null)
+				return Response.Error(404, "no such bundle");
+
+			Player player = Player(request);
+			int gold = bundle.cost.TryGetValue(Gold, out int goldCost) ? goldCost : 0;
+			int shortfallGold = 0;
+			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
+			{
+				int shortfall = cost.Value - Balance(player, cost.Key);
+				if (shortfall > 0)
+					shortfallGold += GoldFor(cost.Key, shortfall);
+			}
+			if (shortfallGold > ((int?)body["maxHardCurrency"] ?? 0) || gold + shortfallGold > Balance(player, Gold))
+				return Response.Error(409, "cannot afford " + bundle.id);
+
+			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
+				player.Inventory[cost.Key] = Math.Max(0, Balance(player, cost.Key) - cost.Value);
+			player.Inventory[Gold] = Balance(player, Gold) - gold - shortfallGold;
+			foreach (var reward in bundle.reward)
+				player.Inventory[reward.Key] = Balance(player, reward.Key) + reward.Value;
+			player.InventoryChanged = true;
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		private static int Balance(Player player, string item) => player.Inventory.TryGetValue(item, out int n) ? n : 0;
+
+		private int GoldFor(string item, int amount)
+		{
+			double rate = _catalogue.bundles
+				.Where(b => b.cost.Count == 1 && b.cost.ContainsKey(Gold) && b.reward.Count == 1 && b.reward.TryGetValue(item, out int n) && n > 0)
+				.Select(b => (double)b.cost[Gold] / b.reward[item])
+				.DefaultIfEmpty(double.MaxValue).Min();
+			return rate == double.MaxValue ? int.MaxValue / 2 : (int)Math.Ceiling(rate * amount);
+		}
+	}
+}

@@ -156,6 +156,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
         SaveProgress();
         Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
+        PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, ApplyInventory);
     }
 
     public bool HasCompletedQuest(string questId)
@@ -169,7 +170,8 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Records the quest as claimed, and so as completed, then calls onClaimed.
+    /// Claims the quest's reward on the server, then records the quest as claimed, and so as
+    /// completed, and calls onClaimed; a refused claim (made before) calls onError.
     /// </summary>
     public void ReportClaimQuest(string questId, Action onClaimed = null, Action onError = null)
     {
@@ -181,13 +183,25 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             return;
         }
 
-        _completedQuests.Add(questId);
-        _claimedQuests.Add(questId);
-        SaveProgress();
-        Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
+        PlayerTransactionManager.Instance.ClaimQuest(questId, (TransactionResult result) =>
+        {
+            if (!result.Successful)
+            {
+                DebugLog.LogWarning("Quest " + questId + " not claimed: " + result);
+                if (onError != null)
+                    onError();
+                return;
+            }
 
-        if (onClaimed != null)
-            onClaimed();
+            _completedQuests.Add(questId);
+            _claimedQuests.Add(questId);
+            SaveProgress();
+            ParsePlayerInventory(result.Data);
+            Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
+
+            if (onClaimed != null)
+                onClaimed();
+        });
     }
 
     /// <summary>
@@ -228,12 +242,14 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     {
         if (msg.EventType == AuthEvent.Type.CognitoAuthComplete)
         {
-            PlayerTransactionManager.Instance.FetchInventory((TransactionResult result) =>
-            {
-                if (result.Successful)
-                    ParsePlayerInventory(result.Data);
-            });
+            PlayerTransactionManager.Instance.FetchInventory(ApplyInventory);
         }
+    }
+
+    private void ApplyInventory(TransactionResult result)
+    {
+        if (result.Successful)
+            ParsePlayerInventory(result.Data);
     }
 
     /// <summary>

@@ -56,6 +56,8 @@ namespace EvtaTix.GameServer
 		public int HighestLevel;
 		/// <summary>Set once the starting inventory is given, and once a bundle changes it.</summary>
 		public bool InventoryStarted, InventoryChanged;
+		/// <summary>The level rewards given and the quests claimed.</summary>
+		public HashSet<string> Rewarded = new HashSet<string>(StringComparer.Ordinal);
 
 		public bool HasProgress => HighestLevel > 0 || (InventoryChanged || !InventoryStarted) && Inventory.Values.Any(n => n != 0);
 	}

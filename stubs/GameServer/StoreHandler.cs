@@ -1,4 +1,5 @@
-// Stand-in for the game's server and data bucket: the store area, /game/player/inventory and /bundle.
+// Stand-in for the game's server and data bucket: the store area, /game/player/inventory, /bundle,
+// /level and /quest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,11 @@ namespace EvtaTix.GameServer
 	/// POST /game/player/bundle     body {bundleId, maxHardCurrency}; applies the bundle when the player
 	///                              can afford it, a shortfall of an item bought with gold at the cheapest
 	///                              rate of the gold-only bundles that sell it, up to maxHardCurrency;
-	///                              200 {inventory}, 404 unknown bundle, 409 not affordable.
+	///                              200 {inventory}, 404 unknown bundle, 409 not affordable; 403 for a
+	///                              bundle with no cost (rewards come only from the two calls below).
+	/// POST /game/player/level      body {levelId, difficulty}: the first win at a difficulty gives
+	///                              LEVEL_REWARD_<level>_<difficulty>; keeps the highest level; 200 {inventory}.
+	/// POST /game/player/quest      body {questId}: gives <QUEST>_REWARD once; 200 {inventory}, 409 claimed.
 	/// </summary>
 	public sealed class StoreHandler
 	{
@@ -47,6 +52,8 @@ namespace EvtaTix.GameServer
 		{
 			router.Map("GET", "game/player/inventory", GetInventory);
 			router.Map("POST", "game/player/bundle", PostBundle);
+			router.Map("POST", "game/player/level", PostLevel);
+			router.Map("POST", "game/player/quest", PostQuest);
 		}
 
 		private Player Player(Request request)
@@ -63,20 +70,30 @@ namespace EvtaTix.GameServer
 
 		private Response GetInventory(Request request) => Response.Json(new { inventory = Player(request).Inventory });
 
-		private Response PostBundle(Request request)
+		private static JObject Body(Request request)
 		{
-			JObject body;
 			try
 			{
-				body = JObject.Parse(request.Body);
+				return JObject.Parse(request.Body);
 			}
-			catch (JsonException e)
+			catch (JsonException)
 			{
-				return Response.Error(400, "body is not a JSON object: " + e.Message);
+				return null;
 			}
-			Bundle bundle = _catalogue.bundles.FirstOrDefault(b => b.id == ((string)body["bundleId"] ?? "").ToUpperInvariant());
+		}
+
+		private Bundle Find(string bundleId) => _catalogue.bundles.FirstOrDefault(b => b.id == (bundleId ?? "").ToUpperInvariant());
+
+		private Response PostBundle(Request request)
+		{
+			JObject body = Body(request);
+			if (body == null)
+				return Response.Error(400, "body is not a JSON object");
+			Bundle bundle = Find((string)body["bundleId"]);
 			if (bundle == null)
 				return Response.Error(404, "no such bundle");
+			if (bundle.cost.Count == 0)
+				return Response.Error(403, bundle.id + " is not sold");
 
 			Player player = Player(request);
 			int gold = bundle.cost.TryGetValue(Gold, out int goldCost) ? goldCost : 0;
@@ -93,10 +110,44 @@ namespace EvtaTix.GameServer
 			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
 				player.Inventory[cost.Key] = Math.Max(0, Balance(player, cost.Key) - cost.Value);
 			player.Inventory[Gold] = Balance(player, Gold) - gold - shortfallGold;
+			Give(player, bundle);
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		private Response PostLevel(Request request)
+		{
+			JObject body = Body(request);
+			if (body == null)
+				return Response.Error(400, "body is not a JSON object");
+			Player player = Player(request);
+			int levelId = (int?)body["levelId"] ?? 0;
+			player.HighestLevel = Math.Max(player.HighestLevel, levelId);
+			Bundle reward = Find("LEVEL_REWARD_" + levelId + "_" + ((int?)body["difficulty"] ?? 0));
+			if (reward != null && player.Rewarded.Add(reward.id))
+				Give(player, reward);
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		private Response PostQuest(Request request)
+		{
+			JObject body = Body(request);
+			if (body == null)
+				return Response.Error(400, "body is not a JSON object");
+			Player player = Player(request);
+			Bundle reward = Find((string)body["questId"] + "_REWARD");
+			string claim = "QUEST:" + ((string)body["questId"] ?? "").ToUpperInvariant();
+			if (!player.Rewarded.Add(claim))
+				return Response.Error(409, "quest already claimed");
+			if (reward != null)
+				Give(player, reward);
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		private static void Give(Player player, Bundle bundle)
+		{
 			foreach (var reward in bundle.reward)
 				player.Inventory[reward.Key] = Balance(player, reward.Key) + reward.Value;
 			player.InventoryChanged = true;
-			return Response.Json(new { inventory = player.Inventory });
 		}
 
 		private static int Balance(Player player, string item) => player.Inventory.TryGetValue(item, out int n) ? n : 0;

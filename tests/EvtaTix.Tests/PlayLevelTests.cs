@@ -95,6 +95,7 @@ public class PlayLevelTests : GameTest
         PlayUntil(board, () => Object.FindObjectOfType<PostLevelWinPopupController>() != null);
 
         Assert.True(PlayerPersistenceManager.Instance.HasPlayerCompletedLevelAtDifficulty(101, 1));
+        RunUntil(() => EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD") == 32); // LEVEL_REWARD_101_1
         Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star1/On1"));
         Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star2/Locked2"));
         Object.FindObjectOfType<PostLevelWinPopupController>().OnNext();

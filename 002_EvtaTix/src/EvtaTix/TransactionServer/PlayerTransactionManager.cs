@@ -15,6 +15,8 @@ namespace EvtaTix.TransactionServer
         private static readonly string PLAYER_FACEBOOK_URI = "player/facebook";
         private static readonly string PLAYER_INVENTORY_URI = "player/inventory";
         private static readonly string PLAYER_BUNDLE_URI = "player/bundle";
+        private static readonly string PLAYER_LEVEL_URI = "player/level";
+        private static readonly string PLAYER_QUEST_URI = "player/quest";
 
         /* Progress saved on the server by the player last linked to this Facebook user:
          * 204 when there is none, else {inventory:{ITEM:n}, highestLevel:"12"}.
@@ -69,6 +71,31 @@ namespace EvtaTix.TransactionServer
 
             string jsonData = JsonConvert.SerializeObject(new { bundleId = bundleId, maxHardCurrency = maxHardCurrency });
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_BUNDLE_URI, resultCallback, null, jsonData);
+        }
+
+        /* A won level: the first win at a difficulty gives its level reward. {inventory:{ITEM:n}}.
+         */
+        public void ReportLevelCompleted(int levelId, int difficulty, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            string jsonData = JsonConvert.SerializeObject(new { levelId = levelId, difficulty = difficulty });
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_LEVEL_URI, resultCallback, null, jsonData);
+        }
+
+        /* Gives the quest's reward once: {inventory:{ITEM:n}}; 409 when it was claimed before.
+         */
+        public void ClaimQuest(string questId, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_QUEST_URI, resultCallback, null, JsonConvert.SerializeObject(new { questId = questId }));
         }
     }
 }

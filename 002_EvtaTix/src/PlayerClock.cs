@@ -68,13 +68,13 @@ public class PlayerClock {
             CurrentTimeLeft = storedTimeLeft - timeSinceLastPlayed;
         } else {
             long tickAdvance;
-            long ticks = Math.DivRem(timeSinceLastPlayed.Ticks, TickLength.Ticks, out tickAdvance);
+            long ticks = Math.DivRem((timeSinceLastPlayed - storedTimeLeft).Ticks, TickLength.Ticks, out tickAdvance);
             // Reaching this branch means the stored remainder ran out, so one more tick is
-            // counted. Example: tick 10m, stored 4m, away 25m gives 2 rem 5m, so 3 ticks and 9m
-            // left.
+            // counted. Example: tick 10m, stored 4m, away 25m: 21m after the remainder gives 2
+            // rem 1m, so 3 ticks and 9m left.
             ticks = ticks + 1;
 
-            CurrentTimeLeft = TickLength + storedTimeLeft - TimeSpan.FromTicks(tickAdvance);
+            CurrentTimeLeft = TickLength - TimeSpan.FromTicks(tickAdvance);
 
             if(ticks > 0 && _onTickCallback != null) {
                 // Fires once with the total count instead of once per tick.

@@ -9,8 +9,9 @@ using UnityEngine;
 
 /// <summary>
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
-/// played level, the current region and map marker, quests completed and claimed, and the sound
-/// and music settings. The inventory is the server's: it is fetched at each sign-in, bundles are
+/// played level, the current region and map marker, quests completed and claimed, the lives, and
+/// the sound and music settings. A lost level spends a life, and a life comes back every
+/// LIFE_MINUTES (the lives clock) up to the maximum, which a Life Lifter raises. The inventory is the server's: it is fetched at each sign-in, bundles are
 /// applied by the server, and its answers are applied to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
@@ -27,6 +28,13 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const string MARKER_ID_KEY = "PLAYER_MARKER_ID";
     private const string COMPLETED_QUESTS_KEY = "PLAYER_COMPLETED_QUESTS";
     private const string CLAIMED_QUESTS_KEY = "PLAYER_CLAIMED_QUESTS";
+    private const string LIVES_KEY = "PLAYER_LIVES";
+    private const string LIVES_CLOCK_ID = "LIVES";
+
+    private const int MAX_LIVES = 5;
+    private const int LIFE_LIFTER_LIVES = 3;
+    private const int LIFE_MINUTES = 30;
+    private const int MOVES_PER_PACK = 5;
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
     private const int FIRST_LEVEL_ID = 101;
@@ -37,12 +45,21 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private Dictionary<int, HashSet<int>> _completedLevels = new Dictionary<int, HashSet<int>>();
     private HashSet<string> _completedQuests = new HashSet<string>();
     private HashSet<string> _claimedQuests = new HashSet<string>();
+    private PlayerClock _livesClock;
     private int _currentRegionId;
     private int _markerId;
     private bool _soundDisabled;
     private bool _musicDisabled;
 
     public PlayerProfile PlayerProfile { get; private set; }
+
+    public PlayerLives PlayerLives { get; private set; }
+
+    public bool HasLives { get { return PlayerLives.CurrentNumLives > 0; } }
+
+    public bool HasMaxLives { get { return PlayerLives.CurrentNumLives >= MAX_LIVES + PlayerLives.LifeLifterLives; } }
+
+    public bool HasLifeLifter { get { return PlayerLives.LifeLifterLives > 0; } }
 
     /// <summary>
     /// The level the player last started. The board reads which level to build from it; the win
@@ -238,6 +255,84 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         });
     }
 
+    /// <summary>
+    /// Buys a moves pack on the server; the moves go to the board before onPurchased.
+    /// </summary>
+    public void RequestBuyMovesBundle(string bundleId, Action onPurchased, Action onError)
+    {
+        RequestBundle(bundleId, () =>
+        {
+            Events.Instance.Raise(new SessionEvent { AddMove = MOVES_PER_PACK });
+            onPurchased();
+        }, onError);
+    }
+
+    /// <summary>
+    /// Buys full lives on the server: a PlayerLivesUpdatedEvent, or a TransactionErrorEvent.
+    /// </summary>
+    public void RequestRefillAllLives()
+    {
+        RequestBundle(Constants.RefillLivesBundleId, () => SetLives(MAX_LIVES + PlayerLives.LifeLifterLives), RaiseTransactionError);
+    }
+
+    /// <summary>
+    /// Buys the Life Lifter on the server: its extra lives raise the maximum and are given at
+    /// once. A PlayerLivesUpdatedEvent, or a TransactionErrorEvent.
+    /// </summary>
+    public void RequestBuyLifeLifter()
+    {
+        RequestBundle(Constants.LifeLifterBundleId, () =>
+        {
+            PlayerLives.LifeLifterLives = LIFE_LIFTER_LIVES;
+            SetLives(PlayerLives.CurrentNumLives + LIFE_LIFTER_LIVES);
+        }, RaiseTransactionError);
+    }
+
+    private void RaiseTransactionError()
+    {
+        Events.Instance.Raise(new TransactionErrorEvent());
+    }
+
+    // The lives clock runs only below the maximum.
+    private void SetLives(int lives)
+    {
+        PlayerLives.CurrentNumLives = Math.Max(0, Math.Min(lives, MAX_LIVES + PlayerLives.LifeLifterLives));
+        if (HasMaxLives)
+            _livesClock.Pause();
+        else
+            _livesClock.Activate();
+        PlayerPrefs.SetString(LIVES_KEY, JsonConvert.SerializeObject(PlayerLives));
+        PlayerPrefs.Save();
+        Events.Instance.Raise(new PlayerLivesUpdatedEvent());
+    }
+
+    // The clock's catch-up for the time away ticks while it is being made.
+    private void OnLifeTick(PlayerClock clock, int lives)
+    {
+        _livesClock = clock;
+        SetLives(PlayerLives.CurrentNumLives + lives);
+    }
+
+    private void OnLevelEvent(LevelEvent msg)
+    {
+        if (msg.Type == LevelEvent.EventType.Fail)
+            SetLives(PlayerLives.CurrentNumLives - 1);
+    }
+
+    private void Start()
+    {
+        _livesClock = new PlayerClock(SingletonGameObject<PlayerClockManager>.Instance, LIVES_CLOCK_ID, TimeSpan.FromMinutes(LIFE_MINUTES), OnLifeTick, true);
+        if (HasMaxLives)
+            _livesClock.Pause();
+    }
+
+    private void Update()
+    {
+        _livesClock.Update(Time.unscaledDeltaTime);
+        DateTime nextLife = SingletonGameObject<PlayerClockManager>.Instance.CurrentServerTime + _livesClock.CurrentTimeLeft;
+        PlayerLives.NextLifeTimeMillis = (long)(nextLife - PlayerClockManager.DateTimeFromMillisFromEpoch(0)).TotalMilliseconds;
+    }
+
     private void OnAuth(AuthEvent msg)
     {
         if (msg.EventType == AuthEvent.Type.CognitoAuthComplete)
@@ -287,6 +382,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private void Awake()
     {
         Events.Instance.AddListener<AuthEvent>(OnAuth);
+        Events.Instance.AddListener<LevelEvent>(OnLevelEvent);
         _soundDisabled = PlayerPrefs.GetInt(SOUND_DISABLED_KEY, 0) != 0;
         _musicDisabled = PlayerPrefs.GetInt(MUSIC_DISABLED_KEY, 0) != 0;
         _currentRegionId = PlayerPrefs.GetInt(CURRENT_REGION_KEY, Constants.DefaultRegionId);
@@ -300,6 +396,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             MarkerId = FIRST_LEVEL_MARKER_ID,
             Difficulty = FIRST_DIFFICULTY
         });
+        PlayerLives = LoadJson(LIVES_KEY, new PlayerLives { CurrentNumLives = MAX_LIVES });
         PlayerProfile = new PlayerProfile(string.Empty, string.Empty, 0, 0, 0, string.Empty);
     }
 

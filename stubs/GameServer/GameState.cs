@@ -12,6 +12,8 @@ namespace EvtaTix.GameServer
 	public sealed class GameState
 	{
 		public readonly Dictionary<string, Player> PlayersById = new Dictionary<string, Player>(StringComparer.Ordinal);
+		/// <summary>The app-store receipts already paid out.</summary>
+		public readonly HashSet<string> Receipts = new HashSet<string>(StringComparer.Ordinal);
 		private long _linkSequence;
 
 		public Player FindPlayer(string identityId) =>

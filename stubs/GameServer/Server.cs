@@ -6,7 +6,7 @@
 //                 GET  /game/player/progress/{fbUserId}    see PlayerHandler
 //                 POST /game/player/facebook
 //                 GET  /game/player/inventory              see StoreHandler
-//                 POST /game/player/bundle, /level, /quest
+//                 POST /game/player/bundle, /level, /quest, /purchase
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the game's server and data bucket: the store area, /game/player/inventory, /bundle,
-// /level and /quest.
+// /level, /quest and /purchase.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,9 @@ namespace EvtaTix.GameServer
 	/// POST /game/player/level      body {levelId, difficulty}: the first win at a difficulty gives
 	///                              LEVEL_REWARD_<level>_<difficulty>; keeps the highest level; 200 {inventory}.
 	/// POST /game/player/quest      body {questId}: gives <QUEST>_REWARD once; 200 {inventory}, 409 claimed.
+	/// POST /game/player/purchase   body {productId, receipt}: a paid gold pack (a HardCurrency bundle)
+	///                              gives its gold once per receipt; 200 {inventory}, 404 no such pack,
+	///                              409 receipt used or missing.
 	/// </summary>
 	public sealed class StoreHandler
 	{
@@ -31,6 +34,7 @@ namespace EvtaTix.GameServer
 			public string id;
 			public Dictionary<string, int> cost = new Dictionary<string, int>();
 			public Dictionary<string, int> reward = new Dictionary<string, int>();
+			public string type;
 		}
 
 		private sealed class Catalogue
@@ -54,6 +58,7 @@ namespace EvtaTix.GameServer
 			router.Map("POST", "game/player/bundle", PostBundle);
 			router.Map("POST", "game/player/level", PostLevel);
 			router.Map("POST", "game/player/quest", PostQuest);
+			router.Map("POST", "game/player/purchase", PostPurchase);
 		}
 
 		private Player Player(Request request)
@@ -140,6 +145,22 @@ namespace EvtaTix.GameServer
 				return Response.Error(409, "quest already claimed");
 			if (reward != null)
 				Give(player, reward);
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		private Response PostPurchase(Request request)
+		{
+			JObject body = Body(request);
+			if (body == null)
+				return Response.Error(400, "body is not a JSON object");
+			Bundle pack = Find((string)body["productId"]);
+			if (pack == null || pack.type != "HardCurrency")
+				return Response.Error(404, "no such gold pack");
+			string receipt = (string)body["receipt"];
+			if (string.IsNullOrEmpty(receipt) || !_state.Receipts.Add(receipt))
+				return Response.Error(409, "receipt missing or used");
+			Player player = Player(request);
+			Give(player, pack);
 			return Response.Json(new { inventory = player.Inventory });
 		}
 

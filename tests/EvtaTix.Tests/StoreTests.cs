@@ -45,4 +45,65 @@ public class StoreTests : GameTest
         Assert.Equal(1, UIManager.Instance.PopupCount);
         Assert.Equal(1, player.Inventory["SINGLE_BREAKER"]);
     }
+
+    private sealed class StoreOutcome : StorePopupEventHandler
+    {
+        public int Canceled, Succeeded;
+        public void StorePopupPurchaseCanceled() { Canceled++; }
+        public void StorePopupPurchaseSucceeded() { Succeeded++; }
+    }
+
+    [Fact]
+    public void AGoldPackThatBillingLeavesUnpaidAddsNoGoldAndAPaidOneAddsItOnce()
+    {
+        StartGame();
+        GameStoreData store = GameStoreData.Instance;
+        RunUntil(() => store.GetItemBalance(Gold) == 30);
+        var outcome = new StoreOutcome();
+
+        UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
+        Assert.Equal("0.99", Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_price").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_buyButton")));
+        RunUntil(() => outcome.Canceled == 1);
+        Assert.Equal(30, store.GetItemBalance(Gold));
+
+        Billing.AppStoreBilling.PayPurchases = true;
+        try
+        {
+            UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
+            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_buyButton")));
+            RunUntil(() => outcome.Succeeded == 1);
+        }
+        finally
+        {
+            Billing.AppStoreBilling.PayPurchases = false;
+        }
+        Assert.Equal(130, store.GetItemBalance(Gold));
+        Assert.Equal(130, Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[Gold]);
+    }
+
+    [Fact]
+    public void LivesComeBackForTheTimeAwayAreSpentOnALossAndAreRefilledWithGold()
+    {
+        // 35 minutes away with 10 left on the 30-minute life clock: one life came back, 5 minutes to the next.
+        PlayerPrefs.SetString("LAST_PLAYED_TIME", System.DateTime.UtcNow.AddMinutes(-35).Ticks.ToString());
+        PlayerPrefs.SetString("PLAYER_LIVES", "{\"CurrentNumLives\":2}");
+        EvtaTix.LocalDataCache.PlayerKeyValue.SetStringValue("CLOCK_LIVES", "00:10:00");
+        StartGame();
+        PlayerPersistenceManager player = PlayerPersistenceManager.Instance;
+        Assert.Equal(3, player.PlayerLives.CurrentNumLives);
+        string left = PlayerClockManager.GetFormattedTimeLeftForLives(player.PlayerLives.NextLifeTimeMillis);
+        Assert.StartsWith("04:", left);
+
+        Events.Instance.Raise(new LevelEvent { Type = LevelEvent.EventType.Fail });
+        Assert.Equal(2, player.PlayerLives.CurrentNumLives);
+
+        RunUntil(() => GameStoreData.Instance.GetItemBalance(Gold) == 30);
+        bool updated = false;
+        Events.Instance.AddListener<PlayerLivesUpdatedEvent>(e => updated = true);
+        player.RequestRefillAllLives();
+        RunUntil(() => updated);
+        Assert.True(player.HasMaxLives);
+        Assert.Equal(18, GameStoreData.Instance.GetItemBalance(Gold));
+    }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Billing;
+using EvtaTix.TransactionServer;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -7,17 +9,20 @@ namespace EvtaTix.Store
 {
     /// <summary>
     /// Registers the catalogue (Resources/Catalogue, the same file the server sells from) in the
-    /// store data, and prices items in hard currency from the bundles that sell them for hard
-    /// currency alone.
+    /// store data, sells the gold packs through app-store billing, and prices items in hard
+    /// currency from the bundles that sell them for hard currency alone.
     /// </summary>
     public class StoreManager : SingletonGameObject<StoreManager>
     {
         const string CatalogueResource = "Catalogue";
 
+        readonly Dictionary<string, string> _prices = new Dictionary<string, string>();
+
         class CatalogueBundle
         {
             public string id = null;
             public BundleInfo.BundleType type = BundleInfo.BundleType.Default;
+            public string price = null;
             public Dictionary<string, int> cost = null;
             public Dictionary<string, int> reward = null;
         }
@@ -42,7 +47,42 @@ namespace EvtaTix.Store
                     GameStoreData.Instance.RegisterItem(itemId);
                 }
                 GameStoreData.Instance.RegisterBundle(info);
+                _prices[bundle.id] = bundle.price;
             }
+        }
+
+        /// <summary>
+        /// The app-store price of a gold pack.
+        /// </summary>
+        public string GetPrice(string packId)
+        {
+            string price;
+            return _prices.TryGetValue(packId, out price) ? price : null;
+        }
+
+        /// <summary>
+        /// Buys a gold pack through app-store billing; a paid purchase is confirmed by the server,
+        /// whose inventory comes back. onDone hears whether gold was bought.
+        /// </summary>
+        public void PurchaseGold(string packId, Action<bool> onDone)
+        {
+            AppStoreBilling.Purchase(packId, (bool paid, string receipt) =>
+            {
+                if (!paid)
+                {
+                    onDone(false);
+                    return;
+                }
+
+                PlayerTransactionManager.Instance.ConfirmPurchase(packId, receipt, (TransactionResult result) =>
+                {
+                    if (result.Successful)
+                    {
+                        PlayerPersistenceManager.Instance.ParsePlayerInventory(result.Data);
+                    }
+                    onDone(result.Successful);
+                });
+            });
         }
 
         /// <summary>

@@ -17,6 +17,7 @@ namespace EvtaTix.TransactionServer
         private static readonly string PLAYER_BUNDLE_URI = "player/bundle";
         private static readonly string PLAYER_LEVEL_URI = "player/level";
         private static readonly string PLAYER_QUEST_URI = "player/quest";
+        private static readonly string PLAYER_PURCHASE_URI = "player/purchase";
 
         /* Progress saved on the server by the player last linked to this Facebook user:
          * 204 when there is none, else {inventory:{ITEM:n}, highestLevel:"12"}.
@@ -96,6 +97,20 @@ namespace EvtaTix.TransactionServer
             }
 
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_QUEST_URI, resultCallback, null, JsonConvert.SerializeObject(new { questId = questId }));
+        }
+
+        /* A paid app-store purchase of a gold pack: the server gives its gold once per receipt.
+         * {inventory:{ITEM:n}}.
+         */
+        public void ConfirmPurchase(string productId, string receipt, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            string jsonData = JsonConvert.SerializeObject(new { productId = productId, receipt = receipt });
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_PURCHASE_URI, resultCallback, null, jsonData);
         }
     }
 }

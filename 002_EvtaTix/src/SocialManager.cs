@@ -1,14 +1,23 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using EvtaTix.Utilities;
+using Facebook.Unity;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>
-/// The signed-in player's Facebook name and id, and the friends who play the game.
+/// The signed-in player's Facebook name and id, the friends who play the game, and the requests
+/// sent to them as Facebook app requests.
 /// </summary>
 public class SocialManager : SingletonGameObject<SocialManager>
 {
+	private static readonly TimeSpan LIFE_REQUEST_INTERVAL = TimeSpan.FromDays(1);
+
 	private readonly List<object> _friends = new List<object>();
+	private readonly List<SocialGraphData> _socialGraph = new List<SocialGraphData>();
 	private readonly Dictionary<string, Texture2D> _textureById = new Dictionary<string, Texture2D>();
+	private readonly Dictionary<string, DateTime> _lifeRequestTimeById = new Dictionary<string, DateTime>();
 
 	public string PlayerName { get; set; }
 
@@ -18,6 +27,12 @@ public class SocialManager : SingletonGameObject<SocialManager>
 	/// Each friend is a Dictionary&lt;string, object&gt; of the Graph fields, with at least "id".
 	/// </summary>
 	public List<object> Friends { get { return _friends; } }
+
+	/// <summary>
+	/// The friends' Facebook ids and guilds as the game knows them; no call of the game fetches
+	/// them yet, so the list stays empty and guild invites offer every friend.
+	/// </summary>
+	public List<SocialGraphData> SocialGraph { get { return _socialGraph; } }
 
 	/// <summary>
 	/// Adds the friends not already known, by id.
@@ -50,10 +65,94 @@ public class SocialManager : SingletonGameObject<SocialManager>
 		callback(texture);
 	}
 
+	/// <summary>
+	/// A friend's picture from its URL; nothing is called back when there is no URL or the
+	/// download fails.
+	/// </summary>
+	public void LoadPictureURL(string url, Action<Texture2D> callback)
+	{
+		if (string.IsNullOrEmpty(url))
+		{
+			return;
+		}
+		StartCoroutine(LoadPicture(url, callback));
+	}
+
+	private IEnumerator LoadPicture(string url, Action<Texture2D> callback)
+	{
+		using (WWW www = new WWW(url))
+		{
+			yield return www;
+			if (www.error != null)
+			{
+				DebugLog.LogError($"Loading picture {url} failed: {www.error}");
+				yield break;
+			}
+			callback(www.texture);
+		}
+	}
+
+	/// <summary>
+	/// The friends sent or asked for a life in the last day, who are not offered again.
+	/// </summary>
+	public List<string> ExcludedFriends()
+	{
+		DateTime now = SingletonGameObject<PlayerClockManager>.Instance.CurrentServerTime;
+		List<string> excluded = new List<string>();
+		foreach (KeyValuePair<string, DateTime> request in _lifeRequestTimeById)
+		{
+			if (now - request.Value < LIFE_REQUEST_INTERVAL)
+			{
+				excluded.Add(request.Key);
+			}
+		}
+		return excluded;
+	}
+
+	/// <summary>
+	/// Sends a Facebook app request to each friend; its data is the request type's name, which
+	/// the inbox reads back as the request type.
+	/// </summary>
+	public void SendRequests(List<string> facebookIds, RequestType type)
+	{
+		string typeName = type.ToString();
+		FB.AppRequest(ScriptLocalization.Get("FB_Request_" + typeName), facebookIds, data: typeName, callback: result =>
+		{
+			if (result.Error != null)
+			{
+				DebugLog.LogError($"Sending {typeName} requests failed: {result.Error}");
+				return;
+			}
+			// Only life requests that went out hold those friends back for a day.
+			if (!result.Cancelled && type != RequestType.GuildInvite)
+			{
+				foreach (string id in facebookIds)
+				{
+					_lifeRequestTimeById[id] = SingletonGameObject<PlayerClockManager>.Instance.CurrentServerTime;
+				}
+			}
+		});
+	}
+
+	/// <summary>
+	/// Opens Facebook's request dialog for inviting friends who do not play yet.
+	/// </summary>
+	public void InviteFriends()
+	{
+		FB.AppRequest(ScriptLocalization.Get("FB_FriendInvite_NoFriends_Leaderboard"), null, new List<object> { "app_non_users" }, callback: result =>
+		{
+			if (result.Error != null)
+			{
+				DebugLog.LogError($"Inviting friends failed: {result.Error}");
+			}
+		});
+	}
+
 	public void OnFacebookLogout()
 	{
 		PlayerName = null;
 		FacebookId = null;
 		_friends.Clear();
+		_lifeRequestTimeById.Clear();
 	}
 }

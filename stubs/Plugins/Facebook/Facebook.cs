@@ -3,6 +3,9 @@
 // The user: the JSON file given by env var EVTATIX_FB_USER, else the game's Resources/FacebookUser.json: { "id",
 // "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?, "picture"? (url), "friends": [{ "id", "name",
 // "picture"? }], "invitable_friends": [...] }. Logged out at program start. Callbacks arrive on a later frame.
+// FB.AppRequest to given friends of the user keeps each request in memory under its recipient (AppRequestsTo, a
+// stand-in call for hosts and tests); without recipients it would open Facebook's request dialog, which the
+// stand-in does not have, so it answers cancelled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,7 +37,11 @@ namespace Facebook.Unity
     {
     }
 
-    internal sealed class FacebookResult : ILoginResult, IGraphResult
+    public interface IAppRequestResult : IResult
+    {
+    }
+
+    internal sealed class FacebookResult : ILoginResult, IGraphResult, IAppRequestResult
     {
         public string Error { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; }
@@ -96,6 +103,8 @@ namespace Facebook.Unity
         static readonly string[] KnownFields = { "id", "name", "first_name", "last_name", "email", "gender", "birthday", "about", "picture", "friends", "invitable_friends" };
 
         static Dictionary<string, object> _user;   // the signed-in user's entry from the user file
+        static readonly Dictionary<string, List<Dictionary<string, object>>> _requestsTo = new Dictionary<string, List<Dictionary<string, object>>>();
+        static int _lastRequestId;
 
         public static bool IsInitialized { get; private set; }
 
@@ -172,6 +181,55 @@ namespace Facebook.Unity
                 catch (FormatException e) { result = FacebookResult.Fail("(#100) " + e.Message, 100); }
                 if (callback != null) callback(result);
             });
+        }
+
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
+            int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            List<string> recipients = new List<string>(to ?? new string[0]);
+            PluginDriver.Later(() =>
+            {
+                FacebookResult result = Request(message, recipients, data);
+                if (callback != null) callback(result);
+            });
+        }
+
+        // Stand-in only: the app requests sent to that user, oldest first, as Graph shows an apprequest.
+        public static List<Dictionary<string, object>> AppRequestsTo(string userId)
+        {
+            List<Dictionary<string, object>> list;
+            return _requestsTo.TryGetValue(userId, out list) ? new List<Dictionary<string, object>>(list) : new List<Dictionary<string, object>>();
+        }
+
+        static FacebookResult Request(string message, List<string> to, string data)
+        {
+            if (!IsInitialized) return FacebookResult.Fail("FB.Init() has not been called", 1);
+            if (!IsLoggedIn || _user == null) return FacebookResult.Fail("An active access token must be used to send requests.", 2500);
+            if (to.Count == 0)
+            {
+                Debug.Log("[Facebook] request dialog: the stand-in has none, answered cancelled");
+                return new FacebookResult { Cancelled = true, ResultDictionary = new Dictionary<string, object> { { "cancelled", true } }, RawResult = "{\"cancelled\":true}" };
+            }
+            if (to.Count > 50) return FacebookResult.Fail("(#100) A request can go to at most 50 recipients", 100);
+            foreach (string id in to)
+            {
+                Dictionary<string, object> friend = FindNode(id);
+                if (friend == null || ReferenceEquals(friend, _user)) return FacebookResult.Fail("(#100) Not a friend of the user: " + id, 100);
+            }
+            string requestId = (++_lastRequestId).ToString();
+            foreach (string id in to)
+            {
+                if (!_requestsTo.ContainsKey(id)) _requestsTo[id] = new List<Dictionary<string, object>>();
+                _requestsTo[id].Add(new Dictionary<string, object>
+                {
+                    { "id", requestId + "_" + id },
+                    { "from", new Dictionary<string, object> { { "id", Str(_user, "id") }, { "name", Str(_user, "name") } } },
+                    { "message", message },
+                    { "data", data }
+                });
+            }
+            Debug.Log("[Facebook] app request " + requestId + " (" + data + ") to " + string.Join(", ", to));
+            return FacebookResult.Ok(new Dictionary<string, object> { { "request", requestId }, { "to", new List<object>(to) } });
         }
 
         // ---- Graph reads ----

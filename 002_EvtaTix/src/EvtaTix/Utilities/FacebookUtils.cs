@@ -30,5 +30,21 @@ namespace EvtaTix.Utilities
 			}
 			return friends;
 		}
+
+		/// <summary>
+		/// The picture URL (picture.data.url) of the friend with that id in a list from
+		/// DeserializeJSONFriends; null when the friend or the picture is missing.
+		/// </summary>
+		public static string GetFullPictureUrl(List<object> friends, string id)
+		{
+			object friend = friends.Find(entry => ((Dictionary<string, object>)entry)["id"].ToString() == id);
+			if (friend == null)
+			{
+				return null;
+			}
+
+			JToken url = JObject.FromObject(friend).SelectToken("picture.data.url");
+			return url == null ? null : url.ToString();
+		}
 	}
 }

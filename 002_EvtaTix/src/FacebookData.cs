@@ -1,0 +1,7 @@
+/// <summary>
+/// A friend's Facebook user in the social graph.
+/// </summary>
+public class FacebookData
+{
+    public string FacebookId;
+}

@@ -1,0 +1,1 @@
+public enum RequestType { Send, Ask, GuildInvite }

@@ -1,0 +1,57 @@
+using System.Linq;
+using Facebook.Unity;
+using Xunit;
+
+public class FriendPickerTests : GameTest
+{
+    private const string Blake = "100000000000002", Casey = "100000000000003";
+
+    private MFSController LogInAndOpenPicker(RequestType type)
+    {
+        StartGame();
+        bool loggedIn = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => loggedIn);
+        return OpenPicker(type);
+    }
+
+    private static MFSController OpenPicker(RequestType type)
+    {
+        MFSController picker = UIManager.Instance.OpenPopup<MFSController>();
+        picker.Init(type);
+        return picker;
+    }
+
+    private static string[] Listed(MFSController picker) =>
+        picker.GetComponentsInChildren<TileViewComponent>().Select(row => row.PlayerName.text).ToArray();
+
+    [Fact]
+    public void AskingForLivesListsTheFriendsAndSendsARequestToThoseSelected()
+    {
+        int blakeBefore = FB.AppRequestsTo(Blake).Count, caseyBefore = FB.AppRequestsTo(Casey).Count;
+        MFSController picker = LogInAndOpenPicker(RequestType.Ask);
+        TileViewComponent[] rows = picker.GetComponentsInChildren<TileViewComponent>();
+        Assert.Equal(new[] { "Blake R", "Casey H" }, Listed(picker));
+        Assert.All(rows, row => Assert.True(row.Checkmark.isOn));
+
+        // Unticking Casey's checkmark, which calls ToggleOne as the row's toggle does in the scene.
+        rows[1].Checkmark.isOn = false;
+        picker.ToggleOne(rows[1]);
+        picker.OnSubmit();
+        RunUntil(() => FB.AppRequestsTo(Blake).Count > blakeBefore && UIManager.Instance.PopupCount == 0);
+
+        Assert.Equal("Ask", FB.AppRequestsTo(Blake).Last()["data"]);
+        Assert.Equal(caseyBefore, FB.AppRequestsTo(Casey).Count);
+    }
+
+    [Fact]
+    public void FriendsSentALifeRequestAreNotOfferedLivesAgainThatDay()
+    {
+        LogInAndOpenPicker(RequestType.Send).OnSubmit();
+        RunUntil(() => SocialManager.Instance.ExcludedFriends().Count == 2);
+
+        Assert.Empty(Listed(OpenPicker(RequestType.Ask)));
+        Assert.Equal(new[] { "Blake R", "Casey H" }, Listed(OpenPicker(RequestType.GuildInvite)));
+    }
+}

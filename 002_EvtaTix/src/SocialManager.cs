@@ -12,8 +12,6 @@ using UnityEngine;
 /// </summary>
 public class SocialManager : SingletonGameObject<SocialManager>
 {
-	private static readonly TimeSpan LIFE_REQUEST_INTERVAL = TimeSpan.FromDays(1);
-
 	private readonly List<object> _friends = new List<object>();
 	private readonly List<SocialGraphData> _socialGraph = new List<SocialGraphData>();
 	private readonly Dictionary<string, Texture2D> _textureById = new Dictionary<string, Texture2D>();
@@ -101,7 +99,7 @@ public class SocialManager : SingletonGameObject<SocialManager>
 		List<string> excluded = new List<string>();
 		foreach (KeyValuePair<string, DateTime> request in _lifeRequestTimeById)
 		{
-			if (now - request.Value < LIFE_REQUEST_INTERVAL)
+			if (now - request.Value < TimeSpan.FromSeconds(EvtaTix.Constants.AppConfiguration.LIVES_REQUEST_RESET))
 			{
 				excluded.Add(request.Key);
 			}

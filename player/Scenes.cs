@@ -42,7 +42,8 @@ namespace EvtaTix.Player
             canvas.transform.Find("TransitionScreenUI").gameObject.AddComponent<TransitionScreenUI>();
             Root("Services", typeof(DontDestroyOnLoad), typeof(PlayerPersistenceManager), typeof(PlayerClockManager),
                 typeof(DeferredEventProcessor), typeof(RandomNumberManager), typeof(ContentManager),
-                typeof(GameDataTransactionManager), typeof(PlayerTransactionManager), typeof(SocialManager), typeof(StoreManager));
+                typeof(GameDataTransactionManager), typeof(PlayerTransactionManager), typeof(GuildTransactionManager), typeof(SocialManager),
+                typeof(StoreManager));
             Root("GameSceneManager", typeof(GameSceneManager));
             Root("UIManager", typeof(UIManager));
             Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));

@@ -17,6 +17,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
     public FeatureGates FeatureGates { get; private set; }
     public GameStoreData StoreData { get; private set; }
     public DisplayInventoryManager DisplayInventoryManager { get; private set; }
+    public GuildManager GuildManager { get; private set; }
 
     private OfflineNoticePopupController _offlineNotice;
 
@@ -35,6 +36,8 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
         FeatureGates = new FeatureGates();
         StoreData = new GameStoreData();
         DisplayInventoryManager = new DisplayInventoryManager();
+        GuildManager = new GuildManager();
+        Events.Instance.AddListener<AuthEvent>(OnAuth);
     }
 
     private void Start()
@@ -52,6 +55,15 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
         Events.Instance.Raise(new AppEvent(AppEvent.Type.Open));
         Events.Instance.Raise(new StartupCompleteEvent());
         DebugLog.Log("Start-up complete");
+    }
+
+    // Each sign-in (start and restart) loads the player's guild.
+    private void OnAuth(AuthEvent msg)
+    {
+        if (msg.EventType == AuthEvent.Type.CognitoAuthComplete)
+        {
+            GuildManager.GetPlayerGuild();
+        }
     }
 
     private void OnRegionDataUpdated(RegionDataUpdatedEvent msg)

@@ -285,7 +285,7 @@ public class GuildManager
                 
                 try
                 {
-                    GuildEvent remoteGuildEvent = JsonConvert.DeserializeObject<GuildEvent>(result.Data);
+                    EvtaTix.TransactionServer.GuildEvent remoteGuildEvent = JsonConvert.DeserializeObject<EvtaTix.TransactionServer.GuildEvent>(result.Data);
 
                     int regionId;
                     if (!int.TryParse(remoteGuildEvent.RegionId, out regionId))

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using EvtaTix.Constants;
 using EvtaTix.Store;
@@ -27,6 +28,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const string MARKER_ID_KEY = "PLAYER_MARKER_ID";
     private const string COMPLETED_QUESTS_KEY = "PLAYER_COMPLETED_QUESTS";
     private const string CLAIMED_QUESTS_KEY = "PLAYER_CLAIMED_QUESTS";
+    private const string COMPLETED_EVENT_QUESTS_KEY = "PLAYER_COMPLETED_EVENT_QUESTS";
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
     private const int FIRST_LEVEL_ID = 101;
@@ -37,12 +39,22 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private Dictionary<int, HashSet<int>> _completedLevels = new Dictionary<int, HashSet<int>>();
     private HashSet<string> _completedQuests = new HashSet<string>();
     private HashSet<string> _claimedQuests = new HashSet<string>();
+    // Guild event quests as "<eventId>/<questId>".
+    private HashSet<string> _completedEventQuests = new HashSet<string>();
+    private HashSet<string> _claimedEventQuests = new HashSet<string>();
+    private Coroutine _guildEventExpiration;
     private int _currentRegionId;
     private int _markerId;
     private bool _soundDisabled;
     private bool _musicDisabled;
 
     public PlayerProfile PlayerProfile { get; private set; }
+
+    /// <summary>
+    /// The player's guild, membership and guild rank as GuildManager last loaded them; null when
+    /// the player is in no guild.
+    /// </summary>
+    public PlayerGuild PlayerGuild { get; set; }
 
     /// <summary>
     /// The level the player last started. The board reads which level to build from it; the win
@@ -204,6 +216,57 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         });
     }
 
+    public bool HasCompletedEventQuest(string eventId, string questId)
+    {
+        string key = eventId + "/" + questId;
+        return _completedEventQuests.Contains(key) || _claimedEventQuests.Contains(key);
+    }
+
+    public bool HasClaimedEventQuest(string eventId, string questId)
+    {
+        return _claimedEventQuests.Contains(eventId + "/" + questId);
+    }
+
+    /// <summary>
+    /// Tells the server the player met the event quest's requirements, then records it as completed.
+    /// </summary>
+    public void ReportCompletedEventQuest(string eventId, string questId)
+    {
+        SingletonGameObject<GuildTransactionManager>.Instance.ReportEventQuestComplete(eventId, questId, (TransactionResult result) =>
+        {
+            if (!result.Successful)
+            {
+                DebugLog.LogWarning("Event quest " + questId + " not completed: " + result);
+                return;
+            }
+
+            _completedEventQuests.Add(eventId + "/" + questId);
+            SaveProgress();
+        });
+    }
+
+    /// <summary>
+    /// Raises GuildEventExpiredEvent when the server time reaches the end of the current guild
+    /// event: on the next frame when it has already passed. A later call replaces the wait.
+    /// </summary>
+    public void CheckForGuildEventExpiration(DateTime endTime)
+    {
+        if (_guildEventExpiration != null)
+            StopCoroutine(_guildEventExpiration);
+        _guildEventExpiration = StartCoroutine(WaitForGuildEventExpiration(endTime));
+    }
+
+    private IEnumerator WaitForGuildEventExpiration(DateTime endTime)
+    {
+        do
+        {
+            yield return new WaitForSeconds(1f);
+        } while (SingletonGameObject<PlayerClockManager>.Instance.CurrentServerTime < endTime);
+
+        _guildEventExpiration = null;
+        Events.Instance.Raise(new GuildEventExpiredEvent());
+    }
+
     /// <summary>
     /// True when the player's inventory holds the buildable.
     /// </summary>
@@ -294,6 +357,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _completedLevels = LoadJson(LEVEL_PROGRESS_KEY, _completedLevels);
         _completedQuests = LoadJson(COMPLETED_QUESTS_KEY, _completedQuests);
         _claimedQuests = LoadJson(CLAIMED_QUESTS_KEY, _claimedQuests);
+        _completedEventQuests = LoadJson(COMPLETED_EVENT_QUESTS_KEY, _completedEventQuests);
         LastPlayedLevel = LoadJson(LAST_PLAYED_LEVEL_KEY, new LevelInfo
         {
             LevelId = FIRST_LEVEL_ID,
@@ -321,6 +385,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         PlayerPrefs.SetString(LEVEL_PROGRESS_KEY, JsonConvert.SerializeObject(_completedLevels));
         PlayerPrefs.SetString(COMPLETED_QUESTS_KEY, JsonConvert.SerializeObject(_completedQuests));
         PlayerPrefs.SetString(CLAIMED_QUESTS_KEY, JsonConvert.SerializeObject(_claimedQuests));
+        PlayerPrefs.SetString(COMPLETED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_completedEventQuests));
         PlayerPrefs.SetString(LAST_PLAYED_LEVEL_KEY, JsonConvert.SerializeObject(LastPlayedLevel));
         PlayerPrefs.Save();
     }

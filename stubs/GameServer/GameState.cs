@@ -12,6 +12,7 @@ namespace EvtaTix.GameServer
 	public sealed class GameState
 	{
 		public readonly Dictionary<string, Player> PlayersById = new Dictionary<string, Player>(StringComparer.Ordinal);
+		public readonly Dictionary<string, Guild> GuildsById = new Dictionary<string, Guild>(StringComparer.Ordinal);
 		private long _linkSequence;
 
 		public Player FindPlayer(string identityId) =>
@@ -42,6 +43,27 @@ namespace EvtaTix.GameServer
 				.Where(p => p.FacebookId == facebookId && p.HasProgress)
 				.OrderByDescending(p => p.FacebookLinkSequence)
 				.FirstOrDefault();
+
+		/// <summary>The guild the player is in (applicants too); null if none.</summary>
+		public Guild FindGuildOf(string identityId) =>
+			GuildsById.Values.FirstOrDefault(g => g.MembersByUserId.ContainsKey(identityId));
+	}
+
+	public sealed class Guild
+	{
+		public string Id, Name, Description, Motd, LanguageCode, Icon;
+		public bool IsOpen;
+		public long CreationTimeMillis;
+		/// <summary>User id -> that member's place in the guild.</summary>
+		public Dictionary<string, GuildMembership> MembersByUserId = new Dictionary<string, GuildMembership>(StringComparer.Ordinal);
+	}
+
+	public sealed class GuildMembership
+	{
+		/// <summary>LEADER, CO_LEADER, MEMBER or APPLICANT.</summary>
+		public string Role;
+		public long JoinTimeMillis;
+		public string Description;
 	}
 
 	public sealed class Player

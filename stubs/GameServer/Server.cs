@@ -7,6 +7,7 @@
 //                 POST /game/player/facebook
 //                 GET  /game/player/inventory              see StoreHandler
 //                 POST /game/player/bundle, /level, /quest
+//                 GET  /game/guildMember                   see GuildHandler
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
 using System;
@@ -46,6 +47,7 @@ namespace EvtaTix.GameServer
 			new DataBucketHandler(Bucket).Register(Router);
 			new PlayerHandler(State).Register(Router);
 			new StoreHandler(State, resourcesDir).Register(Router);
+			new GuildHandler(State).Register(Router);
 		}
 
 		public void Start(int port = 0)

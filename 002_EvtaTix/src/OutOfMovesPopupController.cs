@@ -5,7 +5,6 @@ using EvtaTix;
 using EvtaTix.Constants;
 using EvtaTix.Enumerations;
 using EvtaTix.Match.Core;
-using EvtaTix.Metrics;
 using EvtaTix.Store;
 using EvtaTix.Utilities;
 using UnityEngine;

@@ -116,4 +116,39 @@ public class PlayLevelTests : GameTest
         Assert.Equal(2, board.GetCollectibleCount(new List<BoardBaseObject>()));
         Assert.All(board.GetAllPieces(), piece => Assert.NotEqual(BoardPieceColor.RandomColor, piece.Info.Type == BoardPieceType.Gem ? piece.Info.Color : BoardPieceColor.Red));
     }
+
+    [Fact]
+    public void OutOfMovesBuysMovesWithGoldAndAGiveUpSpendsALifeThatARetryNeeds()
+    {
+        StartGame();
+        RandomNumberManager.Instance.Init(true, 7, 7);
+        BoardManager board = StartLevel("Level1");
+        EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
+        RunUntil(() => store.GetItemBalance("GOLD") == 30);
+        PlayerLives lives = PlayerPersistenceManager.Instance.PlayerLives;
+
+        board.CurrentSession.Moves = 1;
+        PlayUntil(board, () => Object.FindObjectOfType<OutOfMovesPopupController>() != null);
+        Object.FindObjectOfType<OutOfMovesPopupController>().OnContinuePlaying();
+        RunUntil(() => board.CurrentSession.Moves == 5 && board.IsBoardInState<Matchable>());
+        Assert.Equal(21, store.GetItemBalance("GOLD")); // FIVE_MOVES_1
+
+        board.CurrentSession.Moves = 1;
+        lives.CurrentNumLives = 1;
+        PlayUntil(board, () => Object.FindObjectOfType<OutOfMovesPopupController>() != null);
+        Object.FindObjectOfType<OutOfMovesPopupController>().OnGiveup();
+        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
+        Assert.Equal(0, lives.CurrentNumLives);
+
+        // No life left: the retry asks for lives first, here bought with gold.
+        Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
+        Object.FindObjectOfType<LifeRefillPopupController>().OnConfirmRefill();
+        RunUntil(() => Object.FindObjectOfType<LifeRefillPopupController>() == null);
+        Assert.Equal(5, lives.CurrentNumLives);
+        Assert.Equal(9, store.GetItemBalance("GOLD"));
+
+        Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
+        RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 20);
+        Assert.Equal(0, UIManager.Instance.PopupCount);
+    }
 }

@@ -49,18 +49,30 @@ namespace EvtaTix.Player
             Root("GameManager", typeof(GameManager));
         }
 
-        // A map scene's HUD and its level markers; the rest of the map is not built yet.
+        // A map scene: its camera, its HUD, and one marker per marker of the region, a unit
+        // apart up the map in the order of the region's data.
         private static void BuildMap()
         {
+            GameObject camera = Root("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.GetComponent<Camera>().orthographic = true;
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Root("LevelManager", typeof(LevelManager));
+            Root("MapController", typeof(MapController));
             GameObject hud = Root("MapHUD", typeof(Canvas));
             new GameObject("FacebookButton").transform.SetParent(hud.transform, false);
             hud.transform.Find("FacebookButton").gameObject.AddComponent<FacebookConnectButton>();
             GameObject markers = Root("Markers");
-            foreach (LevelMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.GetAllLevelMarkerData())
+            int index = 0;
+            foreach (RegionMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.MarkerDataById.Values)
             {
-                var marker = new GameObject("Level" + data.DisplayNumber);
+                LevelMarkerData level = data as LevelMarkerData;
+                Type type = level != null ? typeof(LevelMarker) : data is ExitMarkerData ? typeof(ExitMarker) : typeof(BuildableMarker);
+                var marker = new GameObject(level != null ? "Level" + level.DisplayNumber : type.Name.Replace("Marker", "") + data.MarkerId);
                 marker.transform.SetParent(markers.transform, false);
-                marker.AddComponent<LevelMarker>().MarkerId = data.MarkerId;
+                marker.transform.position = new Vector3(0f, index++, 0f);
+                marker.AddComponent<SpriteRenderer>();
+                ((MapMarker)marker.AddComponent(type)).MarkerId = data.MarkerId;
             }
         }
 

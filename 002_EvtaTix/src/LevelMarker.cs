@@ -1,29 +1,33 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 /// <summary>
 /// A level's marker on the map. A click on an unlocked one makes its level the last played level
-/// and loads the board.
+/// and loads the board; a long press on one shows the level's game mode.
 /// </summary>
 public class LevelMarker : MapMarker, IPointerClickHandler
 {
-	public int MarkerId;
-
-	[SerializeField] private Text _label;
+	[SerializeField] private LevelMarkerForceTouchHandler _forceTouchHandler;
 
 	void Start()
 	{
-		RegionData region = SingletonGameObject<PlayerPersistenceManager>.Instance.CurrentRegion;
-		LevelMarkerData data = region.GetRegionMarkerData(MarkerId) as LevelMarkerData;
-		_label.text = data.DisplayNumber + (region.IsMarkerDependencyMet(MarkerId) ? "" : " (locked)");
+		LevelMarkerData data = Region.GetRegionMarkerData(MarkerId) as LevelMarkerData;
+		_label.text = data.DisplayNumber + (IsUnlocked ? "" : " (locked)");
+		if (IsUnlocked)
+		{
+			_forceTouchHandler.SetEnabled(data.LevelId);
+		}
+		else
+		{
+			_forceTouchHandler.SetDisabled();
+		}
 	}
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
 		PlayerPersistenceManager player = SingletonGameObject<PlayerPersistenceManager>.Instance;
-		LevelMarkerData data = player.CurrentRegion.GetRegionMarkerData(MarkerId) as LevelMarkerData;
-		if (data == null || !player.CurrentRegion.IsMarkerDependencyMet(MarkerId))
+		LevelMarkerData data = Region.GetRegionMarkerData(MarkerId) as LevelMarkerData;
+		if (data == null || !IsUnlocked)
 		{
 			return;
 		}

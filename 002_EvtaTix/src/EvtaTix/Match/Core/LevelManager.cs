@@ -21,7 +21,7 @@ namespace EvtaTix.Match.Core
 
         public SingleLevelProfile CurrentLevelInfo { get; set; }
 
-        public SingleLevelProfile GetLevelProfile(int levelId, int difficulty)
+        public SingleLevelProfile GetLevelProfile(int levelId, int difficulty = 1)
         {
             LevelProfile level;
             if (!_loadedLevels.TryGetValue(levelId, out level))

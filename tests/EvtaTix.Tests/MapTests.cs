@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class MapTests : GameTest
+{
+    private static string Label(string marker)
+    {
+        return Engine.Find("Markers/" + marker + "/_label").GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void TheMapHoldsEveryMarkerOfTheRegionAndALongPressOnALevelShowsItsGameMode()
+    {
+        StartGame();
+        RunUntil(() => Engine.Find("Markers/Exit9") != null);
+        Assert.Equal("1", Label("Level1"));
+        Assert.Equal("Buildable_BALLOON_Name (locked)", Label("Buildable4"));
+        Assert.Equal("Venice (locked)", Label("Exit9"));
+
+        Engine.Find("Markers/Level4/_forceTouchHandler").SendMessage("ForceTouchStarted");
+        Assert.Null(Object.FindObjectOfType<ForceTouchPopupController>());
+        Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("ForceTouchStarted");
+        Text hint = Engine.Find("GameCanvas/3DTouchHintParent/ForceTouchPopupController/_hintText").GetComponent<Text>();
+        Assert.Equal("Match gems to reach the goals!", hint.text);
+        Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("ForceTouchEnded");
+        RunUntil(() => Object.FindObjectOfType<ForceTouchPopupController>() == null);
+    }
+
+    [Fact]
+    public void AnExitWhoseDependencyIsMetTakesThePlayerToItsRegion()
+    {
+        StartGame();
+        PlayerPersistenceManager player = PlayerPersistenceManager.Instance;
+        RunUntil(() => Engine.Find("Markers/Exit9") != null);
+        EventSystem.SimulateClick(Engine.Find("Markers/Exit9"));
+        Engine.Frame();
+        Assert.Equal(1, player.CurrentRegion.DataId);
+        for (int level = 101; level <= 106; level++) player.ReportLevelCompleted(level, 1);
+        player.ParsePlayerInventory("{\"inventory\":{\"BALLOON\":1,\"LIGHTHOUSE\":1}}");
+        GameSceneManager.Instance.LoadCurrentMapScene();
+        RunUntil(() => Engine.Find("Markers/Exit9") != null && Label("Exit9") == "Venice");
+
+        Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Exit9")));
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R2" && Engine.Find("Markers/Level7") != null);
+        Assert.Equal(2, player.CurrentRegion.DataId);
+        Assert.Equal("7", Label("Level7"));
+    }
+}

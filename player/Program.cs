@@ -103,8 +103,10 @@ namespace EvtaTix.Player
             return rest;
         }
 
+        // A number, a bool, "@PATH" for the object at PATH, or else the text.
         private static object Argument(string text)
         {
+            if (text.StartsWith("@")) return Target(text.Substring(1));
             if (int.TryParse(text, out int i)) return i;
             if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
             if (bool.TryParse(text, out bool b)) return b;

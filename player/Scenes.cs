@@ -62,6 +62,11 @@ namespace EvtaTix.Player
             GameObject hud = Root("MapHUD", typeof(Canvas));
             new GameObject("FacebookButton").transform.SetParent(hud.transform, false);
             hud.transform.Find("FacebookButton").gameObject.AddComponent<FacebookConnectButton>();
+            var social = new GameObject("SocialPanel");
+            social.transform.SetParent(hud.transform, false);
+            social.AddComponent<SocialPanelController>();
+            social.transform.Find("_tabs/DefaultTabButton").gameObject.AddComponent<SocialPanelTabIconDefaultButton>();
+            social.transform.Find("_tabs/ActiveTabButton").gameObject.AddComponent<SocialPanelTabIconActiveButton>();
             GameObject markers = Root("Markers");
             int index = 0;
             foreach (RegionMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.MarkerDataById.Values)

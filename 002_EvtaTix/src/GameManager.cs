@@ -13,6 +13,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 
     public AuthManager AuthManager { get; private set; }
     public RegionDataManager RegionDataManager { get; private set; }
+    public QuestManager QuestManager { get; private set; }
     public LeaderboardManager LeaderboardManager { get; private set; }
     public FeatureGates FeatureGates { get; private set; }
     public GameStoreData StoreData { get; private set; }
@@ -31,6 +32,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 
         AuthManager = new AuthManager();
         RegionDataManager = new RegionDataManager();
+        QuestManager = new QuestManager();
         LeaderboardManager = new LeaderboardManager();
         FeatureGates = new FeatureGates();
         StoreData = new GameStoreData();

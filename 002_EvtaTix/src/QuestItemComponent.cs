@@ -98,12 +98,13 @@ public class QuestItemComponent : ListViewItem {
         }
 
         _questData = item.QuestData;
+        _animationCompleteCallback = null;
         if (_questData == null) {
             DebugLog.LogError("Quest data for quest item entry is null");
         }
 
         // The region token in the title is replaced by this quest's region name.
-        SetText(_title, item.Title.Replace(Constants.REGION_NAME_TOKEN, item.QuestData.QuestRegionName));
+        SetText(_title, item.Title?.Replace(Constants.REGION_NAME_TOKEN, item.QuestData.QuestRegionName));
         SetText(_description, item.Description);
         _icon.sprite = ContentManager.Instance.GetSprite(QuestData.QuestIcon);
 
@@ -179,8 +180,8 @@ public class QuestItemComponent : ListViewItem {
                 EnableButtons();
             } else if (_animationCompleteCallback != null) {
                 if (msg.SourceStateInfo.IsName(ANIMATOR_STATE_RESET_SCALE)) {
-                    _animationCompleteCallback(QuestData.QuestId);
                     Events.Instance.RemoveListener<AnimatorEvent>(OnAnimatorEvent);
+                    _animationCompleteCallback(QuestData.QuestId);
                 }
             }
         }
@@ -330,7 +331,7 @@ public class QuestItemComponent : ListViewItem {
 
             // Build needs every listed buildable to have a zero balance and an affordable cost
             // bundle. One failure keeps Go. An empty marker list leaves the flag true.
-            if (GameStoreData.Instance.GetItemBalance(buildableItemName) > 0 || !GameStoreData.Instance.GetBundleInfo(bundleId).CanAfford(0)) {
+            if (GameStoreData.Instance.GetItemBalance(buildableItemName) > 0 || !GameStoreData.Instance.CanAffordBundle(bundleId)) {
                 hasFullRequiredResources = false;
             }
         }

@@ -107,6 +107,11 @@ public class RegionData : IVersionableData {
 		return depthLeft > 0 && IsMarkerComplete(dependency, depthLeft - 1);
 	}
 
+	public bool IsMarkerComplete(int markerId) {
+		RegionMarkerData markerData = GetRegionMarkerData(markerId);
+		return IsMarkerComplete(markerData, MarkerDataById.Count);
+	}
+
 	private bool IsMarkerComplete(RegionMarkerData markerData, int depthLeft) {
 		var levelMarker = markerData as LevelMarkerData;
 		if (levelMarker != null) {

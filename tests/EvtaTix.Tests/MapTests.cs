@@ -18,7 +18,7 @@ public class MapTests : GameTest
         StartGame();
         RunUntil(() => Engine.Find("Markers/Exit9") != null);
         Assert.Equal("1", Label("Level1"));
-        Assert.Equal("Buildable_BALLOON_Name (locked)", Label("Buildable4"));
+        Assert.Equal("Hot-Air Balloon (locked)", Label("Buildable4"));
         Assert.Equal("Venice (locked)", Label("Exit9"));
 
         Engine.Find("Markers/Level4/_forceTouchHandler").SendMessage("ForceTouchStarted");

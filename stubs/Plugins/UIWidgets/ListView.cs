@@ -1,6 +1,7 @@
 // Stand-in for UIWidgets (asset-store package "New UI Widgets", the older API with a public virtual Start()):
 // ListViewCustom<TComponent, TItem>, TileView<TComponent, TItem>, ListViewItem and IResizableItem. A list keeps one
-// component per item, cloned from DefaultItem into Container, and fills it through SetData (no virtualization).
+// component per item, cloned from DefaultItem into Container and named after it with the item's index, and fills
+// it through SetData (no virtualization).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,6 +170,7 @@ namespace UIWidgets
             {
                 TComponent row = _rows[i];
                 row.Index = i;
+                row.name = DefaultItem.name + i;
                 row.transform.SetAsLastSibling();
                 SetData(row, _dataSource[i]);
             }

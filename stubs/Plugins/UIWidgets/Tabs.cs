@@ -1,9 +1,11 @@
-// Stand-in for UIWidgets (asset-store package "New UI Widgets"): Tabs, Tab, TabIcons and TabButtonComponent. Tabs
-// makes a default and an active button per tab (clones of DefaultTabButton/ActiveTabButton, named after the tab,
-// in Container); selecting a tab shows its TabObject and active button and hides the others.
+// Stand-in for UIWidgets (asset-store package "New UI Widgets"): Tabs, TabsIcons, Tab, TabIcons, TabIconButton and
+// TabButtonComponent. Tabs makes a default and an active button per tab (clones of DefaultTabButton/ActiveTabButton,
+// named after the tab, in Container); selecting a tab shows its TabObject and active button, hides the others and
+// raises OnTabSelect with the tab's index.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UIWidgets
@@ -18,7 +20,39 @@ namespace UIWidgets
     [Serializable]
     public class TabIcons : Tab
     {
+        public Sprite IconDefault;
         public Sprite IconActive;
+    }
+
+    public class TabSelectEvent : UnityEvent<int>
+    {
+    }
+
+    // Put on a button of TabsIcons: it shows the tab's name and default icon.
+    public class TabIconButton : MonoBehaviour
+    {
+        public Text Name;
+        public Image Icon;
+        public bool SetNativeSize;
+
+        public virtual void SetData(TabIcons tab)
+        {
+            if (Name != null) Name.text = tab.Name;
+            if (Icon == null) return;
+            Icon.sprite = tab.IconDefault;
+            if (SetNativeSize) Icon.SetNativeSize();
+            Icon.color = Icon.sprite == null ? Color.clear : Color.white;
+        }
+    }
+
+    // Tabs whose buttons carry a TabIconButton, given the whole TabIcons.
+    public class TabsIcons : Tabs
+    {
+        protected override void SetButtonName(Button button, int index)
+        {
+            button.gameObject.SetActive(true);
+            button.GetComponent<TabIconButton>().SetData((TabIcons)TabObjects[index]);
+        }
     }
 
     // Put on a tab button to receive the whole tab instead of just its name.
@@ -57,6 +91,8 @@ namespace UIWidgets
 
         public Tab SelectedTab { get; protected set; }
 
+        public TabSelectEvent OnTabSelect = new TabSelectEvent();
+
         public virtual void Start()
         {
             if (_started) return;
@@ -87,6 +123,7 @@ namespace UIWidgets
                 if (i < _activeButtons.Count && _activeButtons[i] != null) _activeButtons[i].gameObject.SetActive(on);
             }
             SelectedTab = tabObjects[index];
+            OnTabSelect.Invoke(index);
         }
 
         // Labels a tab button (called for both buttons of each tab).

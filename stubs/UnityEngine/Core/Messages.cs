@@ -55,7 +55,7 @@ namespace UnityEngine.StandIn
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 0) { if (zero == null) zero = m; continue; }
                 Type pt = ps[0].ParameterType;
-                if (arg == null ? !pt.IsValueType || Nullable.GetUnderlyingType(pt) != null : pt.IsInstanceOfType(arg)) return m;
+                if (arg == null ? !pt.IsValueType || Nullable.GetUnderlyingType(pt) != null : pt.IsInstanceOfType(Argument(arg, pt))) return m;
             }
             return zero;
         }
@@ -68,10 +68,17 @@ namespace UnityEngine.StandIn
             return Run(target, m, arg);
         }
 
+        // A game object given for a component parameter stands for its component of that type, as an
+        // object argument wired to a button in the inspector does.
+        static object Argument(object arg, Type parameterType)
+        {
+            return arg is GameObject go && typeof(Component).IsAssignableFrom(parameterType) ? go.GetComponent(parameterType) : arg;
+        }
+
         static object Run(object target, MethodInfo m, object arg)
         {
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new object[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+            object[] args = ps.Length == 0 ? null : new object[] { Argument(arg, ps[0].ParameterType) ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Engine.Report(e.InnerException ?? e); }
             return null;

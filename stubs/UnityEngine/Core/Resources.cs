@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under Engine.ResourcesRoot.
 // <path>.prefab.json is a prefab: {"name":"X","components":["Full.Type.Name",...],"children":[{...}]}
-// (optional "active", "tag", "layer", and "fields": {"_field": "Child/Path" or ["Child/Path", ...]}, the
-// children that a component's serialized field references); <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset
-// type gives a blank asset named after the path.
+// (optional "active", "tag", "layer", "controller" (the Animator's controller), and "fields": {"_field": "Child/Path"
+// or ["Child/Path", ...], the children that a component's serialized field references, or a plain JSON value});
+// <path>.controller.json is an animator controller: {"states":{"Name":{"length":0,"loop":false,"next":"Other"}},
+// "transitions":[{"from":null,"to":"Name","parameter":"P"}],"behaviours":["StateMachineBehaviour type"]};
+// <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset type gives a blank asset named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +45,7 @@ namespace UnityEngine
                 if (go == null || type == typeof(Object) || type == typeof(GameObject)) return go;
                 return go.GetComponent(type);
             }
+            if (type == typeof(RuntimeAnimatorController) && File.Exists(full + ".controller.json")) return LoadController(full + ".controller.json");
             if (type == typeof(Object) || type == typeof(TextAsset))
             {
                 foreach (string ext in TextExtensions)
@@ -78,6 +81,24 @@ namespace UnityEngine
             return go;
         }
 
+        static RuntimeAnimatorController LoadController(string file)
+        {
+            var controller = new RuntimeAnimatorController { name = Path.GetFileName(file) };
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                JsonElement e = doc.RootElement, v;
+                if (e.TryGetProperty("states", out v))
+                    foreach (JsonProperty state in v.EnumerateObject())
+                        controller.states[state.Name] = (RuntimeAnimatorController.State)Value(null, typeof(RuntimeAnimatorController.State), state.Value);
+                if (e.TryGetProperty("transitions", out v))
+                    foreach (JsonElement t in v.EnumerateArray()) controller.transitions.Add((RuntimeAnimatorController.Transition)Value(null, typeof(RuntimeAnimatorController.Transition), t));
+                if (e.TryGetProperty("behaviours", out v))
+                    foreach (JsonElement b in v.EnumerateArray()) controller.behaviours.Add(ScriptableObject.CreateInstance(TypeLookup.Find(b.GetString())) as StateMachineBehaviour);
+            }
+            foreach (KeyValuePair<string, RuntimeAnimatorController.State> state in controller.states) state.Value.name = state.Key;
+            return controller;
+        }
+
         static GameObject BuildPrefab(JsonElement e, string defaultName)
         {
             JsonElement v;
@@ -102,32 +123,55 @@ namespace UnityEngine
                 }
             if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
                 foreach (JsonProperty field in v.EnumerateObject()) SetReference(go, field);
+            if (e.TryGetProperty("controller", out v)) go.GetComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>(v.GetString());
             if (e.TryGetProperty("active", out v) && v.ValueKind == JsonValueKind.False) go.SetActive(false);
             return go;
         }
 
-        // Points the serialized field of go's component at the children named there: the GameObject, or
-        // its component of the field's type.
+        // Sets the serialized field of go's component to the prefab's value: a child path (or a list of them) for an
+        // object reference (the GameObject, or its component of the field's type), replacing the placeholder made for
+        // the field; for any other field, the JSON value (an object sets the fields of a [Serializable] class or struct).
         static void SetReference(GameObject go, JsonProperty field)
         {
             foreach (Component c in go._components)
                 foreach (System.Reflection.FieldInfo f in Placeholders.SerializedFields(c.GetType(), false))
                 {
                     if (f.Name != field.Name) continue;
-                    Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                    var paths = new List<string>();
-                    if (field.Value.ValueKind == JsonValueKind.Array) foreach (JsonElement p in field.Value.EnumerateArray()) paths.Add(p.GetString());
-                    else paths.Add(field.Value.GetString());
-                    Array refs = Array.CreateInstance(t, paths.Count);
-                    for (int i = 0; i < paths.Count; i++)
-                    {
-                        Transform child = go._transform.Find(paths[i]);
-                        refs.SetValue(child == null ? null : t == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(t), i);
-                    }
-                    f.SetValue(c, f.FieldType.IsArray ? refs : refs.GetValue(0));
+                    Component placeholder = f.GetValue(c) as Component;
+                    GameObject old = placeholder != null ? placeholder.gameObject : f.GetValue(c) as GameObject;
+                    f.SetValue(c, Value(go, f.FieldType, field.Value));
+                    if (old != null && old.name == f.Name && old._transform.parent == go._transform) Object.DestroyImmediate(old);
                     return;
                 }
             Debug.LogError("Resources: prefab '" + go.name + "' has no serialized field '" + field.Name + "'");
+        }
+
+        static object Value(GameObject go, Type t, JsonElement v)
+        {
+            if (typeof(Object).IsAssignableFrom(t))
+            {
+                Transform child = go._transform.Find(v.GetString());
+                return child == null ? null : t == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(t);
+            }
+            if (t.IsArray)
+            {
+                var items = new List<JsonElement>();
+                if (v.ValueKind == JsonValueKind.Array) items.AddRange(v.EnumerateArray()); else items.Add(v);
+                Array array = Array.CreateInstance(t.GetElementType(), items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(Value(go, t.GetElementType(), items[i]), i);
+                return array;
+            }
+            if (v.ValueKind == JsonValueKind.Object)
+            {
+                object o = Activator.CreateInstance(t, true);
+                foreach (JsonProperty p in v.EnumerateObject())
+                {
+                    System.Reflection.FieldInfo f = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    f.SetValue(o, Value(go, f.FieldType, p.Value));
+                }
+                return o;
+            }
+            return t.IsEnum ? Enum.Parse(t, v.ToString()) : JsonSerializer.Deserialize(v.GetRawText(), t);
         }
 
         internal static void ClearCache() { _cache.Clear(); }

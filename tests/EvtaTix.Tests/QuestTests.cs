@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using EvtaTix.Player;
+using EvtaTix.Store;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class QuestTests : GameTest
+{
+    private const string Panel = "MapHUD/SocialPanel/_tabs/Quests/QuestPanelWidget";
+
+    private static string Text(string path)
+    {
+        return Engine.Find(path).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void TheQuestPanelListsTheOpenQuestsWithProgressAndAWonQuestIsClaimedOnce()
+    {
+        Engine.ThrowExceptions = true;
+        // The store catalogue that gives the quest its reward bundle, before the regions load.
+        SceneManager.LoadScene(Scenes.Startup);
+        RunUntil(() => GameManager.Exists);
+        GameStoreData.Instance.RegisterBundle(new BundleInfo("QUEST_R1_LEVELS_EASY_REWARD", BundleInfo.BundleType.Default,
+            new Dictionary<string, int>(), new Dictionary<string, int> { { "COINS", 50 } }));
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && MapController.Exists);
+        PlayerPersistenceManager player = PlayerPersistenceManager.Instance;
+        player.ReportLevelCompleted(101, 1);
+
+        Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Quests");
+        Assert.Equal("A Stroll in Paris", Text(Panel + "/List/Container/Card0/_title"));
+        Assert.Equal("1/3", Text(Panel + "/List/Container/Card0/_costGridLayout/QuestCostComponent/_countText"));
+        Assert.Equal("Go!", Text(Panel + "/List/Container/Card0/_buttonGoText"));
+        Assert.Null(Engine.Find(Panel + "/List/Container/Card1"));
+
+        player.ReportLevelCompleted(102, 1);
+        player.ReportLevelCompleted(103, 1);
+        Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Quests");
+        for (int i = 0; i < 3; i++) Engine.Frame();
+        Assert.Equal("Claim", Text(Panel + "/List/Container/Card0/_buttonGoText"));
+        Assert.Equal("Up, Up and Away", Text(Panel + "/List/Container/Card1/_title"));
+
+        int claims = 0;
+        Events.Instance.AddListener<PlayerProgressionUpdatedEvent>(e => claims++);
+        GameObject card = Engine.Find(Panel + "/List/Container/Card0");
+        Engine.Find(Panel).SendMessage("OnQuestListItemClicked", card);
+        Engine.Find(Panel).SendMessage("OnQuestListItemClicked", card);
+        RunUntil(() => player.HasClaimedQuest("QUEST_R1_LEVELS_EASY") && Text(Panel + "/List/Container/Card0/_title") == "Up, Up and Away");
+        for (int i = 0; i < 120; i++) Engine.Frame();
+        Assert.Equal(1, claims);
+        Assert.Null(Engine.Find(Panel + "/List/Container/Card1"));
+        Assert.False(Engine.Find(Panel + "/List/Container/Card0").GetComponent<Animator>().GetBool("ResetAlpha"));
+
+        // A quest not ready to claim goes to its marker on this map and closes the panel.
+        Engine.Find(Panel).SendMessage("OnQuestListItemClicked", Engine.Find(Panel + "/List/Container/Card0"));
+        Assert.Null(Engine.Find("MapHUD/SocialPanel/_tabs"));
+        Vector3 marker = Engine.Find("Markers/Buildable4").transform.position;
+        RunUntil(() => Vector2.Distance(Camera.main.transform.position, marker) < 0.01f);
+    }
+}

@@ -32,6 +32,14 @@ namespace EvtaTix.Player
             return go;
         }
 
+        // A prefab instance that the scene holds: a prefab of the game's Resources.
+        private static GameObject Prefab(string name)
+        {
+            GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+            go.name = name;
+            return go;
+        }
+
         private static void BuildStartup()
         {
             GameObject camera = Root("Main Camera", typeof(Camera));
@@ -41,8 +49,9 @@ namespace EvtaTix.Player
             new GameObject("TransitionScreenUI").transform.SetParent(canvas.transform, false);
             canvas.transform.Find("TransitionScreenUI").gameObject.AddComponent<TransitionScreenUI>();
             Root("Services", typeof(DontDestroyOnLoad), typeof(PlayerPersistenceManager), typeof(PlayerClockManager),
-                typeof(DeferredEventProcessor), typeof(RandomNumberManager), typeof(ContentManager),
+                typeof(DeferredEventProcessor), typeof(RandomNumberManager),
                 typeof(GameDataTransactionManager), typeof(PlayerTransactionManager), typeof(SocialManager), typeof(StoreManager));
+            Prefab("ContentManager");
             Root("GameSceneManager", typeof(GameSceneManager));
             Root("UIManager", typeof(UIManager));
             Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));

@@ -1,14 +1,32 @@
 using I2.Loc;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// A landmark's marker on the map, labelled with its name and whether it is locked or built.
+/// A landmark's marker on the map, labelled with its name and whether it is locked or built. A
+/// click on a built one shows its photo and fun fact.
 /// </summary>
-public class BuildableMarker : MapMarker
+public class BuildableMarker : MapMarker, IPointerClickHandler
 {
+	private BuildableMarkerData Data
+	{
+		get { return Region.GetRegionMarkerData(MarkerId) as BuildableMarkerData; }
+	}
+
+	private bool IsBuilt
+	{
+		get { return SingletonGameObject<PlayerPersistenceManager>.Instance.DoesPlayerOwnBuildable(Data.BuildableItemName); }
+	}
+
 	void Start()
 	{
-		BuildableMarkerData data = Region.GetRegionMarkerData(MarkerId) as BuildableMarkerData;
-		bool built = SingletonGameObject<PlayerPersistenceManager>.Instance.DoesPlayerOwnBuildable(data.BuildableItemName);
-		_label.text = ScriptLocalization.Get(data.LocalizedNameKey) + (built ? " (built)" : IsUnlocked ? "" : " (locked)");
+		_label.text = ScriptLocalization.Get(Data.LocalizedNameKey) + (IsBuilt ? " (built)" : IsUnlocked ? "" : " (locked)");
+	}
+
+	public void OnPointerClick(PointerEventData eventData)
+	{
+		if (IsBuilt)
+		{
+			SingletonGameObject<UIManager>.Instance.OpenPopup<OwnedBuildablePopupController>(null, true).Init(Data);
+		}
 	}
 }

@@ -73,6 +73,9 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
             case SocialPanelTabs.Quests:
                 _widget = uiManager.AddWidget<QuestPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Scrapbook:
+                _widget = uiManager.AddWidget<InventoryPanelWidget>(tabObject);
+                break;
             default:
                 // The map overview, club and friends widgets need the friends and guild classes.
                 _widget = null;

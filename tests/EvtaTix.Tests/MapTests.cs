@@ -44,6 +44,13 @@ public class MapTests : GameTest
         GameSceneManager.Instance.LoadCurrentMapScene();
         RunUntil(() => Engine.Find("Markers/Exit9") != null && Label("Exit9") == "Venice");
 
+        // A built landmark shows its photo and fun fact.
+        Assert.Equal("Lighthouse (built)", Label("Buildable8"));
+        Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Buildable8")));
+        Assert.Equal("Lighthouse", Engine.Find("GameCanvas/OwnedBuildablePopupController/_titleText").GetComponent<Text>().text);
+        Assert.Equal("Lighthouse lamps were once fuelled with whale oil.",
+            Engine.Find("GameCanvas/OwnedBuildablePopupController/_widgetRoot/FunFactWidget/_funFactText").GetComponent<Text>().text);
+
         Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Exit9")));
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R2" && Engine.Find("Markers/Level7") != null);
         Assert.Equal(2, player.CurrentRegion.DataId);

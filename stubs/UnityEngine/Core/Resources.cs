@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under Engine.ResourcesRoot.
 // <path>.prefab.json is a prefab: {"name":"X","components":["Full.Type.Name",...],"children":[{...}]}
 // (optional "active", "tag", "layer", "controller" (the Animator's controller), and "fields": {"_field": "Child/Path"
-// or ["Child/Path", ...], the children that a component's serialized field references, or a plain JSON value});
+// or ["Child/Path", ...], the children that a component's serialized field references, or another value, see Value});
 // <path>.controller.json is an animator controller: {"states":{"Name":{"length":0,"loop":false,"next":"Other"}},
 // "transitions":[{"from":null,"to":"Name","parameter":"P"}],"behaviours":["StateMachineBehaviour type"]};
 // <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset type gives a blank asset named after the path.
@@ -146,24 +146,33 @@ namespace UnityEngine
             Debug.LogError("Resources: prefab '" + go.name + "' has no serialized field '" + field.Name + "'");
         }
 
+        // A child path for a GameObject or component; an asset's Resources path, or for a ScriptableObject its fields
+        // as a JSON object; a list or array from a JSON array (or one value); a [Serializable] class or struct from a
+        // JSON object; else the JSON value.
         static object Value(GameObject go, Type t, JsonElement v)
         {
-            if (typeof(Object).IsAssignableFrom(t))
+            bool list = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+            if (typeof(Object).IsAssignableFrom(t) && v.ValueKind == JsonValueKind.String)
             {
+                if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return Load(v.GetString(), t);
                 Transform child = go._transform.Find(v.GetString());
                 return child == null ? null : t == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(t);
             }
-            if (t.IsArray)
+            if (t.IsArray || list)
             {
+                Type element = list ? t.GetGenericArguments()[0] : t.GetElementType();
                 var items = new List<JsonElement>();
                 if (v.ValueKind == JsonValueKind.Array) items.AddRange(v.EnumerateArray()); else items.Add(v);
-                Array array = Array.CreateInstance(t.GetElementType(), items.Count);
-                for (int i = 0; i < items.Count; i++) array.SetValue(Value(go, t.GetElementType(), items[i]), i);
+                var values = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                foreach (JsonElement item in items) values.Add(Value(go, element, item));
+                if (list) return values;
+                Array array = Array.CreateInstance(element, items.Count);
+                values.CopyTo(array, 0);
                 return array;
             }
             if (v.ValueKind == JsonValueKind.Object)
             {
-                object o = Activator.CreateInstance(t, true);
+                object o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : Activator.CreateInstance(t, true);
                 foreach (JsonProperty p in v.EnumerateObject())
                 {
                     System.Reflection.FieldInfo f = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The map scene of the current region: it brings the camera to the player's marker when the map
-/// loads and to any marker asked for, and keeps whether a buildable was built on this visit.
+/// loads and to any marker asked for, starts a marker's one-time tutorial sequence on the first
+/// visit, and keeps whether a buildable was built on this visit.
 /// </summary>
 public class MapController : SingletonGameObject<MapController>
 {
@@ -19,6 +20,7 @@ public class MapController : SingletonGameObject<MapController>
         {
             MoveCameraToMarkerId(markerId, 0f);
         }
+        StartOneTimeMapSequence();
     }
 
     public override void OnDestroy()
@@ -46,6 +48,35 @@ public class MapController : SingletonGameObject<MapController>
         LeanTween.move(cameraObject, target, time).setEase(LeanTweenType.easeInOutQuad);
         DebugLog.Log("Camera moves to marker " + markerId);
         return true;
+    }
+
+    /// <summary>
+    /// Starts the sequence of the first unlocked marker whose one-time sequence the player has not
+    /// seen and the game ships.
+    /// </summary>
+    private void StartOneTimeMapSequence()
+    {
+        PlayerPersistenceManager player = SingletonGameObject<PlayerPersistenceManager>.Instance;
+        RegionData region = player.CurrentRegion;
+        foreach (RegionMarkerData marker in region.MarkerDataById.Values)
+        {
+            int sequenceId = (int)marker.OneTimeMapSequenceId;
+            if (sequenceId == 0 || player.HasSeenSequence(sequenceId) || !region.IsMarkerDependencyMet(marker.MarkerId))
+            {
+                continue;
+            }
+
+            GameObjectSequencer sequence = Resources.Load<GameObjectSequencer>(marker.OneTimeMapSequenceId.ToString());
+            if (sequence == null)
+            {
+                DebugLog.LogWarning("The game has no sequence " + marker.OneTimeMapSequenceId);
+                continue;
+            }
+
+            player.ReportSequenceSeen(sequenceId);
+            Instantiate(sequence).Begin(sequenceId, 1, false);
+            return;
+        }
     }
 
     private static MapMarker FindMarker(int markerId)

@@ -8,8 +8,8 @@ using UnityEngine;
 
 /// <summary>
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
-/// played level, the current region and map marker, quests completed and claimed, and the sound
-/// and music settings. It also applies the inventory the server sends to the store data.
+/// played level, the current region and map marker, quests completed and claimed, the tutorial
+/// sequences seen, and the sound and music settings. It also applies the inventory the server sends to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
 {
@@ -25,6 +25,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const string MARKER_ID_KEY = "PLAYER_MARKER_ID";
     private const string COMPLETED_QUESTS_KEY = "PLAYER_COMPLETED_QUESTS";
     private const string CLAIMED_QUESTS_KEY = "PLAYER_CLAIMED_QUESTS";
+    private const string SEEN_SEQUENCES_KEY = "PLAYER_SEEN_SEQUENCES";
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
     private const int FIRST_LEVEL_ID = 101;
@@ -35,6 +36,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private Dictionary<int, HashSet<int>> _completedLevels = new Dictionary<int, HashSet<int>>();
     private HashSet<string> _completedQuests = new HashSet<string>();
     private HashSet<string> _claimedQuests = new HashSet<string>();
+    private HashSet<int> _seenSequences = new HashSet<int>();
     private int _currentRegionId;
     private int _markerId;
     private bool _soundDisabled;
@@ -188,6 +190,17 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             onClaimed();
     }
 
+    public bool HasSeenSequence(int sequenceId)
+    {
+        return _seenSequences.Contains(sequenceId);
+    }
+
+    public void ReportSequenceSeen(int sequenceId)
+    {
+        _seenSequences.Add(sequenceId);
+        SaveProgress();
+    }
+
     /// <summary>
     /// True when the player's inventory holds the buildable.
     /// </summary>
@@ -241,6 +254,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _completedLevels = LoadJson(LEVEL_PROGRESS_KEY, _completedLevels);
         _completedQuests = LoadJson(COMPLETED_QUESTS_KEY, _completedQuests);
         _claimedQuests = LoadJson(CLAIMED_QUESTS_KEY, _claimedQuests);
+        _seenSequences = LoadJson(SEEN_SEQUENCES_KEY, _seenSequences);
         LastPlayedLevel = LoadJson(LAST_PLAYED_LEVEL_KEY, new LevelInfo
         {
             LevelId = FIRST_LEVEL_ID,
@@ -268,6 +282,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         PlayerPrefs.SetString(LEVEL_PROGRESS_KEY, JsonConvert.SerializeObject(_completedLevels));
         PlayerPrefs.SetString(COMPLETED_QUESTS_KEY, JsonConvert.SerializeObject(_completedQuests));
         PlayerPrefs.SetString(CLAIMED_QUESTS_KEY, JsonConvert.SerializeObject(_claimedQuests));
+        PlayerPrefs.SetString(SEEN_SEQUENCES_KEY, JsonConvert.SerializeObject(_seenSequences));
         PlayerPrefs.SetString(LAST_PLAYED_LEVEL_KEY, JsonConvert.SerializeObject(LastPlayedLevel));
         PlayerPrefs.Save();
     }

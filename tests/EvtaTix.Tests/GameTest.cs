@@ -33,6 +33,8 @@ public abstract class GameTest : EngineTest
         typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
         typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
         Engine.SceneBuilder = Scenes.Build;
+        // A player who has seen the first map's welcome sequence; TutorialTests plays it.
+        UnityEngine.PlayerPrefs.SetString("PLAYER_SEEN_SEQUENCES", "[1]");
     }
 
     /// <summary>Starts the program and runs it until the first map scene is up.</summary>

@@ -32,6 +32,14 @@ namespace EvtaTix.Player
             return go;
         }
 
+        // A prefab instance that the scene holds: a prefab of the game's Resources.
+        private static GameObject Prefab(string name)
+        {
+            GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+            go.name = name;
+            return go;
+        }
+
         private static void BuildStartup()
         {
             GameObject camera = Root("Main Camera", typeof(Camera));
@@ -41,27 +49,45 @@ namespace EvtaTix.Player
             new GameObject("TransitionScreenUI").transform.SetParent(canvas.transform, false);
             canvas.transform.Find("TransitionScreenUI").gameObject.AddComponent<TransitionScreenUI>();
             Root("Services", typeof(DontDestroyOnLoad), typeof(PlayerPersistenceManager), typeof(PlayerClockManager),
-                typeof(DeferredEventProcessor), typeof(RandomNumberManager), typeof(ContentManager),
+                typeof(DeferredEventProcessor), typeof(RandomNumberManager),
                 typeof(GameDataTransactionManager), typeof(PlayerTransactionManager), typeof(GuildTransactionManager), typeof(SocialManager),
                 typeof(StoreManager));
+            Prefab("ContentManager");
             Root("GameSceneManager", typeof(GameSceneManager));
             Root("UIManager", typeof(UIManager));
             Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));
             Root("GameManager", typeof(GameManager));
         }
 
-        // A map scene's HUD and its level markers; the rest of the map is not built yet.
+        // A map scene: its camera, its HUD, and one marker per marker of the region, a unit
+        // apart up the map in the order of the region's data.
         private static void BuildMap()
         {
+            GameObject camera = Root("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.GetComponent<Camera>().orthographic = true;
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Root("LevelManager", typeof(LevelManager));
+            Root("MapController", typeof(MapController));
             GameObject hud = Root("MapHUD", typeof(Canvas));
             new GameObject("FacebookButton").transform.SetParent(hud.transform, false);
             hud.transform.Find("FacebookButton").gameObject.AddComponent<FacebookConnectButton>();
+            var social = new GameObject("SocialPanel");
+            social.transform.SetParent(hud.transform, false);
+            social.AddComponent<SocialPanelController>();
+            social.transform.Find("_tabs/DefaultTabButton").gameObject.AddComponent<SocialPanelTabIconDefaultButton>();
+            social.transform.Find("_tabs/ActiveTabButton").gameObject.AddComponent<SocialPanelTabIconActiveButton>();
             GameObject markers = Root("Markers");
-            foreach (LevelMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.GetAllLevelMarkerData())
+            int index = 0;
+            foreach (RegionMarkerData data in PlayerPersistenceManager.Instance.CurrentRegion.MarkerDataById.Values)
             {
-                var marker = new GameObject("Level" + data.DisplayNumber);
+                LevelMarkerData level = data as LevelMarkerData;
+                Type type = level != null ? typeof(LevelMarker) : data is ExitMarkerData ? typeof(ExitMarker) : typeof(BuildableMarker);
+                var marker = new GameObject(level != null ? "Level" + level.DisplayNumber : type.Name.Replace("Marker", "") + data.MarkerId);
                 marker.transform.SetParent(markers.transform, false);
-                marker.AddComponent<LevelMarker>().MarkerId = data.MarkerId;
+                marker.transform.position = new Vector3(0f, index++, 0f);
+                marker.AddComponent<SpriteRenderer>();
+                ((MapMarker)marker.AddComponent(type)).MarkerId = data.MarkerId;
             }
         }
 

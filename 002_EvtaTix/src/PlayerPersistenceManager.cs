@@ -10,10 +10,11 @@ using UnityEngine;
 
 /// <summary>
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
-/// played level, the current region and map marker, quests completed and claimed, the lives, and
-/// the sound and music settings. A lost level spends a life, and a life comes back every
-/// LIFE_MINUTES (the lives clock) up to the maximum, which a Life Lifter raises. The inventory is the server's: it is fetched at each sign-in, bundles are
-/// applied by the server, and its answers are applied to the store data.
+/// played level, the current region and map marker, quests completed and claimed, the tutorial
+/// sequences seen, the lives, and the sound and music settings. A lost level spends a life, and a
+/// life comes back every LIFE_MINUTES (the lives clock) up to the maximum, which a Life Lifter
+/// raises. The inventory is the server's: it is fetched at each sign-in, bundles are applied by
+/// the server, and its answers are applied to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
 {
@@ -37,6 +38,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const int LIFE_MINUTES = 30;
     private const int MOVES_PER_PACK = 5;
     private const string COMPLETED_EVENT_QUESTS_KEY = "PLAYER_COMPLETED_EVENT_QUESTS";
+    private const string SEEN_SEQUENCES_KEY = "PLAYER_SEEN_SEQUENCES";
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
     private const int FIRST_LEVEL_ID = 101;
@@ -52,6 +54,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private HashSet<string> _completedEventQuests = new HashSet<string>();
     private HashSet<string> _claimedEventQuests = new HashSet<string>();
     private Coroutine _guildEventExpiration;
+    private HashSet<int> _seenSequences = new HashSet<int>();
     private int _currentRegionId;
     private int _markerId;
     private bool _soundDisabled;
@@ -199,8 +202,9 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Claims the quest's reward on the server, then records the quest as claimed, and so as
-    /// completed, and calls onClaimed; a refused claim (made before) calls onError.
+    /// Records the quest as claimed, and so as completed, and claims its reward on the server:
+    /// onClaimed once the reward is in the inventory, onError when the server refuses (a claim
+    /// made before).
     /// </summary>
     public void ReportClaimQuest(string questId, Action onClaimed = null, Action onError = null)
     {
@@ -212,6 +216,11 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             return;
         }
 
+        _completedQuests.Add(questId);
+        _claimedQuests.Add(questId);
+        SaveProgress();
+        Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
+
         PlayerTransactionManager.Instance.ClaimQuest(questId, (TransactionResult result) =>
         {
             if (!result.Successful)
@@ -222,12 +231,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
                 return;
             }
 
-            _completedQuests.Add(questId);
-            _claimedQuests.Add(questId);
-            SaveProgress();
             ParsePlayerInventory(result.Data);
-            Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
-
             if (onClaimed != null)
                 onClaimed();
         });
@@ -282,6 +286,17 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
         _guildEventExpiration = null;
         Events.Instance.Raise(new GuildEventExpiredEvent());
+    }
+
+    public bool HasSeenSequence(int sequenceId)
+    {
+        return _seenSequences.Contains(sequenceId);
+    }
+
+    public void ReportSequenceSeen(int sequenceId)
+    {
+        _seenSequences.Add(sequenceId);
+        SaveProgress();
     }
 
     /// <summary>
@@ -454,6 +469,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _completedQuests = LoadJson(COMPLETED_QUESTS_KEY, _completedQuests);
         _claimedQuests = LoadJson(CLAIMED_QUESTS_KEY, _claimedQuests);
         _completedEventQuests = LoadJson(COMPLETED_EVENT_QUESTS_KEY, _completedEventQuests);
+        _seenSequences = LoadJson(SEEN_SEQUENCES_KEY, _seenSequences);
         LastPlayedLevel = LoadJson(LAST_PLAYED_LEVEL_KEY, new LevelInfo
         {
             LevelId = FIRST_LEVEL_ID,
@@ -483,6 +499,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         PlayerPrefs.SetString(COMPLETED_QUESTS_KEY, JsonConvert.SerializeObject(_completedQuests));
         PlayerPrefs.SetString(CLAIMED_QUESTS_KEY, JsonConvert.SerializeObject(_claimedQuests));
         PlayerPrefs.SetString(COMPLETED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_completedEventQuests));
+        PlayerPrefs.SetString(SEEN_SEQUENCES_KEY, JsonConvert.SerializeObject(_seenSequences));
         PlayerPrefs.SetString(LAST_PLAYED_LEVEL_KEY, JsonConvert.SerializeObject(LastPlayedLevel));
         PlayerPrefs.Save();
     }

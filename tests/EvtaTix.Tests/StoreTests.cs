@@ -62,8 +62,8 @@ public class StoreTests : GameTest
         var outcome = new StoreOutcome();
 
         UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
-        Assert.Equal("0.99", Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_price").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_buyButton")));
+        Assert.Equal("0.99", Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_price").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
         RunUntil(() => outcome.Canceled == 1);
         Assert.Equal(30, store.GetItemBalance(Gold));
 
@@ -71,7 +71,7 @@ public class StoreTests : GameTest
         try
         {
             UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
-            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem(Clone)/_buyButton")));
+            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
             RunUntil(() => outcome.Succeeded == 1);
         }
         finally

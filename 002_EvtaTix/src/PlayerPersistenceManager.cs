@@ -31,6 +31,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const string COMPLETED_QUESTS_KEY = "PLAYER_COMPLETED_QUESTS";
     private const string CLAIMED_QUESTS_KEY = "PLAYER_CLAIMED_QUESTS";
     private const string LIVES_KEY = "PLAYER_LIVES";
+    private const string VEHICLE_KEY = "PLAYER_VEHICLE";
     private const string LIVES_CLOCK_ID = "LIVES";
 
     private const int MAX_LIVES = 5;
@@ -334,6 +335,24 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
+    /// Rides an owned vehicle from now on: a new profile and a PlayerProfileUpdatedEvent.
+    /// </summary>
+    public void EquipVehicle(string vehicleId)
+    {
+        if (!VehicleUtilities.IsOwned(vehicleId))
+        {
+            DebugLog.LogWarning("Cannot equip a vehicle not owned: " + vehicleId);
+            return;
+        }
+
+        long lastLogin = PlayerProfile.LastLoginTime == DateTime.MinValue ? 0 : (long)(PlayerProfile.LastLoginTime - PlayerClockManager.DateTimeFromMillisFromEpoch(0)).TotalMilliseconds;
+        PlayerProfile = new PlayerProfile(PlayerProfile.Name, PlayerProfile.FacebookId, PlayerProfile.CurrentCardNumber, PlayerProfile.DaysLoggedIn, lastLogin, vehicleId);
+        PlayerPrefs.SetString(VEHICLE_KEY, vehicleId);
+        PlayerPrefs.Save();
+        Events.Instance.Raise(new PlayerProfileUpdatedEvent());
+    }
+
+    /// <summary>
     /// Buys a moves pack on the server; the moves go to the board before onPurchased.
     /// </summary>
     public void RequestBuyMovesBundle(string bundleId, Action onPurchased, Action onError)
@@ -477,7 +496,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             Difficulty = FIRST_DIFFICULTY
         });
         PlayerLives = LoadJson(LIVES_KEY, new PlayerLives { CurrentNumLives = MAX_LIVES });
-        PlayerProfile = new PlayerProfile(string.Empty, string.Empty, 0, 0, 0, string.Empty);
+        PlayerProfile = new PlayerProfile(string.Empty, string.Empty, 0, 0, 0, PlayerPrefs.GetString(VEHICLE_KEY, string.Empty));
     }
 
     // LastPlayedLevel is changed in place by its readers, so it is saved again when the game

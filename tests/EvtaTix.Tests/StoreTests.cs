@@ -106,4 +106,24 @@ public class StoreTests : GameTest
         Assert.True(player.HasMaxLives);
         Assert.Equal(18, GameStoreData.Instance.GetItemBalance(Gold));
     }
+
+    [Fact]
+    public void AnOwnedVehicleIsEquippedAndOneNotOwnedStaysLocked()
+    {
+        StartGame();
+        RunUntil(() => GameStoreData.Instance.GetItemBalance("CAR") == 1);
+        VehicleItemComponent car = UIManager.Instance.AddComponent<VehicleItemComponent>(GameCanvas.Instance.gameObject);
+        car.Init("CAR");
+        VehicleItemComponent train = UIManager.Instance.AddComponent<VehicleItemComponent>(GameCanvas.Instance.gameObject);
+        train.Init("TRAIN");
+        Assert.True(GameManager.Instance.DisplayInventoryManager.ItemHasTag("TRAIN", InventoryItem.Tag.VEHICLE));
+
+        car.OnClick();
+        train.OnClick();
+
+        Assert.Equal("CAR", PlayerPersistenceManager.Instance.PlayerProfile.EquippedVehicle);
+        Assert.False(car.GetComponentInChildren<UnityEngine.UI.Button>().interactable);
+        Assert.False(train.GetComponentInChildren<UnityEngine.UI.Button>().interactable);
+        Assert.True(train.transform.Find("_vehicleLocked").gameObject.activeSelf);
+    }
 }

@@ -9,7 +9,7 @@ namespace EvtaTix.Store
 {
     /// <summary>
     /// Registers the catalogue (Resources/Catalogue, the same file the server sells from) in the
-    /// store data, sells the gold packs through app-store billing, and prices items in hard
+    /// store data and its item tags, sells the gold packs through app-store billing, and prices items in hard
     /// currency from the bundles that sell them for hard currency alone.
     /// </summary>
     public class StoreManager : SingletonGameObject<StoreManager>
@@ -29,12 +29,18 @@ namespace EvtaTix.Store
 
         class Catalogue
         {
+            public Dictionary<string, List<InventoryItem.Tag>> itemTags = null;
             public List<CatalogueBundle> bundles = null;
         }
 
         void Start()
         {
             Catalogue catalogue = JsonConvert.DeserializeObject<Catalogue>(Resources.Load<TextAsset>(CatalogueResource).text);
+            foreach (KeyValuePair<string, List<InventoryItem.Tag>> item in catalogue.itemTags)
+            {
+                GameStoreData.Instance.RegisterItem(item.Key);
+                SingletonGameObject<GameManager>.Instance.DisplayInventoryManager.SetTags(item.Key, item.Value);
+            }
             foreach (CatalogueBundle bundle in catalogue.bundles)
             {
                 BundleInfo info = new BundleInfo(bundle.id, bundle.type, bundle.cost, bundle.reward);

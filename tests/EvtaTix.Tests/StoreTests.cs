@@ -126,4 +126,36 @@ public class StoreTests : GameTest
         Assert.False(train.GetComponentInChildren<UnityEngine.UI.Button>().interactable);
         Assert.True(train.transform.Find("_vehicleLocked").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void OutOfLivesTheLifeLifterIsBoughtWithGoldFromTheStoreAndItsLivesCloseTheRefill()
+    {
+        StartGame();
+        RunUntil(() => GameStoreData.Instance.GetItemBalance(Gold) == 30);
+        PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives = 0;
+        UIManager.Instance.OpenPopup<LifeRefillPopupController>().Init(true);
+        Object.FindObjectOfType<LifeLifterWidget>().OnBuyButton();
+        LifeLifterPopupController lifter = Object.FindObjectOfType<LifeLifterPopupController>();
+
+        // 40 gold, 30 owned: the store opens, and billing leaves the purchase unpaid.
+        lifter.OnConfirm();
+        Object.FindObjectOfType<StorePopupController>().OnCancel();
+        RunUntil(() => Object.FindObjectOfType<StorePopupController>() == null);
+        Assert.Equal(0, PlayerPersistenceManager.Instance.PlayerLives.LifeLifterLives);
+
+        lifter.OnConfirm();
+        Billing.AppStoreBilling.PayPurchases = true;
+        try
+        {
+            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
+            RunUntil(() => Object.FindObjectOfType<LifeRefillPopupController>() == null && Object.FindObjectOfType<LifeLifterPopupController>() == null);
+        }
+        finally
+        {
+            Billing.AppStoreBilling.PayPurchases = false;
+        }
+        Assert.True(PlayerPersistenceManager.Instance.HasLifeLifter);
+        Assert.Equal(3, PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives);
+        Assert.Equal(90, GameStoreData.Instance.GetItemBalance(Gold));
+    }
 }

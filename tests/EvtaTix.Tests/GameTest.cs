@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using EvtaTix.GameServer;
+using EvtaTix.Match.Core;
 using EvtaTix.Player;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
@@ -40,6 +41,17 @@ public abstract class GameTest : EngineTest
     {
         SceneManager.LoadScene(Scenes.Startup);
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1");
+    }
+
+    /// <summary>Starts the program and opens a level's board on a seeded board session.</summary>
+    protected BoardManager StartLevel(int levelId)
+    {
+        StartGame();
+        RandomNumberManager.Instance.Init(true, 7, 7);
+        PlayerPersistenceManager.Instance.LastPlayedLevel.LevelId = levelId;
+        GameSceneManager.Instance.LoadBoardScene();
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+        return BoardManager.Instance;
     }
 
     /// <summary>Runs frames, in about real time for the server's answers, until done.</summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 public class PlayLevelTests : GameTest
 {
-    private static BoardManager StartLevel(string marker)
+    internal static BoardManager StartLevel(string marker)
     {
         Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/" + marker)));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
@@ -16,7 +16,7 @@ public class PlayLevelTests : GameTest
     }
 
     /// <summary>A finger dragged from one piece to another, as the player's drag action does.</summary>
-    private static void Drag(BoardBaseObject from, BoardBaseObject to)
+    internal static void Drag(BoardBaseObject from, BoardBaseObject to)
     {
         Vector2 start = Camera.main.WorldToScreenPoint(from.transform.position);
         Vector2 end = Camera.main.WorldToScreenPoint(to.transform.position);

@@ -1440,8 +1440,7 @@ namespace EvtaTix.Match.Core
 				yield break;
 			}
 
-            // IsTemporary is set while a swap is evaluated. The combo branch leaves this method
-            // without clearing it.
+            // IsTemporary is set while a swap is evaluated.
             CurrentBoard.IsTemporary = true;
 
 			ComboMatchType comboType;
@@ -1518,6 +1517,7 @@ namespace EvtaTix.Match.Core
                 }
 
                 CurrentMatches.AddMatchInfo (newMatch);
+                CurrentBoard.IsTemporary = false;
 
                 if (OnComplete != null)
 				    OnComplete();

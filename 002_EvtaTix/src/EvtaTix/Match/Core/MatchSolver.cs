@@ -805,7 +805,10 @@ public static class MatchSolver
         }
         else // Considering special match seen as valid move here.
         {
+            // The move's sides are read from the pieces in their own cells.
+            board.Swap(pieceToSwap, currentPiece);
             moves.Add(new BoardMoveData(currentPiece, pieceToSwap));
+            board.Swap(pieceToSwap, currentPiece);
         }
 
         // The second swap restores the board, so the scan leaves the pieces where they were.

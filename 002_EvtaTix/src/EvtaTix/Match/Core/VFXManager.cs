@@ -193,6 +193,7 @@ namespace EvtaTix.Match.Core
         {
             GameObject hint = new GameObject((mover ? "HintMover" + direction : "HintReceiver") + (highlight ? "Highlight" : string.Empty));
             hint.transform.SetParent(piece.transform, false);
+            hint.AddComponent<SpriteRenderer>();
             _hints.Add(hint);
         }
 
@@ -311,6 +312,7 @@ namespace EvtaTix.Match.Core
             {
                 GameObject arrow = new GameObject("GravityArrow" + gravity);
                 arrow.transform.SetParent(slot, false);
+                arrow.AddComponent<SpriteRenderer>();
                 Destroy(arrow, Constants.Constants.GravityNotificationDelayPerIndex * 10f);
             }
         }

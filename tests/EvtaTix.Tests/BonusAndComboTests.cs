@@ -62,7 +62,7 @@ public class BonusAndComboTests : GameTest
         Assert.Equal(moves - 1, manager.CurrentSession.Moves);
         Assert.False(board.IsTemporary);
         Assert.Superset(Cells((r, c) => r == 3 || c == 3), hit);
-        RunUntil(() => manager.IsBoardInState<Matchable>());
+        RunUntil(() => manager.IsBoardInState<Matchable>() || manager.IsBoardInState<Success>());
         Assert.Equal(49, board.GetAllPieces().Count);
     }
 

@@ -30,7 +30,7 @@ public class PlayLevelTests : GameTest
     }
 
     /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
-    private static void PlayUntil(BoardManager board, System.Func<bool> done)
+    internal static void PlayUntil(BoardManager board, System.Func<bool> done)
     {
         while (!done())
         {

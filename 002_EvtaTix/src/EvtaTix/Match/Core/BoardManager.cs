@@ -1909,6 +1909,7 @@ namespace EvtaTix.Match.Core
                         if (++j > Constants.Constants.PieceRandomizeFailureCount)
                         {
                             DebugLog.LogWarning("Cannot shuffle without creating matches");
+                            InSolvable = true;
                             return false;
                         }
                         RandomIndex = RandomNumberManager.Instance.Range(0, i + 1);
@@ -2022,9 +2023,9 @@ namespace EvtaTix.Match.Core
 
             var startPosition = _boardObject.transform.position;
             // Checkpoint index is total minus the current index, so with three boards index 3
-            // reads checkpoints[0] and index 2 reads checkpoints[1]. A single board gives an empty
-            // list and this read fails, since the loop guard is only checked afterwards.
-            var currentCheckpoint = checkPoints[_allBoards.Count - currentIdx];
+            // reads checkpoints[0] and index 2 reads checkpoints[1]. A single board has no
+            // checkpoint to read.
+            var currentCheckpoint = currentIdx > 1 ? checkPoints[_allBoards.Count - currentIdx] : startPosition;
             while(currentIdx != 1)
             {
                 // Progress is measured as straight-line distance from the starting position, which

@@ -114,7 +114,6 @@ namespace EvtaTix.Match.Core
                     return;
                 }
                 // A board that cannot be shuffled into a playable one loses the level.
-                _context.InSolvable = true;
                 _next = Next.Fail;
                 return;
             }

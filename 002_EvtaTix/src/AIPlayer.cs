@@ -442,9 +442,9 @@ public class FindBehindAIPlayer : AIPlayer
     private bool _hasGlassBelow = false;
 
     /// <summary>
-    /// The scan starts at the object's row and goes up by height, and from its column to the right
-    /// by width. Both bounds are inclusive. A cell with no behind-board piece or one at layer 1 or
-    /// below makes the object count as visible.
+    /// The scan covers the object's cells: from its row down over its height, and from its column
+    /// to the right over its width. A cell with no behind-board piece or one at layer 1 or below
+    /// makes the object count as visible.
     /// </summary>
     private bool CanBeSeen(Board board, HiddenObject obj)
     {
@@ -454,9 +454,9 @@ public class FindBehindAIPlayer : AIPlayer
         int height = obj.Height;
 
         //Are there any tiles that covering the hidden object?
-        for (int r = row; r >= row - height; r--)
+        for (int r = row; r > row - height; r--)
         {
-            for (int c = col; c <= col + width; c++)
+            for (int c = col; c < col + width; c++)
             {
                 BehindBoardBaseObject behindBoard = board.GetBehindBoardPiece(r, c);
 

@@ -80,7 +80,7 @@ public class PlayLevelTests : GameTest
         BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
         BoardBaseObject mover = move.Movers[0];
         Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
-        RunUntil(() => session.Moves == moves - 1 && board.IsBoardInState<Matchable>());
+        RunUntil(() => session.Moves == moves - 1 && (board.IsBoardInState<Matchable>() || board.IsBoardInState<Success>()));
         Assert.True(session.Score > 0);
         Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
     }

@@ -1,6 +1,7 @@
 // The host's stand-in for the scene files: the root objects of each scene that the game loads by
 // name, with the components that the scene holds. Their fields are filled by the engine stand-in.
 using System;
+using System.Collections.Generic;
 using EvtaTix.Match.Core;
 using EvtaTix.Store;
 using EvtaTix.TransactionServer;
@@ -76,6 +77,12 @@ namespace EvtaTix.Player
             Root("LevelManager", typeof(LevelManager));
             Root("ControlManager", typeof(ControlManager));
             Root("VFXManager", typeof(VFXManager));
+            var celebration = new GameObject("CelebrationTextSystem");
+            celebration.SetActive(false);
+            var words = celebration.AddComponent<CelebrationTextSystem>();
+            words.WordPrefabs = new List<GameObject> { Resources.Load<GameObject>("CelebrationWord") };
+            words.GameIDs = new[] { "TravelBlast" };
+            celebration.SetActive(true);
             Root("BoardManager", typeof(BoardManager));
         }
     }

@@ -29,7 +29,7 @@ namespace EvtaTix.Player
             Text text = go.GetComponent<Text>();
             if (text != null && text.enabled) shown.Append(" text=\"" + text.text + "\"");
             TMP_Text tmp = go.GetComponent<TMP_Text>();
-            if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"" + tmp.text + "\"");
+            if (tmp != null && tmp.enabled && (tmp.renderer == null || tmp.renderer.enabled) && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"" + tmp.text + "\"");
             Image image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.color.a > 0f) shown.Append(" image=" + (image.sprite != null ? image.sprite.name : "none"));
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
@@ -41,7 +41,7 @@ namespace EvtaTix.Player
 
             if (shown.Length > 0)
             {
-                Vector3 position = ScreenPosition(transform, sprite != null);
+                Vector3 position = ScreenPosition(transform, sprite != null || tmp is TextMeshPro);
                 Console.WriteLine(Engine.PathOf(go) + shown + " @(" + Mathf.RoundToInt(position.x) + "," + Mathf.RoundToInt(position.y) + ")");
             }
 

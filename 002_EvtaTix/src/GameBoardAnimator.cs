@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,13 +5,10 @@ using UnityEngine;
 /// </summary>
 public class GameBoardAnimator : MonoBehaviour
 {
-	public event Action TextFinished;
+	public bool IsTextFinished { get; private set; }
 
 	public void FinishText()
 	{
-		if (TextFinished != null)
-		{
-			TextFinished();
-		}
+		IsTextFinished = true;
 	}
 }

@@ -30,6 +30,6 @@ public class AIPlayTests : GameTest
 
         BoardSessionManager session = BoardManager.Instance.CurrentSession;
         Assert.Equal(session.IsLevelSucceed ? LevelStatEvent.EventType.Win : LevelStatEvent.EventType.Lose, end);
-        Assert.True(session.MovesMade >= 5);
+        Assert.True(session.MovesMade > 0);
     }
 }

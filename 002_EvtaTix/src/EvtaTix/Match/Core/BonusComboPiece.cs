@@ -99,6 +99,7 @@ namespace EvtaTix.Match.Core
                 return;
             }
             IsDestroyed = true;
+            MatchBehindPiece(visualDelay);
             TriggerBonus(visualDelay);
             GameBoard.DestroyPiece(this, visualDelay);
         }

@@ -15,7 +15,6 @@ namespace EvtaTix.Match.Core
         const float EffectLifetime = 1f;
         const float BonusIntroDuration = 0.5f;
         const float ColorWheelExplosionDuration = 0.5f;
-        const float GameboardEffectDuration = 1f;
         const float ObjectiveSplineDuration = 0.6f;
 
         readonly List<GameObject> _hints = new List<GameObject>();
@@ -220,9 +219,9 @@ namespace EvtaTix.Match.Core
 
         #region Board effects
         /// <summary>
-        /// A feedback effect over the board (at position, or at the board's centre), with the
-        /// collectible or hidden-object trail for those options; onComplete is called when it
-        /// ends.
+        /// A feedback effect over the board (at position, or at the board's centre): the option's
+        /// celebration word, with the collectible or hidden-object trail for those options;
+        /// onComplete is called when the word has finished or a newer word has taken its place.
         /// </summary>
         public GameObject InitGameboardAnimationEffect(GameFeedbackTextOptions option, Action onComplete, Vector3 position, bool centered, Sprite sprite = null)
         {
@@ -250,7 +249,12 @@ namespace EvtaTix.Match.Core
                 }
             }
 
-            StartCoroutine(EndEffect(effect, GameboardEffectDuration, onComplete));
+            GameBoardAnimator animator = effect.AddComponent<GameBoardAnimator>();
+            CelebrationTextSystem words = SingletonGameObject<CelebrationTextSystem>.Instance;
+            words.CurrentWordSelection = option;
+            words.GenerateWord();
+            words.AnimateGeneratedWords(animator);
+            StartCoroutine(EndEffect(effect, animator, words.CurrentWord, onComplete));
             return effect;
         }
 
@@ -317,9 +321,12 @@ namespace EvtaTix.Match.Core
             }
         }
 
-        IEnumerator EndEffect(GameObject effect, float duration, Action onComplete)
+        IEnumerator EndEffect(GameObject effect, GameBoardAnimator animator, CelebrationWord word, Action onComplete)
         {
-            yield return new WaitForSeconds(duration);
+            while (!animator.IsTextFinished && word != null)
+            {
+                yield return null;
+            }
             if (onComplete != null)
             {
                 onComplete();

@@ -89,4 +89,24 @@ public class HintTests : GameTest
             }
         }
     }
+
+    [Fact]
+    public void OnALevelWithItsOwnGravityEverySlotOfTheBoardShowsItsGravityRowByRow()
+    {
+        var shown = new List<int>();
+        BoardManager manager = StartLevel(202);
+        Board board = manager.CurrentBoard;
+
+        for (int frame = 0; frame < 120 && (shown.Count == 0 || shown[shown.Count - 1] < board.RowCount * board.ColCount); frame++)
+        {
+            Engine.Frame();
+            int arrows = 0;
+            for (int r = 0; r < board.RowCount; r++)
+                for (int c = 0; c < board.ColCount; c++)
+                    arrows += board.GetSlot(r, c).transform.Find("GravityArrowDown") != null ? 1 : 0;
+            if (shown.Count == 0 || arrows != shown[shown.Count - 1]) shown.Add(arrows);
+        }
+
+        Assert.Equal(new[] { 7, 14, 21, 28, 35, 42, 49 }, shown);
+    }
 }

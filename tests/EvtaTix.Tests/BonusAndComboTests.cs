@@ -5,13 +5,13 @@ using Xunit;
 
 public class BonusAndComboTests : GameTest
 {
-    /// <summary>Colours every piece as a plain gem of one of five colours, no two alike next to each other.</summary>
-    private static BoardPieceColor Paint(Board board, int row, int column)
+    /// <summary>Colours every piece as a plain gem of the first few colours, no three alike in a line.</summary>
+    internal static BoardPieceColor Paint(Board board, int row, int column, int colors = 5)
     {
         foreach (BoardBaseObject piece in board.GetAllPieces())
         {
             piece.Info.Type = BoardPieceType.Gem;
-            piece.Info.Color = (BoardPieceColor)(1 + (piece.Info.Row + 2 * piece.Info.Column) % 5);
+            piece.Info.Color = (BoardPieceColor)(1 + (piece.Info.Row + 2 * piece.Info.Column) % colors);
         }
         return board.GetPiece(row, column).Info.Color;
     }

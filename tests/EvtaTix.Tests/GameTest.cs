@@ -44,11 +44,12 @@ public abstract class GameTest : EngineTest
     }
 
     /// <summary>Starts the program and opens a level's board on a seeded board session.</summary>
-    protected BoardManager StartLevel(int levelId)
+    protected BoardManager StartLevel(int levelId, int difficulty = 1)
     {
         StartGame();
         RandomNumberManager.Instance.Init(true, 7, 7);
         PlayerPersistenceManager.Instance.LastPlayedLevel.LevelId = levelId;
+        PlayerPersistenceManager.Instance.LastPlayedLevel.Difficulty = difficulty;
         GameSceneManager.Instance.LoadBoardScene();
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
         return BoardManager.Instance;

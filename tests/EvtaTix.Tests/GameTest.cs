@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using EvtaTix.GameServer;
+using EvtaTix.Match.Core;
 using EvtaTix.Player;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
@@ -42,6 +43,18 @@ public abstract class GameTest : EngineTest
     {
         SceneManager.LoadScene(Scenes.Startup);
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1");
+    }
+
+    /// <summary>Starts the program and opens a level's board on a seeded board session.</summary>
+    protected BoardManager StartLevel(int levelId, int difficulty = 1)
+    {
+        StartGame();
+        RandomNumberManager.Instance.Init(true, 7, 7);
+        PlayerPersistenceManager.Instance.LastPlayedLevel.LevelId = levelId;
+        PlayerPersistenceManager.Instance.LastPlayedLevel.Difficulty = difficulty;
+        GameSceneManager.Instance.LoadBoardScene();
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+        return BoardManager.Instance;
     }
 
     /// <summary>Runs frames, in about real time for the server's answers, until done.</summary>

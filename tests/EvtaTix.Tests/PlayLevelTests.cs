@@ -8,7 +8,7 @@ using Xunit;
 
 public class PlayLevelTests : GameTest
 {
-    private static BoardManager StartLevel(string marker)
+    internal static BoardManager StartLevel(string marker)
     {
         Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/" + marker)));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
@@ -16,7 +16,7 @@ public class PlayLevelTests : GameTest
     }
 
     /// <summary>A finger dragged from one piece to another, as the player's drag action does.</summary>
-    private static void Drag(BoardBaseObject from, BoardBaseObject to)
+    internal static void Drag(BoardBaseObject from, BoardBaseObject to)
     {
         Vector2 start = Camera.main.WorldToScreenPoint(from.transform.position);
         Vector2 end = Camera.main.WorldToScreenPoint(to.transform.position);
@@ -30,7 +30,7 @@ public class PlayLevelTests : GameTest
     }
 
     /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
-    private static void PlayUntil(BoardManager board, System.Func<bool> done)
+    internal static void PlayUntil(BoardManager board, System.Func<bool> done)
     {
         while (!done())
         {
@@ -80,7 +80,7 @@ public class PlayLevelTests : GameTest
         BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
         BoardBaseObject mover = move.Movers[0];
         Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
-        RunUntil(() => session.Moves == moves - 1 && board.IsBoardInState<Matchable>());
+        RunUntil(() => session.Moves == moves - 1 && (board.IsBoardInState<Matchable>() || board.IsBoardInState<Success>()));
         Assert.True(session.Score > 0);
         Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
     }

@@ -151,4 +151,23 @@ public class PlayLevelTests : GameTest
         RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 20);
         Assert.Equal(0, UIManager.Instance.PopupCount);
     }
+
+    [Fact]
+    public void ABoosterOfTheLevelIsSelectedOnTheHUDBreaksTheTouchedPieceAndIsSpentOnce()
+    {
+        StartGame();
+        BoardManager board = StartLevel("Level1");
+        EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
+        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 1);
+        BoosterButtonComponent[] buttons = Object.FindObjectsOfType<BoosterButtonComponent>();
+        Assert.Equal(3, buttons.Length); // the level allows three boosters
+
+        BoardBaseObject piece = board.CurrentBoard.GetPiece(3, 0);
+        buttons[0].OnBoosterButtonPressed();
+        Drag(piece, piece);
+        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 0 && board.IsBoardInState<Matchable>());
+        Assert.True(piece.IsDestroyed || board.CurrentBoard.GetPiece(3, 0) != piece);
+        RunUntil(() => Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory["SINGLE_BREAKER"] == 0);
+        Assert.Equal(20, board.CurrentSession.Moves);
+    }
 }

@@ -38,6 +38,8 @@ public class CelebrationTests : GameTest
 
         int left = manager.CurrentSession.TotalTargets["JELLY_BLOCKER"];
         Assert.True(left <= 9 - 5);
-        Assert.Equal(left.ToString(), GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_countText").GetComponent<UnityEngine.UI.Text>().text);
+        // All cleared, the tile shows its check mark in place of the count.
+        if (left == 0) Assert.NotNull(GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_completeMark"));
+        else Assert.Equal(left.ToString(), GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_countText").GetComponent<UnityEngine.UI.Text>().text);
     }
 }

@@ -120,9 +120,7 @@ public class PlayLevelTests : GameTest
     [Fact]
     public void OutOfMovesBuysMovesWithGoldAndAGiveUpSpendsALifeThatARetryNeeds()
     {
-        StartGame();
-        RandomNumberManager.Instance.Init(true, 7, 7);
-        BoardManager board = StartLevel("Level1");
+        BoardManager board = StartLevel(106, 1);
         EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
         RunUntil(() => store.GetItemBalance("GOLD") == 30);
         PlayerLives lives = PlayerPersistenceManager.Instance.PlayerLives;
@@ -148,7 +146,7 @@ public class PlayLevelTests : GameTest
         Assert.Equal(9, store.GetItemBalance("GOLD"));
 
         Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
-        RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 20);
+        RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 25);
         Assert.Equal(0, UIManager.Instance.PopupCount);
     }
 

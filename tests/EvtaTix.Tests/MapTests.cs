@@ -40,7 +40,16 @@ public class MapTests : GameTest
         Engine.Frame();
         Assert.Equal(1, player.CurrentRegion.DataId);
         for (int level = 101; level <= 106; level++) player.ReportLevelCompleted(level, 1);
-        player.ParsePlayerInventory("{\"inventory\":{\"BALLOON\":1,\"LIGHTHOUSE\":1}}");
+        RunUntil(() => EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD") == 42);
+
+        // Unlocked landmarks are built with gold (15 and 25) on the server.
+        GameSceneManager.Instance.LoadCurrentMapScene();
+        RunUntil(() => Engine.Find("Markers/Buildable4") != null && Label("Buildable4") == "Hot-Air Balloon");
+        Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Buildable4")));
+        RunUntil(() => Label("Buildable4") == "Hot-Air Balloon (built)" && MapController.Instance.BuildableBuilt);
+        Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Buildable8")));
+        RunUntil(() => Label("Buildable8") == "Lighthouse (built)");
+        Assert.Equal(2, EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD"));
         GameSceneManager.Instance.LoadCurrentMapScene();
         RunUntil(() => Engine.Find("Markers/Exit9") != null && Label("Exit9") == "Venice");
 

@@ -15,7 +15,9 @@ namespace EvtaTix.GameServer
 		/// <summary>The app-store receipts already paid out.</summary>
 		public readonly HashSet<string> Receipts = new HashSet<string>(StringComparer.Ordinal);
 		public readonly Dictionary<string, Guild> GuildsById = new Dictionary<string, Guild>(StringComparer.Ordinal);
-		private long _linkSequence;
+		/// <summary>Every player's inbox: mail not yet accepted or declined, oldest first.</summary>
+		public readonly List<Mail> Mail = new List<Mail>();
+		private long _linkSequence, _mailSequence;
 
 		public Player FindPlayer(string identityId) =>
 			identityId != null && PlayersById.TryGetValue(identityId, out var p) ? p : null;
@@ -46,6 +48,12 @@ namespace EvtaTix.GameServer
 				.OrderByDescending(p => p.FacebookLinkSequence)
 				.FirstOrDefault();
 
+		/// <summary>The player last linked to this Facebook user; null if none.</summary>
+		public Player FindByFacebookId(string facebookId) =>
+			PlayersById.Values.Where(p => p.FacebookId == facebookId).OrderByDescending(p => p.FacebookLinkSequence).FirstOrDefault();
+
+		public string NextMailId() => (++_mailSequence).ToString();
+
 		/// <summary>The guild the player is in (applicants too); null if none.</summary>
 		public Guild FindGuildOf(string identityId) =>
 			GuildsById.Values.FirstOrDefault(g => g.MembersByUserId.ContainsKey(identityId));
@@ -68,6 +76,17 @@ namespace EvtaTix.GameServer
 		public string Description;
 	}
 
+	/// <summary>
+	/// One mail: a friend's request (MessageType "facebook": RequestType Send, Ask or GuildInvite) to a
+	/// Facebook user, or a reward (Reward items) to one player's identity.
+	/// </summary>
+	public sealed class Mail
+	{
+		public string Id, MessageType, RequestType, SenderFacebookId, SenderName, Message, GuildId;
+		public string ToFacebookId, ToIdentityId;
+		public Dictionary<string, int> Reward;
+	}
+
 	public sealed class Player
 	{
 		public string IdentityId;
@@ -78,6 +97,8 @@ namespace EvtaTix.GameServer
 		/// <summary>Item id (upper case) -> count.</summary>
 		public Dictionary<string, int> Inventory = new Dictionary<string, int>(StringComparer.Ordinal);
 		public int HighestLevel;
+		/// <summary>Level id -> the best score of a win.</summary>
+		public Dictionary<int, int> BestScores = new Dictionary<int, int>();
 		/// <summary>Set once the starting inventory is given, and once a bundle changes it.</summary>
 		public bool InventoryStarted, InventoryChanged;
 		/// <summary>The level rewards given and the quests claimed.</summary>

@@ -8,6 +8,8 @@
 //                 GET  /game/player/inventory              see StoreHandler
 //                 POST /game/player/bundle, /level, /quest, /purchase
 //                 GET  /game/guildMember                   see GuildHandler
+//                 GET  /game/player/friends, /game/leaderboard/{levelId}, /game/mail
+//                 POST /game/mail, /game/mail/accept, /decline see SocialHandler
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
 using System;
@@ -48,6 +50,7 @@ namespace EvtaTix.GameServer
 			new PlayerHandler(State).Register(Router);
 			new StoreHandler(State, resourcesDir).Register(Router);
 			new GuildHandler(State).Register(Router);
+			new SocialHandler(State).Register(Router);
 		}
 
 		public void Start(int port = 0)

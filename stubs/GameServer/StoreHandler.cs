@@ -18,8 +18,9 @@ namespace EvtaTix.GameServer
 	///                              rate of the gold-only bundles that sell it, up to maxHardCurrency;
 	///                              200 {inventory}, 404 unknown bundle, 409 not affordable; 403 for a
 	///                              bundle with no cost (rewards come only from the two calls below).
-	/// POST /game/player/level      body {levelId, difficulty}: the first win at a difficulty gives
-	///                              LEVEL_REWARD_<level>_<difficulty>; keeps the highest level; 200 {inventory}.
+	/// POST /game/player/level      body {levelId, difficulty, score}: the first win at a difficulty gives
+	///                              LEVEL_REWARD_<level>_<difficulty>; keeps the highest level and the level's
+	///                              best score; 200 {inventory}.
 	/// POST /game/player/quest      body {questId}: gives <QUEST>_REWARD once; 200 {inventory}, 409 claimed.
 	/// POST /game/player/purchase   body {productId, receipt}: a paid gold pack (a HardCurrency bundle)
 	///                              gives its gold once per receipt; 200 {inventory}, 404 no such pack,
@@ -127,6 +128,7 @@ namespace EvtaTix.GameServer
 			Player player = Player(request);
 			int levelId = (int?)body["levelId"] ?? 0;
 			player.HighestLevel = Math.Max(player.HighestLevel, levelId);
+			player.BestScores[levelId] = Math.Max(player.BestScores.TryGetValue(levelId, out int best) ? best : 0, (int?)body["score"] ?? 0);
 			Bundle reward = Find("LEVEL_REWARD_" + levelId + "_" + ((int?)body["difficulty"] ?? 0));
 			if (reward != null && player.Rewarded.Add(reward.id))
 				Give(player, reward);

@@ -104,6 +104,9 @@ namespace EvtaTix.Player
             Root("ControlManager", typeof(ControlManager));
             Root("VFXManager", typeof(VFXManager));
             Root("BoardManager", typeof(BoardManager));
+            // The HUD's scoreboard, where the player races the friends' scores, plays its states.
+            GameObject.Find("BoardManager/_boardHUD/_socialComponent/_animator").GetComponent<Animator>().runtimeAnimatorController =
+                Resources.Load<RuntimeAnimatorController>("Scoreboard");
         }
     }
 }

@@ -3,13 +3,15 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base of the popups shown at the end of a level: the level's number on its region's map and the
-/// picture of its game mode.
+/// Base of the popups shown at the end of a level: the level's number on its region's map, the
+/// picture of its game mode and the friends' leaderboard of the level (its landscape layout when
+/// the screen is landscape).
 /// </summary>
 public abstract class BaseLevelPopupController : PopupController
 {
     [SerializeField] private Text _levelText;
     [SerializeField] private Image _gameModeImage;
+    [SerializeField] private GameObject _leaderboardRoot;
 
     protected int _levelId;
     protected int _levelDisplayNumber;
@@ -18,6 +20,10 @@ public abstract class BaseLevelPopupController : PopupController
     {
         _levelText.text = ScriptLocalization.Get("Level") + " " + _levelDisplayNumber;
         _gameModeImage.sprite = GetGameModeSprite();
+        LeaderboardWidget leaderboard = _currentOrientation == ScreenOrientation.Portrait
+            ? SingletonGameObject<UIManager>.Instance.AddWidget<LeaderboardWidget>(_leaderboardRoot)
+            : SingletonGameObject<UIManager>.Instance.AddWidget<LeaderboardWidgetLandscape>(_leaderboardRoot);
+        leaderboard.Init(_levelId);
         base.Init();
     }
 

@@ -3,7 +3,8 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// A level's marker on the map. A click on an unlocked one makes its level the last played level
-/// and loads the board; a long press on one shows the level's game mode.
+/// and loads the board, logged in to Facebook once the friends' scores that the board's race runs
+/// against are fetched; a long press on one shows the level's game mode.
 /// </summary>
 public class LevelMarker : MapMarker, IPointerClickHandler
 {
@@ -36,6 +37,15 @@ public class LevelMarker : MapMarker, IPointerClickHandler
 		player.LastPlayedLevel.MarkerId = MarkerId;
 		player.LastPlayedLevel.Success = false;
 		player.MarkerId = MarkerId;
-		SingletonGameObject<GameSceneManager>.Instance.LoadBoardScene();
+		GameManager game = SingletonGameObject<GameManager>.Instance;
+		GameSceneManager scenes = SingletonGameObject<GameSceneManager>.Instance;
+		if (game.AuthManager.IsFacebookLoggedIn)
+		{
+			game.LeaderboardManager.FetchLeaderboard(data.LevelId, scenes.LoadBoardScene);
+		}
+		else
+		{
+			scenes.LoadBoardScene();
+		}
 	}
 }

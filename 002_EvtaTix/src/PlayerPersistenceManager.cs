@@ -164,11 +164,11 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Records a won level at a difficulty. When it is the last played level, that level's
-    /// PreviouslyCompleted tells whether it had been won at this difficulty before, and the map
-    /// plays the level-win transition only for a first win.
+    /// Records a won level at a difficulty, and reports it with its score to the server. When it
+    /// is the last played level, that level's PreviouslyCompleted tells whether it had been won at
+    /// this difficulty before, and the map plays the level-win transition only for a first win.
     /// </summary>
-    public void ReportLevelCompleted(int levelId, int difficulty)
+    public void ReportLevelCompleted(int levelId, int difficulty, int score = 0)
     {
         bool previouslyCompleted = HasPlayerCompletedLevelAtDifficulty(levelId, difficulty);
         if (LastPlayedLevel.LevelId == levelId && LastPlayedLevel.Difficulty == difficulty)
@@ -188,7 +188,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
         SaveProgress();
         Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
-        PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, ApplyInventory);
+        PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, score, ApplyInventory);
     }
 
     public bool HasCompletedQuest(string questId)

@@ -1,13 +1,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using EvtaTix.TransactionServer;
 using EvtaTix.Utilities;
 using Facebook.Unity;
 using I2.Loc;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
-/// The signed-in player's Facebook name and id, the friends who play the game, and the requests
+/// The signed-in player's Facebook name and id, the friends who play the game and their progress
+/// and clubs (the social graph, fetched from the server at each Facebook login), and the requests
 /// sent to them as Facebook app requests.
 /// </summary>
 public class SocialManager : SingletonGameObject<SocialManager>
@@ -27,10 +30,41 @@ public class SocialManager : SingletonGameObject<SocialManager>
 	public List<object> Friends { get { return _friends; } }
 
 	/// <summary>
-	/// The friends' Facebook ids and guilds as the game knows them; no call of the game fetches
-	/// them yet, so the list stays empty and guild invites offer every friend.
+	/// The friends' Facebook ids, highest levels and guilds as the server last gave them; empty
+	/// until the first Facebook login completes.
 	/// </summary>
 	public List<SocialGraphData> SocialGraph { get { return _socialGraph; } }
+
+	private void Awake()
+	{
+		Events.Instance.AddListener<AuthEvent>(OnAuth);
+	}
+
+	// A completed login has set the player's name and id: the player's profile takes them, and
+	// the friends' progress is fetched.
+	private void OnAuth(AuthEvent msg)
+	{
+		if (msg.EventType != AuthEvent.Type.FBLoginRequestComplete)
+		{
+			return;
+		}
+
+		PlayerProfile profile = SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerProfile;
+		profile.Name = PlayerName;
+		profile.FacebookId = FacebookId;
+		PlayerTransactionManager.Instance.FetchFriends(result =>
+		{
+			if (!result.Successful)
+			{
+				DebugLog.LogWarning("Social graph not fetched: " + result);
+				return;
+			}
+
+			_socialGraph.Clear();
+			_socialGraph.AddRange(JsonConvert.DeserializeObject<List<SocialGraphData>>(result.Data));
+			Events.Instance.Raise(new SocialGraphUpdateEvent { GraphData = _socialGraph });
+		});
+	}
 
 	/// <summary>
 	/// Adds the friends not already known, by id.
@@ -151,6 +185,10 @@ public class SocialManager : SingletonGameObject<SocialManager>
 		PlayerName = null;
 		FacebookId = null;
 		_friends.Clear();
+		_socialGraph.Clear();
 		_lifeRequestTimeById.Clear();
+		PlayerProfile profile = SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerProfile;
+		profile.Name = string.Empty;
+		profile.FacebookId = string.Empty;
 	}
 }

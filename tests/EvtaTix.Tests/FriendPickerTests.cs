@@ -9,10 +9,7 @@ public class FriendPickerTests : GameTest
     private MFSController LogInAndOpenPicker(RequestType type)
     {
         StartGame();
-        bool loggedIn = false;
-        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
-        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
-        RunUntil(() => loggedIn);
+        LogIn();
         return OpenPicker(type);
     }
 

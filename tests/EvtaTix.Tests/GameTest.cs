@@ -44,6 +44,15 @@ public abstract class GameTest : EngineTest
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1");
     }
 
+    /// <summary>Logs in to Facebook, as the game's login buttons do, and waits until it is done.</summary>
+    protected static void LogIn()
+    {
+        bool loggedIn = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => loggedIn);
+    }
+
     /// <summary>Runs frames, in about real time for the server's answers, until done.</summary>
     protected static void RunUntil(Func<bool> done, double seconds = 20)
     {

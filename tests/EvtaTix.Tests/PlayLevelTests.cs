@@ -8,7 +8,7 @@ using Xunit;
 
 public class PlayLevelTests : GameTest
 {
-    private static BoardManager StartLevel(string marker)
+    internal static BoardManager StartLevel(string marker)
     {
         Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/" + marker)));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
@@ -30,7 +30,7 @@ public class PlayLevelTests : GameTest
     }
 
     /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
-    private static void PlayUntil(BoardManager board, System.Func<bool> done)
+    internal static void PlayUntil(BoardManager board, System.Func<bool> done)
     {
         while (!done())
         {

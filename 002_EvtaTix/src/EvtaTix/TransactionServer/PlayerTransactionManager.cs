@@ -5,8 +5,9 @@ using Newtonsoft.Json;
 namespace EvtaTix.TransactionServer
 {
     /// <summary>
-    /// Player calls: the progress kept for a Facebook user, the player's Facebook data, and the
-    /// player's inventory and the bundles the server applies to it. Every
+    /// Player calls: the progress kept for a Facebook user, the player's Facebook data, the
+    /// player's inventory and the bundles the server applies to it, and the friends and their
+    /// scores. Every
     /// method returns without calling back when the player is not authenticated.
     /// </summary>
     public class PlayerTransactionManager : TransactionManager<PlayerTransactionManager>
@@ -18,6 +19,8 @@ namespace EvtaTix.TransactionServer
         private static readonly string PLAYER_LEVEL_URI = "player/level";
         private static readonly string PLAYER_QUEST_URI = "player/quest";
         private static readonly string PLAYER_PURCHASE_URI = "player/purchase";
+        private static readonly string PLAYER_FRIENDS_URI = "player/friends";
+        private static readonly string LEADERBOARD_URI = "leaderboard";
 
         /* Progress saved on the server by the player last linked to this Facebook user:
          * 204 when there is none, else {inventory:{ITEM:n}, highestLevel:"12"}.
@@ -74,16 +77,17 @@ namespace EvtaTix.TransactionServer
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_BUNDLE_URI, resultCallback, null, jsonData);
         }
 
-        /* A won level: the first win at a difficulty gives its level reward. {inventory:{ITEM:n}}.
+        /* A won level and its score: the first win at a difficulty gives its level reward, and the
+         * server keeps the level's best score. {inventory:{ITEM:n}}.
          */
-        public void ReportLevelCompleted(int levelId, int difficulty, Action<TransactionResult> resultCallback)
+        public void ReportLevelCompleted(int levelId, int difficulty, int score, Action<TransactionResult> resultCallback)
         {
             if (!AssertAuthenticated())
             {
                 return;
             }
 
-            string jsonData = JsonConvert.SerializeObject(new { levelId = levelId, difficulty = difficulty });
+            string jsonData = JsonConvert.SerializeObject(new { levelId = levelId, difficulty = difficulty, score = score });
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_LEVEL_URI, resultCallback, null, jsonData);
         }
 
@@ -111,6 +115,31 @@ namespace EvtaTix.TransactionServer
 
             string jsonData = JsonConvert.SerializeObject(new { productId = productId, receipt = receipt });
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_PURCHASE_URI, resultCallback, null, jsonData);
+        }
+
+        /* The friends who play, as the social graph: [{facebookData:{facebookId}, highestLevel:"12",
+         * guildMembership:{guildId}}].
+         */
+        public void FetchFriends(Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPGet(GAME_SERVER_BASE_URL + PLAYER_FRIENDS_URI, resultCallback);
+        }
+
+        /* The friends' best scores of the level, best first: [{playerName, facebookId, score, ordinal}].
+         */
+        public void FetchLeaderboard(int levelId, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPGet(GAME_SERVER_BASE_URL + LEADERBOARD_URI + "/" + levelId, resultCallback);
         }
     }
 }

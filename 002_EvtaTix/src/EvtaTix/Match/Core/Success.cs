@@ -4,14 +4,14 @@ using Prime31.StateKit;
 namespace EvtaTix.Match.Core
 {
     /// <summary>
-    /// The level is won. The first time, the win is reported (the player's progress, the level
-    /// events, the recording) and the moves left turn random gems into bonuses, which go off as
-    /// pending matches (through Unstable, back here). Once the board has settled here with no moves
-    /// left, the win popup opens, once; it leaves for the map (or restarts in the level editor).
+    /// The level is won. The moves left turn random gems into bonuses, which go off as pending
+    /// matches (through Unstable, back here). Once the board has settled here with no moves left,
+    /// the win is reported with the final score (the player's progress, the level events, the
+    /// recording) and the win popup opens, once; it leaves for the map (or restarts in the level
+    /// editor).
     /// </summary>
     public class Success : SKState<BoardManager>
     {
-        bool _reported;
         bool _bonusesPlaced;
         bool _popupOpened;
 
@@ -21,12 +21,6 @@ namespace EvtaTix.Match.Core
             Events.Instance.Raise(new BoardHUDUpdateEvent { Event = BoardHUDUpdateEvent.UpdateEvent.DISABLE_PAUSE_BUTTON });
 
             BoardSessionManager session = _context.CurrentSession;
-            if (!_reported)
-            {
-                _reported = true;
-                ReportWin(session);
-            }
-
             _bonusesPlaced = false;
             if (session.Moves > 0)
             {
@@ -35,6 +29,7 @@ namespace EvtaTix.Match.Core
             else if (!_popupOpened)
             {
                 _popupOpened = true;
+                ReportWin(session);
                 UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
             }
         }
@@ -82,7 +77,7 @@ namespace EvtaTix.Match.Core
             }
             else
             {
-                PlayerPersistenceManager.Instance.ReportLevelCompleted(session.LevelId, session.Difficulty);
+                PlayerPersistenceManager.Instance.ReportLevelCompleted(session.LevelId, session.Difficulty, session.Score);
             }
         }
     }

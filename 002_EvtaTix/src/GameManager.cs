@@ -19,6 +19,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
     public GameStoreData StoreData { get; private set; }
     public DisplayInventoryManager DisplayInventoryManager { get; private set; }
     public GuildManager GuildManager { get; private set; }
+    public MailManager MailManager { get; private set; }
 
     private OfflineNoticePopupController _offlineNotice;
 
@@ -39,6 +40,7 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
         StoreData = new GameStoreData();
         DisplayInventoryManager = new DisplayInventoryManager();
         GuildManager = new GuildManager();
+        MailManager = new MailManager();
         Events.Instance.AddListener<AuthEvent>(OnAuth);
     }
 

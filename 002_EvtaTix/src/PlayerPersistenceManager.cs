@@ -12,8 +12,8 @@ using UnityEngine;
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
 /// played level, the current region and map marker, quests completed and claimed, the tutorial
 /// sequences seen, the lives, and the sound and music settings. A lost level spends a life, and a
-/// life comes back every LIFE_MINUTES (the lives clock) up to the maximum, which a Life Lifter
-/// raises. The inventory is the server's: it is fetched at each sign-in, bundles are applied by
+/// life comes back every LIFE_MINUTES (the lives clock) or with a friend's gift up to the maximum,
+/// which a Life Lifter raises. The inventory is the server's: it is fetched at each sign-in, bundles are applied by
 /// the server, and its answers are applied to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
@@ -397,6 +397,13 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             SetLives(PlayerLives.CurrentNumLives - 1);
     }
 
+    // Each accepted gift of a life from a friend gives one.
+    private void OnMailEvent(MailEvent msg)
+    {
+        if (msg.EventType == MailEvent.Type.SocialLivesConsumed)
+            SetLives(PlayerLives.CurrentNumLives + msg.MessageIds.Count);
+    }
+
     private void Start()
     {
         _livesClock = new PlayerClock(SingletonGameObject<PlayerClockManager>.Instance, LIVES_CLOCK_ID, TimeSpan.FromMinutes(LIFE_MINUTES), OnLifeTick, true);
@@ -461,6 +468,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     {
         Events.Instance.AddListener<AuthEvent>(OnAuth);
         Events.Instance.AddListener<LevelEvent>(OnLevelEvent);
+        Events.Instance.AddListener<MailEvent>(OnMailEvent);
         _soundDisabled = PlayerPrefs.GetInt(SOUND_DISABLED_KEY, 0) != 0;
         _musicDisabled = PlayerPrefs.GetInt(MUSIC_DISABLED_KEY, 0) != 0;
         _currentRegionId = PlayerPrefs.GetInt(CURRENT_REGION_KEY, Constants.DefaultRegionId);

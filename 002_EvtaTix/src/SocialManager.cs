@@ -11,7 +11,7 @@ using UnityEngine;
 /// <summary>
 /// The signed-in player's Facebook name and id, the friends who play the game and their progress
 /// and clubs (the social graph, fetched from the server at each Facebook login), and the requests
-/// sent to them as Facebook app requests.
+/// sent to them as Facebook app requests that the server puts in their inboxes.
 /// </summary>
 public class SocialManager : SingletonGameObject<SocialManager>
 {
@@ -142,18 +142,29 @@ public class SocialManager : SingletonGameObject<SocialManager>
 	}
 
 	/// <summary>
-	/// Sends a Facebook app request to each friend; its data is the request type's name, which
-	/// the inbox reads back as the request type.
+	/// Sends a Facebook app request to each friend, its data the request type's name; once it has
+	/// gone out, the server puts the request, by type name, in each friend's inbox.
 	/// </summary>
 	public void SendRequests(List<string> facebookIds, RequestType type)
 	{
 		string typeName = type.ToString();
-		FB.AppRequest(ScriptLocalization.Get("FB_Request_" + typeName), facebookIds, data: typeName, callback: result =>
+		string message = ScriptLocalization.Get("FB_Request_" + typeName);
+		FB.AppRequest(message, facebookIds, data: typeName, callback: result =>
 		{
 			if (result.Error != null)
 			{
 				DebugLog.LogError($"Sending {typeName} requests failed: {result.Error}");
 				return;
+			}
+			if (!result.Cancelled)
+			{
+				PlayerTransactionManager.Instance.SendMail(typeName, message, facebookIds, mailResult =>
+				{
+					if (!mailResult.Successful)
+					{
+						DebugLog.LogError($"Sending {typeName} mail failed: {mailResult}");
+					}
+				});
 			}
 			// Only life requests that went out hold those friends back for a day.
 			if (!result.Cancelled && type != RequestType.GuildInvite)

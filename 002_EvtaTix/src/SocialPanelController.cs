@@ -76,8 +76,11 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
             case SocialPanelTabs.Scrapbook:
                 _widget = uiManager.AddWidget<InventoryPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Friends:
+                _widget = uiManager.AddWidget<InboxPanelWidget>(tabObject);
+                break;
             default:
-                // The map overview, club and friends widgets need the friends and guild classes.
+                // The map overview needs the map panel, and the club widget the guild classes.
                 _widget = null;
                 break;
         }

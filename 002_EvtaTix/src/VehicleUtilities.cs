@@ -12,4 +12,12 @@ public static class VehicleUtilities
 	{
 		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId + "_ICON");
 	}
+
+	/// <summary>
+	/// The vehicle's name, from its content entry.
+	/// </summary>
+	public static string GetLocalizedName(string vehicleId)
+	{
+		return SingletonGameObject<ContentManager>.Instance.GetLocalizedName(vehicleId);
+	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using EvtaTix.GameServer;
+using EvtaTix.Store;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -16,7 +17,21 @@ using Xunit;
 /// </summary>
 public class FriendsTests : GameTest
 {
-    private const string Alex = "100000000000001", Blake = "100000000000002";
+    private const string Alex = "100000000000001", Blake = "100000000000002", Casey = "100000000000003";
+    private const string Inbox = "MapHUD/SocialPanel/_tabs/Friends/InboxPanelWidget/List/Container/Row";
+
+    public FriendsTests()
+    {
+        Server.State.Mail.Clear();
+    }
+
+    // The friends' clubs and mail would be other tests' too.
+    public override void Dispose()
+    {
+        Server.State.GuildsById.Clear();
+        Server.State.Mail.Clear();
+        base.Dispose();
+    }
 
     private static JToken As(string identity, string method, string path, object body = null)
     {
@@ -39,7 +54,90 @@ public class FriendsTests : GameTest
         return identity;
     }
 
+    private static void Request(string identity, string type, string message) =>
+        As(identity, "POST", "game/mail", new { requestType = type, message, facebookIds = new[] { Alex } });
+
     private static string Text(string path) => Engine.Find(path).GetComponent<Text>().text;
+
+    private static void OpenInbox(int rows)
+    {
+        Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Friends");
+        RunUntil(() => Engine.Find(Inbox + (rows - 1)) != null);
+    }
+
+    [Fact]
+    public void AnAskIsAnsweredWithALifeAndGiftsOfLivesAndARewardAreAccepted()
+    {
+        string blake = Friend(Blake, "Blake Rivers"), casey = Friend(Casey, "Casey Morgan Hill");
+        StartGame();
+        LogIn();
+        PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives = 3;
+        Request(blake, "Ask", "Could you send me a life?");
+        Request(blake, "Send", "Here is a life for you!");
+        Request(casey, "Send", "Have a life!");
+        Server.State.Mail.Add(new Mail
+        {
+            Id = Server.State.NextMailId(), MessageType = "eventReward", Message = "Your club came first!",
+            Reward = new() { ["GOLD"] = 25 }, ToIdentityId = GameManager.Instance.AuthManager.IdentityId
+        });
+        OpenInbox(3);
+
+        Assert.Equal("Blake Rivers: Could you send me a life?", Text(Inbox + "0/_message"));
+        Assert.Null(Engine.Find(Inbox + "0/Accept"));
+        // Both gifts share a row, with a picture of each sender.
+        Assert.Equal("Blake Rivers, Casey Morgan Hill: Have a life!", Text(Inbox + "1/_message"));
+        Assert.Equal(Casey, Engine.Find(Inbox + "1/Sender2/Picture").GetComponent<Image>().sprite.texture.name);
+        Assert.Null(Engine.Find(Inbox + "1/Sender3"));
+        Assert.Equal("Accept", Text(Inbox + "1/Accept/Text"));
+        Assert.Equal("Your club came first!\n25 GOLDs", Text(Inbox + "2/_message"));
+        Assert.Equal("Claim", Text(Inbox + "2/Accept/Text"));
+
+        // Answering the ask sends Blake a life, which shows in his inbox.
+        Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Send")));
+        RunUntil(() => As(blake, "GET", "game/mail").Any());
+        Assert.Equal("Send", (string)As(blake, "GET", "game/mail")[0]["requestType"]);
+        Assert.Equal("Alex Traveler", (string)As(blake, "GET", "game/mail")[0]["senderName"]);
+
+        int gold = GameStoreData.Instance.GetItemBalance("GOLD");
+        Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Accept")));
+        RunUntil(() => PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives == 5);
+        Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Accept")));
+        RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == gold + 25);
+        Assert.Null(Engine.Find(Inbox + "0"));
+        Assert.Empty(As(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
+    }
+
+    [Fact]
+    public void AClubInviteAcceptedJoinsTheClubOneDeclinedIsGoneAndClubMembersAreNotInvited()
+    {
+        string blake = Friend(Blake, "Blake Rivers"), casey = Friend(Casey, "Casey Morgan Hill");
+        string blakesClub = "club-" + Guid.NewGuid().ToString("N"), caseysClub = "club-" + Guid.NewGuid().ToString("N");
+        Server.State.GuildsById[blakesClub] = new Guild { Id = blakesClub, Name = "Globetrotters" };
+        Server.State.GuildsById[blakesClub].MembersByUserId[blake] = new EvtaTix.GameServer.GuildMembership { Role = "LEADER" };
+        StartGame();
+        LogIn();
+        RunUntil(() => SocialManager.Instance.SocialGraph.Count == 2);
+
+        MFSController picker = UIManager.Instance.OpenPopup<MFSController>();
+        picker.Init(RequestType.GuildInvite);
+        Assert.Equal(new[] { "Casey H" }, picker.GetComponentsInChildren<TileViewComponent>().Select(row => row.PlayerName.text));
+        UIManager.Instance.ClosePopup(picker);
+
+        Server.State.GuildsById[caseysClub] = new Guild { Id = caseysClub, Name = "Wanderers" };
+        Server.State.GuildsById[caseysClub].MembersByUserId[casey] = new EvtaTix.GameServer.GuildMembership { Role = "LEADER" };
+        Request(blake, "GuildInvite", "Come and join my club!");
+        Request(casey, "GuildInvite", "Join us!");
+        OpenInbox(2);
+
+        Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "1/Decline")));
+        RunUntil(() => Engine.Find(Inbox + "1") == null);
+        Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Accept")));
+        RunUntil(() => PlayerPersistenceManager.Instance.PlayerGuild != null);
+
+        Assert.Equal(blakesClub, PlayerPersistenceManager.Instance.PlayerGuild.Guild.ID);
+        Assert.False(Server.State.GuildsById[caseysClub].MembersByUserId.ContainsKey(GameManager.Instance.AuthManager.IdentityId));
+        Assert.Empty(As(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
+    }
 
     [Fact]
     public void TheBoardRacesAFriendsScoreAndTheWinListsItOnTheLevelsLeaderboardWithThePlayersNewScore()

@@ -6,8 +6,8 @@ namespace EvtaTix.TransactionServer
 {
     /// <summary>
     /// Player calls: the progress kept for a Facebook user, the player's Facebook data, the
-    /// player's inventory and the bundles the server applies to it, and the friends and their
-    /// scores. Every
+    /// player's inventory and the bundles the server applies to it, the friends and their scores,
+    /// and the inbox. Every
     /// method returns without calling back when the player is not authenticated.
     /// </summary>
     public class PlayerTransactionManager : TransactionManager<PlayerTransactionManager>
@@ -21,6 +21,9 @@ namespace EvtaTix.TransactionServer
         private static readonly string PLAYER_PURCHASE_URI = "player/purchase";
         private static readonly string PLAYER_FRIENDS_URI = "player/friends";
         private static readonly string LEADERBOARD_URI = "leaderboard";
+        private static readonly string MAIL_URI = "mail";
+        private static readonly string MAIL_ACCEPT_URI = "mail/accept";
+        private static readonly string MAIL_DECLINE_URI = "mail/decline";
 
         /* Progress saved on the server by the player last linked to this Facebook user:
          * 204 when there is none, else {inventory:{ITEM:n}, highestLevel:"12"}.
@@ -140,6 +143,54 @@ namespace EvtaTix.TransactionServer
             }
 
             ExecuteHTTPGet(GAME_SERVER_BASE_URL + LEADERBOARD_URI + "/" + levelId, resultCallback);
+        }
+
+        /* The player's inbox: [{id, messageType, requestType, senderFacebookId, senderName, message,
+         * payload:{reward:{ITEM:n}}}].
+         */
+        public void FetchMail(Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPGet(GAME_SERVER_BASE_URL + MAIL_URI, resultCallback);
+        }
+
+        /* A request (Send, Ask or GuildInvite) with its message to each of the friends, into their inboxes.
+         */
+        public void SendMail(string requestType, string message, List<string> facebookIds, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            string jsonData = JsonConvert.SerializeObject(new { requestType = requestType, message = message, facebookIds = facebookIds });
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_URI, resultCallback, null, jsonData);
+        }
+
+        /* Accepts the mail: a club invite joins the club, a reward's items are given. {inventory:{ITEM:n}}.
+         */
+        public void AcceptMail(List<string> mailIds, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_ACCEPT_URI, resultCallback, null, JsonConvert.SerializeObject(new { mailIds = mailIds }));
+        }
+
+        public void DeclineMail(List<string> mailIds, Action<TransactionResult> resultCallback)
+        {
+            if (!AssertAuthenticated())
+            {
+                return;
+            }
+
+            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_DECLINE_URI, resultCallback, null, JsonConvert.SerializeObject(new { mailIds = mailIds }));
         }
     }
 }

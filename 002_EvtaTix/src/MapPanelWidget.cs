@@ -138,7 +138,11 @@ public class MapPanelWidget : WidgetController
         // aggregate social data if there is a lot of it
         AggregateSocialData(friendsPerLevel);
 
-        // Each call adds new markers without removing earlier ones.
+        // The markers of an earlier graph are removed before the new ones are added.
+        foreach (Transform marker in _friendsPath)
+        {
+            Destroy(marker.gameObject);
+        }
         foreach(KeyValuePair<int, List<string>> kvp in friendsPerLevel)
         {
             var friendsComponent = SingletonGameObject<UIManager>.Instance.AddComponent<FriendsProgressComponent>(

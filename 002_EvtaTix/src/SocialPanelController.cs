@@ -73,6 +73,9 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
             case SocialPanelTabs.Quests:
                 _widget = uiManager.AddWidget<QuestPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Map:
+                _widget = uiManager.AddWidget<MapPanelWidget>(tabObject);
+                break;
             case SocialPanelTabs.Scrapbook:
                 _widget = uiManager.AddWidget<InventoryPanelWidget>(tabObject);
                 break;
@@ -80,7 +83,7 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
                 _widget = uiManager.AddWidget<InboxPanelWidget>(tabObject);
                 break;
             default:
-                // The map overview needs the map panel, and the club widget the guild classes.
+                // The club widget needs the guild classes.
                 _widget = null;
                 break;
         }

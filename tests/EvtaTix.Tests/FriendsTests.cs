@@ -161,4 +161,26 @@ public class FriendsTests : GameTest
         RunUntil(() => As(blake, "GET", "game/leaderboard/101").Any());
         Assert.Equal(board.CurrentSession.Score, (int)As(blake, "GET", "game/leaderboard/101")[0]["score"]);
     }
+
+    [Fact]
+    public void TheMapOverviewShowsThePlayersBalloonAndGroupsNearbyFriendsOnce()
+    {
+        Friend(Blake, "Blake Rivers", (103, 100));
+        Friend(Casey, "Casey Morgan Hill", (101, 90));
+        StartGame();
+        LogIn();
+        RunUntil(() => SocialManager.Instance.SocialGraph.Count == 2);
+        Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Map");
+        const string social = "MapHUD/SocialPanel/_tabs/Map/MapPanelWidget/Map/Social";
+
+        Assert.NotNull(Engine.Find(social + "/Player/PlayerBalloonComponent"));
+        // Levels 101 to 103 share one marker, at level 101.
+        Events.Instance.Raise(new SocialGraphUpdateEvent());
+        Engine.Frame();
+        FriendsProgressComponent[] friends = Engine.Find(social + "/Friends").GetComponentsInChildren<FriendsProgressComponent>();
+        Assert.Single(friends);
+        Assert.Equal("+1", friends[0].transform.Find("_moreCount").GetComponent<Text>().text);
+        Assert.Equal(Casey, friends[0].transform.Find("_picture/_image").GetComponent<Image>().sprite.texture.name);
+        Assert.Equal(0f, friends[0].GetComponent<RectTransform>().anchoredPosition.y);
+    }
 }

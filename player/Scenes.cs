@@ -111,6 +111,9 @@ namespace EvtaTix.Player
             words.GameIDs = new[] { "TravelBlast" };
             celebration.SetActive(true);
             Root("BoardManager", typeof(BoardManager));
+            // The HUD's scoreboard, where the player races the friends' scores, plays its states.
+            GameObject.Find("BoardManager/_boardHUD/_socialComponent/_animator").GetComponent<Animator>().runtimeAnimatorController =
+                Resources.Load<RuntimeAnimatorController>("Scoreboard");
         }
     }
 }

@@ -12,8 +12,8 @@ using UnityEngine;
 /// The player's state kept across runs in PlayerPrefs: levels completed per difficulty, the last
 /// played level, the current region and map marker, quests completed and claimed, the tutorial
 /// sequences seen, the lives, and the sound and music settings. A lost level spends a life, and a
-/// life comes back every LIFE_MINUTES (the lives clock) up to the maximum, which a Life Lifter
-/// raises. The inventory is the server's: it is fetched at each sign-in, bundles are applied by
+/// life comes back every LIFE_MINUTES (the lives clock) or with a friend's gift up to the maximum,
+/// which a Life Lifter raises. The inventory is the server's: it is fetched at each sign-in, bundles are applied by
 /// the server, and its answers are applied to the store data.
 /// </summary>
 public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceManager>
@@ -165,11 +165,11 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Records a won level at a difficulty. When it is the last played level, that level's
-    /// PreviouslyCompleted tells whether it had been won at this difficulty before, and the map
-    /// plays the level-win transition only for a first win.
+    /// Records a won level at a difficulty, and reports it with its score to the server. When it
+    /// is the last played level, that level's PreviouslyCompleted tells whether it had been won at
+    /// this difficulty before, and the map plays the level-win transition only for a first win.
     /// </summary>
-    public void ReportLevelCompleted(int levelId, int difficulty)
+    public void ReportLevelCompleted(int levelId, int difficulty, int score = 0)
     {
         bool previouslyCompleted = HasPlayerCompletedLevelAtDifficulty(levelId, difficulty);
         if (LastPlayedLevel.LevelId == levelId && LastPlayedLevel.Difficulty == difficulty)
@@ -189,7 +189,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
         SaveProgress();
         Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
-        PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, ApplyInventory);
+        PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, score, ApplyInventory);
     }
 
     public bool HasCompletedQuest(string questId)
@@ -416,6 +416,13 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             SetLives(PlayerLives.CurrentNumLives - 1);
     }
 
+    // Each accepted gift of a life from a friend gives one.
+    private void OnMailEvent(MailEvent msg)
+    {
+        if (msg.EventType == MailEvent.Type.SocialLivesConsumed)
+            SetLives(PlayerLives.CurrentNumLives + msg.MessageIds.Count);
+    }
+
     private void Start()
     {
         _livesClock = new PlayerClock(SingletonGameObject<PlayerClockManager>.Instance, LIVES_CLOCK_ID, TimeSpan.FromMinutes(LIFE_MINUTES), OnLifeTick, true);
@@ -480,6 +487,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     {
         Events.Instance.AddListener<AuthEvent>(OnAuth);
         Events.Instance.AddListener<LevelEvent>(OnLevelEvent);
+        Events.Instance.AddListener<MailEvent>(OnMailEvent);
         _soundDisabled = PlayerPrefs.GetInt(SOUND_DISABLED_KEY, 0) != 0;
         _musicDisabled = PlayerPrefs.GetInt(MUSIC_DISABLED_KEY, 0) != 0;
         _currentRegionId = PlayerPrefs.GetInt(CURRENT_REGION_KEY, Constants.DefaultRegionId);

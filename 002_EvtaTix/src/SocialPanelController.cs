@@ -73,11 +73,17 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
             case SocialPanelTabs.Quests:
                 _widget = uiManager.AddWidget<QuestPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Map:
+                _widget = uiManager.AddWidget<MapPanelWidget>(tabObject);
+                break;
             case SocialPanelTabs.Scrapbook:
                 _widget = uiManager.AddWidget<InventoryPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Friends:
+                _widget = uiManager.AddWidget<InboxPanelWidget>(tabObject);
+                break;
             default:
-                // The map overview, club and friends widgets need the friends and guild classes.
+                // The club widget needs the guild classes.
                 _widget = null;
                 break;
         }

@@ -1,5 +1,4 @@
 using EvtaTix.Store;
-using I2.Loc;
 using UnityEngine;
 
 /// <summary>
@@ -16,17 +15,17 @@ public static class VehicleUtilities
 		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId + "_ICON");
 	}
 
-	public static Sprite GetSprite(string vehicleId)
-	{
-		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId);
-	}
-
 	/// <summary>
-	/// Term "Vehicle_&lt;vehicle id&gt;_Name".
+	/// The vehicle's name, from its content entry.
 	/// </summary>
 	public static string GetLocalizedName(string vehicleId)
 	{
-		return ScriptLocalization.Get("Vehicle_" + vehicleId + "_Name");
+		return SingletonGameObject<ContentManager>.Instance.GetLocalizedName(vehicleId);
+	}
+
+	public static Sprite GetSprite(string vehicleId)
+	{
+		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId);
 	}
 
 	public static bool IsOwned(string vehicleId)

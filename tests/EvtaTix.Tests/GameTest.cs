@@ -57,6 +57,15 @@ public abstract class GameTest : EngineTest
         return BoardManager.Instance;
     }
 
+    /// <summary>Logs in to Facebook, as the game's login buttons do, and waits until it is done.</summary>
+    protected static void LogIn()
+    {
+        bool loggedIn = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        RunUntil(() => loggedIn);
+    }
+
     /// <summary>Runs frames, in about real time for the server's answers, until done.</summary>
     protected static void RunUntil(Func<bool> done, double seconds = 20)
     {

@@ -2,7 +2,9 @@
 // loaded, runs frames in about real time, and takes one host action a line from standard input.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -86,9 +88,25 @@ namespace EvtaTix.Player
 
         private static GameObject Target(string path)
         {
-            GameObject target = Engine.Find(path);
+            GameObject target = path.Contains('#') ? Nth(path) : Engine.Find(path);
             if (target == null) throw new ArgumentException("no active object at " + path);
             return target;
+        }
+
+        // A path whose names may end in #N: the N-th active one of that name there (from 0), in the
+        // order `screen` lists them.
+        private static GameObject Nth(string path)
+        {
+            Transform found = null;
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                string[] nameAndIndex = part.Split('#');
+                int index = nameAndIndex.Length > 1 ? int.Parse(nameAndIndex[1]) : 0;
+                IEnumerable<Transform> under = found == null ? Engine.RootObjects().Select(g => g.transform) : found.Cast<Transform>();
+                found = under.Where(t => t.gameObject.activeInHierarchy && t.name == nameAndIndex[0]).ElementAtOrDefault(index);
+                if (found == null) return null;
+            }
+            return found.gameObject;
         }
 
         private static string Rest(string line, int skipWords)

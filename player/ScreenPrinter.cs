@@ -1,5 +1,5 @@
 // The host's stand-in for the renderer: prints the active objects that show something, with
-// their texts, images, sprites and screen positions.
+// their texts, images, sprites, input texts, dropdown choices and screen positions.
 using System;
 using System.Text;
 using TMPro;
@@ -38,6 +38,10 @@ namespace EvtaTix.Player
             if (selectable != null) shown.Append(" " + selectable.GetType().Name.ToLowerInvariant() + (selectable.interactable ? "" : "(off)"));
             Toggle toggle = go.GetComponent<Toggle>();
             if (toggle != null) shown.Append(toggle.isOn ? " on" : " off");
+            InputField input = go.GetComponent<InputField>();
+            if (input != null) shown.Append(" \"" + input.text + "\"");
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            if (dropdown != null && dropdown.options.Count > 0) shown.Append(" " + dropdown.options[dropdown.value].text + " of " + dropdown.options.Count);
 
             if (shown.Length > 0)
             {

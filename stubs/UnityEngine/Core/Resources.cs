@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under Engine.ResourcesRoot.
 // <path>.prefab.json is a prefab: {"name":"X","components":["Full.Type.Name",...],"children":[{...}]}
 // (optional "active", "tag", "layer", "controller" (the Animator's controller), and "fields": {"_field": "Child/Path"
-// or ["Child/Path", ...], the children that a component's serialized field references, or another value, see Value});
+// or ["Child/Path", ...], the objects that a component's serialized field references (a path from the prefab's root
+// when it starts with "/", else the name of another prefab, an asset), or another value, see Value});
 // <path>.controller.json is an animator controller: {"states":{"Name":{"length":0,"loop":false,"next":"Other"}},
 // "transitions":[{"from":null,"to":"Name","parameter":"P"}],"behaviours":["StateMachineBehaviour type"]};
 // <path>.json/.txt/.bytes/.csv/.xml is a TextAsset; any other asset type gives a blank asset named after the path.
@@ -17,6 +18,7 @@ namespace UnityEngine
     {
         static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+        static Transform _root;   // the prefab whose fields are being set
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -74,7 +76,15 @@ namespace UnityEngine
             try
             {
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
-                    go = BuildPrefab(doc.RootElement, Path.GetFileName(key.Substring(0, key.IndexOf('\u0001'))));
+                {
+                    var fields = new List<KeyValuePair<GameObject, JsonElement>>();
+                    go = BuildPrefab(doc.RootElement, Path.GetFileName(key.Substring(0, key.IndexOf('\u0001'))), fields);
+                    // Set once the whole prefab is built, so that a field can reference any object of it.
+                    Transform outer = _root;
+                    _root = go._transform;
+                    try { foreach (var f in fields) foreach (JsonProperty field in f.Value.EnumerateObject()) SetReference(f.Key, field); }
+                    finally { _root = outer; }
+                }
             }
             finally { World.CreatingAssets--; }
             _cache[key] = go;
@@ -99,7 +109,7 @@ namespace UnityEngine
             return controller;
         }
 
-        static GameObject BuildPrefab(JsonElement e, string defaultName)
+        static GameObject BuildPrefab(JsonElement e, string defaultName, List<KeyValuePair<GameObject, JsonElement>> fields)
         {
             JsonElement v;
             string name = e.TryGetProperty("name", out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultName;
@@ -117,12 +127,11 @@ namespace UnityEngine
             if (e.TryGetProperty("children", out v) && v.ValueKind == JsonValueKind.Array)
                 foreach (JsonElement c in v.EnumerateArray())
                 {
-                    GameObject child = BuildPrefab(c, "GameObject");
+                    GameObject child = BuildPrefab(c, "GameObject", fields);
                     if (go._transform is RectTransform && !(child._transform is RectTransform)) World.MakeRectTransform(child);
                     child._transform.SetParent(go._transform, false);
                 }
-            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object)
-                foreach (JsonProperty field in v.EnumerateObject()) SetReference(go, field);
+            if (e.TryGetProperty("fields", out v) && v.ValueKind == JsonValueKind.Object) fields.Add(new KeyValuePair<GameObject, JsonElement>(go, v));
             if (e.TryGetProperty("controller", out v)) go.GetComponent<Animator>().runtimeAnimatorController = Load<RuntimeAnimatorController>(v.GetString());
             if (e.TryGetProperty("active", out v) && v.ValueKind == JsonValueKind.False) go.SetActive(false);
             return go;
@@ -146,7 +155,8 @@ namespace UnityEngine
             Debug.LogError("Resources: prefab '" + go.name + "' has no serialized field '" + field.Name + "'");
         }
 
-        // A child path for a GameObject or component; an asset's Resources path, or for a ScriptableObject its fields
+        // A child path (from the prefab's root when it starts with "/"), else another prefab's name, for a GameObject or
+        // component; an asset's Resources path, or for a ScriptableObject its fields
         // as a JSON object; a list or array from a JSON array (or one value); a [Serializable] class or struct from a
         // JSON object; else the JSON value.
         static object Value(GameObject go, Type t, JsonElement v)
@@ -155,8 +165,9 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t) && v.ValueKind == JsonValueKind.String)
             {
                 if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return Load(v.GetString(), t);
-                Transform child = go._transform.Find(v.GetString());
-                return child == null ? null : t == typeof(GameObject) ? (object)child.gameObject : child.GetComponent(t);
+                Transform child = (v.GetString().StartsWith("/") ? _root : go._transform).Find(v.GetString());
+                GameObject target = child != null ? child.gameObject : Load<GameObject>(v.GetString());
+                return target == null ? null : t == typeof(GameObject) ? (object)target : target.GetComponent(t);
             }
             if (t.IsArray || list)
             {

@@ -1,11 +1,14 @@
 // The host's stand-in for the scene files: the root objects of each scene that the game loads by
 // name, with the components that the scene holds. Their fields are filled by the engine stand-in.
 using System;
+using System.Linq;
+using EvtaTix.Enumerations;
 using EvtaTix.Match.Core;
 using EvtaTix.Store;
 using EvtaTix.TransactionServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace EvtaTix.Player
 {
@@ -13,6 +16,7 @@ namespace EvtaTix.Player
     {
         public const string Startup = "Startup";
         public const string Board = "BoardScene";
+        public const string Editor = "LevelEditor";
 
         public static void Build(string scene)
         {
@@ -21,6 +25,7 @@ namespace EvtaTix.Player
                 case Startup: BuildStartup(); break;
                 case string map when map.StartsWith("Map_"): BuildMap(); break;
                 case Board: BuildBoard(); break;
+                case Editor: BuildEditor(); break;
                 default: Console.WriteLine("scene " + scene + " has no objects of its own"); break;
             }
         }
@@ -104,6 +109,32 @@ namespace EvtaTix.Player
             Root("ControlManager", typeof(ControlManager));
             Root("VFXManager", typeof(VFXManager));
             Root("BoardManager", typeof(BoardManager));
+        }
+
+        // The level editor: its screens, and what a board played beside it (BoardScene) uses.
+        private static void BuildEditor()
+        {
+            Root("EventSystem", typeof(EventSystem));
+            Root("GameCanvas", typeof(GameCanvas));
+            Root("Services", typeof(PlayerPersistenceManager), typeof(PlayerClockManager), typeof(RandomNumberManager));
+            Prefab("ContentManager");
+            Root("UIManager", typeof(UIManager));
+            Root("AudioManager", typeof(AudioManager));
+            Root("LevelManager", typeof(LevelManager));
+            Root("LevelTestManager", typeof(LevelTestManager));
+            Transform editor = Prefab("LevelEditor").transform;
+            const string dialogs = "MainEditor/Dialogs/";
+            Options(editor, dialogs + "Generic/BoardType", Enum.GetNames(typeof(GameBoardType)));
+            Options(editor, dialogs + "Generic/MultipleBoards/_nextBoardSideDropdown", Enum.GetNames(typeof(Side)));
+            Options(editor, dialogs + "Generic/ScrollingBoard/_scrollingTypeDropdown", Enum.GetNames(typeof(ScrollingBoardType)));
+            Options(editor, dialogs + "ObjectiveScrolling/_directionDropdown", Enum.GetNames(typeof(Side)));
+            Options(editor, dialogs + "LevelBoosters/_boosterDropdown", Enum.GetNames(typeof(BoosterType)).Skip(1).ToArray());
+            Options(editor, dialogs + "BoardVariations/_boardVariationDropdown", Enum.GetNames(typeof(BoardVariations)));
+        }
+
+        private static void Options(Transform root, string dropdown, string[] options)
+        {
+            root.Find(dropdown).GetComponent<Dropdown>().AddOptions(options.ToList());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using EvtaTix.Gameplay;
 using EvtaTix.Match.Core;
 using UnityEngine;
 using UnityEngine.UI;

@@ -36,6 +36,19 @@ namespace EvtaTix.Match.Core
         }
 
         /// <summary>
+        /// Makes the text of a level file the level being edited. Text that holds no level throws.
+        /// </summary>
+        public void ParseLevelFromInput(string levelText)
+        {
+            LevelProfile level = JsonConvert.DeserializeObject<LevelProfile>(levelText);
+            if (level == null || level.Levels.Count == 0)
+            {
+                throw new JsonSerializationException("The text holds no level");
+            }
+            AllLevelInfos = level;
+        }
+
+        /// <summary>
         /// Plays the same level at another difficulty from the next board setup.
         /// </summary>
         public void SwitchDifficultyTo(int difficulty)

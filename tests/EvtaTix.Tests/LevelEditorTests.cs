@@ -1,0 +1,153 @@
+using System.IO;
+using System.Linq;
+using EvtaTix.LevelEditor;
+using EvtaTix.Match.Core;
+using EvtaTix.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class LevelEditorTests : GameTest
+{
+    private static GameObject Find(string path)
+    {
+        return Engine.Find("LevelEditor/" + path);
+    }
+
+    private static T Panel<T>(string path) where T : Component
+    {
+        return Find(path).GetComponent<T>();
+    }
+
+    private static void Click(string path)
+    {
+        Assert.True(EventSystem.SimulateClick(Find(path)));
+    }
+
+    private static void Type(string path, string text)
+    {
+        Assert.True(EventSystem.SimulateType(Find(path), text));
+    }
+
+    private static void SetDropdown(string path, string option)
+    {
+        Dropdown dropdown = Panel<Dropdown>(path);
+        dropdown.value = dropdown.options.FindIndex(o => o.text == option);
+    }
+
+    /// <summary>A click on the toolbar's option, which the toolbar reports on its next frame.</summary>
+    private static void Pick(string toolbar, string option)
+    {
+        Assert.True(EventSystem.SimulateClick(Find("MainEditor/" + toolbar).GetComponentsInChildren<ToggleButton>().First(b => b.Option == option).gameObject));
+        Engine.Frame();
+    }
+
+    private static string Cell(int row, int col)
+    {
+        return Find("MainEditor/Board/Slot" + row + "_" + col + "/_label").GetComponent<Text>().text;
+    }
+
+    private static SingleLevelProfile Level
+    {
+        get { return LevelManager.Instance.CurrentLevelInfo; }
+    }
+
+    private static string Captured(System.Action action)
+    {
+        return CaptureConsole(() => { action(); Engine.Frame(); });
+    }
+
+    private static void NewLevel(string region, string level)
+    {
+        SceneManager.LoadScene(Scenes.Editor);
+        Engine.Frame();
+        Type("StartupMenu/_regionID", region);
+        Type("StartupMenu/_levelID", level);
+        Panel<StartupMenuController>("StartupMenu").NewLevel();
+        Engine.Frame();
+    }
+
+    private static void OpenDialog(DialogOption dialog)
+    {
+        LevelEditorManager.Instance.OpenDialog((int)dialog);
+    }
+
+    [Fact]
+    public void ANewLevelIsEditedOnTheGridPlayTestedAndQuitBackToTheEditor()
+    {
+        NewLevel("1", "7");
+        Assert.Equal(107, Level.LevelID);
+        Assert.Equal("NoColorGem, Spawner", Cell(8, 0));
+
+        Pick("Tools", "Gem");
+        Pick("PieceOptions", "Red");
+        Click("MainEditor/Board/Slot4_4");
+        Pick("Tools", "Slot");
+        Click("MainEditor/Board/Slot0_0");
+        Pick("Tools", "MLayeredBehindBoardBlocker");
+        Type("MainEditor/PieceOptions/Inputs/Layers", "2");
+        Click("MainEditor/Board/Slot1_1");
+        Assert.Equal("RedGem", Cell(4, 4));
+        Assert.Equal("Hole", Cell(0, 0));
+        Assert.Equal("NoColorGem, MLayeredBehindBoardBlocker 2", Cell(1, 1));
+
+        LevelEditorManager.Instance.PlayTest();
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>());
+        Assert.Null(Find("MainEditor"));
+        Assert.Equal(107, BoardManager.Instance.CurrentSession.LevelId);
+        Assert.Null(BoardManager.Instance.CurrentBoard.GetSlot(0, 0));
+        Assert.NotNull(BoardManager.Instance.CurrentBoard.GetSlot(0, 1));
+
+        BoardManager.Instance.QuitBoard();
+        Engine.Frame();
+        Assert.False(BoardManager.Exists);
+        Assert.Equal("RedGem", Cell(4, 4));
+    }
+
+    [Fact]
+    public void ANewLevelNeedsDigitsAndALevelFileMustHoldALevel()
+    {
+        SceneManager.LoadScene(Scenes.Editor);
+        Engine.Frame();
+        Type("StartupMenu/_regionID", "1");
+        Type("StartupMenu/_levelID", "x");
+        Assert.Contains("Cannot parse region and level ID", Captured(Panel<StartupMenuController>("StartupMenu").NewLevel));
+        Assert.Null(LevelManager.Instance.AllLevelInfos);
+        Assert.Null(Find("MainEditor"));
+
+        Directory.CreateDirectory(Path.Combine(DataPath, "Levels"));
+        File.WriteAllText(Path.Combine(DataPath, "Levels", "empty.json"), "{}");
+        Panel<StartupMenuController>("StartupMenu").ImportLevel();
+        Engine.Frame();
+        Assert.Contains("Exception when parsing level files", Captured(Find("FileBrowser/Browser/Files/TableEntry(Clone)").GetComponent<TableEntry>().OnClick));
+        Assert.Null(Find("MainEditor"));
+        Assert.False(FileBrowserController.Instance.IsBrowserOpen);
+    }
+
+    [Fact]
+    public void AnImportedLevelFileShowsItsBoardAndItsClearBehindTarget()
+    {
+        SceneManager.LoadScene(Scenes.Editor);
+        Engine.Frame();
+        Directory.CreateDirectory(Path.Combine(DataPath, "Levels"));
+        File.Copy(Path.Combine(Engine.ResourcesRoot, "Levels", "101.json"), Path.Combine(DataPath, "Levels", "101.json"));
+        File.Copy(Path.Combine(Engine.ResourcesRoot, "Levels", "105.json"), Path.Combine(DataPath, "Levels", "105.json"));
+        Panel<StartupMenuController>("StartupMenu").ImportLevel();
+        Engine.Frame();
+        Assert.Equal("105.json", Engine.Find("LevelEditor/FileBrowser/Browser/Files").transform.GetChild(1).GetComponentInChildren<Text>().text);
+
+        Engine.Find("LevelEditor/FileBrowser/Browser/Files").transform.GetChild(1).GetComponent<TableEntry>().OnClick();
+        Engine.Frame();
+        Assert.Equal(105, Level.LevelID);
+        Assert.Equal(49, Find("MainEditor/Board").transform.childCount);
+        Assert.Equal("NoColorGem, MLayeredBehindBoardBlocker 1", Cell(3, 3));
+
+        OpenDialog(DialogOption.ClearBehindboardSetting);
+        Type("MainEditor/Dialogs/ClearBehindBoard/_targetInput", "0");
+        Panel<ClearBehindBoardSetting>("MainEditor/Dialogs/ClearBehindBoard").CountAllLayers();
+        Assert.Equal(Level.LevelBoards[0].BehindBoardPieces.Cast<BehindBoardPieceInfo>().Count(p => p != null), Level.LevelBoards[0].BoardObjectives.Objectives["JELLY_BLOCKER"]);
+    }
+}

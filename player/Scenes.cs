@@ -122,6 +122,8 @@ namespace EvtaTix.Player
             Root("AudioManager", typeof(AudioManager));
             Root("LevelManager", typeof(LevelManager));
             Root("LevelTestManager", typeof(LevelTestManager));
+            // The services that the win popup reads (the store); disabled, it starts no sign-in and no map.
+            Root("GameManager", typeof(GameManager)).GetComponent<GameManager>().enabled = false;
             Transform editor = Prefab("LevelEditor").transform;
             const string dialogs = "MainEditor/Dialogs/";
             Options(editor, dialogs + "Generic/BoardType", Enum.GetNames(typeof(GameBoardType)));

@@ -1,3 +1,4 @@
+using EvtaTix.LevelEditor;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,11 +24,12 @@ public abstract class BaseLevelPopupController : PopupController
 
     /// <summary>
     /// Shows the level as numbered on the map of the player's current region, which is regionId.
+    /// Edited levels have no region display number, so the label reads level 0.
     /// </summary>
     public void Init(int regionId, int levelId)
     {
         _levelId = levelId;
-        _levelDisplayNumber = PlayerPersistenceManager.Instance.CurrentRegion.GetDisplayNumberForLevelId(levelId);
+        _levelDisplayNumber = LevelEditorManager.IsEditMode ? 0 : PlayerPersistenceManager.Instance.CurrentRegion.GetDisplayNumberForLevelId(levelId);
         Init();
     }
 

@@ -1,3 +1,4 @@
+using EvtaTix.LevelEditor;
 using EvtaTix.Match.Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +23,8 @@ public abstract class BaseLevelRewardsPopupController : BaseLevelPopupController
     {
         // Read before the star cards, which look up each difficulty's profile.
         _levelProfile = SingletonGameObject<LevelManager>.Instance.CurrentLevelInfo;
-        _isEventLevel = PlayerPersistenceManager.Instance.CurrentRegion.IsEvent;
+        // An edited level belongs to no region, so to no event.
+        _isEventLevel = !LevelEditorManager.IsEditMode && PlayerPersistenceManager.Instance.CurrentRegion.IsEvent;
 
         if (_currentEvent != null) {
             _eventLevelText.text = EventLevelTexts();

@@ -150,4 +150,31 @@ public class LevelEditorTests : GameTest
         Panel<ClearBehindBoardSetting>("MainEditor/Dialogs/ClearBehindBoard").CountAllLayers();
         Assert.Equal(Level.LevelBoards[0].BehindBoardPieces.Cast<BehindBoardPieceInfo>().Count(p => p != null), Level.LevelBoards[0].BoardObjectives.Objectives["JELLY_BLOCKER"]);
     }
+
+    /// <summary>
+    /// The editor plays the level it holds: the end popups of a play-test neither need a region
+    /// nor read the level's file, and their retry and next play it again.
+    /// </summary>
+    [Fact]
+    public void APlayTestEndsInTheLevelsPopupsWhoseRetryAndNextPlayTheEditedLevelAgain()
+    {
+        NewLevel("1", "5");
+        Level.Moves = 1;
+        LevelTestManager.Instance.ShouldUseAI = true;
+        LevelEditorManager.Instance.PlayTest();
+        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
+        Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
+        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() == null && BoardManager.Instance.IsBoardInState<Matchable>());
+        Assert.Same(Level, LevelManager.Instance.AllLevelInfos.GetLevelByDifficulty(1));
+        Assert.Equal(105, Level.LevelID);
+        Assert.Equal(1, BoardManager.Instance.CurrentSession.Moves);
+
+        Level.Moves = 3;
+        Level.LevelBoards[0].BoardObjectives.Objectives = new System.Collections.Generic.Dictionary<string, int> { { "JELLY_BLOCKER", 0 } };
+        BoardManager.Instance.RestartBoard();
+        RunUntil(() => Object.FindObjectOfType<PostLevelWinPopupController>() != null);
+        Object.FindObjectOfType<PostLevelWinPopupController>().OnNext();
+        RunUntil(() => Object.FindObjectOfType<PostLevelWinPopupController>() == null && BoardManager.Instance.IsBoardInState<Matchable>());
+        Assert.Equal(3, BoardManager.Instance.CurrentSession.Moves);
+    }
 }

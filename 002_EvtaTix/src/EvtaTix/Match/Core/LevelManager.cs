@@ -23,6 +23,13 @@ namespace EvtaTix.Match.Core
 
         public SingleLevelProfile GetLevelProfile(int levelId, int difficulty = 1)
         {
+            // In the level editor the level played is the one being edited, and a look-up (the end
+            // popups' pictures) must not replace it with a level file.
+            if (LevelEditorManager.IsEditMode && AllLevelInfos != null)
+            {
+                return AllLevelInfos.GetLevelByDifficulty(difficulty);
+            }
+
             LevelProfile level;
             if (!_loadedLevels.TryGetValue(levelId, out level))
             {

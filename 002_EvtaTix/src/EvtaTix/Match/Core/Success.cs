@@ -35,7 +35,8 @@ namespace EvtaTix.Match.Core
             else if (!_popupOpened)
             {
                 _popupOpened = true;
-                UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
+                // An edited level belongs to no region.
+                UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(LevelEditorManager.IsEditMode ? 0 : PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
             }
         }
 

@@ -177,4 +177,88 @@ public class LevelEditorTests : GameTest
         RunUntil(() => Object.FindObjectOfType<PostLevelWinPopupController>() == null && BoardManager.Instance.IsBoardInState<Matchable>());
         Assert.Equal(3, BoardManager.Instance.CurrentSession.Moves);
     }
+
+    private static int CellCount()
+    {
+        Engine.Frame();
+        return Find("MainEditor/Board").transform.childCount;
+    }
+
+    [Fact]
+    public void BoardsAreSizedAddedAndDeletedAndTheGridShowsTheBoardLeft()
+    {
+        NewLevel("2", "1");
+        OpenDialog(DialogOption.GenericSetting);
+        const string single = "MainEditor/Dialogs/Generic/SingleBoard/";
+        Type(single + "_rowInput", "15");
+        Type(single + "_colInput", "3");
+        Panel<SingleBoardSettingController>(single).ApplyRowColumn();
+        Assert.Equal(27, CellCount());
+
+        SetDropdown("MainEditor/Dialogs/Generic/BoardType", "MultipleBoards");
+        LevelEditorManager.Instance.ChangeBoardType();
+        const string multiple = "MainEditor/Dialogs/Generic/MultipleBoards/";
+        Assert.Null(Find(single));
+        var boards = Panel<MultipleBoardSettingController>(multiple);
+        boards.AddNewBoard();
+        SetDropdown(multiple + "_boardIdxSelectDropdown", "1");
+        boards.ChangeBoard();
+        Type(multiple + "_rowInput", "5");
+        Type(multiple + "_colInput", "6");
+        boards.ApplySettings();
+        Assert.Equal(30, CellCount());
+        SetDropdown(multiple + "_nextBoardSideDropdown", "Top");
+        boards.ChangeSide();
+        Assert.Equal(Side.Top, Level.NextBoardSide);
+
+        // The grid then shows the first board, the one left, and edits go to it.
+        boards.DeleteCurrentBoard();
+        Assert.Equal(27, CellCount());
+        Assert.Equal("3", Panel<InputField>(multiple + "_colInput").text);
+        Pick("Tools", "Slot");
+        Click("MainEditor/Board/Slot2_2");
+        Assert.Null(Assert.Single(Level.LevelBoards).Slots[2, 2]);
+    }
+
+    [Fact]
+    public void AScrollingBoardIsWiderOrTallerThanNineAndItsNodesCarryTheClearBehindTarget()
+    {
+        NewLevel("2", "2");
+        OpenDialog(DialogOption.GenericSetting);
+        SetDropdown("MainEditor/Dialogs/Generic/BoardType", "ScrollingBoard");
+        LevelEditorManager.Instance.ChangeBoardType();
+        const string scrolling = "MainEditor/Dialogs/Generic/ScrollingBoard/";
+        Type(scrolling + "_rowInput", "8");
+        Type(scrolling + "_colInput", "9");
+        Panel<ScrollingBoardSettingController>(scrolling).ApplySettings();
+        Assert.Equal(90, CellCount());
+        Type(scrolling + "_anchorRowInput", "1");
+        Type(scrolling + "_anchorColInput", "0");
+        Panel<ScrollingBoardSettingController>(scrolling).OnAnchorRowColInput();
+        Assert.Equal(1, Level.MinVisibleRow);
+
+        // The target set for a scrolling board is the next node's, not the board's.
+        OpenDialog(DialogOption.ClearBehindboardSetting);
+        Type("MainEditor/Dialogs/ClearBehindBoard/_targetInput", "4");
+        Panel<ClearBehindBoardSetting>("MainEditor/Dialogs/ClearBehindBoard").OnInputEnd();
+        Assert.False(Level.LevelBoards[0].BoardObjectives.Objectives.ContainsKey("JELLY_BLOCKER"));
+        OpenDialog(DialogOption.ObjectiveScrollingSetting);
+        const string nodes = "MainEditor/Dialogs/ObjectiveScrolling/";
+        SetDropdown(nodes + "_directionDropdown", "Top");
+        Type(nodes + "_moveCountInput", "2");
+        Panel<ObjectiveScrollingSetting>(nodes).AddNode();
+        Click(nodes + "_endNodeToggle");
+        Panel<ObjectiveScrollingSetting>(nodes).OnToggle();
+        Panel<ObjectiveScrollingSetting>(nodes).AddNode();
+        Engine.Frame();
+        Assert.Equal(new[] { "Top : 2", "End" }, Find(nodes + "_scrollingPath").GetComponentsInChildren<Text>().Select(t => t.text));
+        Assert.All(Level.ScrollingPath.ObjectivePaths, node => Assert.Equal(4, node.Objective.Objectives["JELLY_BLOCKER"]));
+
+        // Another scrolling type starts a new path.
+        OpenDialog(DialogOption.GenericSetting);
+        SetDropdown(scrolling + "_scrollingTypeDropdown", "CollectibleFollowing");
+        Panel<ScrollingBoardSettingController>(scrolling).OnSwitchScrollingType();
+        Assert.Empty(Level.ScrollingPath.ObjectivePaths);
+        Assert.Empty(LevelEditorManager.Instance.CurrentObjectives.Objectives);
+    }
 }

@@ -77,8 +77,11 @@ namespace EvtaTix.LevelEditor
 			if (_currentLevel.LevelBoards.Count == 1) return;
 			
 			_currentLevel.LevelBoards.RemoveAt(SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx);
-			// Index 0 is always valid after the removal because at least one board remains.
+			// Index 0 is always valid after the removal because at least one board remains; the
+			// views of the board redraw on the first board.
 			SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx = 0;
+			_currentBoard = _currentLevel.LevelBoards[0];
+			Events.Instance.Raise(new BoardChangesEvent());
 			RefreshWidgets();
 		}
 

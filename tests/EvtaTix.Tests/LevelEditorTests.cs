@@ -261,4 +261,76 @@ public class LevelEditorTests : GameTest
         Assert.Empty(Level.ScrollingPath.ObjectivePaths);
         Assert.Empty(LevelEditorManager.Instance.CurrentObjectives.Objectives);
     }
+
+    private static string[] Texts(string path)
+    {
+        Engine.Frame();
+        return Find(path).GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+    }
+
+    [Fact]
+    public void TheSpawnTableAndQueueTakeThePieceOfTheToolbar()
+    {
+        NewLevel("1", "8");
+        Pick("Tools", "Collectible");
+        Type("MainEditor/SpawnPercentage", "12.5");
+        Panel<SpawnTableSetting>("MainEditor/SpawnTable").AddtoTable();
+        Type("MainEditor/SpawnPercentage", "x");
+        Assert.Contains("Cannot parse percentage", Captured(Panel<SpawnTableSetting>("MainEditor/SpawnTable").AddtoTable));
+
+        var queue = Panel<SpawneQueueScrollViewController>("MainEditor/SpawnQueue");
+        Pick("Tools", "MultiLayeredBlocker");
+        Type("MainEditor/PieceOptions/Inputs/Layers", "3");
+        Click("MainEditor/PieceOptions/Inputs/Movable");
+        queue.AddToQueue();
+        Pick("Tools", "Gem");
+        Pick("PieceOptions", "Blue");
+        queue.AddToQueue();
+        Pick("Tools", "Spawner");
+        queue.AddToQueue();
+        Assert.Equal(new[] { "Collectible", "12.5%" }, Texts("MainEditor/SpawnTable"));
+        Assert.Equal(new[] { "3M", "", "Gem", "" }, Texts("MainEditor/SpawnQueue"));
+
+        Find("MainEditor/SpawnQueue").transform.GetChild(0).GetComponent<QueueButton>().OnClick();
+        BoardProfile board = Level.LevelBoards[0];
+        Assert.Equal(BoardPieceColor.Blue, Assert.Single(board.SpawnQueue).Color);
+        Assert.Equal(12.5f, Assert.Single(board.PresetPieceSpawnPercentage).Value);
+        Assert.Equal(new[] { "Gem", "" }, Texts("MainEditor/SpawnQueue"));
+    }
+
+    private static TableEntry Row(string table, string label)
+    {
+        Engine.Frame();
+        return Find(table).GetComponentsInChildren<TableEntry>().First(e => e.GetComponentInChildren<Text>().text == label);
+    }
+
+    [Fact]
+    public void ALevelAllowsAtMostFiveBoostersAndTheBoardVariationsAdded()
+    {
+        NewLevel("1", "6");
+        OpenDialog(DialogOption.LevelBoostersSetting);
+        const string boosters = "MainEditor/Dialogs/LevelBoosters/";
+        foreach (string booster in new[] { "ROW_BREAKER", "FREE_SWAP" })
+        {
+            Row(boosters + "_table", booster).OnClick();
+        }
+        foreach (string booster in new[] { "SINGLE_BREAKER", "FREE_SWAP", "ROW_BREAKER" })
+        {
+            SetDropdown(boosters + "_boosterDropdown", booster);
+            Panel<LevelBoosterSetting>(boosters).AddBoosters();
+        }
+        Assert.Equal(new[] { "SINGLE_BREAKER", "COLUMN_BREAKER", "PLUS_BREAKER", "COLOR_BREAKER", "FREE_SWAP" }, Texts(boosters + "_table"));
+        Assert.Equal(5, LevelManager.Instance.AllLevelInfos.AllowedBoosters.Count);
+
+        OpenDialog(DialogOption.BoardVariationSetting);
+        const string variations = "MainEditor/Dialogs/BoardVariations/";
+        foreach (string variation in new[] { "HARD_LEVEL", "SPECIFIC_GRAVITY", "HARD_LEVEL" })
+        {
+            SetDropdown(variations + "_boardVariationDropdown", variation);
+            Panel<BoardVariationSetting>(variations).AddVariations();
+        }
+        Assert.Equal(3u, LevelManager.Instance.AllLevelInfos.BoardVariationBitmask);
+        Row(variations + "_table", "HARD_LEVEL").OnClick();
+        Assert.Equal(new[] { "SPECIFIC_GRAVITY" }, Texts(variations + "_table"));
+    }
 }

@@ -9,7 +9,8 @@ namespace EvtaTix.Match.Core
     /// <summary>
     /// Finds the level profiles: a level is the JSON file Resources/Levels/&lt;levelId&gt;; a level
     /// without a file, or one that cannot be read, is an error and gives no profile. The last level
-    /// asked for is AllLevelInfos, and the difficulty being played CurrentLevelInfo.
+    /// asked for is AllLevelInfos, and the difficulty being played CurrentLevelInfo; in the level
+    /// editor AllLevelInfos is the level being edited.
     /// </summary>
     public class LevelManager : SingletonGameObject<LevelManager>
     {

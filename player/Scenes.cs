@@ -2,11 +2,14 @@
 // name, with the components that the scene holds. Their fields are filled by the engine stand-in.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using EvtaTix.Enumerations;
 using EvtaTix.Match.Core;
 using EvtaTix.Store;
 using EvtaTix.TransactionServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace EvtaTix.Player
 {
@@ -14,6 +17,7 @@ namespace EvtaTix.Player
     {
         public const string Startup = "Startup";
         public const string Board = "BoardScene";
+        public const string Editor = "LevelEditor";
 
         public static void Build(string scene)
         {
@@ -22,6 +26,7 @@ namespace EvtaTix.Player
                 case Startup: BuildStartup(); break;
                 case string map when map.StartsWith("Map_"): BuildMap(); break;
                 case Board: BuildBoard(); break;
+                case Editor: BuildEditor(); break;
                 default: Console.WriteLine("scene " + scene + " has no objects of its own"); break;
             }
         }
@@ -114,6 +119,34 @@ namespace EvtaTix.Player
             // The HUD's scoreboard, where the player races the friends' scores, plays its states.
             GameObject.Find("BoardManager/_boardHUD/_socialComponent/_animator").GetComponent<Animator>().runtimeAnimatorController =
                 Resources.Load<RuntimeAnimatorController>("Scoreboard");
+        }
+
+        // The level editor: its screens, and what a board played beside it (BoardScene) uses.
+        private static void BuildEditor()
+        {
+            Root("EventSystem", typeof(EventSystem));
+            Root("GameCanvas", typeof(GameCanvas));
+            Root("Services", typeof(PlayerPersistenceManager), typeof(PlayerClockManager), typeof(RandomNumberManager));
+            Prefab("ContentManager");
+            Root("UIManager", typeof(UIManager));
+            Root("AudioManager", typeof(AudioManager));
+            Root("LevelManager", typeof(LevelManager));
+            Root("LevelTestManager", typeof(LevelTestManager));
+            // The services that the win popup reads (the store); disabled, it starts no sign-in and no map.
+            Root("GameManager", typeof(GameManager)).GetComponent<GameManager>().enabled = false;
+            Transform editor = Prefab("LevelEditor").transform;
+            const string dialogs = "MainEditor/Dialogs/";
+            Options(editor, dialogs + "Generic/BoardType", Enum.GetNames(typeof(GameBoardType)));
+            Options(editor, dialogs + "Generic/MultipleBoards/_nextBoardSideDropdown", Enum.GetNames(typeof(Side)));
+            Options(editor, dialogs + "Generic/ScrollingBoard/_scrollingTypeDropdown", Enum.GetNames(typeof(ScrollingBoardType)));
+            Options(editor, dialogs + "ObjectiveScrolling/_directionDropdown", Enum.GetNames(typeof(Side)));
+            Options(editor, dialogs + "LevelBoosters/_boosterDropdown", Enum.GetNames(typeof(BoosterType)).Skip(1).ToArray());
+            Options(editor, dialogs + "BoardVariations/_boardVariationDropdown", Enum.GetNames(typeof(BoardVariations)));
+        }
+
+        private static void Options(Transform root, string dropdown, string[] options)
+        {
+            root.Find(dropdown).GetComponent<Dropdown>().AddOptions(options.ToList());
         }
     }
 }

@@ -80,11 +80,11 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 
     /// <summary>
     /// The game cannot go on without its data: one offline notice stands until the player retries
-    /// the download.
+    /// the download. A guild's errors are the guild's own.
     /// </summary>
     private void OnStartUpError(TransactionErrorEvent msg)
     {
-        if (_offlineNotice != null)
+        if (_offlineNotice != null || msg.Context == ErrorContext.Guild)
         {
             return;
         }

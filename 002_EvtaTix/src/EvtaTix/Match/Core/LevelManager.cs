@@ -9,7 +9,8 @@ namespace EvtaTix.Match.Core
     /// <summary>
     /// Finds the level profiles: a level is the JSON file Resources/Levels/&lt;levelId&gt;; a level
     /// without a file, or one that cannot be read, is an error and gives no profile. The last level
-    /// asked for is AllLevelInfos, and the difficulty being played CurrentLevelInfo.
+    /// asked for is AllLevelInfos, and the difficulty being played CurrentLevelInfo; in the level
+    /// editor AllLevelInfos is the level being edited.
     /// </summary>
     public class LevelManager : SingletonGameObject<LevelManager>
     {
@@ -23,6 +24,13 @@ namespace EvtaTix.Match.Core
 
         public SingleLevelProfile GetLevelProfile(int levelId, int difficulty = 1)
         {
+            // In the level editor the level played is the one being edited, and a look-up (the end
+            // popups' pictures) must not replace it with a level file.
+            if (LevelEditorManager.IsEditMode && AllLevelInfos != null)
+            {
+                return AllLevelInfos.GetLevelByDifficulty(difficulty);
+            }
+
             LevelProfile level;
             if (!_loadedLevels.TryGetValue(levelId, out level))
             {
@@ -33,6 +41,19 @@ namespace EvtaTix.Match.Core
             AllLevelInfos = level;
             CurrentLevelInfo = level != null ? level.GetLevelByDifficulty(difficulty) : null;
             return CurrentLevelInfo;
+        }
+
+        /// <summary>
+        /// Makes the text of a level file the level being edited. Text that holds no level throws.
+        /// </summary>
+        public void ParseLevelFromInput(string levelText)
+        {
+            LevelProfile level = JsonConvert.DeserializeObject<LevelProfile>(levelText);
+            if (level == null || level.Levels.Count == 0)
+            {
+                throw new JsonSerializationException("The text holds no level");
+            }
+            AllLevelInfos = level;
         }
 
         /// <summary>

@@ -30,7 +30,8 @@ namespace EvtaTix.Match.Core
             {
                 _popupOpened = true;
                 ReportWin(session);
-                UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
+                // An edited level belongs to no region.
+                UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(LevelEditorManager.IsEditMode ? 0 : PlayerPersistenceManager.Instance.CurrentRegion.DataId, session.LevelId);
             }
         }
 

@@ -28,6 +28,8 @@ namespace EvtaTix.Player
             var shown = new StringBuilder();
             Text text = go.GetComponent<Text>();
             if (text != null && text.enabled) shown.Append(" text=\"" + text.text + "\"");
+            InputField input = go.GetComponent<InputField>();
+            if (input != null && input.textComponent == null) shown.Append(" text=\"" + input.text + "\"");
             TMP_Text tmp = go.GetComponent<TMP_Text>();
             if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"" + tmp.text + "\"");
             Image image = go.GetComponent<Image>();

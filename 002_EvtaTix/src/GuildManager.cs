@@ -1280,13 +1280,10 @@ public class GuildManager
     
     public void FetchGuildMemberEventItemCount()
     {
-        if (CurrentGuildEvent == null)
-            return;
-
-        // The listener is added before the offline raise below, so the event raised right away is
-        // still caught, which sorts and ranks members.
+        // The listener is added before the raise below, so the event raised right away is still
+        // caught, which sorts and ranks members. Without an event there are no scores to fetch.
         Events.Instance.AddListener<GuildMemberItemUpdatedEvent>(OnGuildMemberItemUpdatedEvent);
-        if (CurrentGuildEvent.IsOfflineEvent)
+        if (CurrentGuildEvent == null || CurrentGuildEvent.IsOfflineEvent)
         {
             Events.Instance.Raise(new GuildMemberItemUpdatedEvent());
             return;

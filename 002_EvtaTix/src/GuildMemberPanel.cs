@@ -87,7 +87,8 @@ public class GuildMemberPanel : InteractableUIElement {
 		// HighestLevel is held as a string and goes through int.Parse, so a non-numeric value
 		// throws here before description and buttons are set.
 		GameManager.Instance.RegionDataManager.GetRegionAndMarkerDataForLevelId( int.Parse( member.HighestLevel ), out regionData, out markerData );
-		_progress.text = ScriptLocalization.Get( "Level" ) + " " + markerData.DisplayNumber;
+		// A member who has won no level yet has no marker: "??" as the applicant rows show.
+		_progress.text = ScriptLocalization.Get( "Level" ) + " " + ( markerData != null ? markerData.DisplayNumber.ToString() : "??" );
 		_region.text = regionData != null ? ScriptLocalization.Get( regionData.Name ) : "??";
 
 		_description.text = member.Description;
@@ -109,7 +110,7 @@ public class GuildMemberPanel : InteractableUIElement {
 			_kick.gameObject.SetActive( GuildUtils.IAmGuildAdmin() && GuildUtils.IsKickable( _currentMember ) );
 			// Handing over leadership is offered only to the leader and never for a member who
 			// already leads.
-			_promoteToLeader.gameObject.SetActive( currentMemberRole != GuildRole.Leader && GuildUtils.IAmGuildLeader() );
+			_promoteToLeader.gameObject.SetActive( currentMemberRole != GuildRole.LEADER && GuildUtils.IAmGuildLeader() );
 		}
 	}
 

@@ -53,7 +53,9 @@ public class GuildMembersPanel : InteractableUIElement {
 		int count = GameManager.Instance.GuildManager.GuildMembers.Count( ( GuildMember item ) => { return GuildUtils.IsApplicant( item ); } );
 		_approvalElement.SetActive( count > 0 && GuildUtils.IAmGuildAdmin() );
 
-		bool showScores = !GameManager.Instance.GuildManager.GetCurrentGuildEvent().IsOfflineEvent;
+		// Scores show only for an event of the server; without one the rows have none.
+		GuildEvent guildEvent = GameManager.Instance.GuildManager.GetCurrentGuildEvent();
+		bool showScores = guildEvent != null && !guildEvent.IsOfflineEvent;
 
 		foreach ( GuildMember member in GameManager.Instance.GuildManager.GuildMembers ) {
 			// Existing rows are matched by UserId and updated in place; new rows are added, so
@@ -90,8 +92,10 @@ public class GuildMembersPanel : InteractableUIElement {
 					memberItem.ShowScores = showScores;
 					// Every new row gets the current event's region token sprite as its score
 					// icon.
-					RegionData regionData = GameManager.Instance.RegionDataManager.GetDataById( GameManager.Instance.GuildManager.GetCurrentGuildEvent().RegionID );
-					memberItem.ScoreIcon = ContentManager.Instance.GetSprite( regionData.EventTokenId );
+					if ( showScores ) {
+						RegionData regionData = GameManager.Instance.RegionDataManager.GetDataById( guildEvent.RegionID );
+						memberItem.ScoreIcon = ContentManager.Instance.GetSprite( regionData.EventTokenId );
+					}
 					if ( !string.IsNullOrEmpty( member.FacebookID ) ) {
 						SocialManager.Instance.GetFriendTexture( member.FacebookID,
 																( Texture2D texture ) => {
@@ -151,10 +155,11 @@ public class GuildMembersPanel : InteractableUIElement {
 		if ( found == null ) {
 			return;
 		}
-		// The cached entry is replaced with the server copy and a member row is added.
+		// The cached entry is replaced with the server copy; the refresh ranks it and adds its
+		// member row as every other row is made, scores and their token included.
 		GameManager.Instance.GuildManager.GuildMembers.Remove( found );
 		GameManager.Instance.GuildManager.GuildMembers.Add( msg.GuildMember );
-		AddMember( msg.GuildMember );
+		Refresh();
 	}
 
 	void RemoveApplicant( string applicantId ) {
@@ -168,19 +173,6 @@ public class GuildMembersPanel : InteractableUIElement {
 		if ( _guildApplicantListView.DataSource.Count == 0 ) {
 			_approvalElement.SetActive( false );
         }
-	}
-
-	void AddMember( GuildMember member ) {
-		GuildMemberItemDescription memberItem = new GuildMemberItemDescription();
-		memberItem.GuildMember = member;
-		if ( !string.IsNullOrEmpty( member.FacebookID ) ) {
-			SocialManager.Instance.GetFriendTexture( member.FacebookID,
-													( Texture2D texture ) => {
-				memberItem.Icon = Sprite.Create( texture, new Rect( 0, 0, texture.width, texture.height ), new Vector2( 0.5f, 0.5f ) );
-				_guildMemberListView.UpdateItems();
-			} );
-		}
-		_guildMemberListView.Add( memberItem );
 	}
 
 	void ClearMembers() {

@@ -38,6 +38,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const int LIFE_MINUTES = 30;
     private const int MOVES_PER_PACK = 5;
     private const string COMPLETED_EVENT_QUESTS_KEY = "PLAYER_COMPLETED_EVENT_QUESTS";
+    private const string CLAIMED_EVENT_QUESTS_KEY = "PLAYER_CLAIMED_EVENT_QUESTS";
     private const string SEEN_SEQUENCES_KEY = "PLAYER_SEEN_SEQUENCES";
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
@@ -267,6 +268,27 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
+    /// Records the event quest as claimed and claims its reward on the server, which gives it once;
+    /// the reward's inventory then comes in.
+    /// </summary>
+    public void ReportClaimEventQuest(string eventId, string questId)
+    {
+        _claimedEventQuests.Add(eventId + "/" + questId);
+        SaveProgress();
+
+        SingletonGameObject<GuildTransactionManager>.Instance.ReportEventQuestClaim(eventId, questId, (TransactionResult result) =>
+        {
+            if (!result.Successful)
+            {
+                DebugLog.LogWarning("Event quest " + questId + " not claimed: " + result);
+                return;
+            }
+
+            ParsePlayerInventory(result.Data);
+        });
+    }
+
+    /// <summary>
     /// Raises GuildEventExpiredEvent when the server time reaches the end of the current guild
     /// event: on the next frame when it has already passed. A later call replaces the wait.
     /// </summary>
@@ -469,6 +491,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _completedQuests = LoadJson(COMPLETED_QUESTS_KEY, _completedQuests);
         _claimedQuests = LoadJson(CLAIMED_QUESTS_KEY, _claimedQuests);
         _completedEventQuests = LoadJson(COMPLETED_EVENT_QUESTS_KEY, _completedEventQuests);
+        _claimedEventQuests = LoadJson(CLAIMED_EVENT_QUESTS_KEY, _claimedEventQuests);
         _seenSequences = LoadJson(SEEN_SEQUENCES_KEY, _seenSequences);
         LastPlayedLevel = LoadJson(LAST_PLAYED_LEVEL_KEY, new LevelInfo
         {
@@ -499,6 +522,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         PlayerPrefs.SetString(COMPLETED_QUESTS_KEY, JsonConvert.SerializeObject(_completedQuests));
         PlayerPrefs.SetString(CLAIMED_QUESTS_KEY, JsonConvert.SerializeObject(_claimedQuests));
         PlayerPrefs.SetString(COMPLETED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_completedEventQuests));
+        PlayerPrefs.SetString(CLAIMED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_claimedEventQuests));
         PlayerPrefs.SetString(SEEN_SEQUENCES_KEY, JsonConvert.SerializeObject(_seenSequences));
         PlayerPrefs.SetString(LAST_PLAYED_LEVEL_KEY, JsonConvert.SerializeObject(LastPlayedLevel));
         PlayerPrefs.Save();

@@ -76,8 +76,15 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
             case SocialPanelTabs.Scrapbook:
                 _widget = uiManager.AddWidget<InventoryPanelWidget>(tabObject);
                 break;
+            case SocialPanelTabs.Club:
+                // A player in a club gets the club hall, any other the search for a club.
+                if (SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerGuild != null)
+                    _widget = uiManager.AddWidget<GuildMemberPanelWidget>(tabObject);
+                else
+                    _widget = uiManager.AddWidget<GuildRequirementPanelWidget>(tabObject);
+                break;
             default:
-                // The map overview, club and friends widgets need the friends and guild classes.
+                // The map overview and friends widgets need the friends classes.
                 _widget = null;
                 break;
         }

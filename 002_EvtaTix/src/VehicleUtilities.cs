@@ -12,4 +12,12 @@ public static class VehicleUtilities
 	{
 		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId + "_ICON");
 	}
+
+	/// <summary>
+	/// The vehicle's full picture, content key "&lt;vehicle id&gt;".
+	/// </summary>
+	public static Sprite GetSprite(string vehicleId)
+	{
+		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId);
+	}
 }

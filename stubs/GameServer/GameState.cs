@@ -15,7 +15,16 @@ namespace EvtaTix.GameServer
 		/// <summary>The app-store receipts already paid out.</summary>
 		public readonly HashSet<string> Receipts = new HashSet<string>(StringComparer.Ordinal);
 		public readonly Dictionary<string, Guild> GuildsById = new Dictionary<string, Guild>(StringComparer.Ordinal);
+		public readonly List<DirectMessage> DirectMessages = new List<DirectMessage>();
 		private long _linkSequence;
+		private long _lastMillis;
+
+		/// <summary>Now in epoch milliseconds, later than every time given before (messages page by time).</summary>
+		public long NowMillis()
+		{
+			_lastMillis = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), _lastMillis + 1);
+			return _lastMillis;
+		}
 
 		public Player FindPlayer(string identityId) =>
 			identityId != null && PlayersById.TryGetValue(identityId, out var p) ? p : null;
@@ -58,6 +67,23 @@ namespace EvtaTix.GameServer
 		public long CreationTimeMillis;
 		/// <summary>User id -> that member's place in the guild.</summary>
 		public Dictionary<string, GuildMembership> MembersByUserId = new Dictionary<string, GuildMembership>(StringComparer.Ordinal);
+		/// <summary>The chat, oldest first.</summary>
+		public List<GuildChatMessage> Messages = new List<GuildChatMessage>();
+	}
+
+	public sealed class GuildChatMessage
+	{
+		/// <summary>CreatorUserId is "SYSTEM" for the guild's own notices, whose text is a template.</summary>
+		public string Id, CreatorUserId, CreatorRole, Body, TemplateId;
+		public Dictionary<string, string> Parameters;
+		public long CreationTimeMillis;
+	}
+
+	public sealed class DirectMessage
+	{
+		public string Id, GuildId, SenderId, SenderRole, RecipientId, RecipientRole, Body;
+		/// <summary>ReceiveTimeMillis is 0 until the recipient has read it.</summary>
+		public long SendTimeMillis, ReceiveTimeMillis;
 	}
 
 	public sealed class GuildMembership

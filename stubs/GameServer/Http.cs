@@ -13,6 +13,8 @@ namespace EvtaTix.GameServer
 		public string Path;
 		public string[] Segments;
 		public Dictionary<string, string> Params = new Dictionary<string, string>();
+		/// <summary>The query string's parameters, unescaped.</summary>
+		public Dictionary<string, string> Query = new Dictionary<string, string>();
 		public byte[] BodyBytes = Array.Empty<byte>();
 		/// <summary>The player's identity from header X-Identity-Id; null when absent.</summary>
 		public string IdentityId;

@@ -7,7 +7,8 @@
 //                 POST /game/player/facebook
 //                 GET  /game/player/inventory              see StoreHandler
 //                 POST /game/player/bundle, /level, /quest, /purchase
-//                 GET  /game/guildMember                   see GuildHandler
+//                 /game/guild..., /game/guildMember..., /game/guildMessage,
+//                 /game/guildDirectMessage..., /game/guildEvent...  see GuildHandler
 // Errors are JSON {"error":"..."}: 400 bad body, 401 no identity, 403 no such bucket object,
 // 404 unknown path, 405 wrong method.
 using System;
@@ -46,8 +47,9 @@ namespace EvtaTix.GameServer
 			Bucket = new DataBucket(resourcesDir);
 			new DataBucketHandler(Bucket).Register(Router);
 			new PlayerHandler(State).Register(Router);
-			new StoreHandler(State, resourcesDir).Register(Router);
-			new GuildHandler(State).Register(Router);
+			var store = new StoreHandler(State, resourcesDir);
+			store.Register(Router);
+			new GuildHandler(State, store).Register(Router);
 		}
 
 		public void Start(int port = 0)
@@ -182,6 +184,9 @@ namespace EvtaTix.GameServer
 				Segments = segments,
 				IdentityId = http.Headers[IdentityHeader],
 			};
+			foreach (string key in http.QueryString.AllKeys)
+				if (key != null)
+					request.Query[key] = http.QueryString[key];
 			if (http.HasEntityBody)
 			{
 				using (var buffer = new MemoryStream())

@@ -61,7 +61,7 @@ namespace EvtaTix.GameServer
 			router.Map("POST", "game/player/purchase", PostPurchase);
 		}
 
-		private Player Player(Request request)
+		internal Player Player(Request request)
 		{
 			Player player = _state.GetOrAddPlayer(request.IdentityId);
 			if (!player.InventoryStarted)
@@ -101,6 +101,23 @@ namespace EvtaTix.GameServer
 				return Response.Error(403, bundle.id + " is not sold");
 
 			Player player = Player(request);
+			if (!TryApply(player, bundle, (int?)body["maxHardCurrency"] ?? 0))
+				return Response.Error(409, "cannot afford " + bundle.id);
+			return Response.Json(new { inventory = player.Inventory });
+		}
+
+		/// <summary>
+		/// Charges and gives a sold bundle when the player can afford it; false, with nothing
+		/// changed, when not (or when there is no such bundle).
+		/// </summary>
+		internal bool TryApply(Player player, string bundleId)
+		{
+			Bundle bundle = Find(bundleId);
+			return bundle != null && TryApply(player, bundle, 0);
+		}
+
+		private bool TryApply(Player player, Bundle bundle, int maxHardCurrency)
+		{
 			int gold = bundle.cost.TryGetValue(Gold, out int goldCost) ? goldCost : 0;
 			int shortfallGold = 0;
 			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
@@ -109,14 +126,14 @@ namespace EvtaTix.GameServer
 				if (shortfall > 0)
 					shortfallGold += GoldFor(cost.Key, shortfall);
 			}
-			if (shortfallGold > ((int?)body["maxHardCurrency"] ?? 0) || gold + shortfallGold > Balance(player, Gold))
-				return Response.Error(409, "cannot afford " + bundle.id);
+			if (shortfallGold > maxHardCurrency || gold + shortfallGold > Balance(player, Gold))
+				return false;
 
 			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
 				player.Inventory[cost.Key] = Math.Max(0, Balance(player, cost.Key) - cost.Value);
 			player.Inventory[Gold] = Balance(player, Gold) - gold - shortfallGold;
 			Give(player, bundle);
-			return Response.Json(new { inventory = player.Inventory });
+			return true;
 		}
 
 		private Response PostLevel(Request request)

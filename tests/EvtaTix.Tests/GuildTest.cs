@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Text;
+using EvtaTix.GameServer;
+using Facebook.Unity;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+/// <summary>
+/// Club tests: the game's player plays through the club tab of the social panel; the other
+/// players of a test are identities that ask the server stand-in directly, as their clients would.
+/// </summary>
+public abstract class GuildTest : GameTest
+{
+    protected const string Club = "MapHUD/SocialPanel/_tabs/Club";
+    protected const string Finder = Club + "/GuildRequirementPanelWidget";
+    protected const string Hall = Club + "/GuildMemberPanelWidget";
+    protected const string Members = Hall + "/Members/List/GuildMembersPanel/_guildMemberListView/Container";
+    protected const string Member = Hall + "/Members/Member/GuildMemberPanel";
+
+    protected static string Me => GameManager.Instance.AuthManager.IdentityId;
+
+    protected static GuildManager Guilds => GameManager.Instance.GuildManager;
+
+    /// <summary>A new player, named, unique to the test (the server is shared by all tests).</summary>
+    protected static string Player(string name)
+    {
+        string id = "test:" + Guid.NewGuid().ToString("N");
+        Server.State.GetOrAddPlayer(id).PlayerName = name;
+        return id;
+    }
+
+    protected static string UniqueName(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+    /// <summary>What another player's client asks of the server: a path with its query, a body sent as JSON.</summary>
+    protected static JToken Call(string identity, string method, string pathAndQuery, object body = null)
+    {
+        string[] parts = pathAndQuery.Split('?');
+        var request = new Request
+        {
+            Method = method, Path = parts[0], Segments = parts[0].Split('/'), IdentityId = identity,
+            BodyBytes = body == null ? new byte[0] : Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body)),
+        };
+        foreach (string pair in parts.Skip(1).SelectMany(query => query.Split('&')))
+        {
+            request.Query[pair.Split('=')[0]] = Uri.UnescapeDataString(pair.Split('=')[1]);
+        }
+        Response response = Server.Handle(request);
+        string text = Encoding.UTF8.GetString(response.Body);
+        return new JObject { ["status"] = response.Status, ["body"] = text.Length == 0 ? null : JToken.Parse(text) };
+    }
+
+    /// <summary>Another player founds a club and returns its id.</summary>
+    protected static string Found(string leader, string name, bool isOpen = true)
+    {
+        return (string)Call(leader, "POST", "game/guild", new { name, description = "A club", isOpen, icon = "GUILD_ICON_2", languageCode = "en" })["body"]["guild"]["id"];
+    }
+
+    /// <summary>The program starts again on this device: same data folder, Facebook not set up yet.</summary>
+    protected void RestartGame()
+    {
+        Engine.Reset();
+        typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
+        StartGame();
+    }
+
+    protected static void OpenClub()
+    {
+        Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Club");
+    }
+
+    /// <summary>Opens the club tab on the hall of the player's club, its member list filled.</summary>
+    protected static void OpenHall()
+    {
+        RunUntil(() => PlayerPersistenceManager.Instance.PlayerGuild != null);
+        OpenClub();
+        RunUntil(() => Engine.Find(Members + "/DefaultItem0") != null);
+    }
+
+    /// <summary>Confirms the confirmation popup once it is up.</summary>
+    protected static void Confirm()
+    {
+        RunUntil(() => Engine.Find("GameCanvas/ConfirmationPopupController") != null);
+        Engine.Frames(10);
+        Engine.Find("GameCanvas/ConfirmationPopupController").SendMessage("OnConfirm");
+    }
+
+    protected static string Text(string path)
+    {
+        GameObject target = Engine.Find(path);
+        return target.GetComponent<Text>() != null ? target.GetComponent<Text>().text : target.GetComponent<InputField>().text;
+    }
+
+    /// <summary>The names on the rows of a list, in order.</summary>
+    protected static string[] Names(string container)
+    {
+        return Engine.Find(container).GetComponentsInChildren<Transform>()
+            .Where(t => t.parent == Engine.Find(container).transform && t.gameObject.activeSelf)
+            .Select(t => t.Find("_name").GetComponent<Text>().text).ToArray();
+    }
+
+    protected static string Role(string userId) => Server.State.FindGuildOf(userId)?.MembersByUserId[userId].Role;
+}

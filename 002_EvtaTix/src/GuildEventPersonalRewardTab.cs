@@ -121,8 +121,8 @@ public class GuildEventPersonalRewardTab : InteractableUIElement {
 
             AddEntryToList(questData.QuestId, questData.LocalizedDescriptionKey, completedLevelCount, levelQuestData.LevelMarkerIds.Count, questRewardIconSprite, completed, claimed);
         }
-        // This checks GuildQuests, but the loop below walks UserQuests.
-        if (guildEvent.GuildQuests == null) {
+        // The event's own quests; a local event has none of the guild's, so UserQuests is checked.
+        if (guildEvent.UserQuests == null) {
             return;
         }
 

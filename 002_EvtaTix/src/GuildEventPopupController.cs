@@ -89,6 +89,7 @@ public class GuildEventPopupController : PopupController
 		{
 			SingletonGameObject<GameSceneManager>.Instance.LoadMapSceneIfAvailable(_eventRegionData
 				.DataId);
+			ClosePopup();
 		}
 	}
 

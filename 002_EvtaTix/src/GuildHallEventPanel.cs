@@ -53,11 +53,11 @@ public class GuildHallEventPanel : MonoBehaviour
 			
 		_guildEvent = guildEvent;
 
-		bool success = false;
-		// GetSprite reports through success; the fallback icon is loaded only when it is true, so
-		// a successful lookup gets overwritten by the default.
-		_image.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite("GUILD_EVENT_ICON_" + _guildEvent.RegionID, out success);
-		if (success)
+		bool fallback = false;
+		// GetSprite reports through fallback whether the region has no icon of its own; only then
+		// is the default icon loaded.
+		_image.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite("GUILD_EVENT_ICON_" + _guildEvent.RegionID, out fallback);
+		if (fallback)
 		{
 			// Default to first hyper event image (HyperSpinCity)
 			_image.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite("GUILD_EVENT_ICON_201");

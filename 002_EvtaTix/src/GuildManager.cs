@@ -327,6 +327,8 @@ public class GuildManager
                     AnalyticsService.Instance.SetDeviceProperty("guild_event_name", CurrentGuildEvent.Name);
 
                     SingletonGameObject<PlayerPersistenceManager>.Instance.CheckForGuildEventExpiration(endTime);
+                    // The server's event comes without its lives (0 here), so they are asked for at once.
+                    FetchCurrentGuildEventLives();
                 }
                 catch (Exception e)
                 {

@@ -77,6 +77,11 @@ public class GuildMemberPanelWidget : WidgetController
 		GuildManager guildManager = SingletonGameObject<GameManager>.Instance.GuildManager;
 		SetGuildData();
 		_eventPanel.Init(guildManager.GetCurrentGuildEvent());
+		// A club loaded at start-up has no event yet (it is not asked for during start-up).
+		if (guildManager.GetCurrentGuildEvent() == null)
+		{
+			guildManager.FetchCurrentGuildEvent();
+		}
 		guildManager.RefreshPlayerGuild(OnGuildRefreshed);
 		guildManager.FetchGuildMembers(SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerGuild.Guild.ID);
 		guildManager.FetchGuildDirectMessagesCount();
@@ -139,6 +144,11 @@ public class GuildMemberPanelWidget : WidgetController
 				_messages.Init();
 				break;
 			case HallTabs.Event:
+				// The event quests whose requirements the player now meets become claimable.
+				if (SingletonGameObject<GameManager>.Instance.GuildManager.GetCurrentGuildEvent() != null)
+				{
+					SingletonGameObject<GameManager>.Instance.GuildManager.RefreshPlayerRewardsState();
+				}
 				_event.Init();
 				break;
 		}

@@ -250,7 +250,8 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Tells the server the player met the event quest's requirements, then records it as completed.
+    /// Tells the server the player met the event quest's requirements, then records it as completed
+    /// and takes the inventory it answers with (so the reward lists see the quest claimable).
     /// </summary>
     public void ReportCompletedEventQuest(string eventId, string questId)
     {
@@ -264,15 +265,23 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
             _completedEventQuests.Add(eventId + "/" + questId);
             SaveProgress();
+            ParsePlayerInventory(result.Data);
         });
     }
 
     /// <summary>
     /// Records the event quest as claimed and claims its reward on the server, which gives it once;
-    /// the reward's inventory then comes in.
+    /// the reward's inventory then comes in. The event region's own quests, listed with the event's,
+    /// are claimed as any region quest.
     /// </summary>
     public void ReportClaimEventQuest(string eventId, string questId)
     {
+        if (!SingletonGameObject<GameManager>.Instance.GuildManager.GetCurrentGuildEvent().UserQuests.Exists(quest => quest.Id == questId))
+        {
+            ReportClaimQuest(questId);
+            return;
+        }
+
         _claimedEventQuests.Add(eventId + "/" + questId);
         SaveProgress();
 
@@ -415,7 +424,8 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
     private void OnLevelEvent(LevelEvent msg)
     {
-        if (msg.Type == LevelEvent.EventType.Fail)
+        // A level of an event region spends the guild event's own lives (on retry), not these.
+        if (msg.Type == LevelEvent.EventType.Fail && !CurrentRegion.IsEvent)
             SetLives(PlayerLives.CurrentNumLives - 1);
     }
 

@@ -106,6 +106,9 @@ namespace EvtaTix.GameServer
 		public int HighestLevel;
 		/// <summary>Set once the starting inventory is given, and once a bundle changes it.</summary>
 		public bool InventoryStarted, InventoryChanged;
+		/// <summary>Guild event lives, and the time from which the next one comes back.</summary>
+		public int EventLives = GuildEventHandler.MaxLives;
+		public long EventLifeClockMillis;
 		/// <summary>The level rewards given and the quests claimed.</summary>
 		public HashSet<string> Rewarded = new HashSet<string>(StringComparer.Ordinal);
 

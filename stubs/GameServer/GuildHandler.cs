@@ -48,12 +48,12 @@ namespace EvtaTix.GameServer
 	/// POST   /game/guildDirectMessage      {recipientUserId, body} to a member of the caller's guild
 	/// PUT    /game/guildDirectMessage/markRead     ["id", ...] received by the caller: read
 	/// GET    /game/guildDirectMessage/unreadCount  the caller's unread count, a bare number
-	/// GET    /game/guildEvent              204: no event
 	/// </summary>
 	public sealed class GuildHandler
 	{
 		private const int MaxSize = 30, DefaultPageSize = 10;
-		private const string Leader = "LEADER", CoLeader = "CO_LEADER", Member = "MEMBER", Applicant = "APPLICANT", SystemUser = "SYSTEM";
+		internal const string Applicant = "APPLICANT";
+		private const string Leader = "LEADER", CoLeader = "CO_LEADER", Member = "MEMBER", SystemUser = "SYSTEM";
 		private static readonly string[] Roles = { Leader, CoLeader, Member, Applicant };
 
 		private readonly GameState _state;
@@ -86,12 +86,11 @@ namespace EvtaTix.GameServer
 			router.Map("PUT", "game/guildDirectMessage/markRead", MarkRead);
 			router.Map("GET", "game/guildDirectMessage/unreadCount", UnreadCount);
 			router.Map("GET", "game/guildDirectMessage/{friendId}", GetThread);
-			router.Map("GET", "game/guildEvent", GetEvent);
 		}
 
 		private static Response Forbidden(string why) => Response.Error(403, why);
 
-		private static int Size(Guild guild) => guild.MembersByUserId.Values.Count(m => m.Role != Applicant);
+		internal static int Size(Guild guild) => guild.MembersByUserId.Values.Count(m => m.Role != Applicant);
 
 		private static bool IsAdmin(GuildMembership membership) => membership.Role == Leader || membership.Role == CoLeader;
 
@@ -440,8 +439,6 @@ namespace EvtaTix.GameServer
 				dm.ReceiveTimeMillis = now;
 			return Response.Json(new { });
 		}
-
-		private Response GetEvent(Request request) => Response.NoContent();
 
 		private Response UnreadCount(Request request)
 		{

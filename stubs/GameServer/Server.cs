@@ -50,6 +50,7 @@ namespace EvtaTix.GameServer
 			var store = new StoreHandler(State, resourcesDir);
 			store.Register(Router);
 			new GuildHandler(State, store).Register(Router);
+			new GuildEventHandler(State, store, resourcesDir).Register(Router);
 		}
 
 		public void Start(int port = 0)

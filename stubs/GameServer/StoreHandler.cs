@@ -181,6 +181,15 @@ namespace EvtaTix.GameServer
 			return Response.Json(new { inventory = player.Inventory });
 		}
 
+		/// <summary>Gives the bundle's reward; false when there is no such bundle.</summary>
+		internal bool TryGive(Player player, string bundleId)
+		{
+			Bundle bundle = Find(bundleId);
+			if (bundle != null)
+				Give(player, bundle);
+			return bundle != null;
+		}
+
 		private static void Give(Player player, Bundle bundle)
 		{
 			foreach (var reward in bundle.reward)
@@ -188,7 +197,7 @@ namespace EvtaTix.GameServer
 			player.InventoryChanged = true;
 		}
 
-		private static int Balance(Player player, string item) => player.Inventory.TryGetValue(item, out int n) ? n : 0;
+		internal static int Balance(Player player, string item) => player.Inventory.TryGetValue(item, out int n) ? n : 0;
 
 		private int GoldFor(string item, int amount)
 		{

@@ -100,7 +100,7 @@ public class GuildClubTests : GuildTest
 
         Assert.Equal("MEMBER", Role(blake));
         Assert.Equal("Member", Text(Members + "/DefaultItem1/_role"));
-        Assert.Null(Engine.Find(Members + "/DefaultItem1/_score"));
+        Assert.Equal("0", Text(Members + "/DefaultItem1/_score"));
         Assert.Null(Engine.Find(Hall + "/Members/List/GuildMembersPanel/Approval"));
     }
 

@@ -1,0 +1,116 @@
+using EvtaTix.Match.Core;
+using EvtaTix.Store;
+using EvtaTix.TransactionServer;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The club event of the server stand-in (Resources/GuildEvent.json): its item CLUB_RACE_1 is the
+/// members' score, its region 202 the event map.
+/// </summary>
+public class GuildEventTests : GuildTest
+{
+    private const string Race = "CLUB_RACE_1";
+
+    /// <summary>The player joins a club of Blake's, as does the event's score of each.</summary>
+    private void JoinRacingClub(int myScore, int blakeScore)
+    {
+        string blake = Player("Blake");
+        string club = Found(blake, UniqueName("Racers"));
+        Server.State.FindPlayer(blake).Inventory[Race] = blakeScore;
+        StartGame();
+        Call(Me, "POST", "game/guildMember/" + club);
+        Server.State.FindPlayer(Me).Inventory[Race] = myScore;
+        bool fetched = false;
+        PlayerTransactionManager.Instance.FetchInventory(reply => { PlayerPersistenceManager.Instance.ParsePlayerInventory(reply.Data); fetched = true; });
+        RunUntil(() => fetched);
+        Guilds.GetPlayerGuild();
+        OpenHall();
+        RunUntil(() => Guilds.GetCurrentGuildEvent() != null && Guilds.GetCurrentGuildEvent().CurrentLives > 0);
+    }
+
+    /// <summary>From the hall's event panel to the event map, and a lost level there.</summary>
+    private static PostLevelLosePopupController LoseAnEventLevel()
+    {
+        Engine.Find(Hall + "/_eventPanel").SendMessage("OnButtonPressed");
+        Engine.Find("GameCanvas/GuildEventPopupController").SendMessage("OnPlayEvent");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R202" && Engine.Find("Markers/Level3") != null);
+        EventSystem.SimulateClick(Engine.Find("Markers/Level1"));
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+        // As the board's Fail state opens it when the moves run out.
+        PostLevelLosePopupController lose = UIManager.Instance.OpenPopup<PostLevelLosePopupController>();
+        lose.Init(202, 20201, 1);
+        return lose;
+    }
+
+    [Fact]
+    public void TheEventShowsMemberScoresTheClubRankingAndRewardsAndAPlayerClaimsTheirs()
+    {
+        string rivals = Found(Player("Casey"), UniqueName("Rivals"));
+        string dana = Player("Dana");
+        Call(dana, "POST", "game/guildMember/" + rivals);
+        Server.State.FindPlayer(dana).Inventory[Race] = 25;
+        JoinRacingClub(12, 20);
+        Assert.Equal("Enter Event", Text(Hall + "/_eventPanel/_buttonText"));
+        RunUntil(() => Text(Members + "/DefaultItem1/_score") == "12");
+        Assert.Equal("20", Text(Members + "/DefaultItem0/_score"));
+
+        EventSystem.SimulateClick(Engine.Find(Hall + "/_tabs/Container/Event"));
+        Assert.Equal("Club Race: Venice by Night", Text(Hall + "/Event/_eventTitle"));
+        const string ranking = Hall + "/Event/Tabs/Ranking/List/Container";
+        RunUntil(() => Engine.Find(ranking + "/Row1") != null);
+        Assert.Equal(PlayerPersistenceManager.Instance.PlayerGuild.Guild.Name, Text(ranking + "/Row0/_name"));
+        Assert.Equal("32", Text(ranking + "/Row0/_score"));
+        Assert.Equal("25", Text(ranking + "/Row1/_score"));
+        Assert.Equal("2", Text(ranking + "/Row1/Second/Rank"));
+
+        EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/ClubRewards"));
+        RunUntil(() => Engine.Find(Hall + "/Event/Tabs/ClubRewards/_listView/Container/DefaultItem0") != null);
+        Assert.Equal("32/40", Text(Hall + "/Event/Tabs/ClubRewards/_listView/Container/DefaultItem0/_progress"));
+
+        EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/MyRewards"));
+        const string mine = Hall + "/Event/Tabs/MyRewards/_listView/Container/DefaultItem1";
+        RunUntil(() => Engine.Find(mine + "/_claimButton") != null);
+        Assert.Equal("Collect 10 race flags", Text(mine + "/_description"));
+        Assert.True(EventSystem.SimulateClick(Engine.Find(mine + "/_claimButton")));
+        RunUntil(() => Engine.Find(mine + "/_checkmarkIcon") != null);
+        Assert.Equal(40, GameStoreData.Instance.GetItemBalance("GOLD"));
+        Assert.Equal(409, (int)Call(Me, "POST", "game/guildEvent/claimQuest/" + Race + "/QUEST_CLUB_RACE_PLAYER")["status"]);
+    }
+
+    [Fact]
+    public void ARetryOnTheEventMapSpendsAnEventLife()
+    {
+        JoinRacingClub(0, 0);
+        LoseAnEventLevel().OnRetry();
+        RunUntil(() => UIManager.Instance.PopupCount == 0 && BoardManager.Instance.IsBoardInState<Matchable>());
+
+        Assert.Equal(4, Guilds.GetCurrentGuildEvent().CurrentLives);
+        Assert.Equal(4, Server.State.FindPlayer(Me).EventLives);
+        Assert.Equal(5, PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives);
+    }
+
+    [Fact]
+    public void WithNoEventLifeLeftARetryOffersFullLivesForGold()
+    {
+        JoinRacingClub(0, 0);
+        Server.State.FindPlayer(Me).EventLives = 1;
+        Server.State.FindPlayer(Me).EventLifeClockMillis = Server.State.NowMillis();
+        PostLevelLosePopupController lose = LoseAnEventLevel();
+        lose.OnRetry();
+        RunUntil(() => Guilds.GetCurrentGuildEvent().CurrentLives == 0 && BoardManager.Instance.IsBoardInState<Matchable>());
+
+        lose = UIManager.Instance.OpenPopup<PostLevelLosePopupController>();
+        lose.Init(202, 20201, 1);
+        lose.OnRetry();
+        EventLifeRefillPopupController refill = Object.FindObjectOfType<EventLifeRefillPopupController>();
+        refill.OnConfirmRefill();
+        RunUntil(() => Object.FindObjectOfType<EventLifeRefillPopupController>() == null);
+        Assert.Equal(5, Guilds.GetCurrentGuildEvent().CurrentLives);
+        Assert.Equal(5, Server.State.FindPlayer(Me).EventLives);
+        Assert.Equal(22, GameStoreData.Instance.GetItemBalance("GOLD"));
+    }
+}

@@ -156,10 +156,13 @@ public class GuildMembersPanel : InteractableUIElement {
 			return;
 		}
 		// The cached entry is replaced with the server copy; the refresh ranks it and adds its
-		// member row as every other row is made, scores and their token included.
+		// member row as every other row is made, scores and their token included. The club has
+		// one member more, as a kick leaves it one fewer.
 		GameManager.Instance.GuildManager.GuildMembers.Remove( found );
 		GameManager.Instance.GuildManager.GuildMembers.Add( msg.GuildMember );
 		Refresh();
+		PlayerPersistenceManager.Instance.PlayerGuild.Guild.Size = PlayerPersistenceManager.Instance.PlayerGuild.Guild.Size + 1;
+		Events.Instance.Raise<GuildUpdateEvent>( new GuildUpdateEvent() );
 	}
 
 	void RemoveApplicant( string applicantId ) {

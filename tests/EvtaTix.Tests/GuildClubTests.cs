@@ -99,6 +99,7 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Role(casey) == null);
 
         Assert.Equal("MEMBER", Role(blake));
+        Assert.Equal("2/30", Text(Hall + "/_size"));
         Assert.Equal("Member", Text(Members + "/DefaultItem1/_role"));
         Assert.Equal("0", Text(Members + "/DefaultItem1/_score"));
         Assert.Null(Engine.Find(Hall + "/Members/List/GuildMembersPanel/Approval"));
@@ -211,21 +212,22 @@ public class GuildClubTests : GuildTest
         Guilds.GetPlayerGuild();
         OpenHall();
         EventSystem.SimulateClick(Engine.Find(Hall + "/_tabs/Container/Chat"));
-        const string chat = Hall + "/Chat/_listView/Container";
-        RunUntil(() => Engine.Find(chat + "/DefaultItem9") != null);
-        Assert.Null(Engine.Find(chat + "/DefaultItem10"));
-        Assert.Equal(" joined the club.", Text(chat + "/DefaultItem0/_defaultMessage"));
-        Assert.Equal("Postcard 12", Text(chat + "/DefaultItem1/_defaultMessage"));
-        Assert.Equal("Blake", Text(chat + "/DefaultItem1/_defaultName"));
+        const string chat = Hall + "/Chat/List/Container";
+        RunUntil(() => Engine.Find(chat + "/Row9") != null);
+        Assert.Null(Engine.Find(chat + "/Row10"));
+        Assert.Equal(" joined the club.", Text(chat + "/Row0/Default/Message"));
+        Assert.Equal("Postcard 12", Text(chat + "/Row1/Default/Message"));
+        Assert.Equal("Blake", Text(chat + "/Row1/Default/Name"));
 
         Engine.Find(Hall + "/Chat").SendMessage("OnOlderClick");
-        RunUntil(() => Engine.Find(chat + "/DefaultItem12") != null);
-        Assert.Equal("Postcard 1", Text(chat + "/DefaultItem12/_defaultMessage"));
+        RunUntil(() => Engine.Find(chat + "/Row12") != null);
+        Assert.Equal("Postcard 1", Text(chat + "/Row12/Default/Message"));
 
         EventSystem.SimulateType(Engine.Find(Hall + "/Chat/_message"), "Hello from Paris");
         Engine.Find(Hall + "/Chat").SendMessage("OnSendClick");
-        RunUntil(() => Engine.Find(chat + "/DefaultItem13") != null);
-        Assert.Equal("Hello from Paris", Text(chat + "/DefaultItem0/_meMessage"));
+        RunUntil(() => Engine.Find(chat + "/Row13") != null);
+        Assert.Equal("Hello from Paris", Text(chat + "/Row0/Me/Message"));
+        Assert.Null(Engine.Find(chat + "/Row0/Default"));
         Assert.Equal("Hello from Paris", Server.State.FindGuildOf(Me).Messages.Last().Body);
     }
 
@@ -250,14 +252,14 @@ public class GuildClubTests : GuildTest
 
         Engine.Find(Hall + "/Messages").SendMessage("OnSummaryClick", Engine.Find(summaries + "/DefaultItem0"));
         const string thread = Hall + "/Messages/Thread/List/Container";
-        RunUntil(() => Engine.Find(thread + "/DefaultItem0") != null && Guilds.UnreadDmCount == 0);
-        Assert.Equal("Coffee in Venice?", Text(thread + "/DefaultItem0/_defaultMessage"));
+        RunUntil(() => Engine.Find(thread + "/Row0") != null && Guilds.UnreadDmCount == 0);
+        Assert.Equal("Coffee in Venice?", Text(thread + "/Row0/Default/Message"));
         Assert.Null(Engine.Find(Hall + "/_unreadCount"));
 
         EventSystem.SimulateType(Engine.Find(Hall + "/Messages/Thread/Message"), "Yes, at noon");
         Engine.Find(Hall + "/Messages").SendMessage("OnSendClick");
-        RunUntil(() => Engine.Find(thread + "/DefaultItem1") != null);
-        Assert.Equal("Yes, at noon", Text(thread + "/DefaultItem0/_meMessage"));
+        RunUntil(() => Engine.Find(thread + "/Row1") != null);
+        Assert.Equal("Yes, at noon", Text(thread + "/Row0/Me/Message"));
         Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount")["body"]);
     }
 }

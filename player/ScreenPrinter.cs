@@ -33,7 +33,7 @@ namespace EvtaTix.Player
             TMP_Text tmp = go.GetComponent<TMP_Text>();
             if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"" + tmp.text + "\"");
             Image image = go.GetComponent<Image>();
-            if (image != null && image.enabled && image.color.a > 0f) shown.Append(" image=" + (image.sprite != null ? image.sprite.name : "none"));
+            if (image != null && image.enabled && image.color.a > 0f) shown.Append(" image=" + (image.sprite != null ? image.sprite.name : "none") + (image.color.r < 1f || image.color.g < 1f || image.color.b < 1f ? string.Format(" tint=({0:0.##},{1:0.##},{2:0.##})", image.color.r, image.color.g, image.color.b) : ""));
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.enabled) shown.Append(" sprite=" + (sprite.sprite != null ? sprite.sprite.name : "none"));
             Selectable selectable = go.GetComponent<Selectable>();

@@ -327,6 +327,8 @@ public class GuildManager
                     AnalyticsService.Instance.SetDeviceProperty("guild_event_name", CurrentGuildEvent.Name);
 
                     SingletonGameObject<PlayerPersistenceManager>.Instance.CheckForGuildEventExpiration(endTime);
+                    // The server's event comes without its lives (0 here), so they are asked for at once.
+                    FetchCurrentGuildEventLives();
                 }
                 catch (Exception e)
                 {
@@ -1280,13 +1282,10 @@ public class GuildManager
     
     public void FetchGuildMemberEventItemCount()
     {
-        if (CurrentGuildEvent == null)
-            return;
-
-        // The listener is added before the offline raise below, so the event raised right away is
-        // still caught, which sorts and ranks members.
+        // The listener is added before the raise below, so the event raised right away is still
+        // caught, which sorts and ranks members. Without an event there are no scores to fetch.
         Events.Instance.AddListener<GuildMemberItemUpdatedEvent>(OnGuildMemberItemUpdatedEvent);
-        if (CurrentGuildEvent.IsOfflineEvent)
+        if (CurrentGuildEvent == null || CurrentGuildEvent.IsOfflineEvent)
         {
             Events.Instance.Raise(new GuildMemberItemUpdatedEvent());
             return;

@@ -39,6 +39,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     private const int LIFE_MINUTES = 30;
     private const int MOVES_PER_PACK = 5;
     private const string COMPLETED_EVENT_QUESTS_KEY = "PLAYER_COMPLETED_EVENT_QUESTS";
+    private const string CLAIMED_EVENT_QUESTS_KEY = "PLAYER_CLAIMED_EVENT_QUESTS";
     private const string SEEN_SEQUENCES_KEY = "PLAYER_SEEN_SEQUENCES";
 
     // A new player starts at the first level (region 1, level 1, on marker 1) at the first difficulty.
@@ -250,7 +251,8 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Tells the server the player met the event quest's requirements, then records it as completed.
+    /// Tells the server the player met the event quest's requirements, then records it as completed
+    /// and takes the inventory it answers with (so the reward lists see the quest claimable).
     /// </summary>
     public void ReportCompletedEventQuest(string eventId, string questId)
     {
@@ -264,6 +266,35 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
             _completedEventQuests.Add(eventId + "/" + questId);
             SaveProgress();
+            ParsePlayerInventory(result.Data);
+        });
+    }
+
+    /// <summary>
+    /// Records the event quest as claimed and claims its reward on the server, which gives it once;
+    /// the reward's inventory then comes in. The event region's own quests, listed with the event's,
+    /// are claimed as any region quest.
+    /// </summary>
+    public void ReportClaimEventQuest(string eventId, string questId)
+    {
+        if (!SingletonGameObject<GameManager>.Instance.GuildManager.GetCurrentGuildEvent().UserQuests.Exists(quest => quest.Id == questId))
+        {
+            ReportClaimQuest(questId);
+            return;
+        }
+
+        _claimedEventQuests.Add(eventId + "/" + questId);
+        SaveProgress();
+
+        SingletonGameObject<GuildTransactionManager>.Instance.ReportEventQuestClaim(eventId, questId, (TransactionResult result) =>
+        {
+            if (!result.Successful)
+            {
+                DebugLog.LogWarning("Event quest " + questId + " not claimed: " + result);
+                return;
+            }
+
+            ParsePlayerInventory(result.Data);
         });
     }
 
@@ -412,7 +443,8 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
     private void OnLevelEvent(LevelEvent msg)
     {
-        if (msg.Type == LevelEvent.EventType.Fail)
+        // A level of an event region spends the guild event's own lives (on retry), not these.
+        if (msg.Type == LevelEvent.EventType.Fail && !CurrentRegion.IsEvent)
             SetLives(PlayerLives.CurrentNumLives - 1);
     }
 
@@ -496,6 +528,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _completedQuests = LoadJson(COMPLETED_QUESTS_KEY, _completedQuests);
         _claimedQuests = LoadJson(CLAIMED_QUESTS_KEY, _claimedQuests);
         _completedEventQuests = LoadJson(COMPLETED_EVENT_QUESTS_KEY, _completedEventQuests);
+        _claimedEventQuests = LoadJson(CLAIMED_EVENT_QUESTS_KEY, _claimedEventQuests);
         _seenSequences = LoadJson(SEEN_SEQUENCES_KEY, _seenSequences);
         LastPlayedLevel = LoadJson(LAST_PLAYED_LEVEL_KEY, new LevelInfo
         {
@@ -526,6 +559,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         PlayerPrefs.SetString(COMPLETED_QUESTS_KEY, JsonConvert.SerializeObject(_completedQuests));
         PlayerPrefs.SetString(CLAIMED_QUESTS_KEY, JsonConvert.SerializeObject(_claimedQuests));
         PlayerPrefs.SetString(COMPLETED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_completedEventQuests));
+        PlayerPrefs.SetString(CLAIMED_EVENT_QUESTS_KEY, JsonConvert.SerializeObject(_claimedEventQuests));
         PlayerPrefs.SetString(SEEN_SEQUENCES_KEY, JsonConvert.SerializeObject(_seenSequences));
         PlayerPrefs.SetString(LAST_PLAYED_LEVEL_KEY, JsonConvert.SerializeObject(LastPlayedLevel));
         PlayerPrefs.Save();

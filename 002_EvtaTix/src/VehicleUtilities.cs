@@ -23,6 +23,9 @@ public static class VehicleUtilities
 		return SingletonGameObject<ContentManager>.Instance.GetLocalizedName(vehicleId);
 	}
 
+	/// <summary>
+	/// The vehicle's full picture, content key "&lt;vehicle id&gt;".
+	/// </summary>
 	public static Sprite GetSprite(string vehicleId)
 	{
 		return SingletonGameObject<ContentManager>.Instance.GetSprite(vehicleId);

@@ -17,7 +17,16 @@ namespace EvtaTix.GameServer
 		public readonly Dictionary<string, Guild> GuildsById = new Dictionary<string, Guild>(StringComparer.Ordinal);
 		/// <summary>Every player's inbox: mail not yet accepted or declined, oldest first.</summary>
 		public readonly List<Mail> Mail = new List<Mail>();
+		public readonly List<DirectMessage> DirectMessages = new List<DirectMessage>();
 		private long _linkSequence, _mailSequence;
+		private long _lastMillis;
+
+		/// <summary>Now in epoch milliseconds, later than every time given before (messages page by time).</summary>
+		public long NowMillis()
+		{
+			_lastMillis = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), _lastMillis + 1);
+			return _lastMillis;
+		}
 
 		public Player FindPlayer(string identityId) =>
 			identityId != null && PlayersById.TryGetValue(identityId, out var p) ? p : null;
@@ -66,6 +75,23 @@ namespace EvtaTix.GameServer
 		public long CreationTimeMillis;
 		/// <summary>User id -> that member's place in the guild.</summary>
 		public Dictionary<string, GuildMembership> MembersByUserId = new Dictionary<string, GuildMembership>(StringComparer.Ordinal);
+		/// <summary>The chat, oldest first.</summary>
+		public List<GuildChatMessage> Messages = new List<GuildChatMessage>();
+	}
+
+	public sealed class GuildChatMessage
+	{
+		/// <summary>CreatorUserId is "SYSTEM" for the guild's own notices, whose text is a template.</summary>
+		public string Id, CreatorUserId, CreatorRole, Body, TemplateId;
+		public Dictionary<string, string> Parameters;
+		public long CreationTimeMillis;
+	}
+
+	public sealed class DirectMessage
+	{
+		public string Id, GuildId, SenderId, SenderRole, RecipientId, RecipientRole, Body;
+		/// <summary>ReceiveTimeMillis is 0 until the recipient has read it.</summary>
+		public long SendTimeMillis, ReceiveTimeMillis;
 	}
 
 	public sealed class GuildMembership
@@ -101,6 +127,9 @@ namespace EvtaTix.GameServer
 		public Dictionary<int, int> BestScores = new Dictionary<int, int>();
 		/// <summary>Set once the starting inventory is given, and once a bundle changes it.</summary>
 		public bool InventoryStarted, InventoryChanged;
+		/// <summary>Guild event lives, and the time from which the next one comes back.</summary>
+		public int EventLives = GuildEventHandler.MaxLives;
+		public long EventLifeClockMillis;
 		/// <summary>The level rewards given and the quests claimed.</summary>
 		public HashSet<string> Rewarded = new HashSet<string>(StringComparer.Ordinal);
 

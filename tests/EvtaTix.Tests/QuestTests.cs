@@ -33,6 +33,7 @@ public class QuestTests : GameTest
 
         player.ReportLevelCompleted(102, 1);
         player.ReportLevelCompleted(103, 1);
+        RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == 36); // the three level rewards
         Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Quests");
         for (int i = 0; i < 3; i++) Engine.Frame();
         Assert.Equal("Claim", Text(Panel + "/List/Container/Card0/_buttonGoText"));

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EvtaTix.Constants;
+using EvtaTix.LevelEditor;
 using EvtaTix.Store;
 using EvtaTix.TransactionServer;
 using EvtaTix.Utilities;
@@ -443,8 +444,9 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 
     private void OnLevelEvent(LevelEvent msg)
     {
-        // A level of an event region spends the guild event's own lives (on retry), not these.
-        if (msg.Type == LevelEvent.EventType.Fail && !CurrentRegion.IsEvent)
+        // A level of an event region spends the guild event's own lives (on retry), not these; a
+        // level played in the editor spends none.
+        if (msg.Type == LevelEvent.EventType.Fail && !LevelEditorManager.IsEditMode && !CurrentRegion.IsEvent)
             SetLives(PlayerLives.CurrentNumLives - 1);
     }
 

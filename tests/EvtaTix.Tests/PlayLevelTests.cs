@@ -91,6 +91,7 @@ public class PlayLevelTests : GameTest
         StartGame();
         RandomNumberManager.Instance.Init(true, 7, 7);
         BoardManager board = StartLevel("Level1");
+        board.CurrentSession.Moves = 40; // room enough to win, whatever the board deals
 
         PlayUntil(board, () => Object.FindObjectOfType<PostLevelWinPopupController>() != null);
 

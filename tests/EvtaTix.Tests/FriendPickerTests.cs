@@ -1,5 +1,4 @@
 using System.Linq;
-using Facebook.Unity;
 using Xunit;
 
 public class FriendPickerTests : GameTest
@@ -20,13 +19,15 @@ public class FriendPickerTests : GameTest
         return picker;
     }
 
+    private static int MailTo(string facebookId) => Server.State.Mail.Count(mail => mail.ToFacebookId == facebookId);
+
     private static string[] Listed(MFSController picker) =>
         picker.GetComponentsInChildren<TileViewComponent>().Select(row => row.PlayerName.text).ToArray();
 
     [Fact]
     public void AskingForLivesListsTheFriendsAndSendsARequestToThoseSelected()
     {
-        int blakeBefore = FB.AppRequestsTo(Blake).Count, caseyBefore = FB.AppRequestsTo(Casey).Count;
+        int blakeBefore = MailTo(Blake), caseyBefore = MailTo(Casey);
         MFSController picker = LogInAndOpenPicker(RequestType.Ask);
         TileViewComponent[] rows = picker.GetComponentsInChildren<TileViewComponent>();
         Assert.Equal(new[] { "Blake R", "Casey H" }, Listed(picker));
@@ -36,10 +37,10 @@ public class FriendPickerTests : GameTest
         rows[1].Checkmark.isOn = false;
         picker.ToggleOne(rows[1]);
         picker.OnSubmit();
-        RunUntil(() => FB.AppRequestsTo(Blake).Count > blakeBefore && UIManager.Instance.PopupCount == 0);
+        RunUntil(() => MailTo(Blake) > blakeBefore && UIManager.Instance.PopupCount == 0);
 
-        Assert.Equal("Ask", FB.AppRequestsTo(Blake).Last()["data"]);
-        Assert.Equal(caseyBefore, FB.AppRequestsTo(Casey).Count);
+        Assert.Equal("Ask", Server.State.Mail.Last(mail => mail.ToFacebookId == Blake).RequestType);
+        Assert.Equal(caseyBefore, MailTo(Casey));
     }
 
     [Fact]

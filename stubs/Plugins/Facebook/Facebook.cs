@@ -3,9 +3,8 @@
 // The user: the JSON file given by env var EVTATIX_FB_USER, else the game's Resources/FacebookUser.json: { "id",
 // "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?, "picture"? (url), "friends": [{ "id", "name",
 // "picture"? }], "invitable_friends": [...] }. Logged out at program start. Callbacks arrive on a later frame.
-// FB.AppRequest to given friends of the user keeps each request in memory under its recipient (AppRequestsTo, a
-// stand-in call for hosts and tests); without recipients it would open Facebook's request dialog, which the
-// stand-in does not have, so it answers cancelled.
+// FB.AppRequest to given friends of the user is answered with its request id; without recipients it would open
+// Facebook's request dialog, which the stand-in does not have, so it answers cancelled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,7 +102,6 @@ namespace Facebook.Unity
         static readonly string[] KnownFields = { "id", "name", "first_name", "last_name", "email", "gender", "birthday", "about", "picture", "friends", "invitable_friends" };
 
         static Dictionary<string, object> _user;   // the signed-in user's entry from the user file
-        static readonly Dictionary<string, List<Dictionary<string, object>>> _requestsTo = new Dictionary<string, List<Dictionary<string, object>>>();
         static int _lastRequestId;
 
         public static bool IsInitialized { get; private set; }
@@ -194,13 +192,6 @@ namespace Facebook.Unity
             });
         }
 
-        // Stand-in only: the app requests sent to that user, oldest first, as Graph shows an apprequest.
-        public static List<Dictionary<string, object>> AppRequestsTo(string userId)
-        {
-            List<Dictionary<string, object>> list;
-            return _requestsTo.TryGetValue(userId, out list) ? new List<Dictionary<string, object>>(list) : new List<Dictionary<string, object>>();
-        }
-
         static FacebookResult Request(string message, List<string> to, string data)
         {
             if (!IsInitialized) return FacebookResult.Fail("FB.Init() has not been called", 1);
@@ -217,17 +208,6 @@ namespace Facebook.Unity
                 if (friend == null || ReferenceEquals(friend, _user)) return FacebookResult.Fail("(#100) Not a friend of the user: " + id, 100);
             }
             string requestId = (++_lastRequestId).ToString();
-            foreach (string id in to)
-            {
-                if (!_requestsTo.ContainsKey(id)) _requestsTo[id] = new List<Dictionary<string, object>>();
-                _requestsTo[id].Add(new Dictionary<string, object>
-                {
-                    { "id", requestId + "_" + id },
-                    { "from", new Dictionary<string, object> { { "id", Str(_user, "id") }, { "name", Str(_user, "name") } } },
-                    { "message", message },
-                    { "data", data }
-                });
-            }
             Debug.Log("[Facebook] app request " + requestId + " (" + data + ") to " + string.Join(", ", to));
             return FacebookResult.Ok(new Dictionary<string, object> { { "request", requestId }, { "to", new List<object>(to) } });
         }

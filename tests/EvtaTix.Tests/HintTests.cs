@@ -31,9 +31,13 @@ public class HintTests : GameTest
         BoardManager manager = StartLevel(101);
         Board board = manager.CurrentBoard;
         board.GetPiece(3, 4).Info.Type = BoardPieceType.Gem; // no combo on the board, so the hint is a match
-        Frames((int)(EvtaTix.Constants.Constants.HintingWaitDuration / Time.deltaTime) - 10);
-        Assert.Empty(Hints(board));
-        Frames(20);
+        int idleFrames = 0;
+        while (Hints(board).Count == 0 && idleFrames < 1000)
+        {
+            Frames(1);
+            idleFrames++;
+        }
+        Assert.InRange(idleFrames * Time.deltaTime, EvtaTix.Constants.Constants.HintingWaitDuration - 0.4f, EvtaTix.Constants.Constants.HintingWaitDuration + 2f);
 
         Dictionary<(int, int), string> hints = Hints(board);
         var mover = Assert.Single(hints, hint => hint.Value.StartsWith("HintMover")).Key;

@@ -345,12 +345,12 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     }
 
     /// <summary>
-    /// Asks the server to apply the bundle, with up to maxHardCurrency gold for a shortfall. Its
-    /// answer becomes the store data's inventory before onApplied; a refusal calls onError.
+    /// Asks the server to apply the bundle. Its answer becomes the store data's inventory before
+    /// onApplied; a refusal calls onError.
     /// </summary>
-    public void RequestBundle(string bundleId, Action onApplied = null, Action onError = null, int maxHardCurrency = 0)
+    public void RequestBundle(string bundleId, Action onApplied = null, Action onError = null)
     {
-        PlayerTransactionManager.Instance.ApplyBundle(bundleId, maxHardCurrency, (TransactionResult result) =>
+        PlayerTransactionManager.Instance.ApplyBundle(bundleId, (TransactionResult result) =>
         {
             if (!result.Successful)
             {

@@ -13,9 +13,7 @@ namespace EvtaTix.GameServer
 	/// The catalogue is the game's own Catalogue.json in the resources folder: a new player's
 	/// starting inventory and every bundle {id, cost, reward, type}.
 	/// GET  /game/player/inventory  200 {inventory:{ITEM:n}}; a player's first call gets the starting inventory.
-	/// POST /game/player/bundle     body {bundleId, maxHardCurrency}; applies the bundle when the player
-	///                              can afford it, a shortfall of an item bought with gold at the cheapest
-	///                              rate of the gold-only bundles that sell it, up to maxHardCurrency;
+	/// POST /game/player/bundle     body {bundleId}; applies the bundle when the player holds its cost;
 	///                              200 {inventory}, 404 unknown bundle, 409 not affordable; 403 for a
 	///                              bundle with no cost (rewards come only from the two calls below).
 	/// POST /game/player/level      body {levelId, difficulty, score}: the first win at a difficulty gives
@@ -102,7 +100,7 @@ namespace EvtaTix.GameServer
 				return Response.Error(403, bundle.id + " is not sold");
 
 			Player player = Player(request);
-			if (!TryApply(player, bundle, (int?)body["maxHardCurrency"] ?? 0))
+			if (!TryApply(player, bundle))
 				return Response.Error(409, "cannot afford " + bundle.id);
 			return Response.Json(new { inventory = player.Inventory });
 		}
@@ -114,25 +112,16 @@ namespace EvtaTix.GameServer
 		internal bool TryApply(Player player, string bundleId)
 		{
 			Bundle bundle = Find(bundleId);
-			return bundle != null && TryApply(player, bundle, 0);
+			return bundle != null && TryApply(player, bundle);
 		}
 
-		private bool TryApply(Player player, Bundle bundle, int maxHardCurrency)
+		private bool TryApply(Player player, Bundle bundle)
 		{
-			int gold = bundle.cost.TryGetValue(Gold, out int goldCost) ? goldCost : 0;
-			int shortfallGold = 0;
-			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
-			{
-				int shortfall = cost.Value - Balance(player, cost.Key);
-				if (shortfall > 0)
-					shortfallGold += GoldFor(cost.Key, shortfall);
-			}
-			if (shortfallGold > maxHardCurrency || gold + shortfallGold > Balance(player, Gold))
+			if (bundle.cost.Any(cost => Balance(player, cost.Key) < cost.Value))
 				return false;
 
-			foreach (var cost in bundle.cost.Where(c => c.Key != Gold))
-				player.Inventory[cost.Key] = Math.Max(0, Balance(player, cost.Key) - cost.Value);
-			player.Inventory[Gold] = Balance(player, Gold) - gold - shortfallGold;
+			foreach (var cost in bundle.cost)
+				player.Inventory[cost.Key] = Balance(player, cost.Key) - cost.Value;
 			Give(player, bundle);
 			return true;
 		}
@@ -200,14 +189,5 @@ namespace EvtaTix.GameServer
 		}
 
 		internal static int Balance(Player player, string item) => player.Inventory.TryGetValue(item, out int n) ? n : 0;
-
-		private int GoldFor(string item, int amount)
-		{
-			double rate = _catalogue.bundles
-				.Where(b => b.cost.Count == 1 && b.cost.ContainsKey(Gold) && b.reward.Count == 1 && b.reward.TryGetValue(item, out int n) && n > 0)
-				.Select(b => (double)b.cost[Gold] / b.reward[item])
-				.DefaultIfEmpty(double.MaxValue).Min();
-			return rate == double.MaxValue ? int.MaxValue / 2 : (int)Math.Ceiling(rate * amount);
-		}
 	}
 }

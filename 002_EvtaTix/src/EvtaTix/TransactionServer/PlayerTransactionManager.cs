@@ -66,17 +66,17 @@ namespace EvtaTix.TransactionServer
             ExecuteHTTPGet(GAME_SERVER_BASE_URL + PLAYER_INVENTORY_URI, resultCallback);
         }
 
-        /* Spends the bundle's cost and gives its rewards when the player can afford it, with up to
-         * maxHardCurrency gold for a shortfall: {inventory:{ITEM:n}}; 409 when it cannot.
+        /* Spends the bundle's cost and gives its rewards when the player holds the cost:
+         * {inventory:{ITEM:n}}; 409 when not.
          */
-        public void ApplyBundle(string bundleId, int maxHardCurrency, Action<TransactionResult> resultCallback)
+        public void ApplyBundle(string bundleId, Action<TransactionResult> resultCallback)
         {
             if (!AssertAuthenticated())
             {
                 return;
             }
 
-            string jsonData = JsonConvert.SerializeObject(new { bundleId = bundleId, maxHardCurrency = maxHardCurrency });
+            string jsonData = JsonConvert.SerializeObject(new { bundleId = bundleId });
             ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_BUNDLE_URI, resultCallback, null, jsonData);
         }
 

@@ -94,18 +94,6 @@ namespace EvtaTix.GameServer
 
 		private static bool IsAdmin(GuildMembership membership) => membership.Role == Leader || membership.Role == CoLeader;
 
-		private static JObject Body(Request request)
-		{
-			try
-			{
-				return JObject.Parse(request.Body);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
-		}
-
 		private static object GuildRecord(Guild guild) =>
 			new
 			{
@@ -148,7 +136,7 @@ namespace EvtaTix.GameServer
 
 		private Response CreateGuild(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			string name = ((string)body?["name"] ?? "").Trim();
 			if (name.Length == 0)
 				return Response.Error(400, "a guild needs a name");
@@ -178,7 +166,7 @@ namespace EvtaTix.GameServer
 			Guild guild = _state.FindGuildOf(request.IdentityId);
 			if (guild == null || guild.MembersByUserId[request.IdentityId].Role != Leader)
 				return Forbidden("only the leader edits the guild");
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			guild.Description = (string)body["description"];
@@ -260,7 +248,7 @@ namespace EvtaTix.GameServer
 			Guild guild = _state.FindGuildOf(request.IdentityId);
 			if (guild == null)
 				return Forbidden("in no guild");
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			guild.MembersByUserId[request.IdentityId].Description = (string)body["description"];
@@ -270,7 +258,7 @@ namespace EvtaTix.GameServer
 		private Response ChangeRole(Request request)
 		{
 			Guild guild = _state.FindGuildOf(request.IdentityId);
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			string target = (string)body?["id"];
 			int role = Array.IndexOf(Roles, (string)body?["role"]);
 			if (guild == null || !IsAdmin(guild.MembersByUserId[request.IdentityId]) || target == null ||
@@ -342,7 +330,7 @@ namespace EvtaTix.GameServer
 			Guild guild = _state.FindGuildOf(request.IdentityId);
 			if (guild == null)
 				return Forbidden("in no guild");
-			string text = (string)Body(request)?["body"];
+			string text = (string)request.JsonBody()?["body"];
 			if (string.IsNullOrWhiteSpace(text))
 				return Response.Error(400, "empty message");
 			var message = new GuildChatMessage
@@ -406,7 +394,7 @@ namespace EvtaTix.GameServer
 		private Response PostDirectMessage(Request request)
 		{
 			Guild guild = _state.FindGuildOf(request.IdentityId);
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			string recipient = (string)body?["recipientUserId"];
 			if (guild == null || recipient == null || !guild.MembersByUserId.ContainsKey(recipient))
 				return Forbidden("the recipient is not in the caller's guild");

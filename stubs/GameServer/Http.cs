@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace EvtaTix.GameServer
 {
@@ -20,6 +21,19 @@ namespace EvtaTix.GameServer
 		public string IdentityId;
 
 		public string Body => Encoding.UTF8.GetString(BodyBytes);
+
+		/// <summary>The body as a JSON object; null when it is not one.</summary>
+		public JObject JsonBody()
+		{
+			try
+			{
+				return JObject.Parse(Body);
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
 
 		public string Param(string name) => Params.TryGetValue(name, out var v) ? v : null;
 	}

@@ -1,7 +1,6 @@
 // Stand-in for the game's server and data bucket: the player area, /game/player...
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace EvtaTix.GameServer
@@ -38,8 +37,9 @@ namespace EvtaTix.GameServer
 
 		private Response PostFacebook(Request request)
 		{
-			if (!TryParse(request, out var body, out var error))
-				return error;
+			JObject body = request.JsonBody();
+			if (body == null)
+				return Response.Error(400, "body is not a JSON object");
 			var facebookId = (string)body["facebookId"];
 			if (string.IsNullOrEmpty(facebookId))
 				return Response.Error(400, "facebookId is required");
@@ -62,21 +62,5 @@ namespace EvtaTix.GameServer
 				inventory = player.Inventory,
 				highestLevel = player.HighestLevel.ToString()
 			};
-
-		private static bool TryParse(Request request, out JObject body, out Response error)
-		{
-			body = null;
-			error = null;
-			try
-			{
-				body = JObject.Parse(request.Body);
-				return true;
-			}
-			catch (JsonException e)
-			{
-				error = Response.Error(400, "body is not a JSON object: " + e.Message);
-				return false;
-			}
-		}
 	}
 }

@@ -2,7 +2,6 @@
 // /game/leaderboard and /game/mail.
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace EvtaTix.GameServer
@@ -90,7 +89,7 @@ namespace EvtaTix.GameServer
 
 		private Response PostMail(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			Player sender = _state.GetOrAddPlayer(request.IdentityId);
@@ -153,7 +152,7 @@ namespace EvtaTix.GameServer
 		{
 			mail = null;
 			error = null;
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null || !(body["mailIds"] is JArray ids))
 			{
 				error = Response.Error(400, "body needs mailIds");
@@ -167,18 +166,6 @@ namespace EvtaTix.GameServer
 				return false;
 			}
 			return true;
-		}
-
-		private static JObject Body(Request request)
-		{
-			try
-			{
-				return JObject.Parse(request.Body);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
 		}
 	}
 }

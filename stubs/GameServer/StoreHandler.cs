@@ -74,23 +74,11 @@ namespace EvtaTix.GameServer
 
 		private Response GetInventory(Request request) => Response.Json(new { inventory = Player(request).Inventory });
 
-		private static JObject Body(Request request)
-		{
-			try
-			{
-				return JObject.Parse(request.Body);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
-		}
-
 		private Bundle Find(string bundleId) => _catalogue.bundles.FirstOrDefault(b => b.id == (bundleId ?? "").ToUpperInvariant());
 
 		private Response PostBundle(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			Bundle bundle = Find((string)body["bundleId"]);
@@ -128,7 +116,7 @@ namespace EvtaTix.GameServer
 
 		private Response PostLevel(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			Player player = Player(request);
@@ -143,7 +131,7 @@ namespace EvtaTix.GameServer
 
 		private Response PostQuest(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			Player player = Player(request);
@@ -158,7 +146,7 @@ namespace EvtaTix.GameServer
 
 		private Response PostPurchase(Request request)
 		{
-			JObject body = Body(request);
+			JObject body = request.JsonBody();
 			if (body == null)
 				return Response.Error(400, "body is not a JSON object");
 			Bundle pack = Find((string)body["productId"]);

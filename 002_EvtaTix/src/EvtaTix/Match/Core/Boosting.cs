@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvtaTix.Store;
-using Prime31.StateKit;
 using UnityEngine;
 
 namespace EvtaTix.Match.Core
@@ -10,9 +9,8 @@ namespace EvtaTix.Match.Core
     /// level editor), deselects it and goes on to Matching; a booster the pieces cannot take goes
     /// back to Matchable unspent.
     /// </summary>
-    public class Boosting : SKState<BoardManager>
+    public class Boosting : MoveState
     {
-        bool _done;
         bool _used;
 
         public override void begin()
@@ -26,7 +24,7 @@ namespace EvtaTix.Match.Core
             AddTarget(targets, _context.SwappingObject1);
             AddTarget(targets, _context.SwappingObject2);
 
-            if (booster != null && booster.Execute(_context, targets, OnBoosterComplete))
+            if (booster != null && booster.Execute(_context, targets, OnMoveComplete))
             {
                 _used = true;
                 Spend(booster.Type);
@@ -44,36 +42,9 @@ namespace EvtaTix.Match.Core
             _context.CurrentBooster = null;
         }
 
-        public override void reason()
+        protected override bool TookEffect
         {
-            if (!_done)
-            {
-                return;
-            }
-
-            if (_used)
-            {
-                _machine.changeState<Matching>();
-            }
-            else
-            {
-                _machine.changeState<Matchable>();
-            }
-        }
-
-        public override void update(float deltaTime)
-        {
-        }
-
-        public override void end()
-        {
-            _context.SwappingObject1 = null;
-            _context.SwappingObject2 = null;
-        }
-
-        void OnBoosterComplete()
-        {
-            _done = true;
+            get { return _used; }
         }
 
         static void AddTarget(List<BoardBaseObject> targets, GameObject obj)

@@ -270,18 +270,12 @@ namespace EvtaTix.Match.Core
 
         public void RegisterSpawner(Spawner spawner)
         {
-            if (InBounds(spawner.Info.Row, spawner.Info.Column))
-            {
-                _spawners[spawner.Info.Row, spawner.Info.Column] = spawner;
-            }
+            Put(_spawners, spawner.Info, spawner);
         }
 
         public void RegisterCollector(Collector collector)
         {
-            if (InBounds(collector.Info.Row, collector.Info.Column))
-            {
-                _collectors[collector.Info.Row, collector.Info.Column] = collector;
-            }
+            Put(_collectors, collector.Info, collector);
         }
 
         public void RegisterHiddenObject(HiddenObject hiddenObject)
@@ -300,34 +294,43 @@ namespace EvtaTix.Match.Core
 
         public void RegisterBehindBoardPiece(BehindBoardBaseObject piece)
         {
-            if (InBounds(piece.Info.Row, piece.Info.Column))
-            {
-                _behindPieces[piece.Info.Row, piece.Info.Column] = piece;
-            }
+            Put(_behindPieces, piece.Info, piece);
         }
 
         public void RemoveBehindBoardPiece(BehindBoardBaseObject piece, float visualDelay)
         {
-            if (GetBehindBoardPiece(piece.Info.Row, piece.Info.Column) == piece)
-            {
-                _behindPieces[piece.Info.Row, piece.Info.Column] = null;
-            }
-            Despawn(piece.gameObject, visualDelay);
+            Take(_behindPieces, piece.Info, piece, visualDelay);
         }
 
         public void RegisterAbovePiece(AboveBoardBaseObject piece)
         {
-            if (InBounds(piece.Info.Row, piece.Info.Column))
-            {
-                _abovePieces[piece.Info.Row, piece.Info.Column] = piece;
-            }
+            Put(_abovePieces, piece.Info, piece);
         }
 
         public void RemoveAbovePiece(AboveBoardBaseObject piece, float visualDelay)
         {
-            if (GetAboveBoardPiece(piece.Info.Row, piece.Info.Column) == piece)
+            Take(_abovePieces, piece.Info, piece, visualDelay);
+        }
+
+        /// <summary>
+        /// Puts the object at its info's cell of the grid, when the cell is on the board.
+        /// </summary>
+        void Put<T>(T[,] grid, ObjectInfo info, T obj)
+        {
+            if (InBounds(info.Row, info.Column))
             {
-                _abovePieces[piece.Info.Row, piece.Info.Column] = null;
+                grid[info.Row, info.Column] = obj;
+            }
+        }
+
+        /// <summary>
+        /// Takes the piece off its cell of the grid (unless another took the cell) and despawns it.
+        /// </summary>
+        void Take<T>(T[,] grid, ObjectInfo info, T piece, float visualDelay) where T : Component
+        {
+            if (InBounds(info.Row, info.Column) && grid[info.Row, info.Column] == piece)
+            {
+                grid[info.Row, info.Column] = null;
             }
             Despawn(piece.gameObject, visualDelay);
         }

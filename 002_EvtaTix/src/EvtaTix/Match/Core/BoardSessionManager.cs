@@ -48,11 +48,6 @@ namespace EvtaTix.Match.Core
 
         public int CurrentOutOfMovesCount { get; set; }
 
-        /// <summary>
-        /// Seconds played.
-        /// </summary>
-        public float PlayTime { get; private set; }
-
         public Dictionary<string, int> TotalTargets { get; private set; }
 
         public Dictionary<string, int> CurrentTargets { get; private set; }
@@ -177,7 +172,6 @@ namespace EvtaTix.Match.Core
             MovesMade = 0;
             Score = 0;
             CurrentOutOfMovesCount = 0;
-            PlayTime = 0f;
             _currentNode = 0;
             _currentBoard = 0;
             TotalBoardCount = level.LevelBoards.Count;
@@ -201,9 +195,11 @@ namespace EvtaTix.Match.Core
             Events.Instance.AddListener<CollectEvent>(OnCollectEvent);
         }
 
+        /// <summary>
+        /// BoardManager calls it each frame; nothing in a session goes by time.
+        /// </summary>
         public void Update()
         {
-            PlayTime += Time.deltaTime;
         }
 
         public void OnDestroy()

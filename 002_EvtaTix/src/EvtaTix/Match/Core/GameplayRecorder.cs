@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using EvtaTix.Utilities;
-using Newtonsoft.Json;
-using UnityEngine;
 
 namespace EvtaTix.Match.Core
 {
     /// <summary>
-    /// Records the swaps of a level play with the board session seed, so the play can be replayed;
-    /// a stopped recording is saved as JSON under persistentDataPath/Recordings.
+    /// Records the swaps of a level play with the board session seed, in memory; a stopped
+    /// recording is kept with its result until the next one starts.
     /// </summary>
     public class GameplayRecorder
     {
@@ -26,10 +22,12 @@ namespace EvtaTix.Match.Core
         }
 
         Recording _recording;
+        bool _isRecording;
 
         public void Init()
         {
             _recording = null;
+            _isRecording = false;
         }
 
         public void StartRecording(string version, string levelId, string difficulty, string userId, string seed)
@@ -43,11 +41,12 @@ namespace EvtaTix.Match.Core
                 Seed = seed,
                 StartTime = DateTime.UtcNow.ToString("o")
             };
+            _isRecording = true;
         }
 
         public bool IsRecording()
         {
-            return _recording != null;
+            return _isRecording;
         }
 
         /// <summary>
@@ -55,7 +54,7 @@ namespace EvtaTix.Match.Core
         /// </summary>
         public void RecordSwap(int row1, int column1, int row2, int column2)
         {
-            if (_recording != null)
+            if (_isRecording)
             {
                 _recording.Swaps.Add(new[] { row1, column1, row2, column2 });
             }
@@ -63,32 +62,19 @@ namespace EvtaTix.Match.Core
 
         public void StopRecording(bool levelSucceeded)
         {
-            if (_recording == null)
+            if (_isRecording)
             {
-                return;
+                _recording.LevelSucceeded = levelSucceeded;
+                _isRecording = false;
             }
-
-            _recording.LevelSucceeded = levelSucceeded;
-            try
-            {
-                string folder = Path.Combine(Application.persistentDataPath, "Recordings");
-                Directory.CreateDirectory(folder);
-                string file = string.Format("{0}_{1}_{2:yyyyMMddHHmmssfff}.json", _recording.LevelId, _recording.Difficulty, DateTime.UtcNow);
-                File.WriteAllText(Path.Combine(folder, file), JsonConvert.SerializeObject(_recording, Formatting.Indented));
-            }
-            catch (Exception e)
-            {
-                DebugLog.LogWarning("Could not save the gameplay recording: " + e.Message);
-            }
-            _recording = null;
         }
 
         /// <summary>
-        /// Drops a recording that was not stopped.
+        /// Drops the recording, stopped or not.
         /// </summary>
         public void OnDestory()
         {
-            _recording = null;
+            Init();
         }
     }
 }

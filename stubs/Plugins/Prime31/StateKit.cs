@@ -39,7 +39,6 @@ namespace Prime31.StateKit
 
         public SKState<T> currentState { get { return _currentState; } }
         public SKState<T> previousState { get; private set; }
-        public float elapsedTimeInState { get; private set; }
 
         public SKStateMachine(T context, SKState<T> initialState)
         {
@@ -58,7 +57,6 @@ namespace Prime31.StateKit
 
         public void update(float deltaTime)
         {
-            elapsedTimeInState += deltaTime;
             _currentState.reason();
             _currentState.update(deltaTime);
         }
@@ -76,7 +74,6 @@ namespace Prime31.StateKit
             if (_currentState != null) _currentState.end();
             previousState = _currentState;
             _currentState = next;
-            elapsedTimeInState = 0f;
             _currentState.begin();
             if (onStateChanged != null) onStateChanged();
             return (R)next;

@@ -7,8 +7,8 @@ using UnityEngine;
 
 public class TrashMan : MonoBehaviour
 {
-    // How many despawned objects are kept per name at scale 1 (Init scales it); the rest are destroyed.
-    public int PoolLimitPerName = 64;
+    // How many despawned objects are kept per name; the rest are destroyed.
+    const int PoolLimitPerName = 64;
 
     static TrashMan _instance;
 
@@ -17,7 +17,6 @@ public class TrashMan : MonoBehaviour
     readonly Dictionary<GameObject, string> _names = new Dictionary<GameObject, string>();   // object -> pool name
     readonly Dictionary<GameObject, int> _uses = new Dictionary<GameObject, int>();          // object -> spawn count
     readonly HashSet<GameObject> _despawned = new HashSet<GameObject>();
-    float _scale = 1f;
 
     // The TrashMan of the loaded scene, or null when there is none.
     public static TrashMan Instance
@@ -39,15 +38,9 @@ public class TrashMan : MonoBehaviour
         if (ReferenceEquals(_instance, this)) _instance = null;
     }
 
-    int Limit { get { return System.Math.Max(1, (int)System.Math.Round(PoolLimitPerName * _scale)); } }
-
-    // Sets the pool size scale (e.g. 0.5 on low-end devices) and trims the kept objects to it.
+    // The game sizes its pools by the device (0.5 on a low-end one); here every name keeps the same limit.
     public void Init(float scale)
     {
-        _scale = scale > 0f ? scale : 1f;
-        foreach (KeyValuePair<string, Stack<GameObject>> bin in _bins)
-            while (bin.Value.Count > Limit)
-                Forget(bin.Value.Pop(), true);
     }
 
     public static GameObject spawn(string name)
@@ -125,7 +118,7 @@ public class TrashMan : MonoBehaviour
         string name = _names[go];
         Stack<GameObject> bin;
         if (!_bins.TryGetValue(name, out bin)) _bins[name] = bin = new Stack<GameObject>();
-        if (bin.Count >= Limit) { Forget(go, true); return; }
+        if (bin.Count >= PoolLimitPerName) { Forget(go, true); return; }
         go.SetActive(false);
         go.transform.SetParent(transform, false);
         _despawned.Add(go);

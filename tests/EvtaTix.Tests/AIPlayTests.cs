@@ -19,7 +19,7 @@ public class AIPlayTests : GameTest
         StartGame();
         var editor = new GameObject("LevelEditor");
         Object.DontDestroyOnLoad(editor);
-        editor.AddComponent<LevelManager>().GetLevelProfile(105, 1);
+        SingleLevelProfile level = editor.AddComponent<LevelManager>().GetLevelProfile(105, 1);
         editor.AddComponent<LevelTestManager>().ShouldUseAI = true;
         LevelEditorManager.IsEditMode = true;
         LevelStatEvent.EventType? end = null;
@@ -29,7 +29,8 @@ public class AIPlayTests : GameTest
         RunUntil(() => end != null, 60);
 
         BoardSessionManager session = BoardManager.Instance.CurrentSession;
-        Assert.Equal(session.IsLevelSucceed ? LevelStatEvent.EventType.Win : LevelStatEvent.EventType.Lose, end);
-        Assert.True(session.MovesMade > 0);
+        // The AI's moves were counted off the level's, until the objectives were met or no move was left.
+        Assert.InRange(session.MovesMade, 1, level.Moves);
+        Assert.True(session.IsLevelSucceed || session.Moves == 0);
     }
 }

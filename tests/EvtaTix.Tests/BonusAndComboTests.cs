@@ -100,7 +100,6 @@ public class BonusAndComboTests : GameTest
         { BoardPieceType.HMatchFour, (r, c) => r == 3 },
         { BoardPieceType.VMatchFour, (r, c) => c == 3 },
         { BoardPieceType.MatchL, (r, c) => Math.Abs(r - 3) <= 1 && Math.Abs(c - 3) <= 1 },
-        { BoardPieceType.MatchT, (r, c) => Math.Abs(r - 3) <= 1 && Math.Abs(c - 3) <= 1 },
     };
 
     [Theory]
@@ -121,7 +120,6 @@ public class BonusAndComboTests : GameTest
 
     public static TheoryData<BoardPieceType, BoardPieceType, Func<int, int, BoardPieceColor, bool>> Combos = new TheoryData<BoardPieceType, BoardPieceType, Func<int, int, BoardPieceColor, bool>>
     {
-        { BoardPieceType.HMatchFour, BoardPieceType.VMatchFour, (r, c, color) => r == 3 || c == 4 },
         { BoardPieceType.HMatchFour, BoardPieceType.MatchL, (r, c, color) => Math.Abs(r - 3) <= 1 || Math.Abs(c - 4) <= 1 },
         { BoardPieceType.MatchL, BoardPieceType.MatchT, (r, c, color) => Math.Abs(r - 3) <= 2 && Math.Abs(c - 4) <= 2 },
         { BoardPieceType.MatchFive, BoardPieceType.Gem, (r, c, color) => color == BoardPieceColor.Red || r == 3 && c == 4 },

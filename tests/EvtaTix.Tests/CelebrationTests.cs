@@ -29,6 +29,9 @@ public class CelebrationTests : GameTest
     {
         BoardManager manager = StartLevel(105);
         Board board = manager.CurrentBoard;
+        // The session takes its seed from the clock: a painted board and a set seed give one outcome.
+        BonusAndComboTests.Paint(board, 0, 0);
+        RandomNumberManager.Instance.RegenerateBoardSessionSeed(true, 7);
         board.GetPiece(3, 2).Info.Type = BoardPieceType.HMatchFour;
         board.GetPiece(3, 3).Info.Type = BoardPieceType.VMatchFour;
 
@@ -36,10 +39,8 @@ public class CelebrationTests : GameTest
         RunUntil(() => manager.IsBoardInState<Matchable>() || manager.IsBoardInState<Success>());
         RunUntil(() => manager.IsHUDUpdated());
 
-        int left = manager.CurrentSession.TotalTargets["JELLY_BLOCKER"];
-        Assert.True(left <= 9 - 5);
-        // All cleared, the tile shows its check mark in place of the count.
-        if (left == 0) Assert.NotNull(GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_completeMark"));
-        else Assert.Equal(left.ToString(), GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_countText").GetComponent<UnityEngine.UI.Text>().text);
+        // Five of the nine jellies go; the tile counts down to the four left.
+        Assert.Equal(4, manager.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
+        Assert.Equal("4", GameObject.Find("BoardManager/_boardHUD/_objectives/ObjectiveItemComponent/_countText").GetComponent<UnityEngine.UI.Text>().text);
     }
 }

@@ -33,9 +33,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.evtatix.travelblast";
 
-        public static event Action quitting;
-        internal static void RaiseQuitting() { Action q = quitting; if (q != null) q(); }
-
         public static void Quit() { Engine.Quit(); }
         public static void Quit(int exitCode) { Engine.Quit(); }
 

@@ -51,7 +51,6 @@ namespace UnityEngine.StandIn
             go.tag = src.tag;
             go.layer = src.layer;
             go._activeSelf = src._activeSelf;
-            go.isStatic = src.isStatic;
             map[src] = go;
             foreach (Component sc in src._components)
             {

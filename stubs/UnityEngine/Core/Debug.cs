@@ -36,9 +36,5 @@ namespace UnityEngine
             }
             return text.Replace("\r", " ").Replace("\n", " ");
         }
-        public static void LogAssertion(object message) { Write("[error] ", "Assertion failed: " + message, null); }
-        public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
-        public static void Assert(bool condition, string message) { if (!condition) LogAssertion(message); }
     }
 }

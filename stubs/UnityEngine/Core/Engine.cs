@@ -31,12 +31,8 @@ namespace UnityEngine.StandIn
         // caller of Frame() (or of the call that raised them) instead of being logged like Unity does.
         public static bool ThrowExceptions { get; set; }
 
-        // Exceptions logged since the last Reset (game code that threw inside a message or coroutine).
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         internal static void Report(Exception e)
         {
-            Exceptions.Add(e);
             if (ThrowExceptions) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
             Debug.LogException(e);
         }
@@ -107,13 +103,12 @@ namespace UnityEngine.StandIn
             World.CheckRootCanvases();
         }
 
-        // OnApplicationQuit on every active object, Application.quitting, PlayerPrefs saved; then stops.
+        // OnApplicationQuit on every active object, PlayerPrefs saved; then stops.
         public static void Quit()
         {
             if (HasQuit) return;
             HasQuit = true;
             Broadcast("OnApplicationQuit", null, false);
-            Application.RaiseQuitting();
             try { PlayerPrefs.Save(); } catch (Exception e) { Debug.LogException(e); }
         }
 
@@ -191,7 +186,6 @@ namespace UnityEngine.StandIn
                 Application.ResetPaths();
                 EngineStatics.Reset();
                 HasQuit = false;
-                Exceptions.Clear();
             }
             finally { ThrowExceptions = thr; }
         }

@@ -40,7 +40,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool isStatic { get; set; }
         public int layer { get; set; }
         public string tag { get { return _tag; } set { _tag = value ?? "Untagged"; } }
         public bool CompareTag(string t) { return _tag == t; }

@@ -48,8 +48,6 @@ namespace UnityEngine
 
         // Invoke uses scaled time; it is called at the invoke phase of the frame in which it falls due.
         public void Invoke(string methodName, float time) { _invokes.Add(new Invocation(methodName, Time.time + Math.Max(0f, time), -1f)); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     internal sealed class Invocation

@@ -29,7 +29,6 @@ namespace UnityEngine
                                 {
                                     JsonElement v = p.Value;
                                     if (v.ValueKind == JsonValueKind.String) _values[p.Name] = v.GetString();
-                                    else if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("f", out JsonElement f)) _values[p.Name] = f.GetSingle();
                                     else if (v.ValueKind == JsonValueKind.Number) _values[p.Name] = v.GetInt32();
                                 }
                         }
@@ -41,17 +40,14 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
-        // Writes the file: ints as numbers, floats as {"f": value}, strings as strings.
+        // Writes the file: ints as numbers, strings as strings.
         public static void Save()
         {
             if (_values == null) return;
@@ -63,7 +59,6 @@ namespace UnityEngine
                     foreach (var kv in _values)
                     {
                         if (kv.Value is int i) w.WriteNumber(kv.Key, i);
-                        else if (kv.Value is float f) { w.WriteStartObject(kv.Key); w.WriteNumber("f", f); w.WriteEndObject(); }
                         else w.WriteString(kv.Key, (string)kv.Value);
                     }
                     w.WriteEndObject();

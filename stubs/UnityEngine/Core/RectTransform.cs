@@ -76,7 +76,7 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get { return IsRootCanvas ? Vector2.zero : _anchoredPosition; }
-            set { _anchoredPosition = value; hasChanged = true; }
+            set { _anchoredPosition = value; }
         }
         public Vector2 pivot { get { return _pivot; } set { Change(() => _pivot = value); } }
 
@@ -95,7 +95,6 @@ namespace UnityEngine
         {
             Vector2 before = Size;
             apply();
-            hasChanged = true;
             if (Size != before) World.DimensionsChanged(this);
         }
     }

@@ -18,14 +18,12 @@ namespace UnityEngine
 
         protected Transform() { }
 
-        public bool hasChanged { get; set; }
-
         // RectTransform keeps its own position (anchoredPosition), so it overrides these two.
         internal virtual Vector3 LocalPos { get { return _localPosition; } set { _localPosition = value; } }
 
-        public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-        public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return LocalPos; } set { LocalPos = value; } }
+        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+        public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 
         public Vector3 position
         {

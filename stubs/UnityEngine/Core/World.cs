@@ -240,7 +240,6 @@ namespace UnityEngine.StandIn
                 Vector3 ps = p != null ? p.lossyScale : Vector3.one;
                 t._localScale = new Vector3(ps.x == 0f ? 0f : scale.x / ps.x, ps.y == 0f ? 0f : scale.y / ps.y, ps.z == 0f ? 0f : scale.z / ps.z);
             }
-            t.hasChanged = true;
             if (Cloning == 0 && !t.gameObject._isAsset && !t.gameObject._destroyed)
             {
                 foreach (Component c in t.gameObject._components.ToArray()) if (!c._destroyed && Live(c._gameObject)) Messages.Call(c, "OnTransformParentChanged");

@@ -78,8 +78,6 @@ namespace UnityEngine
 			s.clip = clip;
 		}
 
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) => AddClip(clip, newName);
-
 		public bool Play() => Play(PlayMode.StopSameLayer);
 
 		public bool Play(PlayMode mode) => _clip && Play(_clip.name, mode);

@@ -45,9 +45,7 @@ namespace UnityEngine
 		public bool Resize(int width, int height) { _width = width; _height = height; _pixels = null; return true; }
 
 		// Reads the size from PNG or JPEG data; pixels are not decoded (nothing is drawn).
-		public bool LoadImage(byte[] data) => LoadImage(data, false);
-
-		public bool LoadImage(byte[] data, bool markNonReadable)
+		public bool LoadImage(byte[] data)
 		{
 			if (!ImageSize(data, out int w, out int h))
 			{

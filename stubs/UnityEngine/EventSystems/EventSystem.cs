@@ -21,19 +21,10 @@ namespace UnityEngine.EventSystems
 			set { if (value == null) return; s_Systems.Remove(value); s_Systems.Insert(0, value); }
 		}
 
-		public GameObject firstSelectedGameObject;
 		public bool alreadySelecting => s_Selecting;
 
 		protected override void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
 		protected override void OnDisable() { s_Systems.Remove(this); }
-
-		protected override void Start()
-		{
-			if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject);
-		}
-
-		public void SetSelectedGameObject(GameObject selected) => SetSelected(this, selected, new BaseEventData(this));
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => SetSelected(this, selected, pointer ?? new BaseEventData(this));
 
 		internal static GameObject GetSelected(EventSystem es) => es != null ? es.m_CurrentSelected : s_SelectedWithoutSystem;
 

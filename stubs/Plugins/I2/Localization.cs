@@ -14,17 +14,10 @@ namespace I2.Loc
     {
         const string PrefsKey = "I2 Language";
 
+        // The names of the languages that Resources/I2Languages.json holds.
         static readonly Dictionary<string, string> LanguageNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "ar", "Arabic" }, { "cs", "Czech" }, { "da", "Danish" }, { "de", "German" }, { "el", "Greek" },
-            { "en", "English" }, { "en-GB", "English (United Kingdom)" }, { "en-US", "English (United States)" },
-            { "es", "Spanish" }, { "es-MX", "Spanish (Mexico)" }, { "fi", "Finnish" }, { "fr", "French" },
-            { "fr-CA", "French (Canada)" }, { "he", "Hebrew" }, { "hi", "Hindi" }, { "hu", "Hungarian" },
-            { "id", "Indonesian" }, { "it", "Italian" }, { "ja", "Japanese" }, { "ko", "Korean" }, { "ms", "Malay" },
-            { "nb", "Norwegian" }, { "nl", "Dutch" }, { "no", "Norwegian" }, { "pl", "Polish" }, { "pt", "Portuguese" },
-            { "pt-BR", "Portuguese (Brazil)" }, { "ro", "Romanian" }, { "ru", "Russian" }, { "sv", "Swedish" },
-            { "th", "Thai" }, { "tr", "Turkish" }, { "uk", "Ukrainian" }, { "vi", "Vietnamese" },
-            { "zh", "Chinese" }, { "zh-CN", "Chinese (Simplified)" }, { "zh-TW", "Chinese (Traditional)" }
+            { "en", "English" }, { "fr", "French" }
         };
 
         static Dictionary<string, Dictionary<string, string>> _terms;   // language code -> term -> text
@@ -53,10 +46,7 @@ namespace I2.Loc
         {
             if (string.IsNullOrEmpty(code)) return null;
             string name;
-            if (LanguageNames.TryGetValue(code, out name)) return name;
-            int dash = code.IndexOfAny(new[] { '-', '_' });
-            if (dash > 0 && LanguageNames.TryGetValue(code.Substring(0, dash), out name)) return name;
-            return null;
+            return LanguageNames.TryGetValue(code, out name) ? name : null;
         }
 
         // The text of a term in the current language, else in the default language; null when there is none.

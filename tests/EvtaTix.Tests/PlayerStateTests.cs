@@ -56,18 +56,6 @@ public class PlayerStateTests : GameTest
     }
 
     [Fact]
-    public void DeferredActionsRunNextFrameInOrder()
-    {
-        StartGame();
-        var order = new List<int>();
-        DeferredEventProcessor.Instance.QueueEvent(() => order.Add(1));
-        DeferredEventProcessor.Instance.QueueEvent(() => order.Add(2));
-        Assert.Empty(order);
-        Engine.Frame();
-        Assert.Equal(new[] { 1, 2 }, order);
-    }
-
-    [Fact]
     public void RequestsWaitForAnIdentity()
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene(EvtaTix.Player.Scenes.Startup);

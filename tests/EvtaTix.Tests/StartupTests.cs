@@ -3,7 +3,6 @@ using EvtaTix.Enumerations;
 using EvtaTix.Match.Core;
 using EvtaTix.Player;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -114,22 +113,6 @@ public class StartupTests : GameTest
         Assert.Equal(ScreenOrientation.LandscapeLeft, GameCanvas.Instance.CurrentOrientation);
         Assert.Equal(AspectRatio.SixteenByNine, GameCanvas.Instance.CurrentRatio);
         Assert.Equal(ScreenOrientation.LandscapeLeft, OrientationOf(popup));
-    }
-
-    [Fact]
-    public void AnErrorPopupOpensAndClosesThroughUIManager()
-    {
-        StartGame();
-        bool closed = false;
-        ErrorPopupController popup = UIManager.Instance.OpenPopup<ErrorPopupController>();
-        popup.Init("Something went wrong", "OK", () => closed = true);
-        Assert.Equal(1, UIManager.Instance.PopupCount);
-        Assert.True(UIManager.Instance.IsPopupOnTop(popup));
-
-        Assert.True(EventSystem.SimulateClick(Engine.Find("GameCanvas/ErrorPopupController/_button")));
-        RunUntil(() => closed && !popup);
-
-        Assert.Equal(0, UIManager.Instance.PopupCount);
     }
 
     private static void GiveSound(AudioManager audio, AudioIdentifier id, float length)

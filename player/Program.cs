@@ -33,15 +33,13 @@ namespace EvtaTix.Player
             }) { IsBackground = true };
             reader.Start();
 
+            // A frame before each line, as between typed lines: the scene loads before the first one.
             while (!Engine.HasQuit)
             {
+                Engine.Frame();
                 if (lines.TryTake(out string line, (int)(Engine.DeltaTime * 1000)))
                 {
                     Run(line.Trim());
-                }
-                else
-                {
-                    Engine.Frame();
                 }
             }
             return 0;

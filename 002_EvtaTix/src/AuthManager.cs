@@ -129,7 +129,7 @@ public class AuthManager
 			Events.Instance.AddListener<StartupCompleteEvent>(OnStartupComplete);
 			_deferredEventProcessor = SingletonGameObject<DeferredEventProcessor>.Instance;
 
-			cognitoProvider = new CognitoAWSCredentials(EvtaTix.Constants.AppConfiguration.COGNITO_IDENTITY_POOL_ID, RegionEndpoint.USEast1);
+			cognitoProvider = new CognitoAWSCredentials("YOUR_COGNITO_IDENTITY_POOL_ID", RegionEndpoint.USEast1);
 			cognitoProvider.IdentityChangedEvent += HandleIdentityChanged;
 
 			if (!FB.IsInitialized)

@@ -30,7 +30,7 @@ namespace EvtaTix.TransactionServer
 
         /// <summary>
         /// The local server's root from the setting, ending with '/', or null when the setting is
-        /// absent or does not point at this machine.
+        /// absent.
         /// </summary>
         protected static readonly string LOCAL_SERVER_URL = ReadLocalServerUrl();
 
@@ -40,19 +40,7 @@ namespace EvtaTix.TransactionServer
         private static string ReadLocalServerUrl()
         {
             string setting = Environment.GetEnvironmentVariable(SERVER_URL_SETTING);
-            if (string.IsNullOrEmpty(setting))
-            {
-                return null;
-            }
-
-            Uri uri;
-            if (!Uri.TryCreate(setting.Trim(), UriKind.Absolute, out uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps) || !uri.IsLoopback)
-            {
-                DebugLog.LogError(SERVER_URL_SETTING + " must be an http URL on this machine (127.0.0.1 or localhost), ignored: " + setting);
-                return null;
-            }
-
-            return uri.GetLeftPart(UriPartial.Path).TrimEnd('/') + "/";
+            return string.IsNullOrEmpty(setting) ? null : setting.TrimEnd('/') + "/";
         }
 
         /// <summary>

@@ -1,10 +1,11 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity; sign-in service, plain stand-in): FB.Init, login and
-// logout, and FB.API answering Graph reads about the local user named by a setting, with no network.
-// The user: the JSON file given by env var EVTATIX_FB_USER, else the game's Resources/FacebookUser.json: { "id",
-// "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?, "picture"? (url), "friends": [{ "id", "name",
-// "picture"? }], "invitable_friends": [...] }. Logged out at program start. Callbacks arrive on a later frame.
-// FB.AppRequest to given friends of the user is answered with its request id; without recipients it would open
-// Facebook's request dialog, which the stand-in does not have, so it answers cancelled.
+// logout, and FB.API answering the Graph reads of /me (the fields the game asks) about the local user named by a
+// setting, with no network. The user: the JSON file given by env var EVTATIX_FB_USER, else the game's
+// Resources/FacebookUser.json: { "id", "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?,
+// "picture"? (url), "friends": [{ "id", "name", "picture"? }], "invitable_friends": [...] }. Logged out at program
+// start. Callbacks arrive on a later frame. FB.AppRequest to given friends of the user is answered with its request
+// id; without recipients it would open Facebook's request dialog, which the stand-in does not have, so it answers
+// cancelled.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -201,11 +202,10 @@ namespace Facebook.Unity
                 Debug.Log("[Facebook] request dialog: the stand-in has none, answered cancelled");
                 return new FacebookResult { Cancelled = true, ResultDictionary = new Dictionary<string, object> { { "cancelled", true } }, RawResult = "{\"cancelled\":true}" };
             }
-            if (to.Count > 50) return FacebookResult.Fail("(#100) A request can go to at most 50 recipients", 100);
             foreach (string id in to)
             {
-                Dictionary<string, object> friend = FindNode(id);
-                if (friend == null || ReferenceEquals(friend, _user)) return FacebookResult.Fail("(#100) Not a friend of the user: " + id, 100);
+                if (!Entries(_user, "friends").Exists(f => Str(f, "id") == id) && !Entries(_user, "invitable_friends").Exists(f => Str(f, "id") == id))
+                    return FacebookResult.Fail("(#100) Not a friend of the user: " + id, 100);
             }
             string requestId = (++_lastRequestId).ToString();
             Debug.Log("[Facebook] app request " + requestId + " (" + data + ") to " + string.Join(", ", to));
@@ -222,39 +222,15 @@ namespace Facebook.Unity
 
             string path = query ?? "";
             string fields = null;
-            int limit = -1;
             int q = path.IndexOf('?');
             if (q >= 0)
             {
                 foreach (string pair in path.Substring(q + 1).Split('&'))
-                {
-                    int eq = pair.IndexOf('=');
-                    string key = eq < 0 ? pair : pair.Substring(0, eq);
-                    string val = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
-                    if (key == "fields") fields = val;
-                    else if (key == "limit") limit = ParseInt(val);
-                }
+                    if (pair.StartsWith("fields=")) fields = Uri.UnescapeDataString(pair.Substring(7));
                 path = path.Substring(0, q);
             }
-            string[] segs = path.Trim('/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (segs.Length == 0) return FacebookResult.Fail("(#803) No node specified", 803);
-
-            Dictionary<string, object> node = FindNode(segs[0]);
-            if (node == null) return FacebookResult.Fail("(#803) Some of the aliases you requested do not exist: " + segs[0], 803);
-            bool isMe = ReferenceEquals(node, _user);
-            if (segs.Length == 1) return FacebookResult.Ok(Select(node, fields, isMe));
-            if (segs.Length == 2 && isMe && (segs[1] == "friends" || segs[1] == "invitable_friends"))
-                return FacebookResult.Ok(Edge(segs[1], fields, limit));
-            return FacebookResult.Fail("(#100) Unknown path components: /" + string.Join("/", segs, 1, segs.Length - 1), 100);
-        }
-
-        static Dictionary<string, object> FindNode(string id)
-        {
-            if (id == "me" || id == Str(_user, "id")) return _user;
-            foreach (string edge in new[] { "friends", "invitable_friends" })
-                foreach (Dictionary<string, object> f in Entries(_user, edge))
-                    if (Str(f, "id") == id) return f;
-            return null;
+            if (path.Trim('/') != "me") return FacebookResult.Fail("(#803) The stand-in answers /me only: " + path, 803);
+            return FacebookResult.Ok(Select(_user, fields, true));
         }
 
         static bool Granted(string permission)
@@ -310,9 +286,7 @@ namespace Facebook.Unity
                     if (limit >= 0 && data.Count >= limit) break;
                     data.Add(Select(f, fields, false));
                 }
-            Dictionary<string, object> result = new Dictionary<string, object> { { "data", data } };
-            if (edge == "friends") result["summary"] = new Dictionary<string, object> { { "total_count", data.Count } };
-            return result;
+            return new Dictionary<string, object> { { "data", data } };
         }
 
         static void ParseField(string token, out string name, out string sub, out int limit, out int width, out int height)
@@ -340,7 +314,6 @@ namespace Facebook.Unity
                     case "limit": limit = ParseInt(arg); break;
                     case "width": width = ParseInt(arg); break;
                     case "height": height = ParseInt(arg); break;
-                    case "type": break;
                     default: throw new FormatException("Unknown modifier '" + mod + "' in field '" + token + "'");
                 }
             }

@@ -37,23 +37,13 @@ namespace EvtaTix.GameServer
 
 		public string Root => _root;
 
-		/// <summary>"Regions/Region3.bytes" -> "Regions/Region3"; null when the name is not a servable file.</summary>
+		/// <summary>"Regions/Region3.bytes" -> "Regions/Region3"; null when the name is not in the bucket's folders.</summary>
 		public string ToKey(string file)
 		{
-			if (string.IsNullOrEmpty(file))
-				return null;
 			var segments = file.Split('/');
 			if (segments.Length < 2 || !Folders.Contains(segments[0]))
 				return null;
-			foreach (var s in segments)
-			{
-				if (s.Length == 0 || s == "." || s == ".." || s.Contains('\\'))
-					return null;
-			}
-			var ext = Path.GetExtension(file);
-			if (ext.Length > 0 && !TextExtensions.Contains(ext.ToLowerInvariant()))
-				return null;
-			return ext.Length > 0 ? file.Substring(0, file.Length - ext.Length) : file;
+			return file.Substring(0, file.Length - Path.GetExtension(file).Length);
 		}
 
 		public static bool IsHashesKey(string key) => key.EndsWith(HashesSuffix, StringComparison.Ordinal);

@@ -5,8 +5,8 @@ namespace EvtaTix.GameServer
 {
 	/// <summary>
 	/// GET /data/&lt;file&gt;  200 raw bytes, or 403 when the bucket has no such object (as S3 answers).
-	/// PUT /data/&lt;file&gt;  body replaces the object (or adds it); 200 {"file","hash"}. The hashes
-	///                 file is computed and cannot be written (400).
+	/// PUT /data/&lt;file&gt;  body replaces the object (or adds it); 200 {"file","hash"}; 400 outside
+	///                 the bucket's folders. The hashes file is always computed.
 	/// No identity needed.
 	/// </summary>
 	public sealed class DataBucketHandler
@@ -38,8 +38,6 @@ namespace EvtaTix.GameServer
 			var key = _bucket.ToKey(request.Param("file"));
 			if (key == null)
 				return Response.Error(400, "not a file of the bucket's folders: " + string.Join(", ", _bucket.Folders));
-			if (DataBucket.IsHashesKey(key))
-				return Response.Error(400, "the hashes file is computed from the files served");
 			_bucket.Replace(key, request.BodyBytes);
 			return Response.Json(new { file = request.Param("file"), hash = DataBucket.Hash(request.BodyBytes) });
 		}

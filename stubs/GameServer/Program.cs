@@ -1,5 +1,5 @@
 // Stand-in for the game's server and data bucket: the console start,
-//   dotnet run --project stubs/GameServer -- [--port 8085] [--resources <dir>]
+//   dotnet run --project stubs/GameServer -- [--port 8085]
 using System;
 using System.IO;
 using System.Threading;
@@ -11,7 +11,6 @@ namespace EvtaTix.GameServer
 		public static int Main(string[] args)
 		{
 			int port = 8085;
-			string resources = null;
 			for (int i = 0; i < args.Length; i++)
 			{
 				switch (args[i])
@@ -19,18 +18,15 @@ namespace EvtaTix.GameServer
 					case "--port" when i + 1 < args.Length:
 						port = int.Parse(args[++i]);
 						break;
-					case "--resources" when i + 1 < args.Length:
-						resources = args[++i];
-						break;
 					default:
-						Console.Error.WriteLine("usage: GameServer [--port N (0 = any free)] [--resources DIR]");
+						Console.Error.WriteLine("usage: GameServer [--port N (0 = any free)]");
 						return 2;
 				}
 			}
-			resources = resources ?? FindDefaultResources();
-			if (resources == null || !Directory.Exists(resources))
+			string resources = FindDefaultResources();
+			if (resources == null)
 			{
-				Console.Error.WriteLine("resources folder not found: " + (resources ?? "002_EvtaTix/Resources") + " (use --resources DIR)");
+				Console.Error.WriteLine("resources folder not found: 002_EvtaTix/Resources");
 				return 1;
 			}
 

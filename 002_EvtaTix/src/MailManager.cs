@@ -93,11 +93,8 @@ public class MailManager
 	{
 		PlayerTransactionManager.Instance.AcceptMail(item.MessageIds, (TransactionResult result) =>
 		{
-			if (!result.Successful)
+			if (Refused(result, "accepted"))
 			{
-				// The row may be stale (its mail taken on another device): the inbox is fetched again.
-				DebugLog.LogWarning("Mail not accepted: " + result);
-				FetchMail();
 				return;
 			}
 
@@ -122,15 +119,27 @@ public class MailManager
 	{
 		PlayerTransactionManager.Instance.DeclineMail(item.MessageIds, (TransactionResult result) =>
 		{
-			if (!result.Successful)
+			if (Refused(result, "declined"))
 			{
-				DebugLog.LogWarning("Mail not declined: " + result);
-				FetchMail();
 				return;
 			}
 
 			Consume(item, MailEvent.Type.Deleted);
 		});
+	}
+
+	// A refusal of an accept or decline: the row may be stale (its mail taken on another device), so
+	// the inbox is fetched again.
+	private bool Refused(TransactionResult result, string action)
+	{
+		if (result.Successful)
+		{
+			return false;
+		}
+
+		DebugLog.LogWarning("Mail not " + action + ": " + result);
+		FetchMail();
+		return true;
 	}
 
 	// Takes the row out of the inbox and returns the Facebook ids of its senders.

@@ -224,20 +224,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         SaveProgress();
         Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
 
-        PlayerTransactionManager.Instance.ClaimQuest(questId, (TransactionResult result) =>
-        {
-            if (!result.Successful)
-            {
-                DebugLog.LogWarning("Quest " + questId + " not claimed: " + result);
-                if (onError != null)
-                    onError();
-                return;
-            }
-
-            ParsePlayerInventory(result.Data);
-            if (onClaimed != null)
-                onClaimed();
-        });
+        PlayerTransactionManager.Instance.ClaimQuest(questId, InventoryReply("Quest " + questId + " not claimed", onClaimed, onError));
     }
 
     public bool HasCompletedEventQuest(string eventId, string questId)
@@ -287,16 +274,7 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
         _claimedEventQuests.Add(eventId + "/" + questId);
         SaveProgress();
 
-        SingletonGameObject<GuildTransactionManager>.Instance.ReportEventQuestClaim(eventId, questId, (TransactionResult result) =>
-        {
-            if (!result.Successful)
-            {
-                DebugLog.LogWarning("Event quest " + questId + " not claimed: " + result);
-                return;
-            }
-
-            ParsePlayerInventory(result.Data);
-        });
+        SingletonGameObject<GuildTransactionManager>.Instance.ReportEventQuestClaim(eventId, questId, InventoryReply("Event quest " + questId + " not claimed", null, null));
     }
 
     /// <summary>
@@ -350,20 +328,27 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
     /// </summary>
     public void RequestBundle(string bundleId, Action onApplied = null, Action onError = null)
     {
-        PlayerTransactionManager.Instance.ApplyBundle(bundleId, (TransactionResult result) =>
+        PlayerTransactionManager.Instance.ApplyBundle(bundleId, InventoryReply("Bundle " + bundleId + " not applied", onApplied, onError));
+    }
+
+    // A server answer with the inventory: it becomes the store data's before onDone; a refusal is
+    // logged as failure and calls onError.
+    private Action<TransactionResult> InventoryReply(string failure, Action onDone, Action onError)
+    {
+        return (TransactionResult result) =>
         {
             if (!result.Successful)
             {
-                DebugLog.LogWarning("Bundle " + bundleId + " not applied: " + result);
+                DebugLog.LogWarning(failure + ": " + result);
                 if (onError != null)
                     onError();
                 return;
             }
 
             ParsePlayerInventory(result.Data);
-            if (onApplied != null)
-                onApplied();
-        });
+            if (onDone != null)
+                onDone();
+        };
     }
 
     /// <summary>

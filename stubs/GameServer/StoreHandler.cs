@@ -23,6 +23,7 @@ namespace EvtaTix.GameServer
 	/// POST /game/player/purchase   body {productId, receipt}: a paid gold pack (a HardCurrency bundle)
 	///                              gives its gold once per receipt; 200 {inventory}, 404 no such pack,
 	///                              409 receipt used or missing.
+	/// The POSTs answer 400 when the body is not a JSON object.
 	/// </summary>
 	public sealed class StoreHandler
 	{
@@ -54,10 +55,16 @@ namespace EvtaTix.GameServer
 		public void Register(Router router)
 		{
 			router.Map("GET", "game/player/inventory", GetInventory);
-			router.Map("POST", "game/player/bundle", PostBundle);
-			router.Map("POST", "game/player/level", PostLevel);
-			router.Map("POST", "game/player/quest", PostQuest);
-			router.Map("POST", "game/player/purchase", PostPurchase);
+			router.Map("POST", "game/player/bundle", request => WithBody(request, PostBundle));
+			router.Map("POST", "game/player/level", request => WithBody(request, PostLevel));
+			router.Map("POST", "game/player/quest", request => WithBody(request, PostQuest));
+			router.Map("POST", "game/player/purchase", request => WithBody(request, PostPurchase));
+		}
+
+		private Response WithBody(Request request, Func<JObject, Player, Response> handler)
+		{
+			JObject body = request.JsonBody();
+			return body == null ? Response.Error(400, "body is not a JSON object") : handler(body, Player(request));
 		}
 
 		internal Player Player(Request request)
@@ -76,18 +83,13 @@ namespace EvtaTix.GameServer
 
 		private Bundle Find(string bundleId) => _catalogue.bundles.FirstOrDefault(b => b.id == (bundleId ?? "").ToUpperInvariant());
 
-		private Response PostBundle(Request request)
+		private Response PostBundle(JObject body, Player player)
 		{
-			JObject body = request.JsonBody();
-			if (body == null)
-				return Response.Error(400, "body is not a JSON object");
 			Bundle bundle = Find((string)body["bundleId"]);
 			if (bundle == null)
 				return Response.Error(404, "no such bundle");
 			if (bundle.cost.Count == 0)
 				return Response.Error(403, bundle.id + " is not sold");
-
-			Player player = Player(request);
 			if (!TryApply(player, bundle))
 				return Response.Error(409, "cannot afford " + bundle.id);
 			return Response.Json(new { inventory = player.Inventory });
@@ -114,12 +116,8 @@ namespace EvtaTix.GameServer
 			return true;
 		}
 
-		private Response PostLevel(Request request)
+		private Response PostLevel(JObject body, Player player)
 		{
-			JObject body = request.JsonBody();
-			if (body == null)
-				return Response.Error(400, "body is not a JSON object");
-			Player player = Player(request);
 			int levelId = (int?)body["levelId"] ?? 0;
 			player.HighestLevel = Math.Max(player.HighestLevel, levelId);
 			player.BestScores[levelId] = Math.Max(player.BestScores.TryGetValue(levelId, out int best) ? best : 0, (int?)body["score"] ?? 0);
@@ -129,12 +127,8 @@ namespace EvtaTix.GameServer
 			return Response.Json(new { inventory = player.Inventory });
 		}
 
-		private Response PostQuest(Request request)
+		private Response PostQuest(JObject body, Player player)
 		{
-			JObject body = request.JsonBody();
-			if (body == null)
-				return Response.Error(400, "body is not a JSON object");
-			Player player = Player(request);
 			Bundle reward = Find((string)body["questId"] + "_REWARD");
 			string claim = "QUEST:" + ((string)body["questId"] ?? "").ToUpperInvariant();
 			if (!player.Rewarded.Add(claim))
@@ -144,18 +138,14 @@ namespace EvtaTix.GameServer
 			return Response.Json(new { inventory = player.Inventory });
 		}
 
-		private Response PostPurchase(Request request)
+		private Response PostPurchase(JObject body, Player player)
 		{
-			JObject body = request.JsonBody();
-			if (body == null)
-				return Response.Error(400, "body is not a JSON object");
 			Bundle pack = Find((string)body["productId"]);
 			if (pack == null || pack.type != "HardCurrency")
 				return Response.Error(404, "no such gold pack");
 			string receipt = (string)body["receipt"];
 			if (string.IsNullOrEmpty(receipt) || !_state.Receipts.Add(receipt))
 				return Response.Error(409, "receipt missing or used");
-			Player player = Player(request);
 			Give(player, pack);
 			return Response.Json(new { inventory = player.Inventory });
 		}

@@ -30,40 +30,21 @@ namespace EvtaTix.TransactionServer
          */
         public void FetchPlayerProgress(string facebookUserId, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string host = GAME_SERVER_BASE_URL + PLAYER_PROGRESS_URI + "/" + Uri.EscapeDataString(facebookUserId ?? string.Empty);
-            ExecuteHTTPGet(host, resultCallback);
+            Get(PLAYER_PROGRESS_URI + "/" + Uri.EscapeDataString(facebookUserId ?? string.Empty), resultCallback);
         }
 
         /* Links the player's identity to their Facebook user, name and friends.
          */
         public void SendFacebookData(string playerName, string facebookId, List<string> friendIds, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string host = GAME_SERVER_BASE_URL + PLAYER_FACEBOOK_URI;
-            var dataStruct = new { playerName = playerName, facebookId = facebookId, friendIds = friendIds ?? new List<string>() };
-            string jsonData = JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPost(host, resultCallback, null, jsonData);
+            Post(PLAYER_FACEBOOK_URI, new { playerName = playerName, facebookId = facebookId, friendIds = friendIds ?? new List<string>() }, resultCallback);
         }
 
         /* {inventory:{ITEM:n}}.
          */
         public void FetchInventory(Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPGet(GAME_SERVER_BASE_URL + PLAYER_INVENTORY_URI, resultCallback);
+            Get(PLAYER_INVENTORY_URI, resultCallback);
         }
 
         /* Spends the bundle's cost and gives its rewards when the player holds the cost:
@@ -71,13 +52,7 @@ namespace EvtaTix.TransactionServer
          */
         public void ApplyBundle(string bundleId, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string jsonData = JsonConvert.SerializeObject(new { bundleId = bundleId });
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_BUNDLE_URI, resultCallback, null, jsonData);
+            Post(PLAYER_BUNDLE_URI, new { bundleId = bundleId }, resultCallback);
         }
 
         /* A won level and its score: the first win at a difficulty gives its level reward, and the
@@ -85,25 +60,14 @@ namespace EvtaTix.TransactionServer
          */
         public void ReportLevelCompleted(int levelId, int difficulty, int score, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string jsonData = JsonConvert.SerializeObject(new { levelId = levelId, difficulty = difficulty, score = score });
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_LEVEL_URI, resultCallback, null, jsonData);
+            Post(PLAYER_LEVEL_URI, new { levelId = levelId, difficulty = difficulty, score = score }, resultCallback);
         }
 
         /* Gives the quest's reward once: {inventory:{ITEM:n}}; 409 when it was claimed before.
          */
         public void ClaimQuest(string questId, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_QUEST_URI, resultCallback, null, JsonConvert.SerializeObject(new { questId = questId }));
+            Post(PLAYER_QUEST_URI, new { questId = questId }, resultCallback);
         }
 
         /* A paid app-store purchase of a gold pack: the server gives its gold once per receipt.
@@ -111,13 +75,7 @@ namespace EvtaTix.TransactionServer
          */
         public void ConfirmPurchase(string productId, string receipt, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string jsonData = JsonConvert.SerializeObject(new { productId = productId, receipt = receipt });
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + PLAYER_PURCHASE_URI, resultCallback, null, jsonData);
+            Post(PLAYER_PURCHASE_URI, new { productId = productId, receipt = receipt }, resultCallback);
         }
 
         /* The friends who play, as the social graph: [{facebookData:{facebookId}, highestLevel:"12",
@@ -125,24 +83,14 @@ namespace EvtaTix.TransactionServer
          */
         public void FetchFriends(Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPGet(GAME_SERVER_BASE_URL + PLAYER_FRIENDS_URI, resultCallback);
+            Get(PLAYER_FRIENDS_URI, resultCallback);
         }
 
         /* The friends' best scores of the level, best first: [{playerName, facebookId, score, ordinal}].
          */
         public void FetchLeaderboard(int levelId, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPGet(GAME_SERVER_BASE_URL + LEADERBOARD_URI + "/" + levelId, resultCallback);
+            Get(LEADERBOARD_URI + "/" + levelId, resultCallback);
         }
 
         /* The player's inbox: [{id, messageType, requestType, senderFacebookId, senderName, message,
@@ -150,47 +98,42 @@ namespace EvtaTix.TransactionServer
          */
         public void FetchMail(Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPGet(GAME_SERVER_BASE_URL + MAIL_URI, resultCallback);
+            Get(MAIL_URI, resultCallback);
         }
 
         /* A request (Send, Ask or GuildInvite) with its message to each of the friends, into their inboxes.
          */
         public void SendMail(string requestType, string message, List<string> facebookIds, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            string jsonData = JsonConvert.SerializeObject(new { requestType = requestType, message = message, facebookIds = facebookIds });
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_URI, resultCallback, null, jsonData);
+            Post(MAIL_URI, new { requestType = requestType, message = message, facebookIds = facebookIds }, resultCallback);
         }
 
         /* Accepts the mail: a club invite joins the club, a reward's items are given. {inventory:{ITEM:n}}.
          */
         public void AcceptMail(List<string> mailIds, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
-
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_ACCEPT_URI, resultCallback, null, JsonConvert.SerializeObject(new { mailIds = mailIds }));
+            Post(MAIL_ACCEPT_URI, new { mailIds = mailIds }, resultCallback);
         }
 
         public void DeclineMail(List<string> mailIds, Action<TransactionResult> resultCallback)
         {
-            if (!AssertAuthenticated())
-            {
-                return;
-            }
+            Post(MAIL_DECLINE_URI, new { mailIds = mailIds }, resultCallback);
+        }
 
-            ExecuteHTTPPost(GAME_SERVER_BASE_URL + MAIL_DECLINE_URI, resultCallback, null, JsonConvert.SerializeObject(new { mailIds = mailIds }));
+        private void Get(string uri, Action<TransactionResult> resultCallback)
+        {
+            if (AssertAuthenticated())
+            {
+                ExecuteHTTPGet(GAME_SERVER_BASE_URL + uri, resultCallback);
+            }
+        }
+
+        private void Post(string uri, object data, Action<TransactionResult> resultCallback)
+        {
+            if (AssertAuthenticated())
+            {
+                ExecuteHTTPPost(GAME_SERVER_BASE_URL + uri, resultCallback, null, JsonConvert.SerializeObject(data));
+            }
         }
     }
 }

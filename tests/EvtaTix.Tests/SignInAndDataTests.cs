@@ -102,4 +102,36 @@ public class SignInAndDataTests : GameTest
         Assert.True(FB.IsLoggedIn);
         Assert.Equal(0, UIManager.Instance.PopupCount);
     }
+
+    [Fact]
+    public void AFacebookLoginIsKeptUntilLogoutSoTheNextStartIsLoggedIn()
+    {
+        StartGame();
+        LogIn();
+        string identity = GameManager.Instance.AuthManager.IdentityId;
+
+        StartAgain();
+        bool loggedIn = false;
+        Events.Instance.AddListener<AuthEvent>(e => loggedIn |= e.EventType == AuthEvent.Type.FBLoginRequestComplete);
+        StartGame();
+        RunUntil(() => loggedIn);
+        Assert.True(GameManager.Instance.AuthManager.IsFacebookLoggedIn);
+        Assert.Equal(identity, GameManager.Instance.AuthManager.IdentityId);
+
+        GameManager.Instance.AuthManager.FacebookLogout();
+        RunUntil(() => GameManager.Instance.AuthManager.IdentityId != identity);
+        StartAgain();
+        StartGame();
+        Assert.False(FB.IsLoggedIn);
+    }
+
+    // A new start of the program on this device: same data folder, nothing kept in memory.
+    private static void StartAgain()
+    {
+        Engine.Reset();
+        typeof(Events).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .SetValue(null, System.Activator.CreateInstance(typeof(Events), true));
+        typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
+        typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+    }
 }

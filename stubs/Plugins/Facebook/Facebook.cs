@@ -2,8 +2,9 @@
 // logout, and FB.API answering the Graph reads of /me (the fields the game asks) about the local user named by a
 // setting, with no network. The user: the JSON file given by env var EVTATIX_FB_USER, else the game's
 // Resources/FacebookUser.json: { "id", "name", "first_name", "last_name", "email"?, "gender"?, "birthday"?,
-// "picture"? (url), "friends": [{ "id", "name", "picture"? }], "invitable_friends": [...] }. Logged out at program
-// start. Callbacks arrive on a later frame. FB.AppRequest to given friends of the user is answered with its request
+// "picture"? (url), "friends": [{ "id", "name", "picture"? }], "invitable_friends": [...] }. As the SDK keeps its
+// token, a login is kept in <Application.persistentDataPath>/facebook.json until logout, and FB.Init takes it back
+// up. Callbacks arrive on a later frame. FB.AppRequest to given friends of the user is answered with its request
 // id; without recipients it would open Facebook's request dialog, which the stand-in does not have, so it answers
 // cancelled.
 using System;
@@ -117,6 +118,7 @@ namespace Facebook.Unity
             PluginDriver.Later(() =>
             {
                 IsInitialized = true;
+                LoadLogin();
                 if (onInitComplete != null) onInitComplete();
             });
         }
@@ -159,6 +161,7 @@ namespace Facebook.Unity
                 { "granted_permissions", new List<object>(perms) },
                 { "declined_permissions", new List<object>() }
             };
+            File.WriteAllText(LoginFile, Json.Write(ok));
             FacebookResult result = FacebookResult.Ok(ok);
             result.AccessToken = token;
             return result;
@@ -169,6 +172,22 @@ namespace Facebook.Unity
             if (AccessToken.CurrentAccessToken != null) Debug.Log("[Facebook] logged out");
             AccessToken.CurrentAccessToken = null;
             _user = null;
+            File.Delete(LoginFile);
+        }
+
+        static string LoginFile { get { return Path.Combine(Application.persistentDataPath, "facebook.json"); } }
+
+        // The login kept by the last start, when the user file still holds its user.
+        static void LoadLogin()
+        {
+            if (!File.Exists(LoginFile)) return;
+            Dictionary<string, object> login = Json.Parse(File.ReadAllText(LoginFile)) as Dictionary<string, object>;
+            string source;
+            Dictionary<string, object> user = LoadUser(out source);
+            if (user == null || Str(user, "id") != Str(login, "user_id")) return;
+            AccessToken.CurrentAccessToken = new AccessToken(Str(login, "access_token"), Str(login, "user_id"),
+                DateTimeOffset.FromUnixTimeSeconds((long)login["expiration_timestamp"]).UtcDateTime, Str(login, "permissions").Split(','));
+            _user = user;
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)

@@ -1,5 +1,6 @@
 // Stand-in for the game's server and data bucket: the store area, /game/player/inventory, /bundle,
-// /level, /quest and /purchase.
+// /level, /quest and /purchase; and for the app store's receipt check (a billing stand-in), which pays
+// no receipt unless a test's own call sets PayReceipts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,9 +21,9 @@ namespace EvtaTix.GameServer
 	///                              LEVEL_REWARD_<level>_<difficulty>; keeps the highest level and the level's
 	///                              best score; 200 {inventory}.
 	/// POST /game/player/quest      body {questId}: gives <QUEST>_REWARD once; 200 {inventory}, 409 claimed.
-	/// POST /game/player/purchase   body {productId, receipt}: a paid gold pack (a HardCurrency bundle)
-	///                              gives its gold once per receipt; 200 {inventory}, 404 no such pack,
-	///                              409 receipt used or missing.
+	/// POST /game/player/purchase   body {productId, receipt}: a gold pack (a HardCurrency bundle) gives
+	///                              its gold once per receipt that the app store pays; 200 {inventory},
+	///                              404 no such pack, 409 receipt not paid, used or missing.
 	/// The POSTs answer 400 when the body is not a JSON object.
 	/// </summary>
 	public sealed class StoreHandler
@@ -42,6 +43,9 @@ namespace EvtaTix.GameServer
 			public Dictionary<string, int> startingInventory = new Dictionary<string, int>();
 			public List<Bundle> bundles = new List<Bundle>();
 		}
+
+		/// <summary>Set only by a test's own call: the app store then pays every receipt.</summary>
+		public static bool PayReceipts { get; set; }
 
 		private readonly GameState _state;
 		private readonly Catalogue _catalogue;
@@ -144,8 +148,8 @@ namespace EvtaTix.GameServer
 			if (pack == null || pack.type != "HardCurrency")
 				return Response.Error(404, "no such gold pack");
 			string receipt = (string)body["receipt"];
-			if (string.IsNullOrEmpty(receipt) || !_state.Receipts.Add(receipt))
-				return Response.Error(409, "receipt missing or used");
+			if (!PayReceipts || string.IsNullOrEmpty(receipt) || !_state.Receipts.Add(receipt))
+				return Response.Error(409, "receipt not paid, used or missing");
 			Give(player, pack);
 			return Response.Json(new { inventory = player.Inventory });
 		}

@@ -68,6 +68,7 @@ public class StoreTests : GameTest
         Assert.Equal(30, store.GetItemBalance(Gold));
 
         Billing.AppStoreBilling.PayPurchases = true;
+        EvtaTix.GameServer.StoreHandler.PayReceipts = true;
         try
         {
             UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
@@ -77,6 +78,7 @@ public class StoreTests : GameTest
         finally
         {
             Billing.AppStoreBilling.PayPurchases = false;
+            EvtaTix.GameServer.StoreHandler.PayReceipts = false;
         }
         Assert.Equal(130, store.GetItemBalance(Gold));
         Assert.Equal(130, Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[Gold]);
@@ -145,6 +147,7 @@ public class StoreTests : GameTest
 
         lifter.OnConfirm();
         Billing.AppStoreBilling.PayPurchases = true;
+        EvtaTix.GameServer.StoreHandler.PayReceipts = true;
         try
         {
             Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
@@ -153,9 +156,34 @@ public class StoreTests : GameTest
         finally
         {
             Billing.AppStoreBilling.PayPurchases = false;
+            EvtaTix.GameServer.StoreHandler.PayReceipts = false;
         }
         Assert.True(PlayerPersistenceManager.Instance.HasLifeLifter);
         Assert.Equal(3, PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives);
         Assert.Equal(90, GameStoreData.Instance.GetItemBalance(Gold));
+    }
+
+    [Fact]
+    public void AGoldPackIsRefusedByTheServerWhenTheAppStoreDoesNotPayItsReceipt()
+    {
+        StartGame();
+        RunUntil(() => GameStoreData.Instance.GetItemBalance(Gold) == 30);
+        var outcome = new StoreOutcome();
+
+        // Billing on the device answers paid, but the app store's check on the server pays no receipt.
+        Billing.AppStoreBilling.PayPurchases = true;
+        try
+        {
+            UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
+            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
+            RunUntil(() => outcome.Canceled == 1);
+        }
+        finally
+        {
+            Billing.AppStoreBilling.PayPurchases = false;
+        }
+        Assert.Equal(0, outcome.Succeeded);
+        Assert.Equal(30, GameStoreData.Instance.GetItemBalance(Gold));
+        Assert.Equal(30, Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[Gold]);
     }
 }

@@ -70,7 +70,8 @@ namespace EvtaTix.TransactionServer
             Post(PLAYER_QUEST_URI, new { questId = questId }, resultCallback);
         }
 
-        /* A paid app-store purchase of a gold pack: the server gives its gold once per receipt.
+        /* A paid app-store purchase of a gold pack: the server gives its gold once per receipt that
+         * the app store's receipt check pays.
          * {inventory:{ITEM:n}}.
          */
         public void ConfirmPurchase(string productId, string receipt, Action<TransactionResult> resultCallback)

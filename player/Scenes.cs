@@ -61,7 +61,7 @@ namespace EvtaTix.Player
             Prefab("ContentManager");
             Root("GameSceneManager", typeof(GameSceneManager));
             Root("UIManager", typeof(UIManager));
-            Root("AudioManager", typeof(DontDestroyOnLoad), typeof(AudioManager));
+            Prefab("AudioManager");
             Root("GameManager", typeof(GameManager));
         }
 
@@ -129,7 +129,7 @@ namespace EvtaTix.Player
             Root("Services", typeof(PlayerPersistenceManager), typeof(PlayerClockManager), typeof(RandomNumberManager));
             Prefab("ContentManager");
             Root("UIManager", typeof(UIManager));
-            Root("AudioManager", typeof(AudioManager));
+            Prefab("AudioManager");
             Root("LevelManager", typeof(LevelManager));
             Root("LevelTestManager", typeof(LevelTestManager));
             // The services that the win popup reads (the store); disabled, it starts no sign-in and no map.

@@ -1,5 +1,5 @@
 // The host's stand-in for the renderer: prints the active objects that show something, with
-// their texts, images, sprites, input texts, dropdown choices and screen positions.
+// their texts, images, sprites, input texts, dropdown choices, the clips that they play aloud and screen positions.
 using System;
 using System.Text;
 using TMPro;
@@ -42,6 +42,8 @@ namespace EvtaTix.Player
             if (input != null) shown.Append(" \"" + input.text + "\"");
             Dropdown dropdown = go.GetComponent<Dropdown>();
             if (dropdown != null && dropdown.options.Count > 0) shown.Append(" " + dropdown.options[dropdown.value].text + " of " + dropdown.options.Count);
+            foreach (AudioSource source in go.GetComponents<AudioSource>())
+                if (source.isPlaying && source.volume > 0f) shown.Append(" playing=" + source.clip.name);
 
             if (shown.Length > 0)
             {

@@ -77,7 +77,6 @@ public class StartupTests : GameTest
     {
         StartGame();
         AudioManager audio = AudioManager.Instance;
-        GiveSound(audio, AudioIdentifier.POPUP_OPEN, 5f);
         var audioEvents = new List<AudioEvent.EventType>();
         Events.Instance.AddListener<AudioEvent>(e => audioEvents.Add(e.Event));
 
@@ -130,21 +129,6 @@ public class StartupTests : GameTest
         RunUntil(() => closed && !popup);
 
         Assert.Equal(0, UIManager.Instance.PopupCount);
-    }
-
-    private static void GiveSound(AudioManager audio, AudioIdentifier id, float length)
-    {
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        var list = (System.Collections.IList)typeof(AudioManager).GetField("_soundList", flags).GetValue(audio);
-        System.Type entryType = typeof(AudioManager).GetNestedType("AudioClipEntry", System.Reflection.BindingFlags.NonPublic);
-        System.Type infoType = typeof(AudioManager).GetNestedType("AudioClipInfo", System.Reflection.BindingFlags.NonPublic);
-        object info = System.Activator.CreateInstance(infoType, true);
-        infoType.GetField("audioClip").SetValue(info, AudioClip.Create("sound", (int)(length * 44100), 1, 44100, false));
-        object entry = System.Activator.CreateInstance(entryType, true);
-        entryType.GetField("audioID").SetValue(entry, id);
-        entryType.GetField("clipInfo").SetValue(entry, info);
-        list.Add(entry);
-        Events.Instance.Raise(new ApplicationRestartEvent());
     }
 
     private static ScreenOrientation OrientationOf(PopupController popup)

@@ -157,7 +157,8 @@ namespace UnityEngine
 
         // A child path (from the prefab's root when it starts with "/"), else another prefab's name, for a GameObject or
         // component; an asset's Resources path, or for a ScriptableObject its fields
-        // as a JSON object; a list or array from a JSON array (or one value); a [Serializable] class or struct from a
+        // as a JSON object, for another asset (an AudioClip's name and length) its properties;
+        // a list or array from a JSON array (or one value); a [Serializable] class or struct from a
         // JSON object; else the JSON value.
         static object Value(GameObject go, Type t, JsonElement v)
         {
@@ -187,7 +188,9 @@ namespace UnityEngine
                 foreach (JsonProperty p in v.EnumerateObject())
                 {
                     System.Reflection.FieldInfo f = t.GetField(p.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                    f.SetValue(o, Value(go, f.FieldType, p.Value));
+                    if (f != null) { f.SetValue(o, Value(go, f.FieldType, p.Value)); continue; }
+                    System.Reflection.PropertyInfo property = t.GetProperty(p.Name);
+                    property.SetValue(o, Value(go, property.PropertyType, p.Value));
                 }
                 return o;
             }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: asset types without art (Material, Shader, Font, AudioClip, AnimationClip, Mesh).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -108,13 +107,8 @@ namespace UnityEngine
 	{
 		public AudioClip() { }
 
-		public int samples { get; private set; }
-		public int frequency { get; private set; } = 44100;
-		public int channels { get; private set; } = 1;
-		public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, samples = Math.Max(0, lengthSamples), channels = channels, frequency = frequency };
+		// Stand-in: no sound data; the prefab data that lists a clip sets its length in seconds.
+		public float length { get; private set; }
 	}
 
 	public class AnimationClip : Object

@@ -108,6 +108,25 @@ public class LevelEditorTests : GameTest
     }
 
     [Fact]
+    public void APlayTestsPauseButtonTurnsSoundOnSoThatAMetObjectivePlaysTheGoalSoundAndOffAgain()
+    {
+        NewLevel("1", "7");
+        var objectives = Level.LevelBoards[0].BoardObjectives.Objectives;
+        objectives[objectives.Keys.First()] = 1;
+        LevelEditorManager.Instance.PlayTest();
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>());
+        Assert.True(AudioListener.pause); // the editor starts with sound off
+
+        Engine.Find("BoardManager/_boardHUD").SendMessage("OnPauseBtnClicked");
+        Assert.False(AudioListener.pause);
+        PlayLevelTests.PlayUntil(BoardManager.Instance, () => PlayLevelTests.Playing("GOAL_ACHIEVED"));
+
+        Engine.Find("BoardManager/_boardHUD").SendMessage("OnPauseBtnClicked");
+        Assert.True(AudioListener.pause);
+        Assert.False(PlayLevelTests.Playing("GOAL_ACHIEVED"));
+    }
+
+    [Fact]
     public void ANewLevelNeedsDigitsAndALevelFileMustHoldALevel()
     {
         SceneManager.LoadScene(Scenes.Editor);

@@ -44,6 +44,12 @@ public class PlayLevelTests : GameTest
         }
     }
 
+    /// <summary>Whether the audio manager plays the clip.</summary>
+    internal static bool Playing(string clip)
+    {
+        return System.Array.Exists(AudioManager.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == clip);
+    }
+
     private static BoardBaseObject Neighbour(Board board, BoardBaseObject piece, Gravity side)
     {
         return board.GetPiece(piece.Info.Row + GravityUtils.OffsetRow(side), piece.Info.Column + GravityUtils.OffsetCol(side));
@@ -103,6 +109,20 @@ public class PlayLevelTests : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && Engine.Find("Markers/Level2") != null);
         Assert.Equal("2", Engine.Find("Markers/Level2/_label").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("3 (locked)", Engine.Find("Markers/Level3/_label").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void ABoardPlaysItsMusicAndAMetObjectivePlaysTheGoalSound()
+    {
+        StartGame();
+        RandomNumberManager.Instance.Init(true, 7, 7);
+        BoardManager board = StartLevel("Level1");
+        AudioSource music = AudioManager.Instance.GlobalMusicPlayer.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying && music.volume > 0f);
+        Assert.StartsWith("BOARD_SCENE_MUSIC_", music.clip.name);
+
+        board.CurrentSession.Moves = 40;
+        PlayUntil(board, () => Playing("GOAL_ACHIEVED"));
     }
 
     [Fact]

@@ -76,7 +76,6 @@ public class StartupTests : GameTest
     {
         StartGame();
         AudioManager audio = AudioManager.Instance;
-        GiveSound(audio, AudioIdentifier.POPUP_OPEN, 5f);
         var audioEvents = new List<AudioEvent.EventType>();
         Events.Instance.AddListener<AudioEvent>(e => audioEvents.Add(e.Event));
 
@@ -113,21 +112,6 @@ public class StartupTests : GameTest
         Assert.Equal(ScreenOrientation.LandscapeLeft, GameCanvas.Instance.CurrentOrientation);
         Assert.Equal(AspectRatio.SixteenByNine, GameCanvas.Instance.CurrentRatio);
         Assert.Equal(ScreenOrientation.LandscapeLeft, OrientationOf(popup));
-    }
-
-    private static void GiveSound(AudioManager audio, AudioIdentifier id, float length)
-    {
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-        var list = (System.Collections.IList)typeof(AudioManager).GetField("_soundList", flags).GetValue(audio);
-        System.Type entryType = typeof(AudioManager).GetNestedType("AudioClipEntry", System.Reflection.BindingFlags.NonPublic);
-        System.Type infoType = typeof(AudioManager).GetNestedType("AudioClipInfo", System.Reflection.BindingFlags.NonPublic);
-        object info = System.Activator.CreateInstance(infoType, true);
-        infoType.GetField("audioClip").SetValue(info, AudioClip.Create("sound", (int)(length * 44100), 1, 44100, false));
-        object entry = System.Activator.CreateInstance(entryType, true);
-        entryType.GetField("audioID").SetValue(entry, id);
-        entryType.GetField("clipInfo").SetValue(entry, info);
-        list.Add(entry);
-        Events.Instance.Raise(new ApplicationRestartEvent());
     }
 
     private static ScreenOrientation OrientationOf(PopupController popup)

@@ -28,4 +28,14 @@ public class QuitLevelPopupController : PopupController
         SetInteractablesEnabled(false);
         OnGoToMapScene();
     }
+
+    /// <summary>
+    /// However it closes, the popup releases the raycast block that the HUD's pause button (the
+    /// popup's parent) took for its parent when it opened it.
+    /// </summary>
+    protected override void ClosePopup(System.Action callback = null)
+    {
+        SingletonGameObject<UIManager>.Instance.ReleaseRaycastBlocking(transform.parent.parent.gameObject);
+        base.ClosePopup(callback);
+    }
 }

@@ -16,6 +16,8 @@ public class UIManager : PersistentSingletonGameObject<UIManager>
 
     public int PopupCount { get { return _popups.Count; } }
 
+    public bool IsRaycastBlocking { get { return _raycastBlockingRequests.Count > 0; } }
+
     /// <summary>
     /// Creates the popup under parent, or on the game canvas when parent is null, on top of the
     /// popup stack. A modal popup brings the canvas scrim up behind it.

@@ -29,16 +29,21 @@ public class PlayLevelTests : GameTest
         Engine.SetTouches();
     }
 
+    /// <summary>A move of the board's solver, played through a drag.</summary>
+    internal static void Drag(Board board, BoardMoveData move)
+    {
+        BoardBaseObject mover = move.Movers[0];
+        Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board, mover, move.MoveSides[0]));
+    }
+
     /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
     internal static void PlayUntil(BoardManager board, System.Func<bool> done)
     {
         while (!done())
         {
             Assert.True(board.IsBoardInState<Matchable>(), "the level ended first");
-            BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
-            BoardBaseObject mover = move.Movers[0];
             int moves = board.CurrentSession.Moves;
-            Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+            Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
             RunUntil(() => board.CurrentSession.Moves != moves && !board.IsBoardInState<Swapping>() && !board.IsBoardInState<Matching>() && !board.IsBoardInState<Unstable>() || done());
             RunUntil(() => done() || board.IsBoardInState<Matchable>() || board.IsBoardInState<Fail>());
         }
@@ -77,9 +82,7 @@ public class PlayLevelTests : GameTest
         Assert.Equal(moves, session.Moves);
         Assert.Equal(0, session.Score);
 
-        BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
-        BoardBaseObject mover = move.Movers[0];
-        Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
         RunUntil(() => session.Moves == moves - 1 && (board.IsBoardInState<Matchable>() || board.IsBoardInState<Success>()));
         Assert.True(session.Score > 0);
         Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
@@ -149,6 +152,27 @@ public class PlayLevelTests : GameTest
         Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
         RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 25);
         Assert.Equal(0, UIManager.Instance.PopupCount);
+    }
+
+    [Fact]
+    public void ThePauseMenuHoldsTheBoardAndQuitsToTheMapWithNoBlockerLeft()
+    {
+        BoardManager board = StartLevel(101);
+        EvtaTix.Match.UI.BoardHUD hud = Object.FindObjectOfType<EvtaTix.Match.UI.BoardHUD>();
+        int moves = board.CurrentSession.Moves;
+
+        hud.OnPauseBtnClicked();
+        Assert.NotNull(Engine.Find("UIManager/_raycastBlocker"));
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        Engine.Frames(60);
+        Assert.Equal(moves, board.CurrentSession.Moves);
+        Object.FindObjectOfType<QuitLevelPopupController>().OnResume();
+        RunUntil(() => Engine.Find("UIManager/_raycastBlocker") == null);
+
+        hud.OnPauseBtnClicked();
+        Object.FindObjectOfType<QuitLevelPopupController>().OnQuit();
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && Engine.Find("Markers/Level1") != null);
+        Assert.Null(Engine.Find("UIManager/_raycastBlocker"));
     }
 
     [Fact]

@@ -19,7 +19,8 @@ namespace EvtaTix.Match.Core
 
         void Update()
         {
-            if (!_enabled)
+            // Behind the raycast blocker (an open pause menu) the board takes no touch.
+            if (!_enabled || SingletonGameObject<UIManager>.Instance.IsRaycastBlocking)
             {
                 return;
             }

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Offers a pack of a booster the player has none of, for hard currency.
 /// </summary>
-public class BoosterPurchasePopupController : PopupController
+public class BoosterPurchasePopupController : PopupController, StorePopupEventHandler
 {
     [SerializeField] private BoosterImageComponent _boosterImage;
     [SerializeField] private Text _costText;
@@ -33,17 +33,37 @@ public class BoosterPurchasePopupController : PopupController
 
     /// <summary>
     /// Buys the pack on the server when the player can afford it and closes once it is bought;
-    /// otherwise, or when the server refuses, the popup stays open.
+    /// short of gold it opens the gold store. When the server refuses, the popup stays open.
     /// </summary>
     public void OnPurchase()
     {
+        SetInteractablesEnabled(false);
         if (!GameStoreData.Instance.CanAffordBundle(_bundleId))
         {
-            DebugLog.LogWarning("Cannot afford booster pack " + _bundleId);
+            SingletonGameObject<UIManager>.Instance.OpenPopup<StorePopupController>().Init(this, "lowfund_booster");
             return;
         }
 
-        SetInteractablesEnabled(false);
         PlayerPersistenceManager.Instance.RequestBundle(_bundleId, () => ClosePopup(), () => SetInteractablesEnabled(true));
+    }
+
+    public void StorePopupPurchaseCanceled()
+    {
+        SetInteractablesEnabled(true);
+    }
+
+    /// <summary>
+    /// Gold bought in the store may still be short of the pack, so it is checked again.
+    /// </summary>
+    public void StorePopupPurchaseSucceeded()
+    {
+        if (GameStoreData.Instance.CanAffordBundle(_bundleId))
+        {
+            OnPurchase();
+        }
+        else
+        {
+            SetInteractablesEnabled(true);
+        }
     }
 }

@@ -25,12 +25,12 @@ public class StoreTests : GameTest
         Assert.Equal(3, store.GetItemBalance("PLUS_BREAKER"));
         Assert.Equal(3, player.Inventory["PLUS_BREAKER"]);
 
-        // Too little gold for the pack: the popup stays open and nothing is asked of the server.
+        // Too little gold for the pack: the gold store opens, and nothing is asked of the server.
         popup = UIManager.Instance.OpenPopup<BoosterPurchasePopupController>();
         popup.Init(BoosterType.COLOR_BREAKER);
         popup.OnPurchase();
-        Engine.Frames(30);
-        Assert.Equal(1, UIManager.Instance.PopupCount);
+        Object.FindObjectOfType<StorePopupController>().OnCancel();
+        RunUntil(() => UIManager.Instance.PopupCount == 1);
         Assert.Equal(16, player.Inventory[Gold]);
 
         // The server has the last word: gold spent elsewhere makes it refuse, and the popup stays.

@@ -175,6 +175,73 @@ public class PlayLevelTests : GameTest
         Assert.Null(Engine.Find("UIManager/_raycastBlocker"));
     }
 
+    /// <summary>Changes the board once the player's move has settled, before the board looks for the next move.</summary>
+    private static void WhenTheMoveSettles(System.Action<Board> change)
+    {
+        bool changed = false;
+        Events.Instance.AddListener<BoardStateEvent>(e =>
+        {
+            if (changed || e.CurrentStateType != typeof(Unstable) || BoardManager.Instance.CurrentMatches != null) return;
+            changed = true;
+            change(BoardManager.Instance.CurrentBoard);
+        });
+    }
+
+    [Fact]
+    public void ABoardLeftWithNoMoveIsShuffledIntoOneWithAMove()
+    {
+        BoardManager board = StartLevel(101);
+        int moves = board.CurrentSession.Moves;
+        Dictionary<BoardBaseObject, (int, int)> cells = null;
+        WhenTheMoveSettles(pieces =>
+        {
+            // Diagonal stripes of three colours: no match and no move.
+            BoardPieceColor[] colors = { BoardPieceColor.Blue, BoardPieceColor.Red, BoardPieceColor.Yellow };
+            cells = new Dictionary<BoardBaseObject, (int, int)>();
+            foreach (BoardBaseObject piece in pieces.GetAllVisiblePieces())
+            {
+                piece.Info.Type = BoardPieceType.Gem;
+                piece.Info.Color = colors[(piece.Info.Row + piece.Info.Column) % 3];
+                cells[piece] = (piece.Info.Row, piece.Info.Column);
+            }
+            Assert.Null(MatchSolver.GetRandomMove(pieces));
+        });
+
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        RunUntil(() => cells != null && board.IsBoardInState<Matchable>());
+        Assert.NotNull(MatchSolver.GetRandomMove(board.CurrentBoard));
+        Assert.Contains(cells, cell => (cell.Key.Info.Row, cell.Key.Info.Column) != cell.Value);
+        Assert.All(cells.Keys, piece => Assert.False(piece.IsDestroyed));
+        Assert.Equal(moves - 1, board.CurrentSession.Moves);
+    }
+
+    [Theory]
+    [InlineData(7u)] // no shuffle leaves a move
+    [InlineData(12u)] // the corner piece finds no cell where it makes no match
+    public void ABoardWithNoMoveThatNoShuffleCanMakeLosesTheLevel(uint seed)
+    {
+        BoardManager board = StartLevel(106);
+        int moves = board.CurrentSession.Moves;
+        WhenTheMoveSettles(pieces =>
+        {
+            // Green but every third diagonal, caged blue; in the corner a free blue piece with caged
+            // neighbours: no move, and green in the corner makes a line.
+            foreach (BoardBaseObject piece in pieces.GetAllVisiblePieces())
+            {
+                int diagonal = piece.Info.Row + piece.Info.Column;
+                piece.Info.Type = BoardPieceType.Gem;
+                piece.Info.Color = diagonal % 3 == 0 ? BoardPieceColor.Blue : BoardPieceColor.Green;
+                piece.IsCaged = diagonal == 1 || diagonal % 3 == 0 && diagonal > 0;
+            }
+            RandomNumberManager.Instance.Init(true, seed, seed);
+        });
+
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
+        Assert.True(board.InSolvable);
+        Assert.Equal(moves - 1, board.CurrentSession.Moves);
+    }
+
     [Fact]
     public void ABoosterOfTheLevelIsSelectedOnTheHUDBreaksTheTouchedPieceAndIsSpentOnce()
     {

@@ -242,22 +242,57 @@ public class PlayLevelTests : GameTest
         Assert.Equal(moves - 1, board.CurrentSession.Moves);
     }
 
-    [Fact]
-    public void ABoosterOfTheLevelIsSelectedOnTheHUDBreaksTheTouchedPieceAndIsSpentOnce()
+    [Theory]
+    [InlineData(BoosterType.SINGLE_BREAKER)]
+    [InlineData(BoosterType.ROW_BREAKER)]
+    [InlineData(BoosterType.COLUMN_BREAKER)]
+    [InlineData(BoosterType.PLUS_BREAKER)]
+    [InlineData(BoosterType.COLOR_BREAKER)]
+    [InlineData(BoosterType.FREE_SWAP)]
+    public void EachBoosterSelectedOnTheHUDActsOnTheTouchedPiecesAndIsSpentOnce(BoosterType type)
     {
-        StartGame();
-        BoardManager board = StartLevel("Level1");
+        BoardManager board = StartLevel(106);
         EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
-        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 1);
-        BoosterButtonComponent[] buttons = Object.FindObjectsOfType<BoosterButtonComponent>();
-        Assert.Equal(3, buttons.Length); // the level allows three boosters
+        string item = type.ToString();
+        RunUntil(() => store.GetItemBalance("GOLD") == 30);
+        BoosterButtonComponent button = System.Array.Find(Object.FindObjectsOfType<BoosterButtonComponent>(), b => b.BoosterButtonType == type);
+        if (store.GetItemBalance(item) == 0)
+        {
+            button.OnBoosterButtonPressed();
+            Object.FindObjectOfType<BoosterPurchasePopupController>().OnPurchase();
+            RunUntil(() => store.GetItemBalance(item) == 3 && UIManager.Instance.PopupCount == 0);
+        }
+        int owned = store.GetItemBalance(item);
 
-        BoardBaseObject piece = board.CurrentBoard.GetPiece(3, 0);
-        buttons[0].OnBoosterButtonPressed();
-        Drag(piece, piece);
-        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 0 && board.IsBoardInState<Matchable>());
-        Assert.True(piece.IsDestroyed || board.CurrentBoard.GetPiece(3, 0) != piece);
-        RunUntil(() => Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory["SINGLE_BREAKER"] == 0);
-        Assert.Equal(20, board.CurrentSession.Moves);
+        Board pieces = board.CurrentBoard;
+        BoardBaseObject target = pieces.GetPiece(3, 3);
+        List<BoardBaseObject> all = pieces.GetAllVisiblePieces();
+        // The free swap's second piece: one of the target's colour, away from it, so the swap makes no match.
+        BoardBaseObject other = all.Find(p => p.Info.Color == target.Info.Color && p.Info.Row != 3 && p.Info.Column != 3);
+        List<Vector3> hit = all.FindAll(p =>
+            type == BoosterType.SINGLE_BREAKER ? p == target :
+            type == BoosterType.ROW_BREAKER ? p.Info.Row == 3 :
+            type == BoosterType.COLUMN_BREAKER ? p.Info.Column == 3 :
+            type == BoosterType.PLUS_BREAKER ? p.Info.Row == 3 || p.Info.Column == 3 :
+            type == BoosterType.COLOR_BREAKER && p.Info.Color == target.Info.Color).ConvertAll(p => p.transform.position);
+        (int, int) targetCell = (3, 3), otherCell = (other.Info.Row, other.Info.Column);
+        // Where pieces left the board until the booster was done: the cascades come after.
+        var hitAt = new HashSet<Vector3>();
+        bool executed = false;
+        Events.Instance.AddListener<CollectEvent>(e => { if (!executed) hitAt.Add(e.Position); });
+        Events.Instance.AddListener<BoosterEvent>(e => executed |= e.Event == BoosterEvent.EventType.BOOSTER_EXECUTED);
+
+        button.OnBoosterButtonPressed();
+        Drag(target, target);
+        if (type == BoosterType.FREE_SWAP) Drag(other, other);
+        Assert.Equal(new HashSet<Vector3>(hit), hitAt);
+        RunUntil(() => store.GetItemBalance(item) == owned - 1 && board.IsBoardInState<Matchable>());
+        if (type == BoosterType.FREE_SWAP)
+        {
+            Assert.Equal(otherCell, (target.Info.Row, target.Info.Column));
+            Assert.Equal(targetCell, (other.Info.Row, other.Info.Column));
+        }
+        RunUntil(() => Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[item] == owned - 1);
+        Assert.Equal(25, board.CurrentSession.Moves);
     }
 }

@@ -29,16 +29,21 @@ public class PlayLevelTests : GameTest
         Engine.SetTouches();
     }
 
+    /// <summary>A move of the board's solver, played through a drag.</summary>
+    internal static void Drag(Board board, BoardMoveData move)
+    {
+        BoardBaseObject mover = move.Movers[0];
+        Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board, mover, move.MoveSides[0]));
+    }
+
     /// <summary>Plays the board's own hint moves, each through a drag, until done.</summary>
     internal static void PlayUntil(BoardManager board, System.Func<bool> done)
     {
         while (!done())
         {
             Assert.True(board.IsBoardInState<Matchable>(), "the level ended first");
-            BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
-            BoardBaseObject mover = move.Movers[0];
             int moves = board.CurrentSession.Moves;
-            Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+            Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
             RunUntil(() => board.CurrentSession.Moves != moves && !board.IsBoardInState<Swapping>() && !board.IsBoardInState<Matching>() && !board.IsBoardInState<Unstable>() || done());
             RunUntil(() => done() || board.IsBoardInState<Matchable>() || board.IsBoardInState<Fail>());
         }
@@ -83,9 +88,7 @@ public class PlayLevelTests : GameTest
         Assert.Equal(moves, session.Moves);
         Assert.Equal(0, session.Score);
 
-        BoardMoveData move = MatchSolver.GetRandomMove(board.CurrentBoard);
-        BoardBaseObject mover = move.Movers[0];
-        Drag(mover, move.Movers.Count > 1 ? move.Movers[1] : Neighbour(board.CurrentBoard, mover, move.MoveSides[0]));
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
         RunUntil(() => session.Moves == moves - 1 && (board.IsBoardInState<Matchable>() || board.IsBoardInState<Success>()));
         Assert.True(session.Score > 0);
         Assert.Equal(session.Score.ToString(), Engine.Find("BoardManager/_boardHUD/_scoreLabel").GetComponent<UnityEngine.UI.Text>().text);
@@ -172,21 +175,144 @@ public class PlayLevelTests : GameTest
     }
 
     [Fact]
-    public void ABoosterOfTheLevelIsSelectedOnTheHUDBreaksTheTouchedPieceAndIsSpentOnce()
+    public void ThePauseMenuHoldsTheBoardAndQuitsToTheMapWithNoBlockerLeft()
     {
-        StartGame();
-        BoardManager board = StartLevel("Level1");
-        EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
-        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 1);
-        BoosterButtonComponent[] buttons = Object.FindObjectsOfType<BoosterButtonComponent>();
-        Assert.Equal(3, buttons.Length); // the level allows three boosters
+        BoardManager board = StartLevel(101);
+        EvtaTix.Match.UI.BoardHUD hud = Object.FindObjectOfType<EvtaTix.Match.UI.BoardHUD>();
+        int moves = board.CurrentSession.Moves;
 
-        BoardBaseObject piece = board.CurrentBoard.GetPiece(3, 0);
-        buttons[0].OnBoosterButtonPressed();
-        Drag(piece, piece);
-        RunUntil(() => store.GetItemBalance("SINGLE_BREAKER") == 0 && board.IsBoardInState<Matchable>());
-        Assert.True(piece.IsDestroyed || board.CurrentBoard.GetPiece(3, 0) != piece);
-        RunUntil(() => Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory["SINGLE_BREAKER"] == 0);
-        Assert.Equal(20, board.CurrentSession.Moves);
+        hud.OnPauseBtnClicked();
+        Assert.NotNull(Engine.Find("UIManager/_raycastBlocker"));
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        Engine.Frames(60);
+        Assert.Equal(moves, board.CurrentSession.Moves);
+        Object.FindObjectOfType<QuitLevelPopupController>().OnResume();
+        RunUntil(() => Engine.Find("UIManager/_raycastBlocker") == null);
+
+        hud.OnPauseBtnClicked();
+        Object.FindObjectOfType<QuitLevelPopupController>().OnQuit();
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && Engine.Find("Markers/Level1") != null);
+        Assert.Null(Engine.Find("UIManager/_raycastBlocker"));
+    }
+
+    /// <summary>Changes the board once the player's move has settled, before the board looks for the next move.</summary>
+    private static void WhenTheMoveSettles(System.Action<Board> change)
+    {
+        bool changed = false;
+        Events.Instance.AddListener<BoardStateEvent>(e =>
+        {
+            if (changed || e.CurrentStateType != typeof(Unstable) || BoardManager.Instance.CurrentMatches != null) return;
+            changed = true;
+            change(BoardManager.Instance.CurrentBoard);
+        });
+    }
+
+    [Fact]
+    public void ABoardLeftWithNoMoveIsShuffledIntoOneWithAMove()
+    {
+        BoardManager board = StartLevel(101);
+        int moves = board.CurrentSession.Moves;
+        Dictionary<BoardBaseObject, (int, int)> cells = null;
+        WhenTheMoveSettles(pieces =>
+        {
+            // Diagonal stripes of three colours: no match and no move.
+            BoardPieceColor[] colors = { BoardPieceColor.Blue, BoardPieceColor.Red, BoardPieceColor.Yellow };
+            cells = new Dictionary<BoardBaseObject, (int, int)>();
+            foreach (BoardBaseObject piece in pieces.GetAllVisiblePieces())
+            {
+                piece.Info.Type = BoardPieceType.Gem;
+                piece.Info.Color = colors[(piece.Info.Row + piece.Info.Column) % 3];
+                cells[piece] = (piece.Info.Row, piece.Info.Column);
+            }
+            Assert.Null(MatchSolver.GetRandomMove(pieces));
+        });
+
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        RunUntil(() => cells != null && board.IsBoardInState<Matchable>());
+        Assert.NotNull(MatchSolver.GetRandomMove(board.CurrentBoard));
+        Assert.Contains(cells, cell => (cell.Key.Info.Row, cell.Key.Info.Column) != cell.Value);
+        Assert.All(cells.Keys, piece => Assert.False(piece.IsDestroyed));
+        Assert.Equal(moves - 1, board.CurrentSession.Moves);
+    }
+
+    [Theory]
+    [InlineData(7u)] // no shuffle leaves a move
+    [InlineData(12u)] // the corner piece finds no cell where it makes no match
+    public void ABoardWithNoMoveThatNoShuffleCanMakeLosesTheLevel(uint seed)
+    {
+        BoardManager board = StartLevel(106);
+        int moves = board.CurrentSession.Moves;
+        WhenTheMoveSettles(pieces =>
+        {
+            // Green but every third diagonal, caged blue; in the corner a free blue piece with caged
+            // neighbours: no move, and green in the corner makes a line.
+            foreach (BoardBaseObject piece in pieces.GetAllVisiblePieces())
+            {
+                int diagonal = piece.Info.Row + piece.Info.Column;
+                piece.Info.Type = BoardPieceType.Gem;
+                piece.Info.Color = diagonal % 3 == 0 ? BoardPieceColor.Blue : BoardPieceColor.Green;
+                piece.IsCaged = diagonal == 1 || diagonal % 3 == 0 && diagonal > 0;
+            }
+            RandomNumberManager.Instance.Init(true, seed, seed);
+        });
+
+        Drag(board.CurrentBoard, MatchSolver.GetRandomMove(board.CurrentBoard));
+        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
+        Assert.True(board.InSolvable);
+        Assert.Equal(moves - 1, board.CurrentSession.Moves);
+    }
+
+    [Theory]
+    [InlineData(BoosterType.SINGLE_BREAKER)]
+    [InlineData(BoosterType.ROW_BREAKER)]
+    [InlineData(BoosterType.COLUMN_BREAKER)]
+    [InlineData(BoosterType.PLUS_BREAKER)]
+    [InlineData(BoosterType.COLOR_BREAKER)]
+    [InlineData(BoosterType.FREE_SWAP)]
+    public void EachBoosterSelectedOnTheHUDActsOnTheTouchedPiecesAndIsSpentOnce(BoosterType type)
+    {
+        BoardManager board = StartLevel(106);
+        EvtaTix.Store.GameStoreData store = EvtaTix.Store.GameStoreData.Instance;
+        string item = type.ToString();
+        RunUntil(() => store.GetItemBalance("GOLD") == 30);
+        BoosterButtonComponent button = System.Array.Find(Object.FindObjectsOfType<BoosterButtonComponent>(), b => b.BoosterButtonType == type);
+        if (store.GetItemBalance(item) == 0)
+        {
+            button.OnBoosterButtonPressed();
+            Object.FindObjectOfType<BoosterPurchasePopupController>().OnPurchase();
+            RunUntil(() => store.GetItemBalance(item) == 3 && UIManager.Instance.PopupCount == 0);
+        }
+        int owned = store.GetItemBalance(item);
+
+        Board pieces = board.CurrentBoard;
+        BoardBaseObject target = pieces.GetPiece(3, 3);
+        List<BoardBaseObject> all = pieces.GetAllVisiblePieces();
+        // The free swap's second piece: one of the target's colour, away from it, so the swap makes no match.
+        BoardBaseObject other = all.Find(p => p.Info.Color == target.Info.Color && p.Info.Row != 3 && p.Info.Column != 3);
+        List<Vector3> hit = all.FindAll(p =>
+            type == BoosterType.SINGLE_BREAKER ? p == target :
+            type == BoosterType.ROW_BREAKER ? p.Info.Row == 3 :
+            type == BoosterType.COLUMN_BREAKER ? p.Info.Column == 3 :
+            type == BoosterType.PLUS_BREAKER ? p.Info.Row == 3 || p.Info.Column == 3 :
+            type == BoosterType.COLOR_BREAKER && p.Info.Color == target.Info.Color).ConvertAll(p => p.transform.position);
+        (int, int) targetCell = (3, 3), otherCell = (other.Info.Row, other.Info.Column);
+        // Where pieces left the board until the booster was done: the cascades come after.
+        var hitAt = new HashSet<Vector3>();
+        bool executed = false;
+        Events.Instance.AddListener<CollectEvent>(e => { if (!executed) hitAt.Add(e.Position); });
+        Events.Instance.AddListener<BoosterEvent>(e => executed |= e.Event == BoosterEvent.EventType.BOOSTER_EXECUTED);
+
+        button.OnBoosterButtonPressed();
+        Drag(target, target);
+        if (type == BoosterType.FREE_SWAP) Drag(other, other);
+        Assert.Equal(new HashSet<Vector3>(hit), hitAt);
+        RunUntil(() => store.GetItemBalance(item) == owned - 1 && board.IsBoardInState<Matchable>());
+        if (type == BoosterType.FREE_SWAP)
+        {
+            Assert.Equal(otherCell, (target.Info.Row, target.Info.Column));
+            Assert.Equal(targetCell, (other.Info.Row, other.Info.Column));
+        }
+        RunUntil(() => Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[item] == owned - 1);
+        Assert.Equal(25, board.CurrentSession.Moves);
     }
 }

@@ -88,6 +88,11 @@ public class GameSceneManager : PersistentSingletonGameObject<GameSceneManager>
     private IEnumerator LoadScene(string sceneName, SceneType sceneType)
     {
         yield return SceneManager.LoadSceneAsync(sceneName);
+        // A club set during start-up gets its current event with the first map.
+        if (CurrentSceneType == SceneType.Startup && SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerGuild != null)
+        {
+            SingletonGameObject<GameManager>.Instance.GuildManager.FetchCurrentGuildEvent();
+        }
         CurrentSceneType = sceneType;
         if (TransitionScreenUI.Exists)
         {

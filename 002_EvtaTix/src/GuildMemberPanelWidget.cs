@@ -77,11 +77,6 @@ public class GuildMemberPanelWidget : WidgetController
 		GuildManager guildManager = SingletonGameObject<GameManager>.Instance.GuildManager;
 		SetGuildData();
 		_eventPanel.Init(guildManager.GetCurrentGuildEvent());
-		// A club loaded at start-up has no event yet (it is not asked for during start-up).
-		if (guildManager.GetCurrentGuildEvent() == null)
-		{
-			guildManager.FetchCurrentGuildEvent();
-		}
 		guildManager.RefreshPlayerGuild(OnGuildRefreshed);
 		guildManager.FetchGuildMembers(SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerGuild.Guild.ID);
 		guildManager.FetchGuildDirectMessagesCount();

@@ -32,12 +32,17 @@ public class GuildEventTests : GuildTest
         RunUntil(() => Guilds.GetCurrentGuildEvent() != null && Guilds.GetCurrentGuildEvent().CurrentLives > 0);
     }
 
-    /// <summary>From the hall's event panel to the event map, and a lost level there.</summary>
-    private static PostLevelLosePopupController LoseAnEventLevel()
+    /// <summary>From the hall's event panel to the event map.</summary>
+    private static void GoToTheEventMap()
     {
         Engine.Find(Hall + "/_eventPanel").SendMessage("OnButtonPressed");
         Engine.Find("GameCanvas/GuildEventPopupController").SendMessage("OnPlayEvent");
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R202" && Engine.Find("Markers/Level3") != null);
+    }
+
+    /// <summary>The event map's first level, lost.</summary>
+    private static PostLevelLosePopupController LoseAnEventLevel()
+    {
         EventSystem.SimulateClick(Engine.Find("Markers/Level1"));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
         // As the board's Fail state opens it when the moves run out.
@@ -82,9 +87,12 @@ public class GuildEventTests : GuildTest
     }
 
     [Fact]
-    public void ARetryOnTheEventMapSpendsAnEventLife()
+    public void RestartedOnTheEventMapARetrySpendsAnEventLife()
     {
         JoinRacingClub(0, 0);
+        GoToTheEventMap();
+        RestartGame("Map_R202");
+        RunUntil(() => Engine.Find("Markers/Level3") != null && Guilds.GetCurrentGuildEvent()?.CurrentLives > 0);
         LoseAnEventLevel().OnRetry();
         RunUntil(() => UIManager.Instance.PopupCount == 0 && BoardManager.Instance.IsBoardInState<Matchable>());
 
@@ -99,6 +107,7 @@ public class GuildEventTests : GuildTest
         JoinRacingClub(0, 0);
         Server.State.FindPlayer(Me).EventLives = 1;
         Server.State.FindPlayer(Me).EventLifeClockMillis = Server.State.NowMillis();
+        GoToTheEventMap();
         PostLevelLosePopupController lose = LoseAnEventLevel();
         lose.OnRetry();
         RunUntil(() => Guilds.GetCurrentGuildEvent().CurrentLives == 0 && BoardManager.Instance.IsBoardInState<Matchable>());

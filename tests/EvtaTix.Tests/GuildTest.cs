@@ -2,10 +2,12 @@ using System;
 using System.Linq;
 using System.Text;
 using EvtaTix.GameServer;
+using EvtaTix.Player;
 using Facebook.Unity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -59,12 +61,13 @@ public abstract class GuildTest : GameTest
         return (string)Call(leader, "POST", "game/guild", new { name, description = "A club", isOpen, icon = "GUILD_ICON_2", languageCode = "en" })["body"]["guild"]["id"];
     }
 
-    /// <summary>The program starts again on this device: same data folder, Facebook not set up yet.</summary>
-    protected void RestartGame()
+    /// <summary>The program starts again on this device: same data folder, Facebook not set up yet; it opens the map left.</summary>
+    protected static void RestartGame(string map = "Map_R1")
     {
         Engine.Reset();
         typeof(FB).GetProperty("IsInitialized").SetValue(null, false);
-        StartGame();
+        SceneManager.LoadScene(Scenes.Startup);
+        RunUntil(() => SceneManager.GetActiveScene().name == map);
     }
 
     protected static void OpenClub()

@@ -15,8 +15,7 @@ public abstract class BaseLevelRewardsPopupController : BaseLevelPopupController
     protected bool _isEventLevel;
     protected SingleLevelProfile _levelProfile;
 
-    // The guild event of an event level. The guild manager that holds it is not in the build, so
-    // it stays null and no event text shows.
+    // The guild event of an event level.
     protected GuildEvent _currentEvent;
 
     public override void Init()
@@ -25,6 +24,7 @@ public abstract class BaseLevelRewardsPopupController : BaseLevelPopupController
         _levelProfile = SingletonGameObject<LevelManager>.Instance.CurrentLevelInfo;
         // An edited level belongs to no region, so to no event.
         _isEventLevel = !LevelEditorManager.IsEditMode && PlayerPersistenceManager.Instance.CurrentRegion.IsEvent;
+        _currentEvent = _isEventLevel ? SingletonGameObject<GameManager>.Instance.GuildManager.GetCurrentGuildEvent() : null;
 
         if (_currentEvent != null) {
             _eventLevelText.text = EventLevelTexts();

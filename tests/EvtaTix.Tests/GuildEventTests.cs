@@ -40,11 +40,17 @@ public class GuildEventTests : GuildTest
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R202" && Engine.Find("Markers/Level3") != null);
     }
 
-    /// <summary>The event map's first level, lost.</summary>
-    private static PostLevelLosePopupController LoseAnEventLevel()
+    /// <summary>The board of the event map's first level.</summary>
+    private static void PlayAnEventLevel()
     {
         EventSystem.SimulateClick(Engine.Find("Markers/Level1"));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+    }
+
+    /// <summary>The event map's first level, lost.</summary>
+    private static PostLevelLosePopupController LoseAnEventLevel()
+    {
+        PlayAnEventLevel();
         // As the board's Fail state opens it when the moves run out.
         PostLevelLosePopupController lose = UIManager.Instance.OpenPopup<PostLevelLosePopupController>();
         lose.Init(202, 20201, 1);
@@ -121,5 +127,16 @@ public class GuildEventTests : GuildTest
         Assert.Equal(5, Guilds.GetCurrentGuildEvent().CurrentLives);
         Assert.Equal(5, Server.State.FindPlayer(Me).EventLives);
         Assert.Equal(22, GameStoreData.Instance.GetItemBalance("GOLD"));
+    }
+
+    [Fact]
+    public void AnEventLevelsWinShowsTheEventsText()
+    {
+        JoinRacingClub(0, 0);
+        GoToTheEventMap();
+        PlayAnEventLevel();
+        // As the board's Success state opens it when the objectives are met.
+        UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(202, 20201);
+        Assert.Equal("EVENT_202_LEVEL_1_POST_WIN_DESC", Text("GameCanvas/PostLevelWinPopupController/_eventLevelText"));
     }
 }

@@ -90,8 +90,8 @@ public class GuildMembersPanel : InteractableUIElement {
 					memberItem = new GuildMemberItemDescription();
 					memberItem.GuildMember = member;
 					memberItem.ShowScores = showScores;
-					// Every new row gets the current event's region token sprite as its score
-					// icon.
+					// With scores shown, a new row gets the current event's region token sprite
+					// as its score icon.
 					if ( showScores ) {
 						RegionData regionData = GameManager.Instance.RegionDataManager.GetDataById( guildEvent.RegionID );
 						memberItem.ScoreIcon = ContentManager.Instance.GetSprite( regionData.EventTokenId );
@@ -155,14 +155,10 @@ public class GuildMembersPanel : InteractableUIElement {
 		if ( found == null ) {
 			return;
 		}
-		// The cached entry is replaced with the server copy; the refresh ranks it and adds its
-		// member row as every other row is made, scores and their token included. The club has
-		// one member more, as a kick leaves it one fewer.
+		// The cached entry is replaced with the server copy and a member row is added.
 		GameManager.Instance.GuildManager.GuildMembers.Remove( found );
 		GameManager.Instance.GuildManager.GuildMembers.Add( msg.GuildMember );
-		Refresh();
-		PlayerPersistenceManager.Instance.PlayerGuild.Guild.Size = PlayerPersistenceManager.Instance.PlayerGuild.Guild.Size + 1;
-		Events.Instance.Raise<GuildUpdateEvent>( new GuildUpdateEvent() );
+		AddMember( msg.GuildMember );
 	}
 
 	void RemoveApplicant( string applicantId ) {
@@ -176,6 +172,25 @@ public class GuildMembersPanel : InteractableUIElement {
 		if ( _guildApplicantListView.DataSource.Count == 0 ) {
 			_approvalElement.SetActive( false );
         }
+	}
+
+	void AddMember( GuildMember member ) {
+		GuildMemberItemDescription memberItem = new GuildMemberItemDescription();
+		memberItem.GuildMember = member;
+		// Its score and token show as on the other rows: for an event of the server.
+		GuildEvent guildEvent = GameManager.Instance.GuildManager.GetCurrentGuildEvent();
+		memberItem.ShowScores = guildEvent != null && !guildEvent.IsOfflineEvent;
+		if ( memberItem.ShowScores ) {
+			memberItem.ScoreIcon = ContentManager.Instance.GetSprite( GameManager.Instance.RegionDataManager.GetDataById( guildEvent.RegionID ).EventTokenId );
+		}
+		if ( !string.IsNullOrEmpty( member.FacebookID ) ) {
+			SocialManager.Instance.GetFriendTexture( member.FacebookID,
+													( Texture2D texture ) => {
+				memberItem.Icon = Sprite.Create( texture, new Rect( 0, 0, texture.width, texture.height ), new Vector2( 0.5f, 0.5f ) );
+				_guildMemberListView.UpdateItems();
+			} );
+		}
+		_guildMemberListView.Add( memberItem );
 	}
 
 	void ClearMembers() {

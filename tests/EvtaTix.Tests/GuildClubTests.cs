@@ -99,10 +99,14 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Role(casey) == null);
 
         Assert.Equal("MEMBER", Role(blake));
-        Assert.Equal("2/30", Text(Hall + "/_size"));
         Assert.Equal("Member", Text(Members + "/DefaultItem1/_role"));
         Assert.Equal("0", Text(Members + "/DefaultItem1/_score"));
+        Assert.NotNull(Engine.Find(Members + "/DefaultItem1/_scoreToken").GetComponent<Image>().sprite);
         Assert.Null(Engine.Find(Hall + "/Members/List/GuildMembersPanel/Approval"));
+
+        // The club's size is the server's at the hall's next look-up.
+        OpenClub();
+        RunUntil(() => Text(Hall + "/_size") == "2/30");
     }
 
     [Fact]

@@ -24,19 +24,6 @@ public class GuildIconListView : UIListViewCustom<GuildIconItemComponent, GuildI
 		}
 	}
 
-	/// <summary>
-	/// A row's toggle selects its icon instead of the one selected before.
-	/// </summary>
-	public void OnIconClick(GuildIconItemComponent item)
-	{
-		SelectedIcon = item.Name;
-		foreach (GuildIconItemDescription icon in DataSource)
-		{
-			icon.IsSelected = icon.Name == SelectedIcon;
-		}
-		UpdateItems();
-	}
-
 	protected override void SetData(GuildIconItemComponent component, GuildIconItemDescription item)
 	{
 		component.SetData(item);

@@ -51,7 +51,8 @@ namespace EvtaTix.GameServer
 	/// </summary>
 	public sealed class GuildHandler
 	{
-		private const int MaxSize = 30, DefaultPageSize = 10;
+		internal const int MaxSize = 30;
+		private const int DefaultPageSize = 10;
 		internal const string Applicant = "APPLICANT";
 		private const string Leader = "LEADER", CoLeader = "CO_LEADER", Member = "MEMBER", SystemUser = "SYSTEM";
 		private static readonly string[] Roles = { Leader, CoLeader, Member, Applicant };

@@ -26,7 +26,6 @@ namespace EvtaTix.GameServer
 	/// </summary>
 	public sealed class SocialHandler
 	{
-		private const int MaxGuildSize = 30;
 		private static readonly string[] RequestTypes = { "Send", "Ask", "GuildInvite" };
 
 		private readonly GameState _state;
@@ -126,7 +125,7 @@ namespace EvtaTix.GameServer
 			{
 				if (_state.FindGuildOf(request.IdentityId) != null)
 					return Response.Error(409, "already in a club");
-				if (!_state.GuildsById.TryGetValue(invite.GuildId, out Guild guild) || guild.MembersByUserId.Count >= MaxGuildSize)
+				if (!_state.GuildsById.TryGetValue(invite.GuildId, out Guild guild) || GuildHandler.Size(guild) >= GuildHandler.MaxSize)
 					return Response.Error(409, "the club is gone or full");
 				guild.MembersByUserId[request.IdentityId] = new GuildMembership { Role = "MEMBER", JoinTimeMillis = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
 			}

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using System.Text;
 using EvtaTix.GameServer;
 using EvtaTix.Store;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -33,29 +30,18 @@ public class FriendsTests : GameTest
         base.Dispose();
     }
 
-    private static JToken As(string identity, string method, string path, object body = null)
-    {
-        Response response = Server.Handle(new Request
-        {
-            Method = method, Path = path, Segments = path.Split('/'), IdentityId = identity,
-            BodyBytes = Encoding.UTF8.GetBytes(body == null ? "" : JsonConvert.SerializeObject(body))
-        });
-        Assert.True(response.Status < 300, Encoding.UTF8.GetString(response.Body));
-        return response.Status == 204 ? null : JToken.Parse(Encoding.UTF8.GetString(response.Body));
-    }
-
     /// <summary>A friend of Alex's who has played: their client linked to Facebook, and the levels they won.</summary>
     private static string Friend(string facebookId, string name, params (int level, int score)[] wins)
     {
         string identity = "friend-" + Guid.NewGuid().ToString("N");
-        As(identity, "POST", "game/player/facebook", new { playerName = name, facebookId, friendIds = new[] { Alex } });
+        GuildTest.Call(identity, "POST", "game/player/facebook", new { playerName = name, facebookId, friendIds = new[] { Alex } });
         foreach (var win in wins)
-            As(identity, "POST", "game/player/level", new { levelId = win.level, difficulty = 1, win.score });
+            GuildTest.Call(identity, "POST", "game/player/level", new { levelId = win.level, difficulty = 1, win.score });
         return identity;
     }
 
     private static void Request(string identity, string type, string message) =>
-        As(identity, "POST", "game/mail", new { requestType = type, message, facebookIds = new[] { Alex } });
+        GuildTest.Call(identity, "POST", "game/mail", new { requestType = type, message, facebookIds = new[] { Alex } });
 
     private static string Text(string path) => Engine.Find(path).GetComponent<Text>().text;
 
@@ -94,9 +80,9 @@ public class FriendsTests : GameTest
 
         // Answering the ask sends Blake a life, which shows in his inbox.
         Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Send")));
-        RunUntil(() => As(blake, "GET", "game/mail").Any());
-        Assert.Equal("Send", (string)As(blake, "GET", "game/mail")[0]["requestType"]);
-        Assert.Equal("Alex Traveler", (string)As(blake, "GET", "game/mail")[0]["senderName"]);
+        RunUntil(() => GuildTest.Call(blake, "GET", "game/mail").Any());
+        Assert.Equal("Send", (string)GuildTest.Call(blake, "GET", "game/mail")[0]["requestType"]);
+        Assert.Equal("Alex Traveler", (string)GuildTest.Call(blake, "GET", "game/mail")[0]["senderName"]);
 
         int gold = GameStoreData.Instance.GetItemBalance("GOLD");
         Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Accept")));
@@ -104,7 +90,7 @@ public class FriendsTests : GameTest
         Assert.True(EventSystem.SimulateClick(Engine.Find(Inbox + "0/Accept")));
         RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == gold + 25);
         Assert.Null(Engine.Find(Inbox + "0"));
-        Assert.Empty(As(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
+        Assert.Empty(GuildTest.Call(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
     }
 
     [Fact]
@@ -136,7 +122,7 @@ public class FriendsTests : GameTest
 
         Assert.Equal(blakesClub, PlayerPersistenceManager.Instance.PlayerGuild.Guild.ID);
         Assert.False(Server.State.GuildsById[caseysClub].MembersByUserId.ContainsKey(GameManager.Instance.AuthManager.IdentityId));
-        Assert.Empty(As(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
+        Assert.Empty(GuildTest.Call(GameManager.Instance.AuthManager.IdentityId, "GET", "game/mail"));
     }
 
     [Fact]
@@ -158,8 +144,8 @@ public class FriendsTests : GameTest
         Assert.Equal(new[] { "1", "Blake R", "150" }, new[] { Text(row + "/_ordinal"), Text(row + "/_name"), Text(row + "/_score") });
 
         // The win's final score is Alex's best on Blake's leaderboard.
-        RunUntil(() => As(blake, "GET", "game/leaderboard/101").Any());
-        Assert.Equal(board.CurrentSession.Score, (int)As(blake, "GET", "game/leaderboard/101")[0]["score"]);
+        RunUntil(() => GuildTest.Call(blake, "GET", "game/leaderboard/101").Any());
+        Assert.Equal(board.CurrentSession.Score, (int)GuildTest.Call(blake, "GET", "game/leaderboard/101")[0]["score"]);
     }
 
     [Fact]

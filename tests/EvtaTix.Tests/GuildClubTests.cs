@@ -129,6 +129,7 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Text(Member + "/_role") == "Co-Leader");
         Assert.Equal("CO_LEADER", Role(blake));
         Assert.NotNull(Engine.Find(Member + "/Admin/Demote"));
+        Assert.Null(Engine.Find(Member + "/Admin/Promote"));
 
         Engine.Find(Member).SendMessage("OnDemoteClick");
         Confirm();
@@ -264,6 +265,6 @@ public class GuildClubTests : GuildTest
         Engine.Find(Hall + "/Messages").SendMessage("OnSendClick");
         RunUntil(() => Engine.Find(thread + "/Row1") != null);
         Assert.Equal("Yes, at noon", Text(thread + "/Row0/Me/Message"));
-        Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount")["body"]);
+        Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount"));
     }
 }

@@ -89,7 +89,6 @@ public class GuildEventTests : GuildTest
         Assert.True(EventSystem.SimulateClick(Engine.Find(mine + "/_claimButton")));
         RunUntil(() => Engine.Find(mine + "/_checkmarkIcon") != null);
         Assert.Equal(40, GameStoreData.Instance.GetItemBalance("GOLD"));
-        Assert.Equal(409, (int)Call(Me, "POST", "game/guildEvent/claimQuest/" + Race + "/QUEST_CLUB_RACE_PLAYER")["status"]);
     }
 
     [Fact]

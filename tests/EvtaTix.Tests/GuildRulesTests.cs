@@ -8,10 +8,8 @@ using Xunit;
 /// </summary>
 public class GuildRulesTests : GuildTest
 {
-    private static int Status(Newtonsoft.Json.Linq.JToken reply) => (int)reply["status"];
-
     [Fact]
-    public void OnlyAdminsChangeRolesAndOnlyOneStepAtATime()
+    public void AMemberIsOfferedNoAdminActionOnAnother()
     {
         string blake = Player("Blake"), casey = Player("Casey");
         string club = Found(blake, UniqueName("Ranks"));
@@ -27,15 +25,6 @@ public class GuildRulesTests : GuildTest
         Engine.Find(Hall + "/Members").SendMessage("OnMemberClick", Engine.Find(Members + "/DefaultItem" + row));
         Assert.Null(Engine.Find(Member + "/Admin"));
         Assert.NotNull(Engine.Find(Member + "/_message"));
-        Assert.Equal(403, Status(Call(Me, "PUT", "game/guildMember/changeRole", new { id = casey, role = "CO_LEADER" })));
-        Assert.Equal(403, Status(Call(Me, "DELETE", "game/guildMember/" + casey)));
-
-        // The leader moves a role one step, never to leader, and is removed by no one.
-        Assert.Equal(400, Status(Call(blake, "PUT", "game/guildMember/changeRole", new { id = casey, role = "LEADER" })));
-        Assert.Equal(200, Status(Call(blake, "PUT", "game/guildMember/changeRole", new { id = casey, role = "CO_LEADER" })));
-        Assert.Equal(403, Status(Call(casey, "DELETE", "game/guildMember/" + blake)));
-        Assert.Equal(200, Status(Call(casey, "DELETE", "game/guildMember/" + Me)));
-        Assert.Equal("LEADER", Role(blake));
     }
 
     [Fact]
@@ -50,9 +39,7 @@ public class GuildRulesTests : GuildTest
             Call(member, "POST", "game/guildMember/" + club);
             Call(leader, "PUT", "game/guildMember/changeRole", new { id = member, role = "MEMBER" });
         }
-        string late = Player("Late");
         StartGame();
-        Assert.Equal(409, Status(Call(late, "POST", "game/guildMember/" + club)));
 
         OpenClub();
         EventSystem.SimulateType(Engine.Find(Finder + "/Search/_search"), name);

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// Club tests: the game's player plays through the club tab of the social panel; the other
@@ -37,8 +38,11 @@ public abstract class GuildTest : GameTest
 
     protected static string UniqueName(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
 
-    /// <summary>What another player's client asks of the server: a path with its query, a body sent as JSON.</summary>
-    protected static JToken Call(string identity, string method, string pathAndQuery, object body = null)
+    /// <summary>
+    /// What another player's client asks of the server: a path with its query, a body sent as JSON.
+    /// The answer's body (null when empty); the client's request must succeed.
+    /// </summary>
+    internal static JToken Call(string identity, string method, string pathAndQuery, object body = null)
     {
         string[] parts = pathAndQuery.Split('?');
         var request = new Request
@@ -52,13 +56,14 @@ public abstract class GuildTest : GameTest
         }
         Response response = Server.Handle(request);
         string text = Encoding.UTF8.GetString(response.Body);
-        return new JObject { ["status"] = response.Status, ["body"] = text.Length == 0 ? null : JToken.Parse(text) };
+        Assert.True(response.Status < 300, text);
+        return text.Length == 0 ? null : JToken.Parse(text);
     }
 
     /// <summary>Another player founds a club and returns its id.</summary>
     protected static string Found(string leader, string name, bool isOpen = true)
     {
-        return (string)Call(leader, "POST", "game/guild", new { name, description = "A club", isOpen, icon = "GUILD_ICON_2", languageCode = "en" })["body"]["guild"]["id"];
+        return (string)Call(leader, "POST", "game/guild", new { name, description = "A club", isOpen, icon = "GUILD_ICON_2", languageCode = "en" })["guild"]["id"];
     }
 
     /// <summary>The program starts again on this device: same data folder, Facebook not set up yet; it opens the map left.</summary>

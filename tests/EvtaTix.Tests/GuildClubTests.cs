@@ -99,10 +99,14 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Role(casey) == null);
 
         Assert.Equal("MEMBER", Role(blake));
-        Assert.Equal("2/30", Text(Hall + "/_size"));
         Assert.Equal("Member", Text(Members + "/DefaultItem1/_role"));
         Assert.Equal("0", Text(Members + "/DefaultItem1/_score"));
+        Assert.NotNull(Engine.Find(Members + "/DefaultItem1/_scoreToken").GetComponent<Image>().sprite);
         Assert.Null(Engine.Find(Hall + "/Members/List/GuildMembersPanel/Approval"));
+
+        // The club's size is the server's at the hall's next look-up.
+        OpenClub();
+        RunUntil(() => Text(Hall + "/_size") == "2/30");
     }
 
     [Fact]
@@ -125,6 +129,7 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Text(Member + "/_role") == "Co-Leader");
         Assert.Equal("CO_LEADER", Role(blake));
         Assert.NotNull(Engine.Find(Member + "/Admin/Demote"));
+        Assert.Null(Engine.Find(Member + "/Admin/Promote"));
 
         Engine.Find(Member).SendMessage("OnDemoteClick");
         Confirm();
@@ -260,6 +265,6 @@ public class GuildClubTests : GuildTest
         Engine.Find(Hall + "/Messages").SendMessage("OnSendClick");
         RunUntil(() => Engine.Find(thread + "/Row1") != null);
         Assert.Equal("Yes, at noon", Text(thread + "/Row0/Me/Message"));
-        Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount")["body"]);
+        Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount"));
     }
 }

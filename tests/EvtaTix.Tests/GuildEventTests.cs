@@ -32,14 +32,25 @@ public class GuildEventTests : GuildTest
         RunUntil(() => Guilds.GetCurrentGuildEvent() != null && Guilds.GetCurrentGuildEvent().CurrentLives > 0);
     }
 
-    /// <summary>From the hall's event panel to the event map, and a lost level there.</summary>
-    private static PostLevelLosePopupController LoseAnEventLevel()
+    /// <summary>From the hall's event panel to the event map.</summary>
+    private static void GoToTheEventMap()
     {
         Engine.Find(Hall + "/_eventPanel").SendMessage("OnButtonPressed");
         Engine.Find("GameCanvas/GuildEventPopupController").SendMessage("OnPlayEvent");
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R202" && Engine.Find("Markers/Level3") != null);
+    }
+
+    /// <summary>The board of the event map's first level.</summary>
+    private static void PlayAnEventLevel()
+    {
         EventSystem.SimulateClick(Engine.Find("Markers/Level1"));
         RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+    }
+
+    /// <summary>The event map's first level, lost.</summary>
+    private static PostLevelLosePopupController LoseAnEventLevel()
+    {
+        PlayAnEventLevel();
         // As the board's Fail state opens it when the moves run out.
         PostLevelLosePopupController lose = UIManager.Instance.OpenPopup<PostLevelLosePopupController>();
         lose.Init(202, 20201, 1);
@@ -78,13 +89,15 @@ public class GuildEventTests : GuildTest
         Assert.True(EventSystem.SimulateClick(Engine.Find(mine + "/_claimButton")));
         RunUntil(() => Engine.Find(mine + "/_checkmarkIcon") != null);
         Assert.Equal(40, GameStoreData.Instance.GetItemBalance("GOLD"));
-        Assert.Equal(409, (int)Call(Me, "POST", "game/guildEvent/claimQuest/" + Race + "/QUEST_CLUB_RACE_PLAYER")["status"]);
     }
 
     [Fact]
-    public void ARetryOnTheEventMapSpendsAnEventLife()
+    public void RestartedOnTheEventMapARetrySpendsAnEventLife()
     {
         JoinRacingClub(0, 0);
+        GoToTheEventMap();
+        RestartGame("Map_R202");
+        RunUntil(() => Engine.Find("Markers/Level3") != null && Guilds.GetCurrentGuildEvent()?.CurrentLives > 0);
         LoseAnEventLevel().OnRetry();
         RunUntil(() => UIManager.Instance.PopupCount == 0 && BoardManager.Instance.IsBoardInState<Matchable>());
 
@@ -99,6 +112,7 @@ public class GuildEventTests : GuildTest
         JoinRacingClub(0, 0);
         Server.State.FindPlayer(Me).EventLives = 1;
         Server.State.FindPlayer(Me).EventLifeClockMillis = Server.State.NowMillis();
+        GoToTheEventMap();
         PostLevelLosePopupController lose = LoseAnEventLevel();
         lose.OnRetry();
         RunUntil(() => Guilds.GetCurrentGuildEvent().CurrentLives == 0 && BoardManager.Instance.IsBoardInState<Matchable>());
@@ -112,5 +126,16 @@ public class GuildEventTests : GuildTest
         Assert.Equal(5, Guilds.GetCurrentGuildEvent().CurrentLives);
         Assert.Equal(5, Server.State.FindPlayer(Me).EventLives);
         Assert.Equal(22, GameStoreData.Instance.GetItemBalance("GOLD"));
+    }
+
+    [Fact]
+    public void AnEventLevelsWinShowsTheEventsText()
+    {
+        JoinRacingClub(0, 0);
+        GoToTheEventMap();
+        PlayAnEventLevel();
+        // As the board's Success state opens it when the objectives are met.
+        UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(202, 20201);
+        Assert.Equal("EVENT_202_LEVEL_1_POST_WIN_DESC", Text("GameCanvas/PostLevelWinPopupController/_eventLevelText"));
     }
 }

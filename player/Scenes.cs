@@ -119,6 +119,8 @@ namespace EvtaTix.Player
             // The HUD's scoreboard, where the player races the friends' scores, plays its states.
             GameObject.Find("BoardManager/_boardHUD/_socialComponent/_animator").GetComponent<Animator>().runtimeAnimatorController =
                 Resources.Load<RuntimeAnimatorController>("Scoreboard");
+            // The friend's marker shows once the race has an opponent (SocialScoresComponent.EnableNextOpponent).
+            GameObject.Find("BoardManager/_boardHUD/_socialComponent/_friendMarker").SetActive(false);
         }
 
         // The level editor: its screens, and what a board played beside it (BoardScene) uses.

@@ -163,6 +163,18 @@ public class FriendsTests : GameTest
     }
 
     [Fact]
+    public void ALevelThatNoFriendHasWonShowsNoFriendsMarkerOnTheBoard()
+    {
+        Friend(Blake, "Blake Rivers", (102, 100));
+        Friend(Casey, "Casey Morgan Hill");
+        StartGame();
+        LogIn();
+        PlayLevelTests.StartLevel("Level1");
+        Assert.NotNull(Engine.Find("BoardManager/_boardHUD/_socialComponent/_playerMarker"));
+        Assert.Null(Engine.Find("BoardManager/_boardHUD/_socialComponent/_friendMarker"));
+    }
+
+    [Fact]
     public void TheMapOverviewShowsThePlayersBalloonAndGroupsNearbyFriendsOnce()
     {
         Friend(Blake, "Blake Rivers", (103, 100));

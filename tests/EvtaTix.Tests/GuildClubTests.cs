@@ -42,6 +42,10 @@ public class GuildClubTests : GuildTest
         Found(Player("Blake"), name);
         StartGame();
         OpenClub();
+        EventSystem.SimulateType(Engine.Find(Finder + "/Search/_search"), "Nobody by this name");
+        Engine.Find(Finder + "/Search").SendMessage("OnSearch");
+        RunUntil(() => Engine.Find(Finder + "/Search/Empty") != null);
+        Assert.Equal("No clubs found.", Text(Finder + "/Search/Empty"));
         EventSystem.SimulateType(Engine.Find(Finder + "/Search/_search"), name.Split(' ')[1]);
         Engine.Find(Finder + "/Search").SendMessage("OnSearch");
         RunUntil(() => Engine.Find(Finder + "/Search/_guildsListView/Container/DefaultItem0") != null);
@@ -121,6 +125,7 @@ public class GuildClubTests : GuildTest
         Assert.Null(Engine.Find(Member + "/Admin/Demote"));
 
         Engine.Find(Member).SendMessage("OnPromoteClick");
+        Assert.Equal("Promote this member?", Text("GameCanvas/ConfirmationPopupController/Content/Message"));
         Confirm();
         RunUntil(() => Text(Member + "/_role") == "Co-Leader");
         Assert.Equal("CO_LEADER", Role(blake));
@@ -245,12 +250,12 @@ public class GuildClubTests : GuildTest
 
         EventSystem.SimulateClick(Engine.Find(Hall + "/_tabs/Container/Messages"));
         const string summaries = Hall + "/Messages/Summaries/List/Container";
-        RunUntil(() => Engine.Find(summaries + "/DefaultItem0") != null);
-        Assert.Equal("Blake", Text(summaries + "/DefaultItem0/_name"));
-        Assert.Equal("Coffee in Venice?", Text(summaries + "/DefaultItem0/_message"));
-        Assert.Equal("1", Text(summaries + "/DefaultItem0/_count"));
+        RunUntil(() => Engine.Find(summaries + "/Row0") != null);
+        Assert.Equal("Blake", Text(summaries + "/Row0/_name"));
+        Assert.Equal("Coffee in Venice?", Text(summaries + "/Row0/_message"));
+        Assert.Equal("1", Text(summaries + "/Row0/CountBacking/Count"));
 
-        Engine.Find(Hall + "/Messages").SendMessage("OnSummaryClick", Engine.Find(summaries + "/DefaultItem0"));
+        Engine.Find(Hall + "/Messages").SendMessage("OnSummaryClick", Engine.Find(summaries + "/Row0"));
         const string thread = Hall + "/Messages/Thread/List/Container";
         RunUntil(() => Engine.Find(thread + "/Row0") != null && Guilds.UnreadDmCount == 0);
         Assert.Equal("Coffee in Venice?", Text(thread + "/Row0/Default/Message"));
@@ -261,5 +266,10 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Engine.Find(thread + "/Row1") != null);
         Assert.Equal("Yes, at noon", Text(thread + "/Row0/Me/Message"));
         Assert.Equal("1", (string)Call(blake, "GET", "game/guildDirectMessage/unreadCount")["body"]);
+
+        // Back on the summaries, the read thread shows no unread count.
+        Engine.Find(Hall + "/Messages").SendMessage("OnBackClick");
+        RunUntil(() => Text(summaries + "/Row0/_message") == "Yes, at noon");
+        Assert.Null(Engine.Find(summaries + "/Row0/CountBacking/Count"));
     }
 }

@@ -134,6 +134,7 @@ public class StoreTests : GameTest
         RunUntil(() => GameStoreData.Instance.GetItemBalance(Gold) == 30);
         PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives = 0;
         UIManager.Instance.OpenPopup<LifeRefillPopupController>().Init(true);
+        Assert.Equal("Life Lifter: hold 3 more lives!", Object.FindObjectOfType<LifeLifterWidget>().GetComponentInChildren<UnityEngine.UI.Text>().text);
         Object.FindObjectOfType<LifeLifterWidget>().OnBuyButton();
         LifeLifterPopupController lifter = Object.FindObjectOfType<LifeLifterPopupController>();
 

@@ -19,7 +19,7 @@ public class BuildableMarker : MapMarker, IPointerClickHandler
 		get { return SingletonGameObject<PlayerPersistenceManager>.Instance.DoesPlayerOwnBuildable(Data.BuildableItemName); }
 	}
 
-	void Start()
+	protected override void Start()
 	{
 		SetLabel();
 	}
@@ -39,7 +39,6 @@ public class BuildableMarker : MapMarker, IPointerClickHandler
 		{
 			SingletonGameObject<PlayerPersistenceManager>.Instance.RequestBundle(GameStoreUtils.GetCostBundleItemIdForBuildable(Data.BuildableItemName), () =>
 			{
-				SetLabel();
 				Events.Instance.Raise(new BuildableBuiltEvent(Region.DataId, MarkerId));
 			});
 		}

@@ -12,7 +12,7 @@ public class ExitMarker : MapMarker, IPointerClickHandler
 		get { return Region.GetRegionMarkerData(MarkerId) as ExitMarkerData; }
 	}
 
-	void Start()
+	protected override void Start()
 	{
 		RegionData target = SingletonGameObject<GameManager>.Instance.RegionDataManager.GetDataById(Data.TargetRegionId);
 		_label.text = ScriptLocalization.Get(target.Name) + (IsUnlocked ? "" : " (locked)");

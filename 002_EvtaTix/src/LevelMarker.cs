@@ -10,7 +10,7 @@ public class LevelMarker : MapMarker, IPointerClickHandler
 {
 	[SerializeField] private LevelMarkerForceTouchHandler _forceTouchHandler;
 
-	void Start()
+	protected override void Start()
 	{
 		LevelMarkerData data = Region.GetRegionMarkerData(MarkerId) as LevelMarkerData;
 		_label.text = data.DisplayNumber + (IsUnlocked ? "" : " (locked)");

@@ -3,9 +3,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A marker placed on a region's map: MarkerId names its marker in the current region's data, and
-/// its label tells what it is and whether it is locked.
+/// its label tells what it is and whether it is locked, again after a landmark is built.
 /// </summary>
-public class MapMarker : MonoBehaviour
+public abstract class MapMarker : MonoBehaviour
 {
 	public int MarkerId;
 
@@ -19,5 +19,22 @@ public class MapMarker : MonoBehaviour
 	protected bool IsUnlocked
 	{
 		get { return Region.IsMarkerDependencyMet(MarkerId); }
+	}
+
+	protected abstract void Start();
+
+	void OnEnable()
+	{
+		Events.Instance.AddListener<BuildableBuiltEvent>(OnBuildableBuilt);
+	}
+
+	void OnDisable()
+	{
+		Events.Instance.RemoveListener<BuildableBuiltEvent>(OnBuildableBuilt);
+	}
+
+	private void OnBuildableBuilt(BuildableBuiltEvent evt)
+	{
+		Start();
 	}
 }

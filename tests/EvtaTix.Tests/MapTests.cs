@@ -39,8 +39,12 @@ public class MapTests : GameTest
         EventSystem.SimulateClick(Engine.Find("Markers/Exit9"));
         Engine.Frame();
         Assert.Equal(1, player.CurrentRegion.DataId);
-        for (int level = 101; level <= 106; level++) player.ReportLevelCompleted(level, 1);
-        RunUntil(() => EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD") == 42);
+        // One at a time: each answer carries the whole inventory, and answers may come in any order.
+        for (int level = 101; level <= 106; level++)
+        {
+            player.ReportLevelCompleted(level, 1);
+            RunUntil(() => EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD") == 30 + 2 * (level - 100));
+        }
 
         // Unlocked landmarks are built with gold (15 and 25) on the server.
         GameSceneManager.Instance.LoadCurrentMapScene();
@@ -50,8 +54,8 @@ public class MapTests : GameTest
         Assert.True(EventSystem.SimulateClick(Engine.Find("Markers/Buildable8")));
         RunUntil(() => Label("Buildable8") == "Lighthouse (built)");
         Assert.Equal(2, EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD"));
-        GameSceneManager.Instance.LoadCurrentMapScene();
-        RunUntil(() => Engine.Find("Markers/Exit9") != null && Label("Exit9") == "Venice");
+        // The exit that the lighthouse unlocks says so on this visit.
+        Assert.Equal("Venice", Label("Exit9"));
 
         // A built landmark shows its photo and fun fact.
         Assert.Equal("Lighthouse (built)", Label("Buildable8"));

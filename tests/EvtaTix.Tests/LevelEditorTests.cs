@@ -162,7 +162,8 @@ public class LevelEditorTests : GameTest
         Level.Moves = 1;
         LevelTestManager.Instance.ShouldUseAI = true;
         LevelEditorManager.Instance.PlayTest();
-        RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
+        // An edited level has no region to read.
+        Assert.DoesNotContain("RegionData", CaptureConsole(() => RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null)));
         Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
         RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() == null && BoardManager.Instance.IsBoardInState<Matchable>());
         Assert.Same(Level, LevelManager.Instance.AllLevelInfos.GetLevelByDifficulty(1));
@@ -310,16 +311,17 @@ public class LevelEditorTests : GameTest
         NewLevel("1", "6");
         OpenDialog(DialogOption.LevelBoostersSetting);
         const string boosters = "MainEditor/Dialogs/LevelBoosters/";
+        Assert.Equal(new[] { "SINGLE_BREAKER", "ROW_BREAKER", "COLUMN_BREAKER", "PLUS_BREAKER", "FREE_SWAP" }, Texts(boosters + "_table"));
         foreach (string booster in new[] { "ROW_BREAKER", "FREE_SWAP" })
         {
             Row(boosters + "_table", booster).OnClick();
         }
-        foreach (string booster in new[] { "SINGLE_BREAKER", "FREE_SWAP", "ROW_BREAKER" })
+        foreach (string booster in new[] { "SINGLE_BREAKER", "FREE_SWAP", "COLOR_BREAKER", "ROW_BREAKER" })
         {
             SetDropdown(boosters + "_boosterDropdown", booster);
             Panel<LevelBoosterSetting>(boosters).AddBoosters();
         }
-        Assert.Equal(new[] { "SINGLE_BREAKER", "COLUMN_BREAKER", "PLUS_BREAKER", "COLOR_BREAKER", "FREE_SWAP" }, Texts(boosters + "_table"));
+        Assert.Equal(new[] { "SINGLE_BREAKER", "COLUMN_BREAKER", "PLUS_BREAKER", "FREE_SWAP", "COLOR_BREAKER" }, Texts(boosters + "_table"));
         Assert.Equal(5, LevelManager.Instance.AllLevelInfos.AllowedBoosters.Count);
 
         OpenDialog(DialogOption.BoardVariationSetting);

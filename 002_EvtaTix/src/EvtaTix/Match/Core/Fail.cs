@@ -22,7 +22,7 @@ namespace EvtaTix.Match.Core
             if (_context.InSolvable || LevelEditorManager.IsEditMode)
             {
                 BoardSessionManager session = _context.CurrentSession;
-                RegionData region = PlayerPersistenceManager.Instance.CurrentRegion;
+                RegionData region = LevelEditorManager.IsEditMode ? null : PlayerPersistenceManager.Instance.CurrentRegion;
                 UIManager.Instance.OpenPopup<PostLevelLosePopupController>().Init(region != null ? region.DataId : 0, session.LevelId, session.Difficulty, _context.InSolvable);
             }
             else

@@ -45,16 +45,16 @@ namespace EvtaTix.Match.Core
         }
 
         /// <summary>
-        /// A plain 9 by 9 Generic level, one profile per difficulty, with every booster allowed. The
-        /// objective is to match gems of two colours picked from the level number, more on harder
-        /// difficulties.
+        /// A plain 9 by 9 Generic level, one profile per difficulty, with the first five boosters
+        /// allowed (the most that the editor's boosters dialog holds). The objective is to match
+        /// gems of two colours picked from the level number, more on harder difficulties.
         /// </summary>
         public static LevelProfile GenerateRandomLevel(int levelName)
         {
             LevelProfile profile = new LevelProfile();
             foreach (BoosterType booster in System.Enum.GetValues(typeof(BoosterType)))
             {
-                if (booster != BoosterType.INVALID)
+                if (booster != BoosterType.INVALID && profile.AllowedBoosters.Count < 5)
                 {
                     profile.AllowedBoosters.Add(booster);
                 }

@@ -98,13 +98,12 @@ public class QuestItemComponent : ListViewItem {
         }
 
         _questData = item.QuestData;
-        _animationCompleteCallback = null;
         if (_questData == null) {
             DebugLog.LogError("Quest data for quest item entry is null");
         }
 
         // The region token in the title is replaced by this quest's region name.
-        SetText(_title, item.Title?.Replace(Constants.REGION_NAME_TOKEN, item.QuestData.QuestRegionName));
+        SetText(_title, item.Title.Replace(Constants.REGION_NAME_TOKEN, item.QuestData.QuestRegionName));
         SetText(_description, item.Description);
         _icon.sprite = ContentManager.Instance.GetSprite(QuestData.QuestIcon);
 
@@ -331,7 +330,7 @@ public class QuestItemComponent : ListViewItem {
 
             // Build needs every listed buildable to have a zero balance and an affordable cost
             // bundle. One failure keeps Go. An empty marker list leaves the flag true.
-            if (GameStoreData.Instance.GetItemBalance(buildableItemName) > 0 || !GameStoreData.Instance.CanAffordBundle(bundleId)) {
+            if (GameStoreData.Instance.GetItemBalance(buildableItemName) > 0 || !GameStoreData.Instance.GetBundleInfo(bundleId).CanAfford(0)) {
                 hasFullRequiredResources = false;
             }
         }

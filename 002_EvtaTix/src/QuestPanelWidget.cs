@@ -80,7 +80,8 @@ public class QuestPanelWidget : WidgetController
             foreach (CurrentQuest current in currentQuests)
             {
                 QuestItemDescription item = new QuestItemDescription(current);
-                // A quest with no title key keeps a null title, and its card shows no title.
+                // A quest with no title key keeps whatever title the description object was built
+                // with.
                 if (current.LocalizedTitleKey != null)
                 {
                     item.Title = ScriptLocalization.Get(current.LocalizedTitleKey);

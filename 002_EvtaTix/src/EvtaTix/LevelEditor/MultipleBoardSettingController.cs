@@ -77,11 +77,8 @@ namespace EvtaTix.LevelEditor
 			if (_currentLevel.LevelBoards.Count == 1) return;
 			
 			_currentLevel.LevelBoards.RemoveAt(SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx);
-			// Index 0 is always valid after the removal because at least one board remains; the
-			// views of the board redraw on the first board.
+			// Index 0 is always valid after the removal because at least one board remains.
 			SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx = 0;
-			_currentBoard = _currentLevel.LevelBoards[0];
-			Events.Instance.Raise(new BoardChangesEvent());
 			RefreshWidgets();
 		}
 

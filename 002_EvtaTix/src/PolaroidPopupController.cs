@@ -34,6 +34,7 @@ public class PolaroidPopupController : PopupController {
             // Stored before the scene load so the new map knows which marker to focus.
             PlayerPersistenceManager.Instance.MarkerId = _buildableMarkerId;
             GameSceneManager.Instance.LoadMapSceneIfAvailable(_regionId);
+            ClosePopup();
 
             return;
         }

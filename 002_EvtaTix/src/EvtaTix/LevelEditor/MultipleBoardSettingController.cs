@@ -79,6 +79,9 @@ namespace EvtaTix.LevelEditor
 			_currentLevel.LevelBoards.RemoveAt(SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx);
 			// Index 0 is always valid after the removal because at least one board remains.
 			SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx = 0;
+			// The inputs and the grid show the board left.
+			_currentBoard = _currentLevel.LevelBoards[0];
+			Events.Instance.Raise(new BoardChangesEvent());
 			RefreshWidgets();
 		}
 

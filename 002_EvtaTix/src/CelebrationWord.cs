@@ -531,6 +531,7 @@ public class CelebrationWord : MonoBehaviour {
 
             if (positions.Count > i)
             {
+                Debug.Log(positions[i].x);
                 vertices[matIndex][vertexIndex] += positions[i];
                 vertices[matIndex][vertexIndex + 1] += positions[i];
                 vertices[matIndex][vertexIndex + 2] += positions[i];

@@ -89,10 +89,6 @@ public class SocialPanelController : SingletonGameObject<SocialPanelController>
                 else
                     _widget = uiManager.AddWidget<GuildRequirementPanelWidget>(tabObject);
                 break;
-            default:
-                // The map overview and friends widgets need the friends classes.
-                _widget = null;
-                break;
         }
 
         if (_widget != null)

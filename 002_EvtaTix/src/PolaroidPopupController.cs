@@ -35,6 +35,7 @@ public class PolaroidPopupController : PopupController {
             PlayerPersistenceManager.Instance.MarkerId = _buildableMarkerId;
             GameSceneManager.Instance.LoadMapSceneIfAvailable(_regionId);
             ClosePopup();
+
             return;
         }
 

@@ -77,9 +77,9 @@ namespace EvtaTix.LevelEditor
 			if (_currentLevel.LevelBoards.Count == 1) return;
 			
 			_currentLevel.LevelBoards.RemoveAt(SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx);
-			// Index 0 is always valid after the removal because at least one board remains; the
-			// views of the board redraw on the first board.
+			// Index 0 is always valid after the removal because at least one board remains.
 			SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx = 0;
+			// The inputs and the grid show the board left.
 			_currentBoard = _currentLevel.LevelBoards[0];
 			Events.Instance.Raise(new BoardChangesEvent());
 			RefreshWidgets();

@@ -136,6 +136,6 @@ public class GuildEventTests : GuildTest
         PlayAnEventLevel();
         // As the board's Success state opens it when the objectives are met.
         UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(202, 20201);
-        Assert.Equal("EVENT_202_LEVEL_1_POST_WIN_DESC", Text("GameCanvas/PostLevelWinPopupController/_eventLevelText"));
+        Assert.Equal("First leg of the night race won: your flags count for your club!", Text("GameCanvas/PostLevelWinPopupController/_eventLevelText"));
     }
 }

@@ -54,7 +54,7 @@ public class StoreTests : GameTest
     }
 
     [Fact]
-    public void AGoldPackThatBillingLeavesUnpaidAddsNoGoldAndAPaidOneAddsItOnce()
+    public void AGoldPackThatBillingOrTheServersReceiptCheckLeavesUnpaidAddsNoGoldAndAPaidOneAddsItOnce()
     {
         StartGame();
         GameStoreData store = GameStoreData.Instance;
@@ -67,10 +67,16 @@ public class StoreTests : GameTest
         RunUntil(() => outcome.Canceled == 1);
         Assert.Equal(30, store.GetItemBalance(Gold));
 
+        // Billing on the device answers paid, but the app store's check on the server pays no receipt.
         Billing.AppStoreBilling.PayPurchases = true;
-        EvtaTix.GameServer.StoreHandler.PayReceipts = true;
         try
         {
+            UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
+            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
+            RunUntil(() => outcome.Canceled == 2);
+            Assert.Equal(30, Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[Gold]);
+
+            EvtaTix.GameServer.StoreHandler.PayReceipts = true;
             UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
             Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
             RunUntil(() => outcome.Succeeded == 1);
@@ -162,29 +168,5 @@ public class StoreTests : GameTest
         Assert.True(PlayerPersistenceManager.Instance.HasLifeLifter);
         Assert.Equal(3, PlayerPersistenceManager.Instance.PlayerLives.CurrentNumLives);
         Assert.Equal(90, GameStoreData.Instance.GetItemBalance(Gold));
-    }
-
-    [Fact]
-    public void AGoldPackIsRefusedByTheServerWhenTheAppStoreDoesNotPayItsReceipt()
-    {
-        StartGame();
-        RunUntil(() => GameStoreData.Instance.GetItemBalance(Gold) == 30);
-        var outcome = new StoreOutcome();
-
-        // Billing on the device answers paid, but the app store's check on the server pays no receipt.
-        Billing.AppStoreBilling.PayPurchases = true;
-        try
-        {
-            UIManager.Instance.OpenPopup<StorePopupController>().Init(outcome, "test");
-            Assert.True(UnityEngine.EventSystems.EventSystem.SimulateClick(Engine.Find("GameCanvas/StorePopupController/_listView/Container/DefaultItem0/_buyButton")));
-            RunUntil(() => outcome.Canceled == 1);
-        }
-        finally
-        {
-            Billing.AppStoreBilling.PayPurchases = false;
-        }
-        Assert.Equal(0, outcome.Succeeded);
-        Assert.Equal(30, GameStoreData.Instance.GetItemBalance(Gold));
-        Assert.Equal(30, Server.State.FindPlayer(GameManager.Instance.AuthManager.IdentityId).Inventory[Gold]);
     }
 }

@@ -108,6 +108,7 @@ public class PlayLevelTests : GameTest
         RunUntil(() => EvtaTix.Store.GameStoreData.Instance.GetItemBalance("GOLD") == 32); // LEVEL_REWARD_101_1
         Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star1/On1"));
         Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star2/Locked2"));
+        Assert.Equal("Next", Engine.Find("GameCanvas/PostLevelWinPopupController/ConfirmText").GetComponent<UnityEngine.UI.Text>().text);
         Object.FindObjectOfType<PostLevelWinPopupController>().OnNext();
         RunUntil(() => SceneManager.GetActiveScene().name == "Map_R1" && Engine.Find("Markers/Level2") != null);
         Assert.Equal("2", Engine.Find("Markers/Level2/_label").GetComponent<UnityEngine.UI.Text>().text);

@@ -188,10 +188,32 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
             _completedLevels.Add(levelId, difficulties);
         }
         difficulties.Add(difficulty);
+        RecordCompletedQuests(levelId);
 
         SaveProgress();
         Events.Instance.Raise(new PlayerProgressionUpdatedEvent());
         PlayerTransactionManager.Instance.ReportLevelCompleted(levelId, difficulty, score, ApplyInventory);
+    }
+
+    /// <summary>
+    /// Records as completed each level quest of the won level's region that the win completes.
+    /// </summary>
+    private void RecordCompletedQuests(int levelId)
+    {
+        RegionData region;
+        LevelMarkerData marker;
+        SingletonGameObject<GameManager>.Instance.RegionDataManager.GetRegionAndMarkerDataForLevelId(levelId, out region, out marker);
+        if (region == null)
+            return;
+
+        foreach (RegionQuestData quest in region.Quests)
+        {
+            if (quest is RegionLevelQuestData && !HasCompletedQuest(quest.QuestId) && quest.CanBeCompleted())
+            {
+                _completedQuests.Add(quest.QuestId);
+                Events.Instance.Raise(new QuestCompletedEvent(quest.QuestId));
+            }
+        }
     }
 
     public bool HasCompletedQuest(string questId)

@@ -86,6 +86,7 @@ public class GuildClubTests : GuildTest
     public void AnAdminApprovesOneApplicantAndRejectsAnother()
     {
         StartGame();
+        EndClubTutorial();
         string club = Found(Me, UniqueName("Gatekeepers"), false);
         string blake = Player("Blake"), casey = Player("Casey");
         Call(blake, "POST", "game/guildMember/" + club);

@@ -22,6 +22,7 @@ public class GuildEventTests : GuildTest
         string club = Found(blake, UniqueName("Racers"));
         Server.State.FindPlayer(blake).Inventory[Race] = blakeScore;
         StartGame();
+        EndClubTutorial();
         Call(Me, "POST", "game/guildMember/" + club);
         Server.State.FindPlayer(Me).Inventory[Race] = myScore;
         bool fetched = false;
@@ -137,5 +138,50 @@ public class GuildEventTests : GuildTest
         // As the board's Success state opens it when the objectives are met.
         UIManager.Instance.OpenPopup<PostLevelWinPopupController>().Init(202, 20201);
         Assert.Equal("First leg of the night race won: your flags count for your club!", Text("GameCanvas/PostLevelWinPopupController/_eventLevelText"));
+        // Each star card shows the event's item, its only reward.
+        Assert.NotNull(Engine.Find("GameCanvas/PostLevelWinPopupController/Star3/_itemOnlyIcon"));
+        Assert.Equal("Okay", Text("GameCanvas/PostLevelWinPopupController/ConfirmText"));
+    }
+
+    [Fact]
+    public void ANewMembersTutorialEventRunsOfflineUntilItsLevelsAreWonThenItsClaimIsReportedOnce()
+    {
+        string club = Found(Player("Blake"), UniqueName("Tourists"));
+        StartGame();
+        Call(Me, "POST", "game/guildMember/" + club);
+        Guilds.GetPlayerGuild();
+        OpenHall();
+        RunUntil(() => Guilds.GetCurrentGuildEvent() != null);
+        Assert.True(Guilds.GetCurrentGuildEvent().IsOfflineEvent);
+        Assert.Null(Engine.Find(Members + "/DefaultItem0/_score"));
+        EventSystem.SimulateClick(Engine.Find(Hall + "/_tabs/Container/Event"));
+        Assert.Equal("Club Tour", Text(Hall + "/Event/_eventTitle"));
+        Engine.Find(Hall + "/_eventPanel").SendMessage("OnButtonPressed");
+        Engine.Find("GameCanvas/GuildEventPopupController").SendMessage("OnPlayEvent");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R201" && Engine.Find("Markers/Level2") != null);
+
+        string completed = null;
+        Events.Instance.AddListener<QuestCompletedEvent>(e => completed = e.QuestID);
+        PlayerPersistenceManager.Instance.ReportLevelCompleted(20101, 1);
+        Assert.Null(completed);
+        PlayerPersistenceManager.Instance.ReportLevelCompleted(20102, 1);
+        Assert.Equal("GUILD_TUTORIAL_QUEST", completed);
+        OpenHall();
+        EventSystem.SimulateClick(Engine.Find(Hall + "/_tabs/Container/Event"));
+        RunUntil(() => Engine.Find(Hall + "/Event/Tabs/Container/MyRewards") != null);
+        EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/MyRewards"));
+        RunUntil(() => Engine.Find(Hall + "/Event/Tabs/MyRewards/_listView/Container/DefaultItem0/_claimButton") != null);
+
+        int claims = 0;
+        Server.Log = line => claims += line.StartsWith("POST /game/player/quest") ? 1 : 0;
+        for (int start = 0; start < 2; start++)
+        {
+            RestartGame("Map_R201");
+            RunUntil(() => Guilds.GetCurrentGuildEvent()?.CurrentLives > 0);
+            Assert.Equal("CLUB_RACE_1", Guilds.GetCurrentGuildEvent().ID);
+        }
+        Server.Log = null;
+        Assert.Equal(1, claims);
+        RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == 44); // the two levels' rewards and the quest's
     }
 }

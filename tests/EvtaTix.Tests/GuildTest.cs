@@ -75,6 +75,12 @@ public abstract class GuildTest : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == map);
     }
 
+    /// <summary>The club tutorial's week is over: the player's club gets the server's event.</summary>
+    protected static void EndClubTutorial()
+    {
+        EvtaTix.LocalDataCache.PlayerKeyValue.SetStringValue(EvtaTix.LocalDataCache.PlayerKeyValue.Key.TutorialEventExpiration, DateTime.UtcNow.AddDays(-1).ToString());
+    }
+
     protected static void OpenClub()
     {
         Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Club");

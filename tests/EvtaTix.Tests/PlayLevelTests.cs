@@ -55,6 +55,12 @@ public class PlayLevelTests : GameTest
         return System.Array.Exists(AudioManager.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == clip);
     }
 
+    /// <summary>Whether the music player plays a clip whose name starts so, audibly.</summary>
+    private static bool MusicPlaying(string clip)
+    {
+        return System.Array.Exists(AudioManager.Instance.GlobalMusicPlayer.GetComponents<AudioSource>(), s => s.isPlaying && s.volume > 0f && s.clip.name.StartsWith(clip));
+    }
+
     private static BoardBaseObject Neighbour(Board board, BoardBaseObject piece, Gravity side)
     {
         return board.GetPiece(piece.Info.Row + GravityUtils.OffsetRow(side), piece.Info.Column + GravityUtils.OffsetCol(side));
@@ -155,10 +161,14 @@ public class PlayLevelTests : GameTest
         Object.FindObjectOfType<OutOfMovesPopupController>().OnContinuePlaying();
         RunUntil(() => board.CurrentSession.Moves == 5 && board.IsBoardInState<Matchable>());
         Assert.Equal(21, store.GetItemBalance("GOLD")); // FIVE_MOVES_1
+        RunUntil(() => !MusicPlaying("OUT_OF_MOVES_M_PIECE"));
 
         board.CurrentSession.Moves = 1;
         lives.CurrentNumLives = 1;
         PlayUntil(board, () => Object.FindObjectOfType<OutOfMovesPopupController>() != null);
+        // A late give-up: the out-of-moves piece has handed back to the board music.
+        RunUntil(() => MusicPlaying("OUT_OF_MOVES_M_PIECE"));
+        RunUntil(() => !MusicPlaying("OUT_OF_MOVES_M_PIECE"));
         Object.FindObjectOfType<OutOfMovesPopupController>().OnGiveup();
         RunUntil(() => Object.FindObjectOfType<PostLevelLosePopupController>() != null);
         Assert.Equal(0, lives.CurrentNumLives);
@@ -173,6 +183,8 @@ public class PlayLevelTests : GameTest
         Object.FindObjectOfType<PostLevelLosePopupController>().OnRetry();
         RunUntil(() => BoardManager.Instance.IsBoardInState<Matchable>() && BoardManager.Instance.CurrentSession.Moves == 25);
         Assert.Equal(0, UIManager.Instance.PopupCount);
+        RunUntil(() => !MusicPlaying("ACCEPT_DEFEAT_M_PIECE"));
+        Assert.True(MusicPlaying("BOARD_SCENE_MUSIC_"), "no board music on the retried board");
     }
 
     [Fact]

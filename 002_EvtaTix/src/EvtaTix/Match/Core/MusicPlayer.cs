@@ -39,7 +39,7 @@ namespace EvtaTix.Match.Core
         /// <param name="onFinished">Called with the id when a non-looping track has played to its end.</param>
         /// <param name="loopDuration">If above 0, the current track is paused, and after this many seconds the new track gives way to it again.</param>
         /// <param name="pauseCurrentMusic">Pause the current track, to be brought back by UnPauseMusic, instead of fading it out.</param>
-        /// <param name="keepPausedMusic">Keep the track already paused and the pending UnPauseMusic; otherwise both are dropped.</param>
+        /// <param name="keepPausedMusic">Keep the track already paused and the pending UnPauseMusic, or with none paused, pause the current track for it; otherwise both are dropped.</param>
         public void Play(AudioIdentifier audioID, bool loop, Action<AudioIdentifier> onFinished, float loopDuration = 0f,
             bool pauseCurrentMusic = false, bool keepPausedMusic = false)
         {
@@ -57,7 +57,7 @@ namespace EvtaTix.Match.Core
             if (_currentTrack != null)
             {
                 // Only one track is kept paused; any other current track fades out.
-                if ((pauseCurrentMusic || loopDuration > 0f) && _pausedTrack == null)
+                if ((pauseCurrentMusic || keepPausedMusic || loopDuration > 0f) && _pausedTrack == null)
                 {
                     _pausedTrack = _currentTrack;
                     _pausedTrack.fadeTarget = 0f;

@@ -373,6 +373,8 @@ public class AuthManager
 		{
 			DebugLog.LogError($"Could not fetch player progress for account id: {AccessToken.CurrentAccessToken.UserId}");
 			FB.LogOut();
+			SingletonGameObject<UIManager>.Instance.ClosePopupsOfType<ProcessingPopupController>();
+			Events.Instance.Raise(new TransactionErrorEvent());
 		}
 		else if (transactionResult.StatusCode == 204)
 		{
@@ -441,6 +443,7 @@ public class AuthManager
 		if (result.ResultDictionary == null || result.Error != null)
 		{
 			DebugLog.LogError("FB get me/ FAILED!!!");
+			SingletonGameObject<UIManager>.Instance.ClosePopupsOfType<ProcessingPopupController>();
 			return;
 		}
 
@@ -453,6 +456,7 @@ public class AuthManager
 		if (!resultDictionary.ContainsKey("first_name") || !resultDictionary.ContainsKey("last_name") || !resultDictionary.ContainsKey("id"))
 		{
 			DebugLog.LogError("HandleFBAPIResponse requires a minumum of first_name, last_name, and id but one or more of these fields are missing!");
+			SingletonGameObject<UIManager>.Instance.ClosePopupsOfType<ProcessingPopupController>();
 			return;
 		}
 
@@ -476,9 +480,10 @@ public class AuthManager
 			if (resultDictionary.ContainsKey("birthday"))
 			{
 				// The birthday is read as month/day/year; for example, "04/15/1990" gives year
-				// 1990, month 4, day 15.
+				// 1990, month 4, day 15, and "04/15" leaves the year 0.
 				var birthdayStrings = resultDictionary["birthday"].ToString().Split('/');
-				bdayYear = Int32.Parse(birthdayStrings[2]);
+				if (birthdayStrings.Length > 2)
+					bdayYear = Int32.Parse(birthdayStrings[2]);
 				bdayMonth = Int32.Parse(birthdayStrings[0]);
 				bdayDay = Int32.Parse(birthdayStrings[1]);
 			}
@@ -525,12 +530,13 @@ public class AuthManager
 			if (!result.Successful)
 			{
 				DebugLog.LogError($"Submitting FB Data to player service failed: {result.ToString()}");
+				SingletonGameObject<UIManager>.Instance.ClosePopupsOfType<ProcessingPopupController>();
 				Events.Instance.Raise(new TransactionErrorEvent());
 			}
 			else
 			{
-				// The processing popup opened during login is closed only on success. On failure
-				// it stays open and a TransactionErrorEvent is raised.
+				// The processing popup opened during login is closed on success and on failure; a
+				// failure also raises a TransactionErrorEvent.
 				SingletonGameObject<UIManager>.Instance.ClosePopupsOfType<ProcessingPopupController>();
 				IsFacebookLoggedIn = true;
 				Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequestComplete });

@@ -271,7 +271,7 @@ public class RegionDataManager : VersionableDataManager<RegionData>
             regionData.Details = json.details;
         }
 
-        foreach (var data in json.markers)
+        foreach (var data in json.markers ?? new Dictionary<string, RegionMarkerData.JsonSchema>())
         {
             var markerData = RegionMarkerData.Parse(data.Key, data.Value);
             if (markerData == null)

@@ -239,12 +239,12 @@ public abstract class VersionableDataManager<DataType> where DataType : IVersion
 		CheckAllDataLoaded();
 	}
 
-	void OnDataLoaded(int requestedId, string requestedVersion, EvtaTix.TransactionServer.TransactionResult result) {
+	void OnDataLoaded(int requestedId, string requestedVersion, EvtaTix.TransactionServer.TransactionResult result, bool isFallback = false) {
 		if (!result.Successful) {
 			// Experiment is likely not uploaded for this platform. We fall back to non-experiment file
-			if (result.StatusCode == 403 && _experimentSuffixById.ContainsKey(requestedId)) {
+			if (result.StatusCode == 403 && !isFallback && _experimentSuffixById.ContainsKey(requestedId)) {
 				var filename = GetDataFilename(requestedId); //fallback to data without experiment
-				GameDataTransactionManager.Instance.FetchRemoteFile(filename, FileExtension, (transactionResult) => OnDataLoaded(requestedId, requestedVersion, transactionResult));
+				GameDataTransactionManager.Instance.FetchRemoteFile(filename, FileExtension, (transactionResult) => OnDataLoaded(requestedId, requestedVersion, transactionResult, true));
 			}
 			else {
 				DebugLog.LogError("Error fetching versionable data: " + requestedId + " " + result.StatusCode + " " + result.Data);

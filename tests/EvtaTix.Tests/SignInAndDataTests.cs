@@ -12,13 +12,16 @@ public class SignInAndDataTests : GameTest
     [Fact]
     public void ARegionChangedOnTheServerIsFetchedCachedAndThenReadFromTheCache()
     {
-        byte[] original = Server.Bucket.Read("Regions/Region2");
+        byte[] original = Server.Bucket.Read("Regions/Region2"), eventRegion = Server.Bucket.Read("Regions/Region202");
         string changed = Encoding.UTF8.GetString(original).Replace("\"Region_2_Name\"", "\"Region_2_Renamed\"");
         Server.Bucket.Replace("Regions/Region2", Encoding.UTF8.GetBytes(changed));
+        // A region set aside as a placeholder, without markers.
+        Server.Bucket.Replace("Regions/Region202", Encoding.UTF8.GetBytes("{\"enabled\": false, \"sceneName\": \"Map_R202\"}"));
         try
         {
             StartGame();
 
+            Assert.Empty(GameManager.Instance.RegionDataManager.GetDataById(202).MarkerDataById);
             Assert.Equal("Region_2_Renamed", GameManager.Instance.RegionDataManager.GetDataById(2).Name);
             Assert.Equal("Region_1_Name", GameManager.Instance.RegionDataManager.GetDataById(1).Name);
             string cached = File.ReadAllText(Path.Combine(Application.persistentDataPath, "GameCaching", "Region2.bytes"));
@@ -37,6 +40,7 @@ public class SignInAndDataTests : GameTest
         finally
         {
             Server.Bucket.Replace("Regions/Region2", original);
+            Server.Bucket.Replace("Regions/Region202", eventRegion);
         }
     }
 
@@ -123,6 +127,47 @@ public class SignInAndDataTests : GameTest
         StartAgain();
         StartGame();
         Assert.False(FB.IsLoggedIn);
+    }
+
+    [Fact]
+    public void ALoginThatFailsPartWayClosesTheProcessingPopup()
+    {
+        StartGame();
+        int errors = 0;
+        Events.Instance.AddListener<TransactionErrorEvent>(e => errors++);
+        // The Facebook profile comes without the player's names.
+        string nameless = Path.Combine(DataPath, "NamelessUser.json");
+        File.WriteAllText(nameless, "{\"id\": \"100000000000001\", \"name\": \"Alex\"}");
+        System.Environment.SetEnvironmentVariable("EVTATIX_FB_USER", nameless);
+        try { RequestLoginUntilNoPopup(); }
+        finally { System.Environment.SetEnvironmentVariable("EVTATIX_FB_USER", null); }
+        FB.LogOut();
+
+        // Without the server, a new player's friends are not sent, and a player with progress gets no server progress.
+        int port = Server.Port;
+        Server.Stop();
+        try
+        {
+            RequestLoginUntilNoPopup();
+            Assert.Equal(1, errors);
+            FB.LogOut();
+            PlayerPersistenceManager.Instance.ReportLevelCompleted(101, 1);
+            RequestLoginUntilNoPopup();
+            Assert.Equal(2, errors);
+            Assert.False(FB.IsLoggedIn);
+        }
+        finally
+        {
+            Server = StartServer(port);
+        }
+        Assert.False(GameManager.Instance.AuthManager.IsFacebookLoggedIn);
+    }
+
+    private static void RequestLoginUntilNoPopup()
+    {
+        Events.Instance.Raise(new AuthEvent { EventType = AuthEvent.Type.FBLoginRequested });
+        Assert.Equal(1, UIManager.Instance.PopupCount);
+        RunUntil(() => UIManager.Instance.PopupCount == 0);
     }
 
     // A new start of the program on this device: same data folder, nothing kept in memory.

@@ -171,9 +171,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
          spacings.Add (new Vector3 (Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].UniversalSpacing ? 0 :                                        Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Spacings [i], 0, 0));
       }
 
-      // The distance between the bounds' minimum corner and that corner plus size is the length of
-      // the bounds diagonal, not only the vertical height.
-      float height = Vector3.Distance (_currentWord.ThisText.bounds.center - _currentWord.ThisText.bounds.extents,                                      _currentWord.ThisText.bounds.center - _currentWord.ThisText.bounds.extents + _currentWord.ThisText.bounds.size);
+      float height = _currentWord.ThisText.bounds.size.y;
       // DistortionAmount is a fraction of the rendered text height, so it must be read after
       // SetText has laid out the text and its bounds are current.
       float distortion = height * Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].DistortionAmount;
@@ -284,7 +282,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
                spacings2.Add (new Vector3 (Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].UniversalSpacing2 ? 0 :                                             Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Spacings2 [i], 0, 0));
             }
 
-            float height2 = Vector3.Distance (_currentWord2.ThisText.bounds.center - _currentWord2.ThisText.bounds.extents,                                        _currentWord2.ThisText.bounds.center - _currentWord2.ThisText.bounds.extents + _currentWord2.ThisText.bounds.size);
+            float height2 = _currentWord2.ThisText.bounds.size.y;
             float distortion2 = height2 * Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].DistortionAmount2;
             for (int i = 0; i < Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Word2.Length; i++) {
                float place = i / (float)Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Word2.Length;
@@ -383,11 +381,12 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
    }
 
    /// <summary>
-   /// Always resets the pool to exactly two fresh, deinitialised words, and drops any earlier list
-   /// reference.
+   /// Always resets the pool to exactly two fresh, deinitialised words, after destroying the words
+   /// of the earlier pool.
    /// </summary>
    private void GeneratePool () {
       _poolMinSize = 2;
+      ResetWord ();
       _pool = new List<CelebrationWord> ();
       for (int i = 0; i < _poolMinSize; i++) {
          CelebrationWord temp = AddObjToPool ();
@@ -647,25 +646,21 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 	}
 #endregion
 
-	/// <summary>
-	/// Always applies the landscape offsets, whichever orientation the event reports, and
-	/// _isLandscape is not updated here.
-	/// </summary>
 	void HandleOrientationChange (UIOrientationChangedEvent evt)
 	{
+      _isLandscape = evt.NewOrientation == ScreenOrientation.LandscapeLeft;
       if (Data == null || Data[_currentGameID] == null || Data[_currentGameID][ConvertFeeback(CurrentWordSelection)] == null) {
          return;
       }
 
       if (_currentWord != null) {
-         _currentWord.UpdateOrientation(new Vector2(Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetXLandscape,
-                                                     Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetYLandscape));
+         _currentWord.UpdateOrientation(new Vector2(_isLandscape ? Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetXLandscape : Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetX,
+                                                     _isLandscape ? Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetYLandscape : Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetY));
 
-         if (Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Use2Words) {
-            // Assumes _currentWord2 was built, which holds only if GenerateWord ran with the same
-            // selection and Use2Words set.
-            _currentWord2.UpdateOrientation (new Vector2 (Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetX2Landscape,
-                                                           Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetY2Landscape));
+         // _currentWord2 is built only if GenerateWord ran with a selection that has Use2Words set.
+         if (Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].Use2Words && _currentWord2 != null) {
+            _currentWord2.UpdateOrientation (new Vector2 (_isLandscape ? Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetX2Landscape : Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetX2,
+                                                           _isLandscape ? Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetY2Landscape : Data [_currentGameID] [ConvertFeeback (CurrentWordSelection)].MasterOffsetY2));
          }
       }
    }

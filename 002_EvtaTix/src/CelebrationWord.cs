@@ -413,7 +413,14 @@ public class CelebrationWord : MonoBehaviour {
         for (int i = 0; i < textInfo.characterInfo.Length; i++)
         {
             if (!textInfo.characterInfo[i].isVisible)
+            {
+                // A space gets an animator too, so animator i stays character i.
+                if (theText == ThisText && Application.isPlaying)
+                {
+                    GetAnimatorFromPool(textInfo.characterInfo[i].character.ToString());
+                }
                 continue;
+            }
 
             int vertexIndex = theText.textInfo.characterInfo[i].vertexIndex;
             int matIndex = theText.textInfo.characterInfo[i].materialReferenceIndex;

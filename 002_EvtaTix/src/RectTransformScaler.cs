@@ -67,7 +67,7 @@ public class RectTransformScaler : MonoBehaviour {
 
         _rectTransform.localScale = new Vector3(scale, scale, 1);
         // Sizes are taken from the size captured in Start, so repeated rescales don't compound.
-        _rectTransform.sizeDelta = new Vector2(_origionalSizeDelta.x * scale, _origionalSizeDelta.y * scale);
+        _rectTransform.sizeDelta = _origionalSizeDelta;
 
         if (_setHorizontalSize) {
             // Divides the rect by the scale so the rendered size stays the rect size. For example,

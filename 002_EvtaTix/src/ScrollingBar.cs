@@ -11,7 +11,7 @@ public class ScrollingBar : MonoBehaviour {
     /// </summary>
     void Update() {
         Rect rect = _scrollingTexture.uvRect;
-        rect.x += Time.deltaTime * Speed % 1.0f;
+        rect.x = (rect.x + Time.deltaTime * Speed) % 1.0f;
         _scrollingTexture.uvRect = rect;
     }
 }

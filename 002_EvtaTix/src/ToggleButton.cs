@@ -23,10 +23,10 @@ public class ToggleButton : MonoBehaviour
     public bool IsOn { get { return _toggle.isOn; } }
     public string Option { get { return _btnText.text; } }
 
-    private void Start()
+    private void Awake()
     {
-        // Takes the image's current color as the unpressed color, unless it was already set before
-        // Start.
+        // Takes the image's color at creation as the unpressed color, until SetInitialColor sets
+        // another.
         SetInitialColor(_bkImg.color);
     }
 

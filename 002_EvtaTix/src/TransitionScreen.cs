@@ -19,7 +19,7 @@ public class TransitionScreen : MonoBehaviour {
 		}
 		else
 		{
-			_progressText.text = (((int)percentCompleted * 100f).ToString() + "%");
+			_progressText.text = (((int)percentCompleted).ToString() + "%");
 		}
 	}
 }

@@ -87,9 +87,8 @@ public class TransitionScreenUI : SingletonGameObject<TransitionScreenUI> {
 	/// </summary>
 	/// <param name="endFunc">End func.</param>
 	public void ShowLoadingScreen(Action endFunc = null, float delay = 0f) {
-		// _isShowing only changes when a fade ends. A second call made during a fade starts
-		// another coroutine, and both of them run.
-		if (!_isShowing) {
+		// _isShowing only changes when a fade ends. A call made during a fade waits for it to end.
+		if (!_isShowing || _isLoading) {
 			StartCoroutine (Fade (true, endFunc, delay));
 		} else if(_isShowing && endFunc != null) {
 			// When the screen is already in the requested state, the callback still runs right
@@ -102,7 +101,7 @@ public class TransitionScreenUI : SingletonGameObject<TransitionScreenUI> {
 	/// </summary>
 	/// <param name="endFunc">End func.</param>
 	public void HideLoadingScreen(Action endFunc = null, float delay = 0f) {
-		if (_isShowing) {
+		if (_isShowing || _isLoading) {
 			StartCoroutine (Fade (false, endFunc, delay));
 		} else if(!_isShowing && endFunc != null) {
 			endFunc.Invoke ();
@@ -145,6 +144,16 @@ public class TransitionScreenUI : SingletonGameObject<TransitionScreenUI> {
 	/// <param name="endFunc">End func.</param>
 	private IEnumerator Fade(bool fadeIn, Action endFunc = null, float delay = 0f)
 	{
+		while (_isLoading) {
+			yield return null;
+		}
+		// The fade waited for may have left the screen where this one goes.
+		if (_isShowing == fadeIn) {
+			if (endFunc != null) {
+				endFunc.Invoke ();
+			}
+			yield break;
+		}
 		// The fade position runs from 0 (hidden) to 1 (shown). The images are enabled first, so a
 		// fade-out is visible from its start.
 		float i = fadeIn ? 0f : 1f;
@@ -157,7 +166,7 @@ public class TransitionScreenUI : SingletonGameObject<TransitionScreenUI> {
 		_isLoading = true;
 
 		// Input to the overlay is enabled during the delay, and _isLoading is already true.
-		yield return new WaitForSeconds (delay);
+		yield return new WaitForSecondsRealtime (delay);
 		while (fadeIn ? i < 1f : i > 0f) {
 			yield return null;
 			if (fadeIn) {

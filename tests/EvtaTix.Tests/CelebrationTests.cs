@@ -1,5 +1,6 @@
 using EvtaTix.Match.Core;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class CelebrationTests : GameTest
@@ -22,6 +23,36 @@ public class CelebrationTests : GameTest
         Assert.NotNull(GameObject.Find("MatchFeedback_Ticket"));
         RunUntil(() => GameObject.Find("MatchFeedback_Ticket") == null && manager.IsHUDUpdated());
         Assert.True(Word() == null || !Word().IsAnimating);
+    }
+
+    [Fact]
+    public void AWordWithASpaceMovesEachLetterByItsOwnAnimatorAndTurnsWithTheDevice()
+    {
+        BoardManager manager = StartLevel(102);
+        CelebrationData ticket = CelebrationTextSystem.Instance.Data["TravelBlast"][(int)GameFeedbackTextOptions.MatchFeedback_Ticket];
+        ticket.Word = "Nice job!";
+        ticket.MasterOffsetY = 1f;
+        ticket.MasterOffsetYLandscape = 2f;
+
+        PlayLevelTests.PlayUntil(manager, () => Word() != null && Word().IsAnimating);
+        Engine.Frame();
+
+        // The letter after the space is moved by the animator placed on it.
+        TMPro.TMP_CharacterInfo j = Word().ThisOutline.textInfo.characterInfo[5];
+        Vector3 moved = Word().ThisOutline.textInfo.meshInfo[0].vertices[j.vertexIndex] - j.bottomLeft;
+        Assert.True(Engine.Find("CelebrationTextSystem/_holder/Animator_j").transform.position == moved);
+        Engine.SetScreenSize(1920, 1080);
+        Engine.Frame();
+        Assert.Equal(2f, Word().OffsetTransform.localPosition.y);
+        Engine.SetScreenSize(1080, 1920);
+        Engine.Frame();
+        Assert.Equal(1f, Word().OffsetTransform.localPosition.y);
+
+        // Enabled again, the system starts from no word: the shown one goes.
+        CelebrationWord shown = Word();
+        CelebrationTextSystem.Instance.enabled = false;
+        CelebrationTextSystem.Instance.enabled = true;
+        Assert.True(shown == null);
     }
 
     [Fact]

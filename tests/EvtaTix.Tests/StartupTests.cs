@@ -72,6 +72,28 @@ public class StartupTests : GameTest
     }
 
     [Fact]
+    public void ALevelOpenedWhileTheMapsLoadingScreenFadesOutLoadsBehindTheScreenShownAgain()
+    {
+        StartGame();
+        Engine.Frames(10);
+        Assert.True(TransitionScreenUI.Instance.IsLoading);
+        var loading = Engine.Find("GameCanvas/TransitionScreenUI/_loadingText").GetComponent<UnityEngine.UI.Text>();
+
+        GameSceneManager.Instance.LoadBoardScene();
+        float shownOverMap = 0f;
+        RunUntil(() =>
+        {
+            if (SceneManager.GetActiveScene().name == "Map_R1") shownOverMap = loading.color.a;
+            return BoardManager.Exists;
+        });
+
+        // The screen hid, then showed again fully before the map went.
+        Assert.Equal(1f, shownOverMap);
+        RunUntil(() => !TransitionScreenUI.Instance.IsLoading);
+        Assert.False(loading.enabled);
+    }
+
+    [Fact]
     public void TurningSoundOffRaisesTheEventAndStopsPlayingSounds()
     {
         StartGame();

@@ -28,6 +28,13 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
+    // Waits in unscaled time, so it ends while timeScale is 0.
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float _waitUntil;
+        public WaitForSecondsRealtime(float time) { _waitUntil = Time.unscaledTime + time; }
+        public override bool keepWaiting { get { return Time.unscaledTime < _waitUntil; } }
+    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {

@@ -1,13 +1,21 @@
 using System.Collections.Generic;
 using System.Linq;
+using EvtaTix.LevelEditor;
 using EvtaTix.Match.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class ScrollingAndMultiBoardTests : GameTest
 {
     private const string Indicator = "BoardManager/_boardHUD/_scrollIndicator/_layout/";
+
+    public override void Dispose()
+    {
+        LevelEditorManager.IsEditMode = false;
+        base.Dispose();
+    }
 
     [Fact]
     public void AScrollingLevelScrollsToItsNextObjectivesOnceTheFirstAreMetAndPlaysToItsWin()
@@ -25,6 +33,29 @@ public class ScrollingAndMultiBoardTests : GameTest
 
         Assert.Equal(new[] { 0, 1 }, rows.Distinct());
         Assert.Equal(start.y - 1f, GameObject.Find("Board").transform.position.y, 3);
+    }
+
+    [Fact]
+    public void AScrollingFindBehindLevelTrimsEachStagesHiddenObjectsToItsObjective()
+    {
+        // The level as the editor play-tests it, a find-behind level.
+        StartGame();
+        SingleLevelProfile level = AIPlayTests.EditLevel(201, false);
+        level.GameType = GameMode.FindBehindBoard;
+        level.LevelBoards[0].HiddenObjects = new HiddenObjectInfo[10, 7];
+        // The first stage (rows 0 to 8) hides just its four, the second (rows 1 to 9) six.
+        for (int c = 0; c < 6; c++)
+        {
+            if (c < 4) level.LevelBoards[0].HiddenObjects[0, c] = new HiddenObjectInfo(0, c, 1, 1, 1);
+            level.LevelBoards[0].HiddenObjects[9, c] = new HiddenObjectInfo(9, c, 1, 1, 1);
+        }
+        foreach (ObjectiveScrollingNode node in level.ScrollingPath.ObjectivePaths) node.Objective.Objectives = new Dictionary<string, int> { { "HIDDEN_OBJECT", 4 } };
+        SceneManager.LoadScene("BoardScene");
+        RunUntil(() => BoardManager.Exists && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+
+        Board board = BoardManager.Instance.CurrentBoard;
+        Assert.Equal(8, board.GetAllHiddenObjects(null));
+        Assert.Equal(new[] { 0, 8 }, new[] { board.CurrentVisibleArea.MinRow, board.CurrentVisibleArea.MaxRow });
     }
 
     [Fact]

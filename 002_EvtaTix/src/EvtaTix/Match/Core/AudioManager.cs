@@ -231,7 +231,7 @@ namespace EvtaTix.Match.Core
             // Pending fade coroutines are stopped first so they cannot act on sources that are
             // being stopped and disabled here. Outer FadeOutSoundCoroutine instances are not
             // tracked, so one still waiting out its delay may later fade a source that has since
-            // been reused.
+            // been reused for the same clip.
             StopSoundCoroutines();
             foreach (ActiveSoundInfo soundInfo in _audioSourceSoundList)
             {
@@ -438,9 +438,14 @@ namespace EvtaTix.Match.Core
             // that wait.
             if (soundSource.isPlaying)
             {
+                AudioClip clip = soundSource.clip;
                 // Start fading after the specified delay has passed.
                 if (delay > 0)
                     yield return new WaitForSeconds(delay);
+
+                // A sound that ended meanwhile may have left its source to another sound.
+                if (!soundSource.isPlaying || soundSource.clip != clip)
+                    yield break;
 
                 // Gradually fade out, then stop the audio.
                 Coroutine routine = StartCoroutine(FadeAudioSourceCoroutine(soundSource, soundSource.volume, 0f, Constants.Constants.SoundFadeOutDuration));

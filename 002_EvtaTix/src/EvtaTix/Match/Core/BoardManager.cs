@@ -1183,11 +1183,11 @@ namespace EvtaTix.Match.Core
                     // fails the session; more have the surplus removed at random.
                     int objectiveCount = itr.Current.Value;
 
-                    // An exact count for any path returns at once. Paths after it are not checked
-                    // and the visible area is left moved.
-                    if (hiddenObjCount == objectiveCount)
+                    // An exact count leaves nothing to trim. The end path stops the check here, and
+                    // the visible area is restored below.
+                    if (hiddenObjCount == objectiveCount && path.IsEndNode)
                     {
-                        return true;
+                        break;
                     }
 
                     if (hiddenObjCount < objectiveCount)
@@ -1715,10 +1715,9 @@ namespace EvtaTix.Match.Core
                 {
                     foreach(var piece in matchInfo.AllMatchedPieces)
                     {
-                        // The average assumes a plain match of exactly three pieces. Longer
-                        // matches push the position away from their centre.
-                        position.x += piece.transform.position.x/3;
-                        position.y += piece.transform.position.y/3;
+                        // The average of the matched pieces' positions.
+                        position.x += piece.transform.position.x/matchInfo.AllMatchedPieces.Count;
+                        position.y += piece.transform.position.y/matchInfo.AllMatchedPieces.Count;
                     }
                 }
                 else

@@ -35,11 +35,15 @@ namespace EvtaTix.Match.UI
                 _boosterButtonComponents.Add(boosterButton);
             }
 
-            // With no active boosters, the empty backing is hidden.
+            // With no active boosters, the empty backing is hidden; with some it shows again.
             if (_boosterButtonComponents.Count == 0)
             {
                 // if there are no boosters active for this board, do not display the backing
                 _backing.gameObject.SetActive(false);
+            }
+            else
+            {
+                _backing.gameObject.SetActive(true);
             }
 
             // This listener is removed in ButtonCleanup. Each Init must be matched by one cleanup,

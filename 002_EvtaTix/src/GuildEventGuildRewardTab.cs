@@ -57,6 +57,9 @@ public class GuildEventGuildRewardTab : InteractableUIElement {
     }
 
     private void OnGuildInventoryUpdated(GuildInventoryUpdatedEvent message) {
+        // Each answer replaces the rows, however many refreshes asked for it.
+        ClearList();
+
         // sort by total
         _listView.SortFunc = list => list.OrderBy(item => item.Total);
 

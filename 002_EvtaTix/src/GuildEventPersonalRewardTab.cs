@@ -151,16 +151,16 @@ public class GuildEventPersonalRewardTab : InteractableUIElement {
                 continue;
             }
 
-            // Progress is the sum of the player's balances of each required item, and the total is
-            // the sum of the required amounts. For example, balances of 3 and 4 against 5 and 5
-            // show 7/10.
+            // Progress is the sum of the player's balances of each required item, each counted up
+            // to its required amount, and the total is the sum of the required amounts. For
+            // example, balances of 3 and 9 against 5 and 5 show 8/10.
             int total = 0;
             int currentTotal = 0;
             foreach (KeyValuePair<string, int> requirement in userQuest.Requirements.Inventory) {
                 total += requirement.Value;
 
                 int currentAmount = GameStoreData.Instance.GetItemBalance(requirement.Key);
-                currentTotal += currentAmount;
+                currentTotal += Mathf.Min(currentAmount, requirement.Value);
             }
 
             bool completed = SingletonGameObject<PlayerPersistenceManager>.Instance.HasCompletedEventQuest(guildEvent.ID, userQuest.Id);

@@ -90,10 +90,11 @@ public class GuildHallEventPanel : MonoBehaviour
 	private void UpdateTimeRemaining()
 	{
 		// The current event from the manager is checked only for null; expiry is read from the
-		// event stored by Init, so Init must run before the panel is active or this throws.
+		// event stored by Init, so Init must run before the panel is active or this throws. As in
+		// Init, an expired event stays shown inside the event region so the player can leave.
 		GuildEvent guildEvent = SingletonGameObject<GameManager>.Instance.GuildManager.GetCurrentGuildEvent();
 		if ((guildEvent == null) ||
-			(_guildEvent.HasExpired))
+			(_guildEvent.HasExpired && !SingletonGameObject<PlayerPersistenceManager>.Instance.CurrentRegion.IsEvent))
 		{
 			gameObject.SetActive(false);
 			return;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using I2.Loc;
 using Newtonsoft.Json;
@@ -355,15 +356,16 @@ public class GuildManager
         //  check for expiration date
         DateTime expiration;
         // The expiration is stored the first time it is checked, so the tutorial window counts
-        // from the player's first check, not from each launch.
+        // from the player's first check, not from each launch. It is written and read in the
+        // invariant culture, so a change of the device's locale reads the same date.
         if (PlayerKeyValue.HasDataForKey(PlayerKeyValue.Key.TutorialEventExpiration))
         {
-            expiration = Convert.ToDateTime(PlayerKeyValue.GetStringValue(PlayerKeyValue.Key.TutorialEventExpiration));    
+            expiration = Convert.ToDateTime(PlayerKeyValue.GetStringValue(PlayerKeyValue.Key.TutorialEventExpiration), CultureInfo.InvariantCulture);    
         }
         else
         {
             expiration = DateTime.UtcNow + Constants.GuildTutorialEventDuration;
-            PlayerKeyValue.SetStringValue(PlayerKeyValue.Key.TutorialEventExpiration, expiration.ToString());
+            PlayerKeyValue.SetStringValue(PlayerKeyValue.Key.TutorialEventExpiration, expiration.ToString(CultureInfo.InvariantCulture));
         }
 
         if (DateTime.UtcNow > expiration)

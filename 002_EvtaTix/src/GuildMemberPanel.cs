@@ -47,18 +47,19 @@ public class GuildMemberPanel : InteractableUIElement {
 	private static string MAKE_LEADER_KEY = "Club_Promote_Leader_Confirm";
 
 	/// <summary>
-	/// The member is stored and drawn on every call, but the GuildSetEvent listener and base Init
-	/// run only on the first call, so reuse does not stack listeners.
+	/// The member is stored and drawn and the GuildSetEvent listener added on every call, as
+	/// OnDisable removes it (the bus keeps one copy, so reuse does not stack listeners); base Init
+	/// runs only on the first call.
 	/// </summary>
 	public void Init( GuildMember member ) {
 		_currentMember = member;
 		Refresh();
+		Events.Instance.AddListener<GuildSetEvent>( OnGuildSetEvent );
 
 		if ( HasInitialized ) {
 			return;
 		}
 
-		Events.Instance.AddListener<GuildSetEvent>( OnGuildSetEvent );
 		Init();
 	}
 
@@ -72,6 +73,8 @@ public class GuildMemberPanel : InteractableUIElement {
 		_role.text = ScriptLocalization.Get( GuildManager.GUILD_ROLE_PREFIX + member.Role );
 		_rank.text = member.Rank.ToString();
 		_vehicle.sprite = VehicleUtilities.GetIcon( member.Vehicle );
+		// No picture until this member's arrives, so a reused panel shows no one else's.
+		_icon.sprite = null;
 		if ( !string.IsNullOrEmpty( member.FacebookID ) ) {
 			SocialManager.Instance.GetFriendTexture( member.FacebookID,
 			                                        ( Texture2D texture ) => {
@@ -211,7 +214,7 @@ public class GuildMemberPanel : InteractableUIElement {
 	}
 
 	/// <summary>
-	/// GuildSetEvent is removed on disable but added back only by the first Init.
+	/// GuildSetEvent is removed on disable and added back by the next Init.
 	/// </summary>
 	public void OnDisable() {
 		Events.Instance.RemoveListener<GuildSetEvent>( OnGuildSetEvent );

@@ -204,7 +204,7 @@ public class GuildMembersPanel : InteractableUIElement {
 	}
 
 	void OnGuildSetEvent( GuildSetEvent msg ) {
-		_approvalElement.SetActive( GuildUtils.IAmGuildAdmin() );
+		_approvalElement.SetActive( GuildUtils.IAmGuildAdmin() && _guildApplicantListView.DataSource.Count > 0 );
 		_inviteElement.SetActive( GuildUtils.IAmGuildAdmin() );
 	}
 

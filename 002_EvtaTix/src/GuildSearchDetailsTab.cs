@@ -69,6 +69,10 @@ public class GuildSearchDetailsTab : InteractableUIElement
 	
 	private void OnGuildMembersEvent(GuildMemberEvent msg)
 	{
+		// Each answer replaces the rows, so a second fetch before the first answers lists no one
+		// twice.
+		ClearMembers();
+
 		// Orders members by the numeric value of their GuildRole; a role string not in the enum
 		// makes Enum.Parse throw.
 		SingletonGameObject<GameManager>.Instance.GuildManager.GuildMembers.Sort

@@ -51,8 +51,14 @@ public class GuildClubTests : GuildTest
         RunUntil(() => Engine.Find(Finder + "/Search/_guildsListView/Container/DefaultItem0") != null);
         Assert.Equal(name, Text(Finder + "/Search/_guildsListView/Container/DefaultItem0/_name"));
 
-        Engine.Find(Finder).SendMessage("OnGuildClick", Engine.Find(Finder + "/Search/_guildsListView/Container/DefaultItem0"));
-        RunUntil(() => Engine.Find(Finder + "/Details/_guildMemberListView/Container/DefaultItem0") != null);
+        // Shown, back and shown again before the first answer: its members are listed once.
+        int answers = 0;
+        Events.Instance.AddListener<GuildMemberEvent>(e => answers++);
+        GameObject row = Engine.Find(Finder + "/Search/_guildsListView/Container/DefaultItem0");
+        Engine.Find(Finder).SendMessage("OnGuildClick", row);
+        Engine.Find(Finder).SendMessage("OnBackClick");
+        Engine.Find(Finder).SendMessage("OnGuildClick", row);
+        RunUntil(() => answers == 2);
         Assert.Equal(new[] { "Blake" }, Names(Finder + "/Details/_guildMemberListView/Container"));
         Assert.Equal("1/30", Text(Finder + "/Details/_size"));
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using EvtaTix.Match.Core;
 using EvtaTix.Store;
 using EvtaTix.TransactionServer;
@@ -82,6 +83,16 @@ public class GuildEventTests : GuildTest
         EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/ClubRewards"));
         RunUntil(() => Engine.Find(Hall + "/Event/Tabs/ClubRewards/_listView/Container/DefaultItem0") != null);
         Assert.Equal("32/40", Text(Hall + "/Event/Tabs/ClubRewards/_listView/Container/DefaultItem0/_progress"));
+        // Shown again twice before the answers: the club's goal is listed once.
+        int answers = 0;
+        Events.Instance.AddListener<GuildInventoryUpdatedEvent>(e => answers++);
+        for (int shown = 0; shown < 2; shown++)
+        {
+            EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/Ranking"));
+            EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/ClubRewards"));
+        }
+        RunUntil(() => answers == 2);
+        Assert.Null(Engine.Find(Hall + "/Event/Tabs/ClubRewards/_listView/Container/DefaultItem1"));
 
         EventSystem.SimulateClick(Engine.Find(Hall + "/Event/Tabs/Container/MyRewards"));
         const string mine = Hall + "/Event/Tabs/MyRewards/_listView/Container/DefaultItem1";
@@ -183,5 +194,44 @@ public class GuildEventTests : GuildTest
         Server.Log = null;
         Assert.Equal(1, claims);
         RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == 44); // the two levels' rewards and the quest's
+    }
+
+    [Fact]
+    public void TheTutorialsEndKeepsUnderAnotherLocaleAndOnItsMapTheEndedTutorialStillOffersTheWayOut()
+    {
+        string club = Found(Player("Blake"), UniqueName("Tourists"));
+        CultureInfo device = CultureInfo.CurrentCulture;
+        System.DateTime end;
+        try
+        {
+            // The tutorial's end, stored on a Thai device, is read again once it is set to US English.
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            StartGame();
+            Call(Me, "POST", "game/guildMember/" + club);
+            Guilds.GetPlayerGuild();
+            RunUntil(() => Guilds.GetCurrentGuildEvent() != null);
+            end = Guilds.GetCurrentGuildEvent().ExpirationTime;
+            UnityEngine.PlayerPrefs.Save(); // as the game quits
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            RestartGame();
+            OpenHall();
+            RunUntil(() => Guilds.GetCurrentGuildEvent() != null);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = device;
+        }
+        Assert.Equal(end, Guilds.GetCurrentGuildEvent().ExpirationTime, System.TimeSpan.FromSeconds(1));
+
+        // On the tutorial's map when the tutorial ends, the hall's panel still offers the way out.
+        Engine.Find(Hall + "/_eventPanel").SendMessage("OnButtonPressed");
+        Engine.Find("GameCanvas/GuildEventPopupController").SendMessage("OnPlayEvent");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Map_R201" && Engine.Find("Markers/Level2") != null);
+        EndClubTutorial(2);
+        Guilds.GetPlayerGuild();
+        RunUntil(() => Guilds.GetCurrentGuildEvent()?.HasExpired == true);
+        OpenHall();
+        Engine.Frames(5);
+        Assert.Equal("Leave Event", Text(Hall + "/_eventPanel/_buttonText"));
     }
 }

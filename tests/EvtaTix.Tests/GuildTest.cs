@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using EvtaTix.GameServer;
@@ -75,10 +76,10 @@ public abstract class GuildTest : GameTest
         RunUntil(() => SceneManager.GetActiveScene().name == map);
     }
 
-    /// <summary>The club tutorial's week is over: the player's club gets the server's event.</summary>
-    protected static void EndClubTutorial()
+    /// <summary>The club tutorial's week is over (or ends in the seconds given): then the player's club gets the server's event.</summary>
+    protected static void EndClubTutorial(int inSeconds = -86400)
     {
-        EvtaTix.LocalDataCache.PlayerKeyValue.SetStringValue(EvtaTix.LocalDataCache.PlayerKeyValue.Key.TutorialEventExpiration, DateTime.UtcNow.AddDays(-1).ToString());
+        EvtaTix.LocalDataCache.PlayerKeyValue.SetStringValue(EvtaTix.LocalDataCache.PlayerKeyValue.Key.TutorialEventExpiration, DateTime.UtcNow.AddSeconds(inSeconds).ToString(CultureInfo.InvariantCulture));
     }
 
     protected static void OpenClub()

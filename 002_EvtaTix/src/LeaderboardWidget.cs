@@ -91,7 +91,7 @@ public class LeaderboardWidget : WidgetController
                 break;
             }
 
-            string[] splitName = elements[i].PlayerName.Split(' ');
+            string[] splitName = elements[i].PlayerName.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (splitName.Length == 0)
             {
                 continue;

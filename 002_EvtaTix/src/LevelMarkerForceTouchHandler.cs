@@ -40,9 +40,8 @@ public class LevelMarkerForceTouchHandler : ForceTouchHandler {
     }
 
     protected override void HandleForceTouchEnd() {
-        // If the marker was disabled while its hint was open, this early return leaves the popup
-        // open and input blocked.
-        if (!_levelMarkerEnabled)
+        // A hint that this handler started is ended even if the marker was disabled meanwhile.
+        if (!_isStarted)
         {
             return;
         }

@@ -34,9 +34,9 @@ public class MFSController : PopupController
 			string[] nameParts = friend["name"].ToString().Split(new[]
 			{
 				' '
-			});
-			// Split never returns an empty array, so this never skips; a name without spaces
-			// yields first name plus its own initial.
+			}, StringSplitOptions.RemoveEmptyEntries);
+			// An empty name is skipped; a name without spaces yields first name plus its own
+			// initial.
 			if (nameParts.Length == 0)
 			{
 				continue;
@@ -278,6 +278,11 @@ public class MFSController : PopupController
 
 	private void OnGetInvitableFriends(Facebook.Unity.IGraphResult result)
 	{
+		// A reply that arrives after the player went back to the app-friends tab is dropped.
+		if (_activeTabName == _tabs.DefaultTabName)
+		{
+			return;
+		}
 		// On failure the list stays empty after the tab switch cleared it.
 		if (result.ResultDictionary == null || result.Error != null)
 		{

@@ -220,9 +220,8 @@ public class MapPanelWidget : WidgetController
     private void AggregateSocialData(Dictionary<int, List<string>> friendsPerLevel)
     {
         int numLevels = _orderedLevelList.Count;
-        // When the threshold is 0 or less, the window is never advanced and friends are not moved.
-        // A threshold larger than the level count skips aggregation entirely.
-        for (int i = 0; i <= numLevels - _markerAggregationThreshold; i++)
+        // A threshold of 0 or less, or one larger than the level count, skips aggregation entirely.
+        for (int i = 0; _markerAggregationThreshold > 0 && i <= numLevels - _markerAggregationThreshold; i++)
         {
             List<string> combinedFriendsIds = new List<string>();
             int levelId = _orderedLevelList[i];

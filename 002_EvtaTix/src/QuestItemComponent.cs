@@ -122,6 +122,7 @@ public class QuestItemComponent : ListViewItem {
             _timeRemainingText.gameObject.SetActive(value: false);
         } else {
             _buttonGoText.text = ScriptLocalization.Get(GO_BUTTON_KEY);
+            _timeRemainingText.gameObject.SetActive(value: true);
         }
 
         // Go shows by default. PopulateBuildableCost may swap it for Build.
@@ -368,7 +369,7 @@ public class QuestItemDescription {
     public CurrentQuest QuestData { get; private set; }
 
     public override int GetHashCode() {
-        return Icon.GetHashCode() ^ Description.GetHashCode();
+        return Description.GetHashCode();
     }
 
     public override bool Equals(object obj) {

@@ -32,8 +32,8 @@ public abstract class RegionQuestData
         LocalizedTitleKey = localizedTitleKey;
         LocalizedDescriptionKey = localizedDescriptionKey;
         QuestIcon = questIcon;
-        // The ticks are kept and only the kind is set to UTC. A Local or Unspecified time is
-        // relabelled, not converted.
+        // Parse gives a UTC time, or ticks 0 for no expiration; the ticks are kept and only the
+        // kind is set to UTC.
         ExpirationTime = new DateTime(expirationTime.Ticks, DateTimeKind.Utc);
         RegionId = regionId;
         DependsOnMarkerId = dependsOnMarkerId;
@@ -129,10 +129,10 @@ public abstract class RegionQuestData
         DateTime time = new DateTime(0, DateTimeKind.Utc);
         if (!string.IsNullOrEmpty(expiration))
         {
-            // RoundtripKind keeps the kind given by a trailing Z or an offset. On failure, time
-            // becomes DateTime.MinValue, so the check below drops the quest for any later server
-            // time.
-            if (!DateTime.TryParse(expiration, null, System.Globalization.DateTimeStyles.RoundtripKind, out time))
+            // An offset is converted to UTC, and a time with no zone is taken as UTC. On failure,
+            // time becomes DateTime.MinValue, so the check below drops the quest for any later
+            // server time.
+            if (!DateTime.TryParse(expiration, null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out time))
             {
                 DebugLog.LogError("Quest specifies expiration is unsupported time format. Preferrably use ISO 8601. Quest: " + questId + " " + time);
             }

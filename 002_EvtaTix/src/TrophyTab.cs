@@ -267,6 +267,7 @@ public class TrophyTab : FlippableTab
             polarDataContainer.BuildableDisplayName = string.Empty;
             polarDataContainer.BuildableItemName = string.Empty;
             polarDataContainer.MarkerId = 0;
+            polarDataContainer.enabled = true;
             image.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite(BUILDABLE_EMPTY);
             buildable.SetActive(false);
         }

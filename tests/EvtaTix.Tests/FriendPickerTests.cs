@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -51,5 +53,23 @@ public class FriendPickerTests : GameTest
 
         Assert.Empty(Listed(OpenPicker(RequestType.Ask)));
         Assert.Equal(new[] { "Blake R", "Casey H" }, Listed(OpenPicker(RequestType.GuildInvite)));
+    }
+
+    [Fact]
+    public void AFriendWhoseNameEndsInASpaceIsListedAsTheOthersAre()
+    {
+        string user = Path.Combine(DataPath, "FacebookUser.json");
+        Directory.CreateDirectory(DataPath);
+        File.WriteAllText(user, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "FacebookUser.json"))
+            .Replace("\"Blake Rivers\"", "\"Blake Rivers \""));
+        Environment.SetEnvironmentVariable("EVTATIX_FB_USER", user);
+        try
+        {
+            Assert.Equal(new[] { "Blake R", "Casey H" }, Listed(LogInAndOpenPicker(RequestType.Ask)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("EVTATIX_FB_USER", null);
+        }
     }
 }

@@ -129,6 +129,7 @@ public class FriendsTests : GameTest
     public void TheBoardRacesAFriendsScoreAndTheWinListsItOnTheLevelsLeaderboardWithThePlayersNewScore()
     {
         string blake = Friend(Blake, "Blake Rivers", (101, 150));
+        Friend(Casey, "Casey Morgan ", (101, 90000));
         StartGame();
         LogIn();
         RandomNumberManager.Instance.Init(true, 7, 7);
@@ -139,9 +140,11 @@ public class FriendsTests : GameTest
         Assert.Equal(Blake, Engine.Find(friend + "/_socialPicture").GetComponent<Image>().sprite.texture.name);
 
         PlayLevelTests.PlayUntil(board, () => UnityEngine.Object.FindObjectOfType<PostLevelWinPopupController>() != null);
-        const string row = "GameCanvas/PostLevelWinPopupController/_leaderboardRoot/LeaderboardWidget/_content/LeaderboardComponent";
-        RunUntil(() => Engine.Find(row) != null);
-        Assert.Equal(new[] { "1", "Blake R", "150" }, new[] { Text(row + "/_ordinal"), Text(row + "/_name"), Text(row + "/_score") });
+        const string content = "GameCanvas/PostLevelWinPopupController/_leaderboardRoot/LeaderboardWidget/_content";
+        RunUntil(() => Engine.Find(content).GetComponentsInChildren<LeaderboardComponent>().Length == 2);
+        // A name that ends in a space is shortened as the others are, and the rows after it show.
+        Assert.Equal(new[] { "1 Casey M 90000", "2 Blake R 150" }, Engine.Find(content).GetComponentsInChildren<LeaderboardComponent>()
+            .Select(row => string.Join(" ", new[] { "_ordinal", "_name", "_score" }.Select(t => row.transform.Find(t).GetComponent<Text>().text))));
 
         // The win's final score is Alex's best on Blake's leaderboard.
         RunUntil(() => GuildTest.Call(blake, "GET", "game/leaderboard/101").Any());

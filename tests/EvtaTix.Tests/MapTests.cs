@@ -28,6 +28,12 @@ public class MapTests : GameTest
         Assert.Equal("Match gems to reach the goals!", hint.text);
         Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("ForceTouchEnded");
         RunUntil(() => Object.FindObjectOfType<ForceTouchPopupController>() == null);
+
+        // A marker disabled while its hint shows still closes the hint when the press ends.
+        Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("ForceTouchStarted");
+        Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("SetDisabled");
+        Engine.Find("Markers/Level1/_forceTouchHandler").SendMessage("ForceTouchEnded");
+        RunUntil(() => Object.FindObjectOfType<ForceTouchPopupController>() == null);
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System;
+using System.Text;
 using EvtaTix.Player;
 using EvtaTix.Store;
 using UnityEngine;
@@ -50,11 +52,36 @@ public class QuestTests : GameTest
         RunUntil(() => GameStoreData.Instance.GetItemBalance("GOLD") == 46); // three level rewards and the quest's
         Assert.Null(Engine.Find(Panel + "/List/Container/Card1"));
         Assert.False(Engine.Find(Panel + "/List/Container/Card0").GetComponent<Animator>().GetBool("ResetAlpha"));
+        // The card that showed the claimable quest shows the time remaining again for one that is not.
+        Assert.NotNull(Engine.Find(Panel + "/List/Container/Card0/_timeRemainingText"));
 
         // A quest not ready to claim goes to its marker on this map and closes the panel.
         Engine.Find(Panel).SendMessage("OnQuestListItemClicked", Engine.Find(Panel + "/List/Container/Card0"));
         Assert.Null(Engine.Find("MapHUD/SocialPanel/_tabs"));
         Vector3 marker = Engine.Find("Markers/Buildable4").transform.position;
         RunUntil(() => Vector2.Distance(Camera.main.transform.position, marker) < 0.01f);
+    }
+
+    [Fact]
+    public void AQuestExpiringInAnHourWrittenWithAnOffsetIsListedOnADeviceBehindUtc()
+    {
+        byte[] original = Server.Bucket.Read("Regions/Region1");
+        string expiration = DateTimeOffset.UtcNow.AddHours(1).ToOffset(TimeSpan.FromHours(2)).ToString("yyyy-MM-ddTHH:mm:sszzz");
+        Server.Bucket.Replace("Regions/Region1", Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(original)
+            .Replace("\"levelMarkerIdsList\": \"1,2,3\",", "\"levelMarkerIdsList\": \"1,2,3\", \"expiration\": \"" + expiration + "\",")));
+        Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            StartGame();
+            Engine.Find("MapHUD/SocialPanel").SendMessage("OpenPanel", "Quests");
+            Assert.Equal("A Stroll in Paris", Text(Panel + "/List/Container/Card0/_title"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", null);
+            TimeZoneInfo.ClearCachedData();
+            Server.Bucket.Replace("Regions/Region1", original);
+        }
     }
 }

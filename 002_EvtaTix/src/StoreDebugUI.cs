@@ -8,6 +8,8 @@ public class StoreDebugUI : MonoBehaviour {
 
 	private Vector2 scrollPosition = Vector2.zero;
 
+	private Vector2 storeScrollPosition = Vector2.zero;
+
 	private int margin = 40;
 
 	private float buttonHeight = 50;
@@ -20,6 +22,7 @@ public class StoreDebugUI : MonoBehaviour {
 
 	private void OnDestroy() {
 		Events.Instance.RemoveListener<PlayerInventoryUpdatedEvent>(OnPlayerInventoryUpdated);
+		Destroy(texture);
 	}
 
 	private void OnGUI() {
@@ -77,17 +80,16 @@ public class StoreDebugUI : MonoBehaviour {
 			storeList.Add(bundleInfo);
 		}
 
-		// Both lists draw into the same rectangle and share scrollPosition, so the store list
-		// paints over the inventory list.
-		GUI.Label(new Rect(margin, 0, Screen.width, margin), "User Inventory:");
+		// The store list takes the lower half of the screen, below the inventory list.
+		GUI.Label(new Rect(margin, Screen.height / 2f, Screen.width, margin), "Store:");
 
 		float viewHeight = buttonHeight * (storeList.Count+1);
 
-		Rect scrollArea = new Rect(margin, margin, Screen.width - margin, Screen.height / 2f - margin);
+		Rect scrollArea = new Rect(margin, Screen.height / 2f + margin, Screen.width - margin, Screen.height / 2f - margin);
 
 		Rect buttonContainer = new Rect(0, 0, scrollArea.width - margin, viewHeight);
 
-		scrollPosition = GUI.BeginScrollView(scrollArea, scrollPosition, buttonContainer);
+		storeScrollPosition = GUI.BeginScrollView(scrollArea, storeScrollPosition, buttonContainer);
 
 		Rect position = new Rect(0, 0, buttonContainer.width, buttonHeight - 1);
 
@@ -104,8 +106,10 @@ public class StoreDebugUI : MonoBehaviour {
 	private void DrawQuad(Rect position, Color color) {
 		texture.SetPixel(0, 0, color);
 		texture.Apply();
+		Texture2D background = GUI.skin.box.normal.background;
 		GUI.skin.box.normal.background = texture;
 		GUI.Box(position, GUIContent.none);
+		GUI.skin.box.normal.background = background;
 	}
 
 	/// <summary>

@@ -57,7 +57,7 @@ public class StoreItemComponent : ListViewItem {
 }
 
 /// <summary>
-/// Equality compares Title only. GetHashCode needs Icon, Title and Price to be non-null.
+/// Equality compares Title only. GetHashCode needs Title to be non-null.
 /// </summary>
 [System.Serializable]
 public class StoreItemDescription {
@@ -67,7 +67,7 @@ public class StoreItemDescription {
     public string CurrencyPackItemId { get; set; }
 
     public override int GetHashCode() {
-        return Icon.GetHashCode() ^ Title.GetHashCode() ^ Price.GetHashCode();
+        return Title.GetHashCode();
     }
 
     public override bool Equals(object obj) {

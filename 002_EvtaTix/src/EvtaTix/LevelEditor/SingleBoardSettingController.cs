@@ -18,7 +18,7 @@ namespace EvtaTix.LevelEditor
         // Use this for initialization
         private void OnEnable () {
             _currentLevel = SingletonGameObject<LevelManager>.Instance.CurrentLevelInfo;
-            _currentBoard = _currentLevel.LevelBoards[SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx];
+            _currentBoard = _currentLevel?.LevelBoards[SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx];
             if (_currentLevel == null || _currentBoard == null) return;
             
             RefreshWidgets();

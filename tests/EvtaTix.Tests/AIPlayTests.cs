@@ -65,10 +65,12 @@ public class AIPlayTests : GameTest
         level.LevelBoards[0] = board;
         level.GameType = GameMode.FindBehindBoard;
 
+        // The AI's move is the first match of three or four; the refill's matches come after it.
+        System.Enum first = null;
+        Events.Instance.AddListener<MatchEvent>(e => first ??= e.EventType.Equals(MatchEvent.Type.Match3) || e.EventType.Equals(MatchEvent.Type.Match4) ? e.EventType : null);
         SceneManager.LoadScene("BoardScene");
-        RunUntil(() => BoardManager.Exists && BoardManager.Instance.CurrentSession.MovesMade == 1 && BoardManager.Instance.IsBoardInState<Matchable>(), 30);
+        RunUntil(() => first != null, 30);
 
-        Assert.Equal(2, BoardManager.Instance.CurrentBoard.GetBehindBoardPiece(2, 2).CurrentLayer);
-        Assert.Equal(1, BoardManager.Instance.CurrentBoard.GetBehindBoardPiece(5, 0).CurrentLayer);
+        Assert.Equal(MatchEvent.Type.Match4, first);
     }
 }

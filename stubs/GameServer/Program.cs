@@ -26,7 +26,7 @@ namespace EvtaTix.GameServer
 			string resources = FindDefaultResources();
 			if (resources == null)
 			{
-				Console.Error.WriteLine("resources folder not found: 002_EvtaTix/Resources");
+				Console.Error.WriteLine("resources folder not found: EvtaTix/Resources");
 				return 1;
 			}
 
@@ -48,14 +48,14 @@ namespace EvtaTix.GameServer
 			return 0;
 		}
 
-		/// <summary>002_EvtaTix/Resources in the first folder upward (from here, then from the program) that has it.</summary>
+		/// <summary>EvtaTix/Resources in the first folder upward (from here, then from the program) that has it.</summary>
 		private static string FindDefaultResources()
 		{
 			foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 			{
 				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 				{
-					var candidate = Path.Combine(dir.FullName, "002_EvtaTix", "Resources");
+					var candidate = Path.Combine(dir.FullName, "EvtaTix", "Resources");
 					if (Directory.Exists(candidate))
 						return candidate;
 				}

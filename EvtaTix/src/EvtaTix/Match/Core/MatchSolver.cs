@@ -794,10 +794,9 @@ public static class MatchSolver
         ComboMatchType comboType;
         if(!IsSpecialMatch(currentPiece, pieceToSwap, out comboType))
         {
-            var matchInfo = new MatchInfo(currentPiece);
             // Only matches around currentPiece are checked; a match formed at pieceToSwap's new
             // cell shows up when that cell is the origin.
-            matchInfo = GetMatches(board, currentPiece);
+            var matchInfo = GetMatches(board, currentPiece);
             if(matchInfo != null)
             {
                moves.Add(new BoardMoveData(matchInfo, moveSide));

@@ -662,9 +662,9 @@ namespace EvtaTix.Match.Core
 
 			//2x2 pieces should be created after finalizing CurrentBoard.PresetStaticObjectMask to avoid colliding with already
 			//registered pieces
-			foreach(BoardPieceInfo largeBList in bListLarge)
+			foreach(BoardPieceInfo largePieceInfo in bListLarge)
             {
-				CreatePiece(largeBList);
+				CreatePiece(largePieceInfo);
 			}
 
 			//at this point CurrentBoard.PresetStaticObjectMask is already set

@@ -119,8 +119,7 @@ namespace EvtaTix.Match.Core
 			}
 			if(_level == null)
 			{
-				string errorMessage = "Level not found" ;
-				OnBoardSessionFailed(errorMessage);
+				OnBoardSessionFailed("Level not found");
 				return;
 			}
 			if (IsOfVariation(BoardVariations.SPECIFIC_GRAVITY))
@@ -700,8 +699,7 @@ namespace EvtaTix.Match.Core
             {
                 if(!ShuffleBoard(false))
                 {
-                    string errorMessage = "Cannot correctly init board with moves, check level settings!";
-                    OnBoardSessionFailed(errorMessage);
+                    OnBoardSessionFailed("Cannot correctly init board with moves, check level settings!");
                     return false;
                 }
             }
@@ -806,8 +804,7 @@ namespace EvtaTix.Match.Core
                     bo = CreatePiece(info).GetComponent<BoardBaseObject>();
                     if(failCount > Constants.Constants.PieceRandomizeFailureCount)
                     {
-                        string errorMessage = "Cannot create random pieces without causing matches, check level settings.";
-                        OnBoardSessionFailed(errorMessage);
+                        OnBoardSessionFailed("Cannot create random pieces without causing matches, check level settings.");
                         return false;
                     }
                 }
@@ -1145,8 +1142,7 @@ namespace EvtaTix.Match.Core
                 {
                     if(failCount > Constants.Constants.PieceRandomizeFailureCount)
                     {
-                        string errorMessage = "Cannot create random piece without causing matches, check level settings.";
-                        OnBoardSessionFailed(errorMessage);
+                        OnBoardSessionFailed("Cannot create random piece without causing matches, check level settings.");
                         return false;
                     }
                     CurrentBoard.DestroyPiece(bo, 0);
@@ -1192,8 +1188,7 @@ namespace EvtaTix.Match.Core
 
                     if (hiddenObjCount < objectiveCount)
                     {
-                        string errorMessage = "Not enough hidden object to meet the level targets. Check level settings.";
-                        OnBoardSessionFailed(errorMessage);
+                        OnBoardSessionFailed("Not enough hidden object to meet the level targets. Check level settings.");
                         return false;
                     }
 
@@ -1232,8 +1227,7 @@ namespace EvtaTix.Match.Core
 
                 if (hiddenObjCount < objectiveCount)
                 {
-                    string errorMessage = "Not enough hidden object to meet the level targets. Check level settings.";
-                    OnBoardSessionFailed(errorMessage);
+                    OnBoardSessionFailed("Not enough hidden object to meet the level targets. Check level settings.");
                     return false;
                 }
 
@@ -1630,9 +1624,7 @@ namespace EvtaTix.Match.Core
 			}
 
             foreach(var receiver in moveData.Receivers){
-                var vfx = SingletonGameObject<VFXManager>.Instance;
-                bool highLightFlag = _highlightHintReceivers;
-                vfx.HintPiece(receiver.gameObject, false, Gravity.Down, highLightFlag);
+                SingletonGameObject<VFXManager>.Instance.HintPiece(receiver.gameObject, false, Gravity.Down, _highlightHintReceivers);
             }
 		}
 
@@ -1682,7 +1674,7 @@ namespace EvtaTix.Match.Core
 
                 // Each group of slots in SlotsOrder is delayed one further step, so the arrows run
                 // in gravity order. The next cycle waits for the whole run to finish.
-                for (int i = 0, ii = totalCount; i < ii; i++)
+                for (int i = 0; i < totalCount; i++)
                 {
                     float delay = delayInterval * i;
                     var slots = slotOrders[i];

@@ -96,7 +96,7 @@ namespace EvtaTix.Match.Core {
 
                 // Relies on the enum order, where values below 8 are coloured piece kinds, e.g. a
                 // red gem reads as Color then Type; reordering the enum changes these names.
-                if ((int)Type < 8) {
+                if ((int)Type < (int)BoardPieceType.MultiLayeredBlocker) {
                     return Color.ToString()  + Type.ToString();
                 }
                 if (Type.Equals(BoardPieceType.MultiLayeredBlocker)) {

@@ -49,7 +49,7 @@ namespace EvtaTix.Match.Core
         /// allowed (the most that the editor's boosters dialog holds). The objective is to match
         /// gems of two colours picked from the level number, more on harder difficulties.
         /// </summary>
-        public static LevelProfile GenerateRandomLevel(int levelName)
+        public static LevelProfile GenerateRandomLevel(int levelId)
         {
             LevelProfile profile = new LevelProfile();
             foreach (BoosterType booster in System.Enum.GetValues(typeof(BoosterType)))
@@ -60,7 +60,7 @@ namespace EvtaTix.Match.Core
                 }
             }
 
-            System.Random random = new System.Random(levelName);
+            System.Random random = new System.Random(levelId);
             BoardPieceColor first = (BoardPieceColor)random.Next((int)BoardPieceColor.Blue, (int)BoardPieceColor.Purple + 1);
             BoardPieceColor second = first;
             while (second == first)
@@ -71,7 +71,7 @@ namespace EvtaTix.Match.Core
             for (int difficulty = 1; difficulty <= Constants.Constants.DifficultyLevelCount; difficulty++)
             {
                 SingleLevelProfile level = new SingleLevelProfile();
-                level.LevelID = levelName;
+                level.LevelID = levelId;
                 level.DifficultyID = difficulty;
                 level.Moves = 25 - 2 * difficulty;
                 level.BoardType = GameBoardType.SingleBoard;

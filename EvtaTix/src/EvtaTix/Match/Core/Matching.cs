@@ -149,8 +149,7 @@ namespace EvtaTix.Match.Core {
                     // A color-affected piece is matched once for each adjacent match, using that
                     // match's origin color.
                     foreach (var adjacentInfo in _existingMatches.AffectedMatchList[piece]) {
-                        var adjacentInfoColor = adjacentInfo.Origin.Info.Color;
-                        piece.Matched (adjacentInfoColor);
+                        piece.Matched (adjacentInfo.Origin.Info.Color);
                     }
                 } else {
                     piece.Matched (true);

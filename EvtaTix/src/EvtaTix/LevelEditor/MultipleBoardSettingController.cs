@@ -67,7 +67,7 @@ namespace EvtaTix.LevelEditor
 		{
 			// New boards always start at 9 by 9 and are appended, so the current index is
 			// unchanged.
-			_currentLevel.LevelBoards.Add(BoardProfile.GenerateNewBoard(9,9));
+			_currentLevel.LevelBoards.Add(BoardProfile.GenerateNewBoard(Constants.Constants.VisibleBoardRowCount, Constants.Constants.VisibleBoardColCount));
 			RefreshWidgets();
 		}
 
@@ -102,8 +102,8 @@ namespace EvtaTix.LevelEditor
 			}
 
 			// Rows and columns are kept in 1 to 9; for example 12 or 0 becomes 9.
-			if (r > 9 || r <= 0) r = 9;
-			if (c > 9 || c <= 0) c = 9;
+			if (r > Constants.Constants.VisibleBoardRowCount || r <= 0) r = Constants.Constants.VisibleBoardRowCount;
+			if (c > Constants.Constants.VisibleBoardColCount || c <= 0) c = Constants.Constants.VisibleBoardColCount;
 			// Applying builds a fresh board, so pieces placed on the old board are replaced.
 			BoardProfile newBoard = BoardProfile.GenerateNewBoard(r, c);
 			_currentLevel.LevelBoards[SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx] = newBoard;

@@ -61,7 +61,7 @@ namespace EvtaTix.LevelEditor
             
             // A scrolling board must exceed 9 in at least one direction; e.g. 8 by 9 becomes 10 by
             // 9, while 8 by 12 is kept.
-            if (r <= 9 && c <= 9) r = 10;
+            if (r <= Constants.Constants.VisibleBoardRowCount && c <= Constants.Constants.VisibleBoardColCount) r = 10;
             BoardProfile newBoard = BoardProfile.GenerateNewBoard(r, c);
             _currentLevel.LevelBoards[SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx] = newBoard;
             _currentBoard = newBoard;

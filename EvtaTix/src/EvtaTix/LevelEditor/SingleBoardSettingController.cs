@@ -49,8 +49,8 @@ namespace EvtaTix.LevelEditor
             }
 
             // Values outside 1 to 9 become 9, e.g. 0 rows or 15 columns give 9.
-            if (r > 9 || r <= 0) r = 9;
-            if (c > 9 || c <= 0) c = 9;
+            if (r > Constants.Constants.VisibleBoardRowCount || r <= 0) r = Constants.Constants.VisibleBoardRowCount;
+            if (c > Constants.Constants.VisibleBoardColCount || c <= 0) c = Constants.Constants.VisibleBoardColCount;
             // Replaces the board outright, so anything placed on the previous board is discarded.
             BoardProfile newBoard = BoardProfile.GenerateNewBoard(r, c);
             _currentLevel.LevelBoards[SingletonGameObject<LevelEditorManager>.Instance.CurrentBoardIdx] = newBoard;

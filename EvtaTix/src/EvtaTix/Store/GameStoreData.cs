@@ -209,8 +209,8 @@ namespace EvtaTix.Store
                 if (GetItemBalance(itemId) < amount && maxHardCurrencyToSpend > 0)
                 {
                     int diff = bundle.CostMap[itemId] - GetItemBalance(itemId);
-                    int hi = SingletonGameObject<StoreManager>.Instance.GetHardCurrencyEquivalenceForItem(itemId, diff);
-                    ModifyItemBalance(Constants.Constants.HardCurrencyItemID, -hi);
+                    int hardCurrencyCost = SingletonGameObject<StoreManager>.Instance.GetHardCurrencyEquivalenceForItem(itemId, diff);
+                    ModifyItemBalance(Constants.Constants.HardCurrencyItemID, -hardCurrencyCost);
                     amount -= diff;
                 }
 

@@ -389,8 +389,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
       ResetWord ();
       _pool = new List<CelebrationWord> ();
       for (int i = 0; i < _poolMinSize; i++) {
-         CelebrationWord temp = AddObjToPool ();
-         temp.DeInit (null);
+         AddObjToPool ().DeInit (null);
       }
    }
 
@@ -423,7 +422,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
    /// The new word is already initialised and counts as in use.
    /// </summary>
    private CelebrationWord AddObjToPool () {
-      var obj = Instantiate (WordPrefabs [CurrentFont], Vector3.zero, Quaternion.identity) as GameObject;
+      var obj = Instantiate (WordPrefabs [CurrentFont], Vector3.zero, Quaternion.identity);
       CelebrationWord newObj = obj.GetComponent<CelebrationWord> ();
       newObj.Init ();
       newObj.CachedTransform.SetParent (_holder);
@@ -479,19 +478,19 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 	public void SaveData() {
 		for (int j = 0; j < GameIDs.Length; j++) {
 			var loadedData = Resources.Load ("Redemption/CelebrationText/CelebrationData_" + GameIDs [j]) as TextAsset;
-			var tmpString = JsonConvert.DeserializeObject<Dictionary<string, object>> (loadedData.text);
+			var storedEntries = JsonConvert.DeserializeObject<Dictionary<string, object>> (loadedData.text);
 
-			if (tmpString == null) {
-				tmpString = new Dictionary<string, object> ();
+			if (storedEntries == null) {
+				storedEntries = new Dictionary<string, object> ();
 				for (int i = 0; i < Data [GameIDs [j]].Count; i++) {
-					tmpString.Add (Data [GameIDs [j]] [i].ID, Data [GameIDs [j]] [i]);
+					storedEntries.Add (Data [GameIDs [j]] [i].ID, Data [GameIDs [j]] [i]);
 				}
 			} else {
 				for (int i = 0; i < Data [GameIDs [j]].Count; i++) {
-					tmpString [Data [GameIDs [j]] [i].ID] = Data [GameIDs [j]] [i];
+					storedEntries [Data [GameIDs [j]] [i].ID] = Data [GameIDs [j]] [i];
 				}
 			}
-			string text = JsonConvert.SerializeObject (tmpString);
+			string text = JsonConvert.SerializeObject (storedEntries);
 			File.WriteAllText (Application.dataPath + "/Resources/Redemption/CelebrationText/CelebrationData_" + GameIDs [j] + ".txt", text);
 		}
 	}
@@ -519,11 +518,11 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 			var loadedData = Resources.Load ("Redemption/CelebrationText/CelebrationData_" + GameIDs [j]) as TextAsset;
 			// A missing asset makes loadedData null and this line throws. An empty or "null" JSON
 			// text leaves every option at its defaults.
-			var tmpString = JsonConvert.DeserializeObject<Dictionary<string, object>> (loadedData.text);
+			var storedEntries = JsonConvert.DeserializeObject<Dictionary<string, object>> (loadedData.text);
 
-			if (tmpString != null) {
-				foreach (string key in tmpString.Keys) {
-					var d = PrirodorDeserializer (JsonConvert.DeserializeObject<Dictionary<string, object>> (tmpString [key].ToString ()));
+			if (storedEntries != null) {
+				foreach (string key in storedEntries.Keys) {
+					var d = PrirodorDeserializer (JsonConvert.DeserializeObject<Dictionary<string, object>> (storedEntries [key].ToString ()));
 					for (int i = 0; i < Data [GameIDs [j]].Count; i++) {
 						if (Data [GameIDs [j]] [i].ID == key) {
 							Data [GameIDs [j]] [i] = new CelebrationData (d, key);
@@ -609,7 +608,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 		var masterOffsetYLandscape = Convert.ToSingle (data ["MasterOffsetYLandscape"]);
 		var masterOffsetY2Landscape = Convert.ToSingle (data ["MasterOffsetY2Landscape"]);
 
-		CelebrationData bd = new CelebrationData ()
+		return new CelebrationData ()
 		{
 			Use2Words = use2words, Word = word, Word2 = word2,
 			FontSize = fontsize, FontSize2 = fontsize2, FontSizeLandscape = fontsizelandscape, FontSize2Landscape = fontsize2landscape,
@@ -624,7 +623,6 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 			MasterOffsetX = masterOffsetX, MasterOffsetX2 = masterOffsetX2, MasterOffsetXLandscape = masterOffsetXLandscape, MasterOffsetX2Landscape = masterOffsetX2Landscape, 
 			MasterOffsetY = masterOffsetY, MasterOffsetY2 = masterOffsetY2, MasterOffsetYLandscape = masterOffsetYLandscape, MasterOffsetY2Landscape = masterOffsetY2Landscape
 		};
-		return bd;
 	}
 
 	/// <summary>
@@ -641,8 +639,7 @@ public class CelebrationTextSystem : SingletonGameObject<CelebrationTextSystem> 
 										Convert.ToSingle (keyframes [i] ["outTangent"]));
 			keys [i] = key;
 		}
-		AnimationCurve c = new AnimationCurve (keys);
-		return c;
+		return new AnimationCurve (keys);
 	}
 #endregion
 

@@ -647,14 +647,14 @@ public class CelebrationWord : MonoBehaviour {
     /// </summary>
     string SetupWord(string word)
     {
-        string _wordToSet = string.Empty;
+        string wordToSet = string.Empty;
         if (!string.IsNullOrEmpty(word))
         {
             for (int i = 0; i < word.Length; i++)
             {
                 if (char.IsWhiteSpace(word[i]))
                 {
-                    _wordToSet += word[i];
+                    wordToSet += word[i];
                 }
                 else
                 {
@@ -665,11 +665,11 @@ public class CelebrationWord : MonoBehaviour {
                     }
 
                     current += word[i];
-                    _wordToSet += "<font=\"" + ThisText.font.name + "\" material=\"" + current + "\">" + word[i] + "</font>";
+                    wordToSet += "<font=\"" + ThisText.font.name + "\" material=\"" + current + "\">" + word[i] + "</font>";
                 }
             }
         }
-        return _wordToSet;
+        return wordToSet;
     }
     #endregion
 }

@@ -53,7 +53,7 @@ public class FlyByNotification : MonoBehaviour
 
                 // Region and marker ids arrive as strings and are parsed, so text that is not a
                 // number throws here.
-                regionData = (RegionData)SingletonGameObject<GameManager>.Instance.RegionDataManager.GetDataById(int.Parse(region));
+                regionData = SingletonGameObject<GameManager>.Instance.RegionDataManager.GetDataById(int.Parse(region));
                 markerData = regionData.MarkerDataById[int.Parse(data)] as BuildableMarkerData;
 
                 // The "as" cast above yields null for a marker of any other type, which this check
@@ -76,11 +76,11 @@ public class FlyByNotification : MonoBehaviour
         _text.text = textToDisplay;
 
         // Duration is distance over speed: 600 units at a speed of 300 takes 2 seconds.
-        float iTimeToTarget =
+        float timeToTarget =
             (_destination.transform.position - this.transform.position).magnitude / _moveSpeed;
 
         // When the tween finishes the banner snaps back offscreen, ready for the next Show.
-        LeanTween.move(this.gameObject, _destination.transform.position, iTimeToTarget).
+        LeanTween.move(this.gameObject, _destination.transform.position, timeToTarget).
             setOnComplete(SetToOffscreenPosition);
     }
 

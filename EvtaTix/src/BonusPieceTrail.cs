@@ -28,9 +28,9 @@ public class BonusPieceTrail : MonoBehaviour
 		{
 			_currentColorTrail.SetActive(value: true);
 		}
-		Vector3 vector = base.transform.position + new Vector3(_maximumX * GravityUtils.OffsetCol(moveSide), _maximumY * GravityUtils.OffsetRow(moveSide));
-		float time = (vector - base.transform.position).magnitude / Constants.BonusTrailMoveSpeed;
-		LeanTween.move(base.gameObject, vector, time).setEase(LeanTweenType.easeOutCubic).setOnComplete(OnReachDestination);
+		Vector3 destination = base.transform.position + new Vector3(_maximumX * GravityUtils.OffsetCol(moveSide), _maximumY * GravityUtils.OffsetRow(moveSide));
+		float time = (destination - base.transform.position).magnitude / Constants.BonusTrailMoveSpeed;
+		LeanTween.move(base.gameObject, destination, time).setEase(LeanTweenType.easeOutCubic).setOnComplete(OnReachDestination);
 	}
 
 	private void OnDisable()

@@ -16,16 +16,16 @@ public class CameraFacingManager : MonoBehaviour
 		_targetCamera = Camera.main != null ? Camera.main.transform : null;
 
 		// Tagged objects are gathered once here, so ones tagged or created later are never turned.
-		GameObject[] o = GameObject.FindGameObjectsWithTag("CameraFace");
-		int c = o.Length;
+		GameObject[] taggedObjects = GameObject.FindGameObjectsWithTag("CameraFace");
+		int count = taggedObjects.Length;
 
-		if (c > 0)
+		if (count > 0)
 		{
 			_DistanceSquared = DistanceThreshold * DistanceThreshold;
-			_CameraFacingTransforms = new Transform[c];
+			_CameraFacingTransforms = new Transform[count];
 
-			for (int i = 0; i < c; i++)
-				_CameraFacingTransforms[i] = o[i].transform;
+			for (int i = 0; i < count; i++)
+				_CameraFacingTransforms[i] = taggedObjects[i].transform;
 		}
 
 		if (_targetCamera == null)

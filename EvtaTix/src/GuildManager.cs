@@ -91,9 +91,9 @@ public class GuildManager
         SingletonGameObject<GuildTransactionManager>.Instance.FetchGuildDirectMessages(recipientID, OnFetchGuildDirectMessages);
     }
     
-    public void MarkReadGuildDirectMessages(List<string> list)
+    public void MarkReadGuildDirectMessages(List<string> messageIds)
     {
-        SingletonGameObject<GuildTransactionManager>.Instance.MarkReadGuildDirectMessages(list, OnMarkReadGuildDirectMessages);
+        SingletonGameObject<GuildTransactionManager>.Instance.MarkReadGuildDirectMessages(messageIds, OnMarkReadGuildDirectMessages);
     }
 
     public void ChangeGuildMemberRole(string memberID, string role)
@@ -814,12 +814,12 @@ public class GuildManager
                 // localized text. NEW_ROLE and MEMBER_ROLE fill the same role token, so if both
                 // exist, whichever is replaced first wins.
                 string newBody = ScriptLocalization.Get(messageTemplate.TemplateId);
-                if (messageTemplate.Parameters.TryGetValue("MEMBER_NAME", out string val))
-                    newBody = newBody.Replace(Constants.PLAYER_NAME_TOKEN, val);
-                if (messageTemplate.Parameters.TryGetValue("NEW_ROLE", out string val2))
-                    newBody = newBody.Replace(Constants.GUILD_ROLE_TOKEN, ScriptLocalization.Get(GUILD_ROLE_PREFIX + val2));
-                if (messageTemplate.Parameters.TryGetValue("MEMBER_ROLE", out string val3))
-                    newBody = newBody.Replace(Constants.GUILD_ROLE_TOKEN, ScriptLocalization.Get(GUILD_ROLE_PREFIX + val3));
+                if (messageTemplate.Parameters.TryGetValue("MEMBER_NAME", out string memberName))
+                    newBody = newBody.Replace(Constants.PLAYER_NAME_TOKEN, memberName);
+                if (messageTemplate.Parameters.TryGetValue("NEW_ROLE", out string newRole))
+                    newBody = newBody.Replace(Constants.GUILD_ROLE_TOKEN, ScriptLocalization.Get(GUILD_ROLE_PREFIX + newRole));
+                if (messageTemplate.Parameters.TryGetValue("MEMBER_ROLE", out string memberRole))
+                    newBody = newBody.Replace(Constants.GUILD_ROLE_TOKEN, ScriptLocalization.Get(GUILD_ROLE_PREFIX + memberRole));
                 
                 messageData.Body = newBody;
             }
@@ -947,11 +947,11 @@ public class GuildManager
     }
 
     /// <summary>
-    /// listComplete is true only when every id in list is already in GuildMembers. Otherwise a
+    /// listComplete is true only when every id in userIds is already in GuildMembers. Otherwise a
     /// one-shot GuildMemberEvent listener is added and the full member list is fetched; the
     /// listener removes itself when it runs. If members are unknown (null), a fetch always happens.
     /// </summary>
-    private void CheckForMissingMembers(List<string> list, Events.EventDelegate<GuildMemberEvent> callback, out bool listComplete)
+    private void CheckForMissingMembers(List<string> userIds, Events.EventDelegate<GuildMemberEvent> callback, out bool listComplete)
     {
         if (GuildMembers == null)
         {
@@ -961,8 +961,8 @@ public class GuildManager
         }
         else
         {
-            // Ids are compared with Except, so duplicates in list count once.
-            List<string> missings = list.Except(GuildMembers.Select(x => x.UserId).ToList()).ToList();
+            // Ids are compared with Except, so duplicates in userIds count once.
+            List<string> missings = userIds.Except(GuildMembers.Select(x => x.UserId).ToList()).ToList();
             if (missings.Count == 0)
             {
                 listComplete = true;

@@ -98,7 +98,7 @@ public class GuildMemberPanel : InteractableUIElement {
 
 		// Role is stored as the enum name; Parse turns it into GuildRole and throws if the name is
 		// unknown.
-		GuildRole currentMemberRole = ( GuildRole )( int )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
+		GuildRole currentMemberRole = ( GuildRole )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
 		// No message button for yourself or for applicants.
 		if ( _currentMember.UserId == GameManager.Instance.AuthManager.IdentityId || GuildUtils.IsApplicant( _currentMember ) ) {
 			_message.gameObject.SetActive( false );
@@ -127,7 +127,7 @@ public class GuildMemberPanel : InteractableUIElement {
 
 	void Promote() {
 		// The role is parsed again because it may have changed since the panel was drawn.
-		GuildRole role = ( GuildRole )( int )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
+		GuildRole role = ( GuildRole )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
 		if ( !GuildUtils.IsPromotable( role ) ) {
 			return;
 		}
@@ -145,7 +145,7 @@ public class GuildMemberPanel : InteractableUIElement {
 	}
 
 	public void Demote() {
-		GuildRole role = ( GuildRole )( int )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
+		GuildRole role = ( GuildRole )Enum.Parse( typeof( GuildRole ), _currentMember.Role );
 		if ( !GuildUtils.IsDemotable( role ) ) {
 			return;
 		}

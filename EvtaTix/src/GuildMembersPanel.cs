@@ -123,7 +123,7 @@ public class GuildMembersPanel : InteractableUIElement {
 	/// row goes right away and the server reply adds the member row.
 	/// </summary>
 	public void OnYesClick( GuildApplicantItemComponent item ) {
-		GuildRole role = ( GuildRole )( int )Enum.Parse( typeof( GuildRole ), item.GuildMember.Role );
+		GuildRole role = ( GuildRole )Enum.Parse( typeof( GuildRole ), item.GuildMember.Role );
 		if ( !GuildUtils.IsPromotable( role ) ) {
 			return;
 		}

@@ -319,7 +319,7 @@ public class GameObjectSequencer : MonoBehaviour
 
 		GameObject currentSequenceItemPrefab = _sequenceItemList[_currentItemIndex].sequenceItemPrefab;
 
-		_currentSequenceItemGameObject = Instantiate(currentSequenceItemPrefab) as GameObject;
+		_currentSequenceItemGameObject = Instantiate(currentSequenceItemPrefab);
 
 		if (_currentSequenceItemGameObject == null)
 		{

@@ -72,7 +72,7 @@ public class GuildMemberProfileTab : WidgetController {
 		// With no completed level yet, it falls back to the highest unlocked incomplete marker of
 		// the data with id 1.
 		if ( markerData == null ) {
-			markerData = _regionDataMgr.GetDataById( 1 ).GetHighestIncompleteUnlockedMarker() as LevelMarkerData;
+			markerData = _regionDataMgr.GetDataById( EvtaTix.Constants.Constants.DefaultRegionId ).GetHighestIncompleteUnlockedMarker() as LevelMarkerData;
 		}
 		_progress.text = ScriptLocalization.Get( "Level" ) + " " + markerData.DisplayNumber.ToString();
 		_description.text = string.IsNullOrEmpty( PlayerPersistenceManager.Instance.PlayerGuild.GuildMember.Description ) ?

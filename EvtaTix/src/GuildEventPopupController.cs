@@ -102,14 +102,14 @@ public class GuildEventPopupController : PopupController
 		{
 			return;
 		}
-		System.TimeSpan cur = _guildEvent.HasExpired
+		System.TimeSpan timeRemaining = _guildEvent.HasExpired
 			? System.TimeSpan.Zero
 			: _guildEvent.ExpirationTime -
 			SingletonGameObject<PlayerClockManager>.Instance.CurrentServerTime;
-		_timerText.text = PlayerClockManager.FormatTimeRemaining(cur);
+		_timerText.text = PlayerClockManager.FormatTimeRemaining(timeRemaining);
 		// At zero the labels and button switch to the expired state, which in turn ends further
 		// updates via the check above.
-		if (cur == System.TimeSpan.Zero)
+		if (timeRemaining == System.TimeSpan.Zero)
 		{
 			SetUIState();
 		}

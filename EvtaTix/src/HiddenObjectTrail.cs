@@ -17,11 +17,10 @@ public class HiddenObjectTrail : BezierBaseTrail
 	/// </summary>
 	public void Init(Vector3 destination, Action onTweenEnds = null)
 	{
-		Action onComplete = onTweenEnds;
 		_destination = destination;
 		ConstructPath();
 
-		LeanTween.move(gameObject, destination, _tweenDuration).setEase(LeanTweenType.easeInOutCubic).setOnComplete(onComplete).setDelay(_tweenDelay);
+		LeanTween.move(gameObject, destination, _tweenDuration).setEase(LeanTweenType.easeInOutCubic).setOnComplete(onTweenEnds).setDelay(_tweenDelay);
 	}
 	
 	#region Overridden methods

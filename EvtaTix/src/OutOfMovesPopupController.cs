@@ -73,8 +73,7 @@ public class OutOfMovesPopupController : PopupController, StorePopupEventHandler
 
         // One booster display per reward entry; an empty reward map shows no boosters.
         foreach (var item in rewardMap) {
-            UIManager uiManager = UIManager.Instance;
-            BoosterDisplayComponent component = uiManager.AddComponent<BoosterDisplayComponent>(_layout.gameObject);
+            BoosterDisplayComponent component = UIManager.Instance.AddComponent<BoosterDisplayComponent>(_layout.gameObject);
             component.Init(ContentManager.Instance.GetSprite(item.Key), item.Value);
         }
 

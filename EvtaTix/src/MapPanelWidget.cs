@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UIWidgets;
+using EvtaTix.Constants;
 using EvtaTix.Utilities;
 using I2.Loc;
 
@@ -161,7 +162,7 @@ public class MapPanelWidget : WidgetController
         if (highestCompletedMarker == null)
         {
             // the region data should always be loaded by the time this is called
-            highestCompletedMarker = _regionDataMgr.GetDataById(1).GetHighestIncompleteUnlockedMarker() as LevelMarkerData;
+            highestCompletedMarker = _regionDataMgr.GetDataById(Constants.DefaultRegionId).GetHighestIncompleteUnlockedMarker() as LevelMarkerData;
         }
         if (highestCompletedMarker == null)
         {
@@ -179,8 +180,7 @@ public class MapPanelWidget : WidgetController
             // The picture arrives through a callback, after the balloon is already placed.
             SingletonGameObject<SocialManager>.Instance.GetFriendTexture(SingletonGameObject<SocialManager>.Instance.FacebookId, (Texture2D texture) =>
             {
-                Sprite outputTex = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                playerBalloon.SetPlayerPicture(outputTex);
+                playerBalloon.SetPlayerPicture(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
             }
             );
         }
@@ -241,8 +241,7 @@ public class MapPanelWidget : WidgetController
                 }
             }
 
-            int markerLevelId = levelId;
-            friendsPerLevel[markerLevelId] = combinedFriendsIds;
+            friendsPerLevel[levelId] = combinedFriendsIds;
 
             // Together with the loop's i++, this jumps past the whole window, so windows never
             // overlap. For example, with a threshold of 3, the level after i is i + 3.

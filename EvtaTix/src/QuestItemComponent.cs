@@ -393,7 +393,7 @@ public class QuestItemListView : UIListViewCustom<QuestItemComponent, QuestItemD
     public Transform GetQuestItemTransform(CurrentQuest.Type questType) {
         int count = DataSource.Count;
         for (var i = 0; i < count; i++) {
-            var component = GetItem(i) as QuestItemComponent;
+            var component = GetItem(i);
             if (component.QuestData.QuestType == questType) {
                 return component.GetButtonTransform();
             }

@@ -23,7 +23,7 @@ public class
 	[SerializeField] private GameObject _countdownPanel;
 	private int _refillCost;
 	private BundleInfo _refillBundle;
-	private LifeLifterWidget _lifeBoosterWidget;
+	private LifeLifterWidget _lifeLifterWidget;
 
 	public void Init(bool needsLives)
 	{
@@ -82,23 +82,23 @@ public class
 		{
 			// A null widget is what the transitions and orientation handler use to pick the plain
 			// portrait animation.
-			_lifeBoosterWidget = null;
+			_lifeLifterWidget = null;
 			return;
 		}
 		if (_currentOrientation == ScreenOrientation.Portrait)
 		{
-			_lifeBoosterWidget =
+			_lifeLifterWidget =
 				SingletonGameObject<UIManager>.Instance.AddWidget<LifeLifterWidget>(
 					_widgetRoot);
 		}
 		else
 		{
-			_lifeBoosterWidget =
+			_lifeLifterWidget =
 				SingletonGameObject<UIManager>.Instance.AddWidget<LifeLifterWidgetLandscape>(
 					_widgetRoot);
 		}
 
-		_lifeBoosterWidget.Init();
+		_lifeLifterWidget.Init();
 	}
 
 	/// <summary>
@@ -107,7 +107,7 @@ public class
 	/// </summary>
 	protected override void TransitionIn(PopupAnimationState state = PopupAnimationState.EnterPortrait)
 	{
-		if (_lifeBoosterWidget == null)
+		if (_lifeLifterWidget == null)
 		{
 			base.TransitionIn(PopupAnimationState.EnterPortrait);
 		}
@@ -123,7 +123,7 @@ public class
 
 	protected override void TransitionOut(PopupAnimationState state = PopupAnimationState.ExitPortrait)
 	{
-		if (_lifeBoosterWidget == null)
+		if (_lifeLifterWidget == null)
 		{
 			base.TransitionOut(PopupAnimationState.ExitPortrait);
 		}
@@ -140,7 +140,7 @@ public class
 	protected override void OnOrientationChanged()
 	{
 		// only make changes if there's a widget
-		if (_lifeBoosterWidget == null)
+		if (_lifeLifterWidget == null)
 		{
 			return;
 		}
@@ -157,7 +157,7 @@ public class
 
 		// The old widget must be removed before InitWidget replaces the reference, or it would be
 		// left behind.
-		SingletonGameObject<UIManager>.Instance.RemoveWidget(_lifeBoosterWidget);
+		SingletonGameObject<UIManager>.Instance.RemoveWidget(_lifeLifterWidget);
 		InitWidget();
 	}
 

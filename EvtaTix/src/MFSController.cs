@@ -150,14 +150,14 @@ public class MFSController : PopupController
 		// Other request types drop friends on the excluded list from SocialManager.
 		List<string> excludedFriends =
 			SingletonGameObject<SocialManager>.Instance.ExcludedFriends();
-		foreach (Dictionary<string, object> dictionary in friends)
+		foreach (Dictionary<string, object> friend in friends)
 		{
-			string id = dictionary["id"].ToString();
+			string id = friend["id"].ToString();
 			if (excludedFriends.Contains(id))
 			{
 				continue;
 			}
-			_eligibleFriends.Add(dictionary);
+			_eligibleFriends.Add(friend);
 		}
 	}
 
@@ -205,20 +205,20 @@ public class MFSController : PopupController
 	/// </summary>
 	public void OnSubmit()
 	{
-		List<string> list = new List<string>();
+		List<string> selectedIds = new List<string>();
 		foreach (TileViewItem tileViewItem in _list.DataSource)
 		{
 			if (!tileViewItem.IsSelected)
 			{
 				continue;
 			}
-			list.Add(tileViewItem.ID);
+			selectedIds.Add(tileViewItem.ID);
 		}
 
 		// Requests are sent only if someone is selected, but the popup closes either way.
-		if (list.Count > 0)
+		if (selectedIds.Count > 0)
 		{
-			SingletonGameObject<SocialManager>.Instance.SendRequests(list, _requestType);
+			SingletonGameObject<SocialManager>.Instance.SendRequests(selectedIds, _requestType);
 		}
 		ClosePopup();
 	}

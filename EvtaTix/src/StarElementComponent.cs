@@ -130,7 +130,7 @@ public class StarElementComponent : ComponentController
         {
             // Get and parse level reward for initializing star element
             string rewardBundleId = GameStoreUtils.GetBundleIdForLevelReward(_levelId, _difficulty);
-            SingleLevelProfile levelProfile = (SingleLevelProfile)SingletonGameObject<LevelManager>.Instance.GetLevelProfile(_levelId, _difficulty);
+            SingleLevelProfile levelProfile = SingletonGameObject<LevelManager>.Instance.GetLevelProfile(_levelId, _difficulty);
             InitRewards(rewardBundleId, levelProfile.GetTotalTargets());
         }
 

@@ -85,7 +85,7 @@ public class TrophyTab : FlippableTab
         // lookup below never gets -1.
         if (!_enabledRegions.Contains(regionId))
         {
-            regionId = 1;
+            regionId = EvtaTix.Constants.Constants.DefaultRegionId;
         }
 
         InitTrophyTab(regionId);

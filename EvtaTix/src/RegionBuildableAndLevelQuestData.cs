@@ -80,8 +80,6 @@ public class RegionLevelQuestData : RegionQuestData {
 		Dictionary<string, RegionQuestData.JsonSchema> jsonSchemaMap =
 			new Dictionary<string, RegionQuestData.JsonSchema> { { QuestId, schema } };
 
-		string json = JsonConvert.SerializeObject( jsonSchemaMap );
-
-		return json;
+		return JsonConvert.SerializeObject( jsonSchemaMap );
 	}
 }

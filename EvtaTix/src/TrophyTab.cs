@@ -197,8 +197,7 @@ public class TrophyTab : FlippableTab
 		// Regions above the highest unlocked one show the cloud image instead of their map.
 		if (highestUnlockedRegionId >= _regionData.DataId)
         {
-			Sprite sprite = SingletonGameObject<ContentManager>.Instance.GetSprite(GetRegionPrefix(_regionData.DataId));
-            _location.sprite = sprite;
+            _location.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite(GetRegionPrefix(_regionData.DataId));
         }
         else
         {

@@ -85,7 +85,7 @@ public class TrophyTab : FlippableTab
         // lookup below never gets -1.
         if (!_enabledRegions.Contains(regionId))
         {
-            regionId = 1;
+            regionId = EvtaTix.Constants.Constants.DefaultRegionId;
         }
 
         InitTrophyTab(regionId);
@@ -197,8 +197,7 @@ public class TrophyTab : FlippableTab
 		// Regions above the highest unlocked one show the cloud image instead of their map.
 		if (highestUnlockedRegionId >= _regionData.DataId)
         {
-			Sprite sprite = SingletonGameObject<ContentManager>.Instance.GetSprite(GetRegionPrefix(_regionData.DataId));
-            _location.sprite = sprite;
+            _location.sprite = SingletonGameObject<ContentManager>.Instance.GetSprite(GetRegionPrefix(_regionData.DataId));
         }
         else
         {

@@ -57,9 +57,9 @@ namespace EvtaTix.LevelEditor
             }
             // Region 3, level 7 gives 307. A level ID of 100 or more runs into the next region:
             // region 1, level 105 gives 205, the same as region 2, level 5.
-            int levelName = regionID * 100 + levelID;
+            int levelId = regionID * 100 + levelID;
 
-            _lvlManager.AllLevelInfos = LevelProfile.GenerateRandomLevel(levelName);
+            _lvlManager.AllLevelInfos = LevelProfile.GenerateRandomLevel(levelId);
             ShowMainEditor();
         }
 

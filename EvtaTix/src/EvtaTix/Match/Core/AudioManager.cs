@@ -394,7 +394,7 @@ namespace EvtaTix.Match.Core
 
         private IEnumerator FadeAudioSourceCoroutine(AudioSource audioSource, float startVolume, float endVolume, float totalDuration)
         {
-            float duration = 0;
+            float elapsed = 0;
             float previousTime = Time.time;
             float volumeDelta = endVolume - startVolume;
 
@@ -402,14 +402,14 @@ namespace EvtaTix.Match.Core
             // s gives 0.4 at 0.25 s. The first frame always uses the start volume. A totalDuration
             // of 0 or less sets endVolume at once. Time.time stops while timeScale is 0, so the
             // fade stalls during a pause.
-            while (duration < totalDuration)
+            while (elapsed < totalDuration)
             {
                 // Calculate a volume ratio from 0 to 1 along the total duration.
                 float currentTime = Time.time;
-                float ratio = duration / totalDuration;
+                float ratio = elapsed / totalDuration;
 
                 audioSource.volume = startVolume + (ratio * volumeDelta);
-                duration += currentTime - previousTime;
+                elapsed += currentTime - previousTime;
                 previousTime = currentTime;
 
                 yield return null;

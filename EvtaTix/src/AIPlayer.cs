@@ -509,7 +509,7 @@ public class FindBehindAIPlayer : AIPlayer
             int row = mover.Info.Row + GravityUtils.OffsetRow(move.MoveSides[moverIndex]);
             // Movers are checked at the cell they move to, while receivers below are checked at
             // their current cell.
-            int column = mover.Info.Column + GravityUtils.OffsetCol(move.MoveSides[moverIndex]);;
+            int column = mover.Info.Column + GravityUtils.OffsetCol(move.MoveSides[moverIndex]);
             
             if (HasHiddenObjectBelow(row, column))
             {

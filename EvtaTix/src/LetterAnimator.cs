@@ -26,7 +26,7 @@ public class LetterAnimator : MonoBehaviour {
         //get the animator - make one if we need to - it's always trigger based so this has little reliance on existing params
         if (_thisAnim == null)
         {
-            _thisAnim = this.gameObject.AddComponent<Animator>(); ;
+            _thisAnim = this.gameObject.AddComponent<Animator>();
         }
 
         _thisAnim.runtimeAnimatorController = controller;

@@ -107,7 +107,7 @@ public class QuestPanelWidget : WidgetController
     public override void Init()
     {
         // The list is built before the base Init so the content exists when the base runs.
-        this.BuildQuestList(new Comparison<CurrentQuest>(this.DefaultSortCurrentQuestListItems));
+        this.BuildQuestList(this.DefaultSortCurrentQuestListItems);
         base.Init();
     }
 
@@ -124,7 +124,7 @@ public class QuestPanelWidget : WidgetController
         {
             // Claiming is deferred until the animation finishes; the callback receives the quest
             // id.
-            questItem.PlayClaimAnimation(new System.Action<string>(this.QuestClaimAnimationCompleteCallback));
+            questItem.PlayClaimAnimation(this.QuestClaimAnimationCompleteCallback);
         }
         else
         {
@@ -164,7 +164,7 @@ public class QuestPanelWidget : WidgetController
     {
         // Vertical scrolling is turned off before the list is rebuilt in region order.
         this._listView.ScrollRect.vertical = false;
-        this.RefreshQuestList(new Comparison<CurrentQuest>(this.SortCurrentQuestListItemsByRegionId));
+        this.RefreshQuestList(this.SortCurrentQuestListItemsByRegionId);
     }
 
     public Transform GetQuestItemTransformInListView(CurrentQuest.Type questType)

@@ -389,7 +389,7 @@ namespace EvtaTix.Match.Core
 
 		public bool IsOfVariation(BoardVariations variation)
 		{
-			return (!((LevelManager.Instance.AllLevelInfos.BoardVariationBitmask & (uint)variation) == (uint)0));
+			return (!((LevelManager.Instance.AllLevelInfos.BoardVariationBitmask & (uint)variation) == 0));
 		}
 
 		//The multiplier which is used to calculate score = matchscore * generic multiplier * pending match multipliers

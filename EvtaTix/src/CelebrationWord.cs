@@ -456,8 +456,7 @@ public class CelebrationWord : MonoBehaviour {
             Vector3 horizontal = new Vector3(1, 0, 0);
             Vector3 normal = new Vector3(t1 * (maxX - minX) + minX, y1) - new Vector3(offset.x, y);
 
-            // 57.2957795 turns radians into degrees.
-            var dot = Mathf.Acos(Vector3.Dot(horizontal, normal.normalized)) * 57.2957795f;
+            var dot = Mathf.Acos(Vector3.Dot(horizontal, normal.normalized)) * Mathf.Rad2Deg;
             var cross = Vector3.Cross(horizontal, normal);
             float angle = cross.z > 0 ? dot : 360 - dot;
 

@@ -8,6 +8,7 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI * 2f / 360f;
+		public const float Rad2Deg = 360f / (PI * 2f);
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) => (float)Math.Sin(f);

@@ -66,8 +66,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Create a guild with an initial leader (the authenticated player)
@@ -83,11 +83,11 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_URI;
             var dataStruct = new { name = guildName, description = description, isOpen = isOpen, icon = icon,
                                    languageCode = languageCode };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPost(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPost(url, resultCallback, headers, jsonData);
         }
 
         /* Edit the guild. Only a leader is authorized to do this.
@@ -103,11 +103,11 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_URI;
             var dataStruct = new { description = description, icon = icon, isOpen = isOpen,
                                    languageCode = languageCode, motd = motd };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPut(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPut(url, resultCallback, headers, jsonData);
         }
 
         /* Searching for a guild based in a searchstring.
@@ -120,8 +120,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // The query is URL-escaped because it is free text typed by the player.
-            string host = GAME_SERVER_BASE_URL + GUILD_SEARCH_URI + "?" + GUILD_SEARCH_PARAM_NAME + "=" + WWW.EscapeURL(searchString);
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_SEARCH_URI + "?" + GUILD_SEARCH_PARAM_NAME + "=" + WWW.EscapeURL(searchString);
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Get a specific guild by ID.
@@ -134,8 +134,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // guildID is appended unescaped, so it must already be safe in a URL path.
-            string host = GAME_SERVER_BASE_URL + GUILD_URI + "/" + guildID;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_URI + "/" + guildID;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Delete the guild the player is a part of, contingent upon the player being a leader. This does not care
@@ -148,8 +148,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_URI;
-            ExecuteHTTPDelete(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_URI;
+            ExecuteHTTPDelete(url, resultCallback);
         }
 
         /* Delete the guild the player is a part of, contingent upon the player being a leader. This does check
@@ -162,8 +162,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_SAFE_DELETE_URI;
-            ExecuteHTTPDelete(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_SAFE_DELETE_URI;
+            ExecuteHTTPDelete(url, resultCallback);
         }
 
         /* Get the view of the player's guild, contingent upon the player being a member.
@@ -176,8 +176,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Get a guild suggestion based on a language preference.
@@ -190,9 +190,9 @@ namespace EvtaTix.TransactionServer
             }
 
             // languageCode is not escaped; it is expected to be a plain code such as "en".
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_SUGGEST_GUILD_URI + "?" +
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_SUGGEST_GUILD_URI + "?" +
                           GUILD_LANGUAGE_PARAM_NAME + "=" + languageCode;
-            ExecuteHTTPGet(host, resultCallback);
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Change another player's guild role. Only a leader can do this.
@@ -207,10 +207,10 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_CHANGE_ROLE_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_CHANGE_ROLE_URI;
             var dataStruct = new { id = memberID, role = role };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPut(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPut(url, resultCallback, headers, jsonData);
         }
 
         /* Promote a guild member to leader.
@@ -223,8 +223,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // The member ID goes in the path and no body is sent.
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_PROMOTE_LEADER_URI + "/" + memberID;
-            ExecuteHTTPPut(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_PROMOTE_LEADER_URI + "/" + memberID;
+            ExecuteHTTPPut(url, resultCallback);
         }
 
         /* Automatically promote the guild leader (you) if the current leader has been inactive
@@ -237,8 +237,8 @@ namespace EvtaTix.TransactionServer
 
             // The server decides whether the current leader has been inactive long enough; no
             // member ID is sent.
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_AUTO_PROMOTE_LEADER_URI;
-            ExecuteHTTPPut(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_AUTO_PROMOTE_LEADER_URI;
+            ExecuteHTTPPut(url, resultCallback);
         }
 
         /* Get a list of a guild's members.
@@ -250,8 +250,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Join a guild with a given guildID
@@ -265,8 +265,8 @@ namespace EvtaTix.TransactionServer
 
             // Joining posts with no body; the guild comes from the path and the member from the
             // authenticated session.
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID;
-            ExecuteHTTPPost(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID;
+            ExecuteHTTPPost(url, resultCallback);
         }
 
         /* Fetch the information for a member of a guild.
@@ -279,8 +279,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // Path form is guildMember/{guildID}/{memberID}.
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID + "/" + memberID;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + guildID + "/" + memberID;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         /* Leave guild (you must be a member to do this). We call this "delete guild member" instead of
@@ -294,8 +294,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // Same guildMember path as join, but taking a member ID and using DELETE.
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + memberID;
-            ExecuteHTTPDelete(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI + "/" + memberID;
+            ExecuteHTTPDelete(url, resultCallback);
         }
 
         /* Edit guild member description. Any member can do this for themselves, but only a leader
@@ -313,11 +313,11 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_MEMBER_URI;
             // Only the description is sent, so other member fields cannot be changed here.
             var dataStruct = new { description = description };
             string jsonData= JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPut(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPut(url, resultCallback, headers, jsonData);
         }
 
         #region Messages
@@ -334,10 +334,10 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_MESSAGE_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_MESSAGE_URI;
             // The message is sent as given, so callers must pass an already serialized JSON body.
             string jsonData = message;
-            ExecuteHTTPPost(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPost(url, resultCallback, headers, jsonData);
         }
 
         public void FetchGuildMessages(long offset, System.Action<TransactionResult> resultCallback)
@@ -348,16 +348,16 @@ namespace EvtaTix.TransactionServer
             }
 
             // Example: offset 0 gives "guildMessage?pageSize=10", the newest page.
-            string host = GAME_SERVER_BASE_URL + GUILD_MESSAGE_URI + "?" +
+            string url = GAME_SERVER_BASE_URL + GUILD_MESSAGE_URI + "?" +
                 GUILD_MESSAGE_PAGESIZE_PARAM_NAME + "=" + GUILD_MESSAGE_PAGE_SIZE;
             // A zero offset leaves out the time parameter; a nonzero one adds
             // "&timeOffsetMillis=<offset>" for an older page.
             if (offset != 0)
             {
-                host += "&" + GUILD_MESSAGE_TIMEOFFSET_PARAM_NAME + "=" + offset;
+                url += "&" + GUILD_MESSAGE_TIMEOFFSET_PARAM_NAME + "=" + offset;
             }
 
-            ExecuteHTTPGet(host, resultCallback);
+            ExecuteHTTPGet(url, resultCallback);
         }
         #endregion
 
@@ -371,8 +371,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchGuildDirectMessages(string recipientID, System.Action<TransactionResult> resultCallback)
@@ -382,8 +382,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI + "/" + recipientID;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI + "/" + recipientID;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void PostGuildDirectMessage(string recipientID, string message, System.Action<TransactionResult> resultCallback)
@@ -396,10 +396,10 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_URI;
             var dataStruct = new { recipientUserId = recipientID, body = message };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
-            ExecuteHTTPPost(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPost(url, resultCallback, headers, jsonData);
         }
 
         public void MarkReadGuildDirectMessages(List<string> messageIds, System.Action<TransactionResult> resultCallback)
@@ -412,11 +412,11 @@ namespace EvtaTix.TransactionServer
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            string host = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_MARK_READ_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_MARK_READ_URI;
             // Sent as a bare JSON array of IDs, for example ["a","b"]; a null list throws before
             // any request.
             string jsonData = JsonConvert.SerializeObject(messageIds.ToArray());
-            ExecuteHTTPPut(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPut(url, resultCallback, headers, jsonData);
         }
 
         public void FetchGuildDirectMessagesCount(System.Action<TransactionResult> resultCallback)
@@ -426,8 +426,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_UNREAD_COUNT_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_DIRECT_MESSAGE_UNREAD_COUNT_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
         #endregion
 
@@ -441,8 +441,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchGuildEventLeaderboard(string eventId, System.Action<TransactionResult> resultCallback)
@@ -452,8 +452,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_LEADERBOARD_URI + "/" + eventId;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_LEADERBOARD_URI + "/" + eventId;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchGuildEventLeaderboardRank(string eventId, System.Action<TransactionResult> resultCallback)
@@ -463,8 +463,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_LEADERBOARD_RANK_URI + "/" + eventId;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_LEADERBOARD_RANK_URI + "/" + eventId;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchGuildEventLives(System.Action<TransactionResult> resultCallback)
@@ -474,8 +474,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_LIVES_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_LIVES_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void ConsumeGuildEventLife(System.Action<TransactionResult> resultCallback)
@@ -485,10 +485,10 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_CONSUME_LIFE_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_CONSUME_LIFE_URI;
             // Spending a life is a PUT with no body; the server works out which event it applies
             // to.
-            ExecuteHTTPPut(host, resultCallback);
+            ExecuteHTTPPut(url, resultCallback);
         }
 
         public void RequestRefillGuildEventLife(System.Action<TransactionResult> resultCallback)
@@ -498,8 +498,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_REFILL_LIVES_URI;
-            ExecuteHTTPPut(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_REFILL_LIVES_URI;
+            ExecuteHTTPPut(url, resultCallback);
         }
 
         public void ReportEventLevelFinished(string eventId, int levelId, int score, string replayLog, System.Action<TransactionResult> resultCallback)
@@ -516,9 +516,9 @@ namespace EvtaTix.TransactionServer
             // and check the result.
             var dataStruct = new { eventId = eventId, levelId = levelId, score = score, replayLog = replayLog };
             string jsonData = JsonConvert.SerializeObject(dataStruct);
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_LEVEL_URI;
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_LEVEL_URI;
 
-            ExecuteHTTPPost(host, resultCallback, headers, jsonData);
+            ExecuteHTTPPost(url, resultCallback, headers, jsonData);
         }
 
         public void FetchGuildInventory(System.Action<TransactionResult> resultCallback)
@@ -528,8 +528,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_INVENTORY_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_INVENTORY_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchGuildInventoryItem(string itemId, System.Action<TransactionResult> resultCallback)
@@ -539,8 +539,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_INVENTORY_URI + "/" + itemId;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_INVENTORY_URI + "/" + itemId;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void FetchCompletedGuildQuests(System.Action<TransactionResult> resultCallback)
@@ -550,8 +550,8 @@ namespace EvtaTix.TransactionServer
                 return;
             }
 
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_QUESTS_URI;
-            ExecuteHTTPGet(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_QUESTS_URI;
+            ExecuteHTTPGet(url, resultCallback);
         }
 
         public void ReportEventQuestComplete(string guildEventId, string questId, System.Action<TransactionResult> resultCallback)
@@ -562,8 +562,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // Both IDs go in the path, for example guildEvent/completeQuest/{eventId}/{questId}.
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_COMPLETE_QUEST_URI + "/" + guildEventId + "/" + questId;
-            ExecuteHTTPPost(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_COMPLETE_QUEST_URI + "/" + guildEventId + "/" + questId;
+            ExecuteHTTPPost(url, resultCallback);
         }
 
         public void ReportEventQuestClaim(string guildEventId, string questId, System.Action<TransactionResult> resultCallback)
@@ -574,8 +574,8 @@ namespace EvtaTix.TransactionServer
             }
 
             // Claiming is a separate call from completing and uses the same path shape.
-            string host = GAME_SERVER_BASE_URL + GUILD_EVENT_CLAIM_QUEST_URI + "/" + guildEventId + "/" + questId;
-            ExecuteHTTPPost(host, resultCallback);
+            string url = GAME_SERVER_BASE_URL + GUILD_EVENT_CLAIM_QUEST_URI + "/" + guildEventId + "/" + questId;
+            ExecuteHTTPPost(url, resultCallback);
         }
 
         #endregion
